@@ -1,0 +1,5 @@
+using strange.extensions.signal.impl;
+/// <summary>
+/// Dispatched when the rate-us dialog is dismissed by any button.
+/// </summary>
+public class RateUsCloseSignal:Signal{ }
