@@ -1,0 +1,161 @@
+// The engine's part: starts the game, loads scenes and prefabs from the scene table, runs frames
+// and delivers typed input.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Text;
+using TabTale.Zenmenia;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace Host
+{
+	public static class GameHost
+	{
+		public const string FirstScene = "CoverPage";
+
+		/// <summary>A fresh engine with the scene table, the root object, then the cover page.</summary>
+		public static void Start()
+		{
+			Engine.Reset();
+			PlayerPrefs.Reload();
+			SceneTable.Install();
+			var root = new GameObject("GameRoot");
+			root.AddComponent<GameRoot>();
+			TabTale.GameApplication.Instance.SceneManager.SwitchScene(FirstScene);
+			Engine.Run(0.5f);
+		}
+
+		/// <summary>Runs one typed command; false once the game is to stop.</summary>
+		public static bool Execute(string line)
+		{
+			var words = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+			if (words.Length == 0 || words[0].StartsWith("#")) return true;
+			switch (words[0])
+			{
+				case "click":
+					Click(string.Join(" ", words.Skip(1)));
+					break;
+				case "drag":
+					Drag(string.Join(" ", words.Skip(1).Take(words.Length - 3)), Number(words[words.Length - 2]), Number(words[words.Length - 1]));
+					break;
+				case "key":
+					KeyCode key;
+					if (Enum.TryParse(words[1], true, out key)) { Input.Press(key); Engine.Step(); }
+					else Console.WriteLine("no key " + words[1]);
+					break;
+				case "wait":
+					Engine.Run(Number(words[1]));
+					break;
+				case "screen":
+					Console.Write(Screen());
+					break;
+				case "quit":
+					Quit();
+					return false;
+				default:
+					Console.WriteLine("commands: click NAME | drag NAME DX DY | key KEY | wait SECONDS | screen | quit");
+					break;
+			}
+			return !Application.quitRequested;
+		}
+
+		public static void Quit()
+		{
+			Engine.Broadcast("OnApplicationFocus", false);
+			Engine.Broadcast("OnApplicationQuit");
+		}
+
+		static float Number(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
+
+		public static GameObject Find(string name)
+		{
+			return Engine.AllObjects().LastOrDefault(g => g.activeInHierarchy && g.name == name);
+		}
+
+		static T Handler<T>(GameObject target) where T : class
+		{
+			for (var t = target.transform; t != null; t = t.parent)
+			{
+				var h = t.gameObject.GetComponents<T>().FirstOrDefault(c => !(c is Behaviour) || ((Behaviour)(object)c).isActiveAndEnabled);
+				if (h != null) return h;
+			}
+			return null;
+		}
+
+		/// <summary>Pointer down, up and click on the active object of that name.</summary>
+		public static void Click(string name)
+		{
+			var target = Find(name);
+			if (target == null) { Console.WriteLine("no active object " + name); return; }
+			var e = new PointerEventData(EventSystem.current) { position = Input.mousePosition, pointerPress = target, pointerEnter = target };
+			e.pointerCurrentRaycast = new RaycastResult { gameObject = target };
+			var down = Handler<IPointerDownHandler>(target);
+			if (down != null) down.OnPointerDown(e);
+			Engine.Step();
+			var up = Handler<IPointerUpHandler>(target);
+			if (up != null) up.OnPointerUp(e);
+			var click = Handler<IPointerClickHandler>(target);
+			if (click != null) click.OnPointerClick(e);
+			Engine.Step();
+		}
+
+		/// <summary>Begin, drag and end on the active object of that name, in steps of at most 20 pixels.</summary>
+		public static void Drag(string name, float dx, float dy)
+		{
+			var target = Find(name);
+			if (target == null) { Console.WriteLine("no active object " + name); return; }
+			var e = new PointerEventData(EventSystem.current) { position = Input.mousePosition, pointerDrag = target, pointerPress = target, dragging = true };
+			e.pointerCurrentRaycast = new RaycastResult { gameObject = target };
+			var down = Handler<IPointerDownHandler>(target);
+			if (down != null) down.OnPointerDown(e);
+			var begin = Handler<IBeginDragHandler>(target);
+			if (begin != null) begin.OnBeginDrag(e);
+			int steps = Math.Max(1, (int)Math.Ceiling(Math.Max(Math.Abs(dx), Math.Abs(dy)) / 20f));
+			for (int i = 0; i < steps; i++)
+			{
+				e.delta = new Vector2(dx / steps, dy / steps);
+				e.position += e.delta;
+				var drag = Handler<IDragHandler>(target);
+				if (drag != null) drag.OnDrag(e);
+				Engine.Step();
+			}
+			var end = Handler<IEndDragHandler>(target);
+			if (end != null) end.OnEndDrag(e);
+			var up = Handler<IPointerUpHandler>(target);
+			if (up != null) up.OnPointerUp(e);
+			Engine.Step();
+		}
+
+		/// <summary>The active objects with their texts, images and states.</summary>
+		public static string Screen()
+		{
+			var s = new StringBuilder();
+			s.AppendLine("scene " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+			foreach (var root in Engine.AllObjects().Where(g => g.transform.parent == null && g.activeInHierarchy).ToList())
+				Describe(root.transform, 0, s);
+			return s.ToString();
+		}
+
+		static void Describe(Transform t, int depth, StringBuilder s)
+		{
+			if (!t.gameObject.activeInHierarchy) return;
+			var parts = new List<string>();
+			foreach (var c in t.gameObject.GetComponents<Component>())
+			{
+				if (c is Text) parts.Add("text \"" + ((Text)c).text + "\"");
+				else if (c is Image && ((Image)c).sprite != null) parts.Add("image " + ((Image)c).sprite.name + (((Image)c).fillAmount < 1 ? " fill " + ((Image)c).fillAmount.ToString("0.00", CultureInfo.InvariantCulture) : ""));
+				else if (c is Animator) parts.Add("animator " + ((Animator)c).CurrentState);
+				else if (c is Button && !((Button)c).interactable) parts.Add("disabled");
+				else if (c is MonoBehaviour && !(c is Graphic) && !(c is Selectable)) parts.Add(c.GetType().Name);
+				else if (c is SkinnedMeshRenderer && ((Renderer)c).enabled) parts.Add("mesh");
+			}
+			s.Append(new string(' ', depth * 2)).Append(t.name);
+			if (parts.Count > 0) s.Append(" [").Append(string.Join(", ", parts)).Append("]");
+			s.AppendLine();
+			foreach (Transform child in t) Describe(child, depth + 1, s);
+		}
+	}
+}

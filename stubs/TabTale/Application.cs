@@ -1,0 +1,29 @@
+// Stand-in for the publisher framework's application object and its scene manager, over the
+// engine stand-in's scene loading.
+using System;
+
+namespace TabTale
+{
+	public class GameApplication
+	{
+		static GameApplication instance;
+		public static GameApplication Instance { get { return instance ?? (instance = new GameApplication()); } }
+		public readonly SceneManager SceneManager = new SceneManager();
+	}
+
+	public class SceneManager
+	{
+		public event Action<string> SceneLoaded;
+
+		public SceneManager()
+		{
+			UnityEngine.SceneManagement.SceneManager.sceneLoaded += (scene, mode) => { if (SceneLoaded != null) SceneLoaded(scene.name); };
+		}
+
+		public void SwitchScene(string name)
+		{
+			UnityEngine.Debug.Log("SwitchScene " + name);
+			UnityEngine.SceneManagement.SceneManager.LoadScene(name);
+		}
+	}
+}

@@ -1,0 +1,412 @@
+// Stand-in for the Unity engine's art assets and built-in components. Art is a blank placeholder of
+// the asked type; Animator, Animation, ParticleSystem and AudioSource keep their state only.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+	public enum TextureFormat { Alpha8, RGB24, RGBA32, ARGB32 }
+	public enum FilterMode { Point, Bilinear, Trilinear }
+	public enum TextureWrapMode { Repeat, Clamp }
+
+	public class Texture : Object
+	{
+		public virtual int width { get; set; }
+		public virtual int height { get; set; }
+		public FilterMode filterMode;
+		public TextureWrapMode wrapMode;
+	}
+
+	public class Texture2D : Texture
+	{
+		Color[] pixels;
+		public TextureFormat format;
+		public Texture2D() : this(2, 2) { }
+		public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, false) { }
+		public Texture2D(int width, int height, TextureFormat format, bool mipmap)
+		{
+			this.width = width; this.height = height; this.format = format;
+			pixels = new Color[width * height];
+		}
+		public static Texture2D whiteTexture { get { var t = new Texture2D(4, 4); t.SetPixels(Enumerable.Repeat(Color.white, 16).ToArray()); return t; } }
+		public Color GetPixel(int x, int y) { return pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)]; }
+		public Color GetPixelBilinear(float u, float v) { return GetPixel((int)(u * width), (int)(v * height)); }
+		public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < width && y < height) pixels[y * width + x] = c; }
+		public Color[] GetPixels() { return (Color[])pixels.Clone(); }
+		public Color32[] GetPixels32() { return pixels.Select(c => (Color32)c).ToArray(); }
+		public void SetPixels(Color[] c) { pixels = (Color[])c.Clone(); }
+		public void SetPixels32(Color32[] c) { pixels = c.Select(x => (Color)x).ToArray(); }
+		public void Resize(int w, int h) { width = w; height = h; pixels = new Color[w * h]; }
+		public void Apply() { }
+		public void Apply(bool mip) { }
+		public void ReadPixels(Rect source, int x, int y) { }
+		/// <summary>Writes the pixels in a plain form: a header with the size, then RGBA bytes.</summary>
+		public byte[] EncodeToPNG()
+		{
+			var bytes = new List<byte>(BitConverter.GetBytes(width));
+			bytes.AddRange(BitConverter.GetBytes(height));
+			foreach (Color32 c in pixels.Select(p => (Color32)p)) bytes.AddRange(new[] { c.r, c.g, c.b, c.a });
+			return bytes.ToArray();
+		}
+		public byte[] EncodeToJPG() { return EncodeToPNG(); }
+		public bool LoadImage(byte[] data)
+		{
+			if (data == null || data.Length < 8) return false;
+			int w = BitConverter.ToInt32(data, 0), h = BitConverter.ToInt32(data, 4);
+			if (w <= 0 || h <= 0 || data.Length != 8 + w * h * 4) { Resize(8, 8); return true; }
+			Resize(w, h);
+			for (int i = 0; i < w * h; i++) pixels[i] = new Color32(data[8 + i * 4], data[9 + i * 4], data[10 + i * 4], data[11 + i * 4]);
+			return true;
+		}
+	}
+
+	public class RenderTexture : Texture
+	{
+		public static RenderTexture active;
+		public RenderTexture() { }
+		public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
+		public bool Create() { return true; }
+		public void Release() { }
+	}
+
+	public class Sprite : Object
+	{
+		public Texture2D texture;
+		public Rect rect;
+		public Vector2 pivot;
+		public Bounds bounds { get { return new Bounds(Vector3.zero, new Vector3(rect.width / 100f, rect.height / 100f, 0)); } }
+		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
+		{
+			return new Sprite { texture = texture, rect = rect, pivot = pivot, name = texture != null ? texture.name : "" };
+		}
+		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit) { return Create(texture, rect, pivot); }
+	}
+
+	public class Shader : Object
+	{
+		public static Shader Find(string name) { return new Shader { name = name }; }
+	}
+
+	public class Material : Object
+	{
+		readonly Dictionary<string, object> properties = new Dictionary<string, object>();
+		public Shader shader;
+		public Material() { }
+		public Material(Shader shader) { this.shader = shader; }
+		public Material(Material source) { shader = source.shader; name = source.name; foreach (var p in source.properties) properties[p.Key] = p.Value; }
+		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
+		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
+		public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
+		public Vector2 mainTextureScale { get { return GetTextureScale("_MainTex"); } set { SetTextureScale("_MainTex", value); } }
+		T Get<T>(string k, T d) { object v; return properties.TryGetValue(k, out v) && v is T ? (T)v : d; }
+		public bool HasProperty(string k) { return true; }
+		public Color GetColor(string k) { return Get(k, Color.white); }
+		public void SetColor(string k, Color c) { properties[k] = c; }
+		public Texture GetTexture(string k) { return Get<Texture>(k, null); }
+		public void SetTexture(string k, Texture t) { properties[k] = t; }
+		public float GetFloat(string k) { return Get(k, 0f); }
+		public void SetFloat(string k, float f) { properties[k] = f; }
+		public int GetInt(string k) { return Get(k, 0); }
+		public void SetInt(string k, int i) { properties[k] = i; }
+		public Vector2 GetTextureOffset(string k) { return Get(k + "_ST_offset", Vector2.zero); }
+		public void SetTextureOffset(string k, Vector2 v) { properties[k + "_ST_offset"] = v; }
+		public Vector2 GetTextureScale(string k) { return Get(k + "_ST_scale", Vector2.one); }
+		public void SetTextureScale(string k, Vector2 v) { properties[k + "_ST_scale"] = v; }
+	}
+
+	public class Mesh : Object
+	{
+		public Vector3[] vertices = new Vector3[0];
+		public Vector2[] uv = new Vector2[0];
+		public int[] triangles = new int[0];
+		public Bounds bounds;
+		public int vertexCount { get { return vertices.Length; } }
+	}
+
+	public class AudioClip : Object { public float length = 1f; }
+	public class TextAsset : Object
+	{
+		public string text = "";
+		public byte[] bytes { get { return System.Text.Encoding.UTF8.GetBytes(text); } }
+		public TextAsset() { }
+		public TextAsset(string text) { this.text = text; }
+	}
+
+	public class Renderer : Component
+	{
+		public bool enabled = true;
+		Material[] mMaterials;
+		public Material[] sharedMaterials { get { return materials; } set { materials = value; } }
+		public Material[] materials { get { return mMaterials ?? (mMaterials = new[] { new Material { name = name } }); } set { mMaterials = value; } }
+		public Material sharedMaterial { get { return material; } set { material = value; } }
+		public Material material { get { return materials.Length > 0 ? materials[0] : null; } set { materials = new[] { value }; } }
+		public int sortingOrder;
+		public string sortingLayerName = "Default";
+		public Bounds bounds { get { return new Bounds(transform.position, Vector3.one); } }
+		public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
+	}
+	public class MeshRenderer : Renderer { }
+	public class SkinnedMeshRenderer : Renderer
+	{
+		public Mesh sharedMesh;
+		public Transform[] bones = new Transform[0];
+		public Transform rootBone;
+		readonly Dictionary<int, float> weights = new Dictionary<int, float>();
+		public float GetBlendShapeWeight(int i) { float w; return weights.TryGetValue(i, out w) ? w : 0; }
+		public void SetBlendShapeWeight(int i, float w) { weights[i] = w; }
+	}
+	public class SpriteRenderer : Renderer
+	{
+		public Sprite sprite;
+		public Color color = Color.white;
+		public bool flipX, flipY;
+	}
+	public class MeshFilter : Component { public Mesh mesh = new Mesh(); public Mesh sharedMesh { get { return mesh; } set { mesh = value; } } }
+	public class TextMesh : Component { public string text = ""; public Color color = Color.white; public int fontSize; }
+	public class Collider : Component { public bool enabled = true; }
+	public class BoxCollider : Collider { public Vector3 size = Vector3.one, center; }
+	public class Light : Behaviour { public Color color = Color.white; public float intensity = 1; }
+
+	public enum CameraClearFlags { Skybox, SolidColor, Depth, Nothing }
+	public class Camera : Behaviour
+	{
+		public static Camera main { get { return Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.tag == "MainCamera"); } }
+		public static Camera current { get { return main; } }
+		public float fieldOfView = 60f;
+		public float orthographicSize = 5f;
+		public bool orthographic;
+		public float nearClipPlane = 0.3f, farClipPlane = 1000f;
+		public float depth;
+		public int cullingMask = -1;
+		public Color backgroundColor;
+		public CameraClearFlags clearFlags;
+		public RenderTexture targetTexture;
+		public Rect rect = new Rect(0, 0, 1, 1);
+		public int pixelWidth { get { return Screen.width; } }
+		public int pixelHeight { get { return Screen.height; } }
+		public float aspect { get { return (float)Screen.width / Screen.height; } }
+		public void Render() { }
+		public Vector3 WorldToScreenPoint(Vector3 p) { return new Vector3(p.x * 100 + Screen.width / 2f, p.y * 100 + Screen.height / 2f, p.z); }
+		public Vector3 ScreenToWorldPoint(Vector3 p) { return new Vector3((p.x - Screen.width / 2f) / 100, (p.y - Screen.height / 2f) / 100, p.z); }
+		public Vector3 WorldToViewportPoint(Vector3 p) { var s = WorldToScreenPoint(p); return new Vector3(s.x / Screen.width, s.y / Screen.height, s.z); }
+		public Vector3 ViewportToWorldPoint(Vector3 p) { return ScreenToWorldPoint(new Vector3(p.x * Screen.width, p.y * Screen.height, p.z)); }
+		public Ray ScreenPointToRay(Vector3 p) { return new Ray(ScreenToWorldPoint(p), transform.forward); }
+	}
+	public struct Ray
+	{
+		public Vector3 origin, direction;
+		public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction; }
+		public Vector3 GetPoint(float d) { return origin + direction * d; }
+	}
+
+	public class RuntimeAnimatorController : Object { }
+	public class Avatar : Object { }
+
+	public struct AnimatorStateInfo
+	{
+		internal string state;
+		internal float time, length;
+		public bool IsName(string name) { return name == state || name == "Base Layer." + state; }
+		public float normalizedTime { get { return length <= 0 ? 1 : time / length; } }
+		public float length_ { get { return length; } }
+		public int fullPathHash { get { return ("Base Layer." + state).GetHashCode(); } }
+		public int shortNameHash { get { return state.GetHashCode(); } }
+		public bool loop { get { return false; } }
+	}
+
+	/// <summary>Keeps the current state and the parameters; a state lasts one second, then goes back to Idle.</summary>
+	public class Animator : Behaviour
+	{
+		readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
+		string state = "Idle";
+		float started;
+		public RuntimeAnimatorController runtimeAnimatorController;
+		public Avatar avatar;
+		public float speed = 1f;
+		public bool applyRootMotion;
+		public string CurrentState { get { return state; } }
+		public void Play(string stateName) { Play(stateName, 0, 0); }
+		public void Play(string stateName, int layer) { Play(stateName, layer, 0); }
+		public void Play(string stateName, int layer, float normalizedTime)
+		{
+			state = stateName.StartsWith("Base Layer.") ? stateName.Substring(11) : stateName;
+			started = Time.time - normalizedTime;
+		}
+		public void CrossFade(string stateName, float duration) { Play(stateName); }
+		public void CrossFade(string stateName, float duration, int layer) { Play(stateName); }
+		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer)
+		{
+			if (state != "Idle" && Time.time - started >= 1f) state = "Idle";
+			return new AnimatorStateInfo { state = state, time = Time.time - started, length = 1f };
+		}
+		public AnimatorStateInfo GetNextAnimatorStateInfo(int layer) { return GetCurrentAnimatorStateInfo(layer); }
+		public bool IsInTransition(int layer) { return false; }
+		T Get<T>(string k) { object v; return parameters.TryGetValue(k, out v) && v is T ? (T)v : default(T); }
+		public void SetFloat(string k, float v) { parameters[k] = v; }
+		public float GetFloat(string k) { return Get<float>(k); }
+		public void SetBool(string k, bool v) { parameters[k] = v; }
+		public bool GetBool(string k) { return Get<bool>(k); }
+		public void SetInteger(string k, int v) { parameters[k] = v; }
+		public int GetInteger(string k) { return Get<int>(k); }
+		public void SetTrigger(string k) { parameters[k] = true; Play(k); }
+		public void ResetTrigger(string k) { parameters.Remove(k); }
+		public void Rebind() { state = "Idle"; }
+		public void Update(float dt) { }
+	}
+
+	public enum WrapMode { Default = 0, Once = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
+	public enum PlayMode { StopSameLayer, StopAll }
+	public class AnimationClip : Object { public float length = 1f; public WrapMode wrapMode; }
+	public class AnimationState
+	{
+		public string name;
+		public float speed = 1f, time, normalizedTime, length = 1f, weight = 1f;
+		public WrapMode wrapMode;
+		public AnimationClip clip;
+		public bool enabled;
+	}
+
+	/// <summary>Keeps which clip plays; a clip plays for its length.</summary>
+	public class Animation : Behaviour, System.Collections.IEnumerable
+	{
+		readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
+		string playing;
+		float startedAt;
+		public AnimationClip clip;
+		public bool playAutomatically = true;
+		public WrapMode wrapMode;
+		public AnimationState this[string name]
+		{
+			get
+			{
+				AnimationState s;
+				if (!states.TryGetValue(name, out s)) states[name] = s = new AnimationState { name = name, clip = new AnimationClip { name = name } };
+				return s;
+			}
+		}
+		public System.Collections.IEnumerator GetEnumerator() { return states.Values.ToList().GetEnumerator(); }
+		public bool isPlaying { get { return playing != null && (this[playing].wrapMode == WrapMode.Loop || Time.time - startedAt < this[playing].length); } }
+		public bool IsPlaying(string name) { return playing == name && isPlaying; }
+		public bool Play() { return Play(clip != null ? clip.name : "Default"); }
+		public bool Play(string name) { playing = name; startedAt = Time.time; this[name].enabled = true; return true; }
+		public bool Play(string name, PlayMode mode) { return Play(name); }
+		public bool Play(PlayMode mode) { return Play(); }
+		public void CrossFade(string name) { Play(name); }
+		public void CrossFade(string name, float fade) { Play(name); }
+		public AnimationState PlayQueued(string name) { Play(name); return this[name]; }
+		public void Stop() { playing = null; }
+		public void Stop(string name) { if (playing == name) playing = null; }
+		public void Rewind() { startedAt = Time.time; }
+		public void Rewind(string name) { startedAt = Time.time; }
+		public void Sample() { }
+		public AnimationClip GetClip(string name) { return this[name].clip; }
+		public void AddClip(AnimationClip c, string name) { this[name].clip = c; }
+		public int GetClipCount() { return states.Count; }
+	}
+
+	/// <summary>Keeps whether it plays and its settings.</summary>
+	public class ParticleSystem : Component
+	{
+		bool playing;
+		public bool isPlaying { get { return playing; } }
+		public bool isStopped { get { return !playing; } }
+		public bool isEmitting { get { return playing; } }
+		public bool playOnAwake = true;
+		public bool loop = true;
+		public float duration = 1f;
+		public float startDelay, startLifetime = 1f, startSpeed = 1f, startSize = 1f;
+		public Color startColor = Color.white;
+		public float emissionRate = 10f;
+		public int particleCount { get { return playing ? 1 : 0; } }
+		public MainModule main { get { return new MainModule(this); } }
+		public EmissionModule emission { get { return new EmissionModule(this); } }
+		public void Play() { Play(true); }
+		public void Play(bool withChildren) { playing = true; if (withChildren) foreach (var p in GetComponentsInChildren<ParticleSystem>()) p.playing = true; }
+		public void Stop() { Stop(true); }
+		public void Stop(bool withChildren) { playing = false; if (withChildren) foreach (var p in GetComponentsInChildren<ParticleSystem>(true)) p.playing = false; }
+		public void Pause() { playing = false; }
+		public void Clear() { }
+		public void Clear(bool withChildren) { }
+		public void Simulate(float t) { }
+		public void Emit(int count) { }
+		public bool IsAlive() { return playing; }
+		public bool IsAlive(bool withChildren) { return playing; }
+		public struct MinMaxCurve
+		{
+			public float constant;
+			public MinMaxCurve(float c) { constant = c; }
+			public static implicit operator MinMaxCurve(float c) { return new MinMaxCurve(c); }
+		}
+		public struct MinMaxGradient
+		{
+			public Color color;
+			public MinMaxGradient(Color c) { color = c; }
+			public static implicit operator MinMaxGradient(Color c) { return new MinMaxGradient(c); }
+		}
+		public struct MainModule
+		{
+			readonly ParticleSystem p;
+			internal MainModule(ParticleSystem p) { this.p = p; }
+			public bool loop { get { return p.loop; } set { p.loop = value; } }
+			public float duration { get { return p.duration; } }
+			public MinMaxGradient startColor { get { return p.startColor; } set { p.startColor = value.color; } }
+			public MinMaxCurve startSize { get { return p.startSize; } set { p.startSize = value.constant; } }
+			public MinMaxCurve startLifetime { get { return p.startLifetime; } set { p.startLifetime = value.constant; } }
+			public MinMaxCurve startDelay { get { return p.startDelay; } set { p.startDelay = value.constant; } }
+			public MinMaxCurve startSpeed { get { return p.startSpeed; } set { p.startSpeed = value.constant; } }
+		}
+		public struct EmissionModule
+		{
+			readonly ParticleSystem p;
+			internal EmissionModule(ParticleSystem p) { this.p = p; }
+			public bool enabled { get { return p.playing; } set { p.playing = value; } }
+			public MinMaxCurve rateOverTime { get { return p.emissionRate; } set { p.emissionRate = value.constant; } }
+		}
+	}
+
+	/// <summary>Keeps the clip and whether it plays; playing writes a log line.</summary>
+	public class AudioSource : Behaviour
+	{
+		bool playing;
+		public AudioClip clip;
+		public float volume = 1f, pitch = 1f, time;
+		public bool loop, mute, playOnAwake = true;
+		public bool isPlaying { get { return playing; } }
+		public void Play() { playing = true; Debug.Log("AudioSource.Play " + (clip != null ? clip.name : name)); }
+		public void Play(ulong delay) { Play(); }
+		public void PlayOneShot(AudioClip c) { Debug.Log("AudioSource.PlayOneShot " + (c != null ? c.name : "")); }
+		public void PlayOneShot(AudioClip c, float volume) { PlayOneShot(c); }
+		public void Stop() { playing = false; }
+		public void Pause() { playing = false; }
+		public void UnPause() { playing = true; }
+	}
+
+	/// <summary>Reads local files only; the host has no network.</summary>
+	public class WWW : CustomYieldInstruction, IDisposable
+	{
+		public readonly string url;
+		public byte[] bytes;
+		public string error;
+		public WWW(string url)
+		{
+			this.url = url;
+			var path = url.StartsWith("file://") ? url.Substring(7) : url;
+			try { bytes = System.IO.File.ReadAllBytes(path); } catch (Exception e) { error = e.Message; bytes = new byte[0]; }
+		}
+		public override bool keepWaiting { get { return false; } }
+		public bool isDone { get { return true; } }
+		public string text { get { return System.Text.Encoding.UTF8.GetString(bytes); } }
+		public Texture2D texture { get { var t = new Texture2D(2, 2); t.LoadImage(bytes); return t; } }
+		public void LoadImageIntoTexture(Texture2D t) { t.LoadImage(bytes); }
+		public void Dispose() { }
+	}
+
+	public class AssetBundle : Object
+	{
+		public Object LoadAsset(string name) { return LoadAsset(name, typeof(Object)); }
+		public Object LoadAsset(string name, Type t) { return Resources.Load(name, t); }
+		public T LoadAsset<T>(string name) where T : Object { return (T)LoadAsset(name, typeof(T)); }
+		public void Unload(bool all) { }
+	}
+}
