@@ -12,10 +12,29 @@ namespace Host
 	{
 		static readonly Dictionary<string, Func<Node[]>> scenes = new Dictionary<string, Func<Node[]>>
 		{
+			{ "CoverPage", () => new[] {
+				N("CoverPage", typeof(GameCoverPageManager)),
+				N("Canvas", typeof(Canvas),
+					N("PlayButton", typeof(Image), typeof(Button), typeof(GameLoadLevelButtonView), Set<GameLoadLevelButtonView>(v => v.targetSceneId = GameSceneId.Map)),
+					ButtonTo<GameMusicSettingButtonView>("MusicButton", v => v.OnClick(), typeof(GameMusicSettingButtonView))),
+			} },
+			{ "Map", () => new Node[0] },
+			{ "Home", () => new Node[0] },
+			{ "Dressup", () => new Node[0] },
+			{ "MakeUp", () => new Node[0] },
+			{ "Spa", () => new Node[0] },
+			{ "HairSalon", () => new Node[0] },
+			{ "Clinic", () => new Node[0] },
+			{ "Restaurant", () => new Node[0] },
+			{ "TrainingRoom", () => new Node[0] },
+			{ "PhotoStudio", () => new Node[0] },
+			{ "Show", () => new Node[0] },
 		};
 
 		static readonly Dictionary<string, Func<Node>> prefabs = new Dictionary<string, Func<Node>>
 		{
+			{ "doll", () => N("doll", typeof(Animator)) },
+			{ "UI Scene Transition", () => N("UI Scene Transition", typeof(Animator)) },
 			{ "UIPrefabs/RankBackground", () => N("RankBackground") },
 			{ "UIPrefabs/VideoBackground", () => N("VideoBackground") },
 			{ "UIPrefabs/MiniStorePrefab", () => N("MiniStorePrefab") },

@@ -26,14 +26,14 @@ namespace TabTale
 	public interface IModalHandle
 	{
 		string PrefabName { get; }
-		GameObject Instance { get; }
+		GameObject Parent { get; }
 	}
 
 	public class AppModalHandle : IModalHandle
 	{
 		public string PrefabName { get; private set; }
 		public IModalMaskType MaskType { get; private set; }
-		public GameObject Instance { get; internal set; }
+		public GameObject Parent { get; internal set; }
 		public AppModalHandle(string prefabName) : this(prefabName, IModalMaskType.Masked) { }
 		public AppModalHandle(string prefabName, IModalMaskType maskType) { PrefabName = prefabName; MaskType = maskType; }
 	}
@@ -69,7 +69,7 @@ namespace TabTale
 			var go = (GameObject)UnityEngine.Object.Instantiate(prefab);
 			var view = go.GetComponent<AppModalView>() ?? go.AddComponent<AppModalView>();
 			view.handle = handle;
-			handle.Instance = go;
+			handle.Parent = go;
 			Current = handle;
 			return handle;
 		}

@@ -91,7 +91,7 @@ namespace UnityEngine
 	public class Material : Object
 	{
 		readonly Dictionary<string, object> properties = new Dictionary<string, object>();
-		public Shader shader;
+		public Shader shader = Shader.Find("Standard");
 		public Material() { }
 		public Material(Shader shader) { this.shader = shader; }
 		public Material(Material source) { shader = source.shader; name = source.name; foreach (var p in source.properties) properties[p.Key] = p.Value; }
@@ -206,10 +206,10 @@ namespace UnityEngine
 	public struct AnimatorStateInfo
 	{
 		internal string state;
-		internal float time, length;
+		internal float time;
+		public float length { get; internal set; }
 		public bool IsName(string name) { return name == state || name == "Base Layer." + state; }
 		public float normalizedTime { get { return length <= 0 ? 1 : time / length; } }
-		public float length_ { get { return length; } }
 		public int fullPathHash { get { return ("Base Layer." + state).GetHashCode(); } }
 		public int shortNameHash { get { return state.GetHashCode(); } }
 		public bool loop { get { return false; } }
@@ -399,14 +399,70 @@ namespace UnityEngine
 		public string text { get { return System.Text.Encoding.UTF8.GetString(bytes); } }
 		public Texture2D texture { get { var t = new Texture2D(2, 2); t.LoadImage(bytes); return t; } }
 		public void LoadImageIntoTexture(Texture2D t) { t.LoadImage(bytes); }
+		public AssetBundle assetBundle { get; private set; }
+		WWW(string url, AssetBundle bundle) { this.url = url; bytes = new byte[0]; assetBundle = bundle; }
+		public static WWW LoadFromCacheOrDownload(string url, int version) { return new WWW(url, new AssetBundle(url)); }
 		public void Dispose() { }
 	}
 
+	/// <summary>
+	/// No bundle files exist: a bundle holds a blank asset named after its file, of the kind its
+	/// folder names: "icons" a Texture2D, "materials" a Material, anything else a mesh object
+	/// with a SkinnedMeshRenderer.
+	/// </summary>
 	public class AssetBundle : Object
 	{
+		readonly Object[] assets;
+		public Object mainAsset { get; private set; }
+		internal AssetBundle(string url)
+		{
+			var parts = url.Replace('\\', '/').TrimEnd('/').Split('/');
+			name = parts[parts.Length - 1];
+			var folder = parts.Length > 1 ? parts[parts.Length - 2] : "";
+			if (folder == "icons") mainAsset = new Texture2D(64, 64) { name = name };
+			else if (folder == "materials") mainAsset = new Material { name = name };
+			else
+			{
+				var g = new GameObject(name);
+				Engine.roots.Remove(g);
+				g.activeSelf_ = false;
+				mainAsset = g.AddComponent<SkinnedMeshRenderer>();
+			}
+			assets = new[] { mainAsset };
+		}
 		public Object LoadAsset(string name) { return LoadAsset(name, typeof(Object)); }
-		public Object LoadAsset(string name, Type t) { return Resources.Load(name, t); }
+		public Object LoadAsset(string name, Type t) { return assets.FirstOrDefault(a => a.name == name && t.IsInstanceOfType(a)); }
 		public T LoadAsset<T>(string name) where T : Object { return (T)LoadAsset(name, typeof(T)); }
+		public T[] LoadAllAssets<T>() where T : Object { return assets.OfType<T>().ToArray(); }
 		public void Unload(bool all) { }
 	}
+}
+
+namespace UnityEngine
+{
+	public class CapsuleCollider : Collider
+	{
+		public bool isTrigger;
+		public Vector3 center;
+		public float radius = 0.5f, height = 1f;
+	}
+
+	public static class Caching
+	{
+		public static bool ready { get { return true; } }
+	}
+
+	/// <summary>Android's Java bridge: does nothing off Android.</summary>
+	public class AndroidJavaObject : IDisposable
+	{
+		public AndroidJavaObject(string className, params object[] args) { }
+		public T Call<T>(string method, params object[] args) { return default(T); }
+		public void Call(string method, params object[] args) { }
+		public T CallStatic<T>(string method, params object[] args) { return default(T); }
+		public void CallStatic(string method, params object[] args) { }
+		public T GetStatic<T>(string field) { return default(T); }
+		public T Get<T>(string field) { return default(T); }
+		public void Dispose() { }
+	}
+	public class AndroidJavaClass : AndroidJavaObject { public AndroidJavaClass(string className) : base(className) { } }
 }

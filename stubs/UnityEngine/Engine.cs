@@ -134,20 +134,24 @@ namespace UnityEngine
 			var g = o as GameObject;
 			if (g != null)
 			{
-				bool active = g.activeInHierarchy;
-				foreach (var t in g.transform.Walk(true).Reverse().ToList())
+				var tree = g.transform.Walk(true).Reverse().ToList();
+				foreach (var t in tree)
 					foreach (var c in t.gameObject.components.ToList())
-						DestroyComponent(c, active && t.gameObject.activeInHierarchy);
-				foreach (var t in g.transform.Walk(true).ToList()) t.gameObject.destroyed = true;
+						Finish(c, t.gameObject.activeInHierarchy);
+				foreach (var t in tree)
+				{
+					foreach (var c in t.gameObject.components) c.destroyed = true;
+					t.gameObject.destroyed = true;
+				}
 				if (g.transform.parent_ != null) g.transform.parent_.children.Remove(g.transform); else roots.Remove(g);
 				return;
 			}
 			var comp = o as Component;
-			if (comp != null) { DestroyComponent(comp, comp.gameObject.activeInHierarchy); comp.gameObject.components.Remove(comp); return; }
+			if (comp != null) { Finish(comp, comp.gameObject.activeInHierarchy); comp.destroyed = true; comp.gameObject.components.Remove(comp); return; }
 			o.destroyed = true;
 		}
 
-		static void DestroyComponent(Component c, bool active)
+		static void Finish(Component c, bool active)
 		{
 			var b = c as MonoBehaviour;
 			if (b != null && b.awoken && !b.destroyed)
@@ -156,7 +160,6 @@ namespace UnityEngine
 				if (active && b.enabled) Call(b, "OnDisable");
 				Call(b, "OnDestroy");
 			}
-			c.destroyed = true;
 		}
 
 		// ---- cloning ----

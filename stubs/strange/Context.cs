@@ -257,3 +257,4 @@ namespace strange.extensions.mediation.impl
 		protected internal virtual void OnViewRemoved() { }
 	}
 }
+namespace strange.extensions.command.api { internal static class Namespace { } }

@@ -3,11 +3,21 @@ using UnityEngine;
 namespace TabTale.Zenmenia
 {
 	/// <summary>
-	/// One catalogue item as the doll wears it: its paths and, once loaded, its meshes,
+	/// One catalogue item as the doll wears it: its bundle paths and, once loaded, its meshes,
 	/// materials and icons.
 	/// </summary>
 	public class CocoAssetData
 	{
+		public string targetAssetId;
+		public AssetCategoryType targetCategoryType;
+		public int targetVersion = 1;
+		public string[] targetSMRPaths = new string[0];
+		public string[] targetMatPaths = new string[0];
+		public string[] targetIconPaths = new string[0];
+		public SkinnedMeshRenderer[] targetSMRs = new SkinnedMeshRenderer[0];
+		public GameObject[] targetGameObjs = new GameObject[0];
+		public Material[] targetMats = new Material[0];
+		public Texture2D[] targetIcons = new Texture2D[0];
 	}
 
 	public class TallenorAssetData : CocoAssetData
@@ -16,9 +26,14 @@ namespace TabTale.Zenmenia
 
 	public class CocoUICategoryData
 	{
+		public AssetCategoryType[] assetCategoryTypes = new AssetCategoryType[0];
 	}
 
 	public class CocoCharacterData
 	{
+		public string targetPersonName;
+		public int targetPersonIndex;
+		public DressPersonType targetPersonType;
+		public Transform targetBoneTrans;
 	}
 }

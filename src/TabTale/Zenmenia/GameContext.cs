@@ -3,6 +3,8 @@ using System.Linq;
 using UnityEngine;
 using strange.extensions.context.impl;
 using strange.extensions.signal.impl;
+using TabTale.Analytics;
+using TabTale.Publishing;
 
 namespace TabTale.Zenmenia
 {
@@ -21,14 +23,35 @@ namespace TabTale.Zenmenia
 		protected override void mapBindings()
 		{
 			// Every signal is one shared instance, so listeners and dispatchers meet.
-			foreach (var tSignalType in typeof(GameContext).Assembly.GetTypes().Where(t => typeof(BaseSignal).IsAssignableFrom(t) && !t.IsAbstract && !t.IsGenericType))
+			var tAssemblies = new[] { typeof(GameContext).Assembly, typeof(LocationClosedSignal).Assembly };
+			foreach (var tSignalType in tAssemblies.SelectMany(a => a.GetTypes()).Where(t => typeof(BaseSignal).IsAssignableFrom(t) && !t.IsAbstract && !t.IsGenericType))
 				injectionBinder.Bind(tSignalType).ToSingleton();
 
+			injectionBinder.Bind<GameData>().ToSingleton();
 			injectionBinder.Bind<GameRecordStateModel>().ToSingleton();
+			injectionBinder.Bind<InventoryStateModel>().ToSingleton();
+			injectionBinder.Bind<ItemConfigModel>().ToSingleton();
+			injectionBinder.Bind<SettingsStateModel>().ToSingleton();
+			injectionBinder.Bind<SoundManager>().ToSingleton();
 			injectionBinder.Bind<IModalityManager>().To<ModalityManager>().ToSingleton();
+			var tBackButtonService = new BackButtonService();
+			injectionBinder.Bind<BackButtonService>().ToValue(tBackButtonService);
+			injectionBinder.Bind<IBackButtonService>().ToValue(tBackButtonService);
+			injectionBinder.Bind<ILocationManager>().To<LocationManager>().ToSingleton();
+			injectionBinder.Bind<IAnalyticsService>().To<AnalyticsService>().ToSingleton();
+			injectionBinder.Bind<IRateUsService>().To<RateUsService>().ToSingleton();
 
 			injectionBinder.Bind<GameMainController>().ToValue(mControllers.AddComponent<GameMainController>());
+			injectionBinder.Bind<GamePluginManager>().ToValue(mControllers.AddComponent<GamePluginManager>());
+			injectionBinder.Bind<GamePlayerDressController>().ToValue(mControllers.AddComponent<GamePlayerDressController>());
 
+			commandBinder.Bind<GameLoadLevelSignal>().To<GameLoadLevelButtonCommand>();
+			commandBinder.Bind<GameShowRateUsSignal>().To<GameShowRateUsCommand>();
+			commandBinder.Bind<RequestDressCodesSignal>().To<RequestDressCodesCommand>();
+			commandBinder.Bind<RequestGeneralLocalNotificationSignal>().To<RequestGeneralLocalNotificationCommand>();
+			commandBinder.Bind<RequestClothAssetBundleSignal>().To<RequestAssetBundleCommand>();
+			commandBinder.Bind<RequestAssetIconSignal>().To<RequestAssetIconCommand>();
+			commandBinder.Bind<RequestAssetMaterialSignal>().To<RequestAssetMaterialCommand>();
 			commandBinder.Bind<GameLoadMyStatusSignal>().To<GameLoadMyStatusCommand>();
 			commandBinder.Bind<GameShowMiniStoreSignal>().To<GameShowMiniStoreCommand>();
 			commandBinder.Bind<GameShowNormalStoreSignal>().To<GameShowNormalStoreCommand>();

@@ -238,6 +238,8 @@ namespace TabTale.Zenmenia {
 			// The int overload excludes the upper bound: the blend is 1, 2 or 3.
 			blendNumber = Random.Range(1, 4);
 			charaterAnimator.SetFloat("Blend", blendNumber);
+			// The chosen idle plays for one length before the next pick.
+			yield return new WaitForSeconds(animatorInfo.length);
 			// Starts a fresh copy of itself by name instead of looping, so
 			// StopCoroutine("PlayAnimation") still reaches it.
 			StartCoroutine("PlayAnimation");

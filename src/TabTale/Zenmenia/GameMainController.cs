@@ -3,12 +3,14 @@ using UnityEngine;
 namespace TabTale.Zenmenia
 {
 	/// <summary>
-	/// Persistent controller: scene transition state and scene locks.
+	/// Persistent controller: scene transition state and the scene locks that purchases lift.
 	/// </summary>
 	public class GameMainController : GameView
 	{
 		[Inject]
 		public GameData gameData { get; set; }
+		[Inject]
+		public InventoryStateModel inventoryStateModel { get; set; }
 
 		public bool SceneTranstionFinished { get; set; }
 
@@ -20,14 +22,44 @@ namespace TabTale.Zenmenia
 			base.Awake();
 		}
 
+		/// <summary>
+		/// A product is locked until it or the full version is owned.
+		/// </summary>
+		public bool GetProdectIsLocked(GameProductId pProductId)
+		{
+			return !inventoryStateModel.HasItem(gameData.GetProductBundleIdentifier(pProductId))
+				&& !inventoryStateModel.HasItem(gameData.GetProductBundleIdentifier(GameProductId.FullVersion));
+		}
+
+		/// <summary>
+		/// The Spa and the Clinic are locked until their product is owned; other scenes are open.
+		/// </summary>
 		public bool GetSceneIsLocked(GameSceneId pSceneId)
 		{
-			return false;
+			switch (pSceneId)
+			{
+				case GameSceneId.Spa:
+					return GetProdectIsLocked(GameProductId.Spa);
+				case GameSceneId.Clinic:
+					return GetProdectIsLocked(GameProductId.Clinic);
+				default:
+					return false;
+			}
 		}
 
 		public bool getCurSceneLock
 		{
 			get { return GetSceneIsLocked(gameData.currentSceneId); }
+		}
+
+		public void StartActivityIndicator(string pText)
+		{
+			Debug.Log("activity indicator: " + pText);
+		}
+
+		public void StopActivityIndicator()
+		{
+			Debug.Log("activity indicator off");
 		}
 	}
 }

@@ -1,0 +1,58 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+namespace TabTale.Zenmenia
+{
+	public class bException : Exception
+	{
+		public bException(string pMessage) : base(pMessage)
+		{
+		}
+	}
+
+	public static class CollectionExtensions
+	{
+		/// <summary>
+		/// A random element, or the default value for an empty list.
+		/// </summary>
+		public static T GetRandomItem<T>(this IList<T> pList)
+		{
+			return pList.Count == 0 ? default(T) : pList[UnityEngine.Random.Range(0, pList.Count)];
+		}
+	}
+
+	/// <summary>
+	/// The game's reading of the item catalogue: each item's category, index, lock, dress-code
+	/// property, and the bundle paths of its mesh, material and icon.
+	/// </summary>
+	public static class ItemConfigModelExtension
+	{
+		public static IEnumerable<ItemConfigData> GetItemsByCategory(this ItemConfigModel pModel, AssetCategoryType pCategory)
+		{
+			return pModel.GetAllItems().Where(item => item.GetProperty("category") == pCategory.ToString())
+				.OrderBy(item => int.Parse(item.GetProperty("index") ?? "0"));
+		}
+
+		public static bool GetLockDefault(ItemConfigModel pModel, string pItemId)
+		{
+			var tItem = pModel.GetItem(pItemId);
+			return tItem != null && tItem.GetProperty("lockDefault") == "true";
+		}
+
+		public static CocoAssetData GetCocoAssetDataById(this ItemConfigModel pModel, string pItemId)
+		{
+			var tItem = pModel.GetItem(pItemId);
+			if (tItem == null)
+				return null;
+			var tData = new CocoAssetData();
+			tData.targetAssetId = pItemId;
+			tData.targetCategoryType = (AssetCategoryType)Enum.Parse(typeof(AssetCategoryType), tItem.GetProperty("category"));
+			tData.targetSMRPaths = new[] { "meshes/" + pItemId };
+			tData.targetMatPaths = new[] { "materials/" + pItemId };
+			tData.targetIconPaths = new[] { "icons/" + pItemId };
+			return tData;
+		}
+	}
+}

@@ -1,0 +1,125 @@
+using System;
+using System.IO;
+using System.Linq;
+using Host;
+using TabTale;
+using TabTale.Zenmenia;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	public class StartTests
+	{
+		[Fact]
+		public void StartReachesTheCoverPageWithTheDollDressed()
+		{
+			Play.Start();
+			Engine.Run(1f);
+
+			Assert.Equal("CoverPage", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+			var doll = Play.Find("Stooge_0_Parent").GetComponentInChildren<GameCharacterController>();
+			Assert.True(doll.IsAllClothReady);
+			Assert.Equal(Vector3.zero, doll.transform.parent.localPosition);
+			Assert.Equal("dressup_tutus_item_001_1", doll.GetDressupStatusRef(AssetCategoryType.Dressup_Tutus).targetAssetId);
+			Assert.Equal(9, doll.GetComponentsInChildren<SkinnedMeshRenderer>().Length);
+			Assert.Equal("BGM_Cover", Play.Get<SoundManager>().Playing(SoundLayer.Music));
+			Assert.Equal(1, Play.Get<GameRecordStateModel>().totalSessionNum);
+			var gameData = Play.Get<GameData>();
+			Assert.NotNull(gameData.CurMasterProperty);
+			Assert.NotEqual(gameData.CurMasterProperty, gameData.CurDeputyProperty);
+		}
+
+		[Fact]
+		public void RankFansFallWithTheHoursSinceTheAppClosed()
+		{
+			var folder = Play.NewDataFolder();
+			Directory.CreateDirectory(Path.Combine(folder, "data", "DB"));
+			File.WriteAllText(Path.Combine(folder, "data", "DB", "game.db"),
+				"{\"GameRecordStateModel\":{\"fansValue\":5000,\"CloseAppTime\":\"" + DateTime.Now.AddHours(-2.5).ToString("o") + "\"}}");
+			GameHost.Start();
+
+			int fans = Play.Get<GameRecordStateModel>().fansValue;
+			Assert.InRange(fans, 5000 - 2 * 233, 5000 - 2 * 208);
+		}
+
+		[Fact]
+		public void PlayButtonSwitchesSceneOnceAndReportsTheEnd()
+		{
+			Play.Start();
+			int finished = 0;
+			Play.Get<GameLoadLevelFinishedSignal>().AddListener(() => finished++);
+
+			GameHost.Click("PlayButton");
+			Play.Get<GameLoadLevelSignal>().Dispatch(GameSceneId.Dress);
+			Engine.Run(5f);
+
+			var gameData = Play.Get<GameData>();
+			Assert.Equal("Map", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+			Assert.Equal(GameSceneId.Map, gameData.currentSceneId);
+			Assert.Equal(GameSceneId.CoverPage, gameData.lastSceneId);
+			Assert.Equal(1, finished);
+			Assert.True(Play.Get<GameMainController>().SceneTranstionFinished);
+			Assert.Null(Play.Find("Stooge_0_Parent"));
+		}
+
+		[Fact]
+		public void StoreIdOpensTheNormalStoreWithoutLeavingTheScene()
+		{
+			Play.Start();
+			Play.Get<GameLoadLevelSignal>().Dispatch(GameSceneId.Store);
+			Engine.Run(5f);
+
+			Assert.NotNull(Play.Find("NormalStorePrefab(Clone)"));
+			Assert.Equal(GameSceneId.CoverPage, Play.Get<GameData>().currentSceneId);
+			Assert.Equal("CoverPage", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+		}
+
+		[Fact]
+		public void BackToTheMapRecordsOnlyUnlockedVenuesForRateUs()
+		{
+			Play.Start();
+			var signal = Play.Get<GameLoadLevelSignal>();
+			var gameData = Play.Get<GameData>();
+			foreach (var scene in new[] { GameSceneId.Dress, GameSceneId.Map, GameSceneId.Clinic, GameSceneId.Map, GameSceneId.Home, GameSceneId.Map })
+			{
+				signal.Dispatch(scene);
+				Engine.Run(5f);
+			}
+			Assert.Equal(new[] { GameSceneId.Dress }, gameData.RateusSceneList);
+		}
+
+		[Fact]
+		public void SpaAndClinicStayLockedUntilTheirProductOrTheFullVersionIsOwned()
+		{
+			Play.Start();
+			var main = Play.Get<GameMainController>();
+			var gameData = Play.Get<GameData>();
+			var inventory = Play.Get<InventoryStateModel>();
+			Assert.True(main.GetSceneIsLocked(GameSceneId.Spa));
+			Assert.False(main.GetSceneIsLocked(GameSceneId.Dress));
+
+			inventory.SetQuantity(gameData.GetProductBundleIdentifier(GameProductId.Spa), 1);
+			Assert.False(main.GetSceneIsLocked(GameSceneId.Spa));
+			Assert.True(main.GetSceneIsLocked(GameSceneId.Clinic));
+
+			inventory.SetQuantity(gameData.GetProductBundleIdentifier(GameProductId.FullVersion), 1);
+			Assert.False(main.GetSceneIsLocked(GameSceneId.Clinic));
+		}
+
+		[Fact]
+		public void SoundButtonMutesAndUnmutesEveryLayer()
+		{
+			Play.Start();
+			var sound = Play.Get<SoundManager>();
+
+			GameHost.Click("MusicButton");
+			Assert.True(sound.IsLayerMuted(SoundLayer.Music));
+			Assert.False(Play.Get<GamePluginManager>().MusicIsOn);
+
+			GameHost.Click("MusicButton");
+			Assert.False(sound.IsLayerMuted(SoundLayer.Music));
+			Assert.True(Play.Get<GamePluginManager>().MusicIsOn);
+		}
+	}
+}
