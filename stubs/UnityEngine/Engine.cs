@@ -113,13 +113,20 @@ namespace UnityEngine
 
 		internal static void Deactivate(GameObject g)
 		{
-			foreach (var t in g.transform.Walk(true).ToList())
+			foreach (var t in WasActive(g.transform).ToList())
 				foreach (var b in t.gameObject.components.OfType<MonoBehaviour>().ToList())
 				{
 					if (!b.awoken || b.destroyed) continue;
 					StopAll(b);
-					if (b.enabled && (t.gameObject == g || t.gameObject.activeSelf_)) Call(b, "OnDisable");
+					if (b.enabled) Call(b, "OnDisable");
 				}
+		}
+
+		static IEnumerable<Transform> WasActive(Transform t)
+		{
+			yield return t;
+			foreach (var c in t.children.Where(c => c.gameObject.activeSelf_ && !c.gameObject.destroyed).ToList())
+				foreach (var d in WasActive(c)) yield return d;
 		}
 
 		// ---- destruction ----
@@ -353,7 +360,6 @@ namespace UnityEngine
 				pendingStart.Clear();
 				foreach (var b in list)
 					if (!b.started && !b.destroyed && b.isActiveAndEnabled) { b.started = true; Call(b, "Start"); }
-					else if (!b.started && !b.destroyed) { }
 			}
 			foreach (var b in Behaviours()) if (b.started) Call(b, "Update");
 			RunRoutines(false);
