@@ -7,22 +7,32 @@ namespace Game.Tests
 	public class BuildTests
 	{
 		[Fact]
-		public void FirstEnteredScenesAreRecordedAndSurviveANewModel()
+		public void FirstEnteredScenesAreRecordedAndCanBeCleared()
 		{
 			Play.NewDataFolder();
 			var model = new GameRecordStateModel();
 			Assert.True(model.firstEnterScene(GameSceneId.Map));
 			model.SetFirstEnteredScene(GameSceneId.Map);
-			model.fansValue = 42;
 			Assert.False(model.firstEnterScene(GameSceneId.Map));
 			Assert.True(model.firstEnterScene(GameSceneId.Spa));
 
-			var reloaded = new GameRecordStateModel();
-			Assert.False(reloaded.firstEnterScene(GameSceneId.Map));
-			Assert.Equal(42, reloaded.fansValue);
+			model.SetFirstEnteredScene(GameSceneId.Map, true);
+			Assert.True(model.firstEnterScene(GameSceneId.Map));
+		}
 
-			reloaded.SetFirstEnteredScene(GameSceneId.Map, true);
-			Assert.True(new GameRecordStateModel().firstEnterScene(GameSceneId.Map));
+		[Fact]
+		public void SavedRecordSurvivesANewModel()
+		{
+			Play.NewDataFolder();
+			var model = new GameRecordStateModel();
+			model.SetFirstEnteredScene(GameSceneId.Dress);
+			model.fansValue = 42;
+			model.SetBool("RankBar", true);
+
+			var reloaded = new GameRecordStateModel();
+			Assert.False(reloaded.firstEnterScene(GameSceneId.Dress));
+			Assert.Equal(42, reloaded.fansValue);
+			Assert.True(reloaded.GetBool("RankBar"));
 		}
 
 		[Fact]
