@@ -75,14 +75,14 @@ namespace Host
 			return Engine.AllObjects().LastOrDefault(g => g.activeInHierarchy && g.name == name);
 		}
 
-		static T Handler<T>(GameObject target) where T : class
+		/// <summary>Sends the event to the nearest enabled handler on the target or its parents, if any.</summary>
+		static void Send<T>(GameObject target, Action<T> send) where T : class
 		{
 			for (var t = target.transform; t != null; t = t.parent)
 			{
 				var h = t.gameObject.GetComponents<T>().FirstOrDefault(c => !(c is Behaviour) || ((Behaviour)(object)c).isActiveAndEnabled);
-				if (h != null) return h;
+				if (h != null) { send(h); return; }
 			}
-			return null;
 		}
 
 		/// <summary>Pointer down, up and click on the active object of that name.</summary>
@@ -92,13 +92,10 @@ namespace Host
 			if (target == null) { Console.WriteLine("no active object " + name); return; }
 			var e = new PointerEventData(EventSystem.current) { position = Input.mousePosition, pointerPress = target, pointerEnter = target };
 			e.pointerCurrentRaycast = new RaycastResult { gameObject = target };
-			var down = Handler<IPointerDownHandler>(target);
-			if (down != null) down.OnPointerDown(e);
+			Send<IPointerDownHandler>(target, h => h.OnPointerDown(e));
 			Engine.Step();
-			var up = Handler<IPointerUpHandler>(target);
-			if (up != null) up.OnPointerUp(e);
-			var click = Handler<IPointerClickHandler>(target);
-			if (click != null) click.OnPointerClick(e);
+			Send<IPointerUpHandler>(target, h => h.OnPointerUp(e));
+			Send<IPointerClickHandler>(target, h => h.OnPointerClick(e));
 			Engine.Step();
 		}
 
@@ -109,23 +106,18 @@ namespace Host
 			if (target == null) { Console.WriteLine("no active object " + name); return; }
 			var e = new PointerEventData(EventSystem.current) { position = Input.mousePosition, pointerDrag = target, pointerPress = target, dragging = true };
 			e.pointerCurrentRaycast = new RaycastResult { gameObject = target };
-			var down = Handler<IPointerDownHandler>(target);
-			if (down != null) down.OnPointerDown(e);
-			var begin = Handler<IBeginDragHandler>(target);
-			if (begin != null) begin.OnBeginDrag(e);
+			Send<IPointerDownHandler>(target, h => h.OnPointerDown(e));
+			Send<IBeginDragHandler>(target, h => h.OnBeginDrag(e));
 			int steps = Math.Max(1, (int)Math.Ceiling(Math.Max(Math.Abs(dx), Math.Abs(dy)) / 20f));
 			for (int i = 0; i < steps; i++)
 			{
 				e.delta = new Vector2(dx / steps, dy / steps);
 				e.position += e.delta;
-				var drag = Handler<IDragHandler>(target);
-				if (drag != null) drag.OnDrag(e);
+				Send<IDragHandler>(target, h => h.OnDrag(e));
 				Engine.Step();
 			}
-			var end = Handler<IEndDragHandler>(target);
-			if (end != null) end.OnEndDrag(e);
-			var up = Handler<IPointerUpHandler>(target);
-			if (up != null) up.OnPointerUp(e);
+			Send<IEndDragHandler>(target, h => h.OnEndDrag(e));
+			Send<IPointerUpHandler>(target, h => h.OnPointerUp(e));
 			Engine.Step();
 		}
 

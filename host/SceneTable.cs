@@ -119,27 +119,27 @@ namespace Host
 				{
 					var current = f.GetValue(c);
 					if (!Serialized(f) || (current is UnityEngine.Object ? (UnityEngine.Object)current != null : current != null)) continue;
-					if (f.FieldType.IsArray && Placeholder(f.FieldType.GetElementType(), "", c.transform, true) != null)
+					if (f.FieldType.IsArray && Placeable(f.FieldType.GetElementType()))
 					{
 						int size;
 						n.sizes.TryGetValue(f.Name, out size);
 						var array = Array.CreateInstance(f.FieldType.GetElementType(), size);
-						for (int i = 0; i < size; i++) array.SetValue(Placeholder(f.FieldType.GetElementType(), f.Name + i, c.transform, false), i);
+						for (int i = 0; i < size; i++) array.SetValue(Placeholder(f.FieldType.GetElementType(), f.Name + i, c.transform), i);
 						f.SetValue(c, array);
 					}
-					else if (typeof(UnityEngine.Object).IsAssignableFrom(f.FieldType))
-					{
-						var v = Placeholder(f.FieldType, f.Name, c.transform, false);
-						if (v != null) f.SetValue(c, v);
-					}
+					else if (Placeable(f.FieldType))
+						f.SetValue(c, Placeholder(f.FieldType, f.Name, c.transform));
 				}
 		}
 
-		static UnityEngine.Object Placeholder(Type type, string name, Transform owner, bool probe)
+		/// <summary>Engine objects and assets get placeholders; the game's own types do not.</summary>
+		static bool Placeable(Type type)
 		{
-			bool engineType = type.Assembly == typeof(GameObject).Assembly;
-			if (!typeof(UnityEngine.Object).IsAssignableFrom(type) || !engineType || type.IsAbstract) return null;
-			if (probe) return new UnityEngine.Object();
+			return typeof(UnityEngine.Object).IsAssignableFrom(type) && type.Assembly == typeof(GameObject).Assembly && !type.IsAbstract;
+		}
+
+		static UnityEngine.Object Placeholder(Type type, string name, Transform owner)
+		{
 			var child = owner.Find(name);
 			if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
 			{

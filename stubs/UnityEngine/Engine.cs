@@ -239,7 +239,6 @@ namespace UnityEngine
 				roots.Remove(cg);
 				cg.transform.parent_ = copy.transform;
 				copy.transform.children.Add(cg.transform);
-				cg.activeSelf_ = child.gameObject.activeSelf_;
 			}
 			copy.activeSelf_ = g.activeSelf_;
 			return copy;
