@@ -20,7 +20,20 @@ namespace Host
 			} },
 			{ "Map", () => new Node[0] },
 			{ "Home", () => new Node[0] },
-			{ "Dressup", () => new Node[0] },
+			{ "Dressup", () => new[] {
+				N("Canvas", typeof(Canvas),
+					N("StatesBar", typeof(GameAddValueView), typeof(GameShowGift),
+						Set<GameAddValueView>(v => { v.sceneId = GameSceneId.Dress; v.starAnima = v.transform.Find("statesIcon").GetComponent<Animation>(); }),
+						Set<GameShowGift>(v => v.StarPrefab = v.transform.Find("statesIcon").gameObject),
+						N("BarImage", typeof(Image)), N("scoreText", typeof(Text)), N("statesIcon", typeof(Image), typeof(Animation)), N("Effect", "inactive")),
+					N("Bubble", typeof(GameBubbleView),
+						Set<GameBubbleView>(v => { v.next = v.transform.Find("NextButton").gameObject; v.bubbleTip = v.transform.Find("BubbleBg").gameObject; v.bubbleShowTip = v.transform.Find("BubbleShowTip").gameObject; }),
+						N("NextButton", typeof(Image), typeof(Button), typeof(GameLoadLevelButtonView), typeof(GameButtonFlurryView), Set<GameLoadLevelButtonView>(v => v.targetSceneId = GameSceneId.Map),
+							Set<GameButtonFlurryView>(v => { v.sceneId = GameSceneId.Dress; v.needSceneId = true; v.eventName = "Next_Button"; v.parameterNams = new[] { "Click" }; v.parameterValues = new[] { "Next" }; })),
+						N("BubbleBg", typeof(Image), typeof(Button), typeof(GameLoadLevelButtonView), typeof(GameBubbleClickFlurryView),
+							Set<GameLoadLevelButtonView>(v => v.targetSceneId = GameSceneId.MakeUp), Set<GameBubbleClickFlurryView>(v => v.sceneId = GameSceneId.Dress)),
+						N("BubbleShowTip", typeof(Image), "inactive", N("gray", typeof(Image), Set<Image>(i => i.enabled = false))))),
+			} },
 			{ "MakeUp", () => new Node[0] },
 			{ "Spa", () => new Node[0] },
 			{ "HairSalon", () => new Node[0] },
@@ -40,6 +53,7 @@ namespace Host
 			{ "UIPrefabs/MiniStorePrefab", () => N("MiniStorePrefab") },
 			{ "UIPrefabs/NormalStorePrefab", () => N("NormalStorePrefab") },
 			{ "UIPrefabs/SceneLockMaskPerfab", () => N("SceneLockMaskPerfab") },
+			{ "UIPrefabs/Gift", () => N("Gift", N("Gift", N("Gift", typeof(Image), typeof(GameGiftView)))) },
 		};
 	}
 }

@@ -38,14 +38,14 @@ namespace TabTale
 		public AppModalHandle(string prefabName, IModalMaskType maskType) { PrefabName = prefabName; MaskType = maskType; }
 	}
 
-	/// <summary>The root of an open popup; Close removes it.</summary>
+	/// <summary>The root of an open popup; Close removes it with its container.</summary>
 	public class AppModalView : MonoBehaviour
 	{
 		public IModalHandle handle;
 		public void Close()
 		{
 			Debug.Log("modal close " + (handle != null ? handle.PrefabName : name));
-			Destroy(gameObject);
+			Destroy(handle != null && handle.Parent != null ? handle.Parent : gameObject);
 		}
 	}
 
@@ -56,7 +56,7 @@ namespace TabTale
 		IModalHandle Current { get; }
 	}
 
-	/// <summary>Loads the popup prefab through Resources and instantiates it.</summary>
+	/// <summary>Loads the popup prefab through Resources and instantiates it into its own container, the handle's Parent.</summary>
 	public class ModalityManager : IModalityManager
 	{
 		public IModalHandle Current { get; private set; }
@@ -66,10 +66,10 @@ namespace TabTale
 			var prefab = Resources.Load(handle.PrefabName, typeof(GameObject)) as GameObject;
 			Debug.Log("modal open " + handle.PrefabName);
 			if (prefab == null) return handle;
-			var go = (GameObject)UnityEngine.Object.Instantiate(prefab);
+			handle.Parent = new GameObject("Modal " + handle.PrefabName);
+			var go = (GameObject)UnityEngine.Object.Instantiate(prefab, handle.Parent.transform);
 			var view = go.GetComponent<AppModalView>() ?? go.AddComponent<AppModalView>();
 			view.handle = handle;
-			handle.Parent = go;
 			Current = handle;
 			return handle;
 		}

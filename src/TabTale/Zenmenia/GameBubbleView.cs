@@ -99,7 +99,7 @@ namespace TabTale.Zenmenia
             // seconds.
             if (bubbleTip.name != "BubbleBg")
             {
-                pluginManager.CommonButtonClickRecord("End_Scene_PopUp", new string[]{gameData.currentSceneId.ToString()}, new string[]{"Open"});
+                pluginManager.CommonButtonClickRecord("End_Scene_PopUp", new string[]{gameData.currentSceneId.ToString()}, new string[]{"Open"}, false);
                 bubbleTip.SetActive(true);
                 bubbleTip.transform.localScale = Vector3.one * 0.1f;
                 LeanTween.scale(bubbleTip.GetComponent<RectTransform>(), Vector3.one, 0.5f).setEase(LeanTweenType.easeOutBack);
@@ -119,7 +119,7 @@ namespace TabTale.Zenmenia
                     strStatus = "unlocked";
                 }
 
-                pluginManager.CommonButtonClickRecord("Scene_Thougth_Bubble_Impression", new string[]{"From_" + gameData.currentSceneId}, new string[]{"For_" + bubbleTip.GetComponent<GameLoadLevelButtonView>().targetSceneId + "_"+strStatus});
+                pluginManager.CommonButtonClickRecord("Scene_Thougth_Bubble_Impression", new string[]{"From_" + gameData.currentSceneId}, new string[]{"For_" + bubbleTip.GetComponent<GameLoadLevelButtonView>().targetSceneId + "_"+strStatus}, false);
                 bubbleTip.SetActive(true);
                 StopCoroutine(CloseBubble());
                 bubbleTip.transform.localScale = Vector3.zero;

@@ -13,7 +13,7 @@ namespace TabTale.Zenmenia
 		public int totalTime;
 		public int totalSessionNum;
 		public int totalPurchaseNum;
-		public int dressSceneTimes;
+		public int dressSceneTimes = 1;
 		public int showTimes;
 		public int currentStar;
 		public int maxStar;
@@ -22,9 +22,9 @@ namespace TabTale.Zenmenia
 		public int lastRank = GameData.LevelCount;
 		public int EnterSceneCountWithRankPopClose;
 		public int RankPopShowLevel = GameData.LevelCount;
-		public int restaurantSceneTimes;
-		public int makeupSceneTimes;
-		public int ropeJumpSceneTimes;
+		public int restaurantSceneTimes = 1;
+		public int makeupSceneTimes = 1;
+		public int ropeJumpSceneTimes = 1;
 		public int SpineSceneTimes;
 		public bool firstRestaurantClickNextButton = true;
 		public bool firstPhotoNextButton = true;

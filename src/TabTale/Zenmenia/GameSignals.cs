@@ -7,4 +7,5 @@ namespace TabTale.Zenmenia
 	public class SetButtonStateSignal : Signal<bool> { }
 	public class RequestAddClothGroupSignal : Signal<string, GameDressGroup> { }
 	public class ChangeColorSignal : Signal<Color> { }
+	public class GiftGoldMoveFinishSignal : Signal { }
 }

@@ -1,0 +1,3 @@
+namespace TabTale.Zenmenia.Background
+{
+}

@@ -1,0 +1,139 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Host;
+using TabTale;
+using TabTale.Zenmenia;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+	public class ProgressTests : IDisposable
+	{
+		readonly List<string> mLog = new List<string>();
+		readonly Action<string> mOldLog = Engine.Log;
+
+		public ProgressTests() { Engine.Log = mLog.Add; }
+
+		public void Dispose() { Engine.Log = mOldLog; }
+
+		static void EnterDressup()
+		{
+			Play.Start();
+			Play.Get<GameLoadLevelSignal>().Dispatch(GameSceneId.Dress);
+			Engine.Run(5f);
+		}
+
+		static string Score() { return Play.Find("scoreText").GetComponent<Text>().text; }
+
+		int Logged(string part) { return mLog.Count(l => l.Contains("{" + part)); }
+
+		[Fact]
+		public void CoinsFillTheBarThenTheGiftRecordsAStarAndBringsTheNextButton()
+		{
+			EnterDressup();
+			var record = Play.Get<GameRecordStateModel>();
+			int stars = record.currentStar;
+			Assert.Equal("0/100", Score());
+			Assert.False(Play.Find("Bubble").transform.Find("NextButton").gameObject.activeSelf);
+
+			var coin = Play.Get<GoldMoveFinishSignal>();
+			for (int i = 0; i < 4; i++) coin.Dispatch(25);
+			Engine.Run(5f);
+
+			Assert.Equal("100/100", Score());
+			Assert.NotNull(Play.Find("Gift(Clone)"));
+			Assert.Equal(stars + 1, record.currentStar);
+			Assert.Contains(GameSceneId.Dress, Play.Get<GameData>().sceneIdList);
+			Assert.Equal(1, record.GetSceneComplteCount(GameSceneId.Dress));
+			Assert.Equal(1, Logged("Scene_Completed_Dressup"));
+
+			GameHost.Click("Gift");
+			GameHost.Click("Gift");
+			Engine.Run(3f);
+
+			Assert.Null(Play.Find("Gift(Clone)"));
+			Assert.Null(Play.Find("Modal UIPrefabs/Gift"));
+			Assert.NotNull(Play.Find("NextButton"));
+			Assert.NotNull(Play.Find("BubbleShowTip"));
+			Assert.Equal(1, Logged("End_Scene_PopUp"));
+		}
+
+		[Fact]
+		public void TheBarCountsQueuedValuesInOrderCapsAtOneHundredAndAsksForTheGiftOnce()
+		{
+			EnterDressup();
+			var gameData = Play.Get<GameData>();
+			var gifts = new List<GameSceneId>();
+			Play.Get<GameRequestGiftSignal>().AddListener(gifts.Add);
+			var coin = Play.Get<GoldMoveFinishSignal>();
+
+			coin.Dispatch(30);
+			coin.Dispatch(50);
+			Engine.Run(0.5f);
+			Assert.InRange(float.Parse(Score().Split('/')[0]), 1, 30);
+			Engine.Run(3f);
+			Assert.Equal("80/100", Score());
+			Assert.Equal(0.8f, Play.Find("BarImage").GetComponent<Image>().fillAmount, 3);
+
+			coin.Dispatch(40);
+			Engine.Run(3f);
+			Assert.Equal("100/100", Score());
+			Assert.Equal(100f, gameData.GetSceneValue(GameSceneId.Dress));
+			Assert.Equal(new[] { GameSceneId.Dress }, gifts);
+
+			coin.Dispatch(20);
+			coin.Dispatch(20);
+			Engine.Run(3f);
+			Assert.Equal("100/100", Score());
+			Assert.Equal(100f, gameData.GetSceneValue(GameSceneId.Dress));
+			Assert.Single(gifts);
+		}
+
+		[Fact]
+		public void AfterTheShowWasEnteredTheBubbleLogsShowsHidesReturnsAndLeadsToItsScene()
+		{
+			EnterDressup();
+			Play.Get<GameRecordStateModel>().SetFirstEnteredScene(GameSceneId.Show, false);
+			Play.Get<GameLoadLevelSignal>().Dispatch(GameSceneId.Map);
+			Engine.Run(5f);
+			Play.Get<GameLoadLevelSignal>().Dispatch(GameSceneId.Dress);
+			Engine.Run(5f);
+
+			Play.Get<GiftGoldMoveFinishSignal>().Dispatch();
+			Engine.Run(1f);
+			Assert.NotNull(Play.Find("BubbleBg"));
+			Assert.Null(Play.Find("BubbleShowTip"));
+			Assert.Equal(1, Logged("Scene_Thougth_Bubble_Impression : <From_Dress, For_MakeUp_unlocked>"));
+			Engine.Run(10f);
+			Assert.Null(Play.Find("BubbleBg"));
+			Engine.Run(20f);
+			Assert.NotNull(Play.Find("BubbleBg"));
+			Assert.Equal(2, Logged("Scene_Thougth_Bubble_Impression"));
+
+			GameHost.Click("BubbleBg");
+			Engine.Run(5f);
+			Assert.Equal(1, Logged("Scene_Thougth_Bubble_Clicked"));
+			Assert.Equal(GameSceneId.MakeUp, Play.Get<GameData>().currentSceneId);
+		}
+
+		[Fact]
+		public void TheButtonLogRecordsNothingForUnpairedNamesAndEndsTheCompletionFirstAtAFullBar()
+		{
+			EnterDressup();
+			var button = Play.Find("Bubble").transform.Find("NextButton").GetComponent<GameButtonFlurryView>();
+			button.parameterValues = new string[0];
+			button.SendFlurryData();
+			Assert.Equal(1, mLog.Count(l => l.Contains("NextButton Flurry Parameter Count Error")));
+			Assert.Equal(0, Logged("Next_Button"));
+
+			button.parameterValues = new[] { "Next" };
+			Play.Get<GameData>().SetSceneValue(GameSceneId.Dress, 100);
+			button.SendFlurryData();
+			int end = mLog.FindIndex(l => l.Contains("LogEndEvent") && l.Contains("Dressup_After_Completed"));
+			Assert.InRange(end, 0, mLog.FindIndex(l => l.Contains("Dressup_Next_Button")) - 1);
+		}
+	}
+}
