@@ -209,11 +209,14 @@ namespace UnityEngine
 		internal float time;
 		public float length { get; internal set; }
 		public bool IsName(string name) { return name == state || name == "Base Layer." + state; }
+		public bool IsTag(string tag) { return tag == state; }
 		public float normalizedTime { get { return length <= 0 ? 1 : time / length; } }
 		public int fullPathHash { get { return ("Base Layer." + state).GetHashCode(); } }
 		public int shortNameHash { get { return state.GetHashCode(); } }
 		public bool loop { get { return false; } }
 	}
+
+	public struct AnimatorClipInfo { public AnimationClip clip; public float weight; }
 
 	/// <summary>Keeps the current state and the parameters; a state lasts one second, then goes back to Idle.</summary>
 	public class Animator : Behaviour
@@ -239,6 +242,10 @@ namespace UnityEngine
 		{
 			if (state != "Idle" && Time.time - started >= 1f) state = "Idle";
 			return new AnimatorStateInfo { state = state, time = Time.time - started, length = 1f };
+		}
+		public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layer)
+		{
+			return new[] { new AnimatorClipInfo { clip = new AnimationClip { name = GetCurrentAnimatorStateInfo(layer).state }, weight = 1 } };
 		}
 		public AnimatorStateInfo GetNextAnimatorStateInfo(int layer) { return GetCurrentAnimatorStateInfo(layer); }
 		public bool IsInTransition(int layer) { return false; }
@@ -370,7 +377,7 @@ namespace UnityEngine
 	{
 		bool playing;
 		public AudioClip clip;
-		public float volume = 1f, pitch = 1f, time;
+		public float volume = 1f, pitch = 1f, time, spread;
 		public bool loop, mute, playOnAwake = true;
 		public bool isPlaying { get { return playing; } }
 		public void Play() { playing = true; Debug.Log("AudioSource.Play " + (clip != null ? clip.name : name)); }
@@ -396,6 +403,7 @@ namespace UnityEngine
 		}
 		public override bool keepWaiting { get { return false; } }
 		public bool isDone { get { return true; } }
+		public float progress { get { return 1f; } }
 		public string text { get { return System.Text.Encoding.UTF8.GetString(bytes); } }
 		public Texture2D texture { get { var t = new Texture2D(2, 2); t.LoadImage(bytes); return t; } }
 		public void LoadImageIntoTexture(Texture2D t) { t.LoadImage(bytes); }

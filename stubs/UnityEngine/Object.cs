@@ -311,4 +311,17 @@ namespace UnityEngine
 			if (axis == Axis.Horizontal) sizeDelta.x = size; else sizeDelta.y = size;
 		}
 	}
+
+	// Size and child helpers from a UI kit the code uses beside the engine.
+	public static class RectTransformExtensions
+	{
+		public static float GetWidth(this RectTransform t) { return t.sizeDelta.x; }
+		public static float GetHeight(this RectTransform t) { return t.sizeDelta.y; }
+		public static void SetWidth(this RectTransform t, float w) { t.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, w); }
+		public static void SetHeight(this RectTransform t, float h) { t.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, h); }
+	}
+	public static class TransformExtensions
+	{
+		public static IEnumerable<Transform> GetChildren(this Transform t) { return t.children.ToList(); }
+	}
 }

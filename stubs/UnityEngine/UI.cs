@@ -130,6 +130,7 @@ namespace UnityEngine.UI
 		public int fontSize = 14;
 		public Font font;
 		public TextAnchor alignment;
+		public FontStyle fontStyle;
 		public bool supportRichText = true, resizeTextForBestFit;
 		public float preferredWidth { get { return text.Length * fontSize * 0.6f; } }
 		public float preferredHeight { get { return fontSize * 1.2f; } }
@@ -193,6 +194,8 @@ namespace UnityEngine.UI
 	public class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
 	{
 		public class ScrollRectEvent : Events.UnityEvent<Vector2> { }
+		public enum MovementType { Unrestricted, Elastic, Clamped }
+		public MovementType movementType = MovementType.Elastic;
 		public ScrollRectEvent onValueChanged = new ScrollRectEvent();
 		public RectTransform content, viewport;
 		public bool horizontal = true, vertical = true, inertia = true;
@@ -236,6 +239,7 @@ namespace UnityEngine.UI
 
 namespace UnityEngine
 {
+	public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
 	public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
 	public class Canvas : Behaviour
 	{
