@@ -164,8 +164,59 @@ namespace UnityEngine
 	}
 	public class MeshFilter : Component { public Mesh mesh = new Mesh(); public Mesh sharedMesh { get { return mesh; } set { mesh = value; } } }
 	public class TextMesh : Component { public string text = ""; public Color color = Color.white; public int fontSize; }
-	public class Collider : Component { public bool enabled = true; }
-	public class BoxCollider : Collider { public Vector3 size = Vector3.one, center; }
+	/// <summary>An axis-aligned box around its object; rays hit the box.</summary>
+	public class Collider : Component
+	{
+		public bool enabled = true;
+		public virtual Bounds bounds { get { return new Bounds(transform.position, transform.lossyScale); } }
+		public bool Raycast(Ray ray, out RaycastHit hit, float maxDistance)
+		{
+			hit = new RaycastHit();
+			var b = bounds;
+			float near = 0, far = maxDistance;
+			for (int i = 0; i < 3; i++)
+			{
+				if (Math.Abs(ray.direction[i]) < 1e-6f) { if (ray.origin[i] < b.min[i] || ray.origin[i] > b.max[i]) return false; continue; }
+				float t1 = (b.min[i] - ray.origin[i]) / ray.direction[i], t2 = (b.max[i] - ray.origin[i]) / ray.direction[i];
+				near = Math.Max(near, Math.Min(t1, t2));
+				far = Math.Min(far, Math.Max(t1, t2));
+				if (near > far) return false;
+			}
+			var p = ray.GetPoint(near);
+			var uv = new Vector2(b.size.x > 0 ? (p.x - b.min.x) / b.size.x : 0, b.size.y > 0 ? (p.y - b.min.y) / b.size.y : 0);
+			hit = new RaycastHit { collider = this, point = p, distance = near, textureCoord = uv };
+			return true;
+		}
+	}
+	public class BoxCollider : Collider
+	{
+		public Vector3 size = Vector3.one, center;
+		public override Bounds bounds { get { return new Bounds(transform.TransformPoint(center), Vector3.Scale(size, transform.lossyScale)); } }
+	}
+	public class MeshCollider : Collider { public Mesh sharedMesh; }
+	public struct RaycastHit
+	{
+		public Collider collider;
+		public Vector3 point;
+		public float distance;
+		public Vector2 textureCoord;
+		public Transform transform { get { return collider != null ? collider.transform : null; } }
+	}
+	public static class Physics
+	{
+		public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hit)
+		{
+			hit = new RaycastHit();
+			var ray = new Ray(start, (end - start).normalized);
+			bool found = false;
+			foreach (var c in Object.FindObjectsOfType<Collider>())
+			{
+				RaycastHit h;
+				if (c.enabled && c.Raycast(ray, out h, Vector3.Distance(start, end)) && (!found || h.distance < hit.distance)) { hit = h; found = true; }
+			}
+			return found;
+		}
+	}
 	public class Light : Behaviour { public Color color = Color.white; public float intensity = 1; }
 
 	public enum CameraClearFlags { Skybox, SolidColor, Depth, Nothing }
