@@ -155,6 +155,7 @@ namespace UnityEngine
 		readonly Dictionary<int, float> weights = new Dictionary<int, float>();
 		public float GetBlendShapeWeight(int i) { float w; return weights.TryGetValue(i, out w) ? w : 0; }
 		public void SetBlendShapeWeight(int i, float w) { weights[i] = w; }
+		public void BakeMesh(Mesh m) { if (sharedMesh != null) { m.vertices = sharedMesh.vertices; m.uv = sharedMesh.uv; m.triangles = sharedMesh.triangles; m.bounds = sharedMesh.bounds; } }
 	}
 	public class SpriteRenderer : Renderer
 	{
