@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine's art assets and built-in components. Art is a blank placeholder of
-// the asked type; Animator, Animation, ParticleSystem and AudioSource keep their state only.
+// the asked type; Animator, Animation, ParticleSystem and AudioSource keep their state only;
+// colliders are boxes around their objects that rays hit.
 using System;
 using System.Collections.Generic;
 using System.Linq;
