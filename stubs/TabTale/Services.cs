@@ -73,6 +73,10 @@ namespace TabTale
 			return items;
 		}
 		public ItemConfigData GetItem(string id) { return GetAllItems().FirstOrDefault(i => i.id == id); }
+		/// <summary>The IAP config id of an item: the product that sells it (its "iapConfigId" property).</summary>
+		public string GetIAPConfigID(string id) { var item = GetItem(id); return item != null ? item.GetProperty("iapConfigId") : null; }
+		public IEnumerable<ItemConfigData> GetItemsByIapConfigId(string iapConfigId) { return GetAllItems().Where(i => i.GetProperty("iapConfigId") == iapConfigId); }
+		public ItemConfigData GetItemByIapConfigId(string iapConfigId) { return GetItemsByIapConfigId(iapConfigId).FirstOrDefault(); }
 	}
 
 	public interface IBackButtonListener { bool HandleBackButtonPress(); }
