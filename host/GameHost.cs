@@ -70,18 +70,28 @@ namespace Host
 
 		static float Number(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
 
+		/// <summary>The active object of that name; a name may be a path of parents, as "Parent/Child".</summary>
 		public static GameObject Find(string name)
 		{
-			return Engine.AllObjects().LastOrDefault(g => g.activeInHierarchy && g.name == name);
+			return Engine.AllObjects().LastOrDefault(g => g.activeInHierarchy && Named(g.transform, name));
 		}
 
-		/// <summary>Sends the event to the nearest enabled handler on the target or its parents, if any.</summary>
+		static bool Named(Transform t, string path)
+		{
+			var parts = path.Split('/');
+			for (int i = parts.Length - 1; i >= 0; i--, t = t.parent)
+				if (t == null || t.name != parts[i]) return false;
+			return true;
+		}
+
+		/// <summary>Sends the event to every enabled handler on the nearest of the target and its parents that has one.</summary>
 		static void Send<T>(GameObject target, Action<T> send) where T : class
 		{
 			for (var t = target.transform; t != null; t = t.parent)
 			{
-				var h = t.gameObject.GetComponents<T>().FirstOrDefault(c => !(c is Behaviour) || ((Behaviour)(object)c).isActiveAndEnabled);
-				if (h != null) { send(h); return; }
+				var handlers = t.gameObject.GetComponents<T>().Where(c => !(c is Behaviour) || ((Behaviour)(object)c).isActiveAndEnabled).ToList();
+				foreach (var h in handlers) send(h);
+				if (handlers.Count > 0) return;
 			}
 		}
 
@@ -92,11 +102,24 @@ namespace Host
 			if (target == null) { Console.WriteLine("no active object " + name); return; }
 			var e = new PointerEventData(EventSystem.current) { position = Input.mousePosition, pointerPress = target, pointerEnter = target };
 			e.pointerCurrentRaycast = new RaycastResult { gameObject = target };
+			EventSystem.pointed = target;
 			Send<IPointerDownHandler>(target, h => h.OnPointerDown(e));
 			Engine.Step();
+			Gesture("OnTap", new TapGesture { Position = e.position });
 			Send<IPointerUpHandler>(target, h => h.OnPointerUp(e));
 			Send<IPointerClickHandler>(target, h => h.OnPointerClick(e));
+			EventSystem.pointed = null;
 			Engine.Step();
+		}
+
+		/// <summary>Hands a finger gesture to every active behaviour with a method of that name taking it, as the gesture recognizers do.</summary>
+		public static void Gesture(string message, global::Gesture gesture)
+		{
+			foreach (var b in Engine.AllObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<MonoBehaviour>()).ToList())
+			{
+				var m = b.GetType().GetMethod(message, new[] { gesture.GetType() });
+				if (m != null && b.isActiveAndEnabled) m.Invoke(b, new object[] { gesture });
+			}
 		}
 
 		/// <summary>Begin, drag and end on the active object of that name, in steps of at most 20 pixels.</summary>
@@ -106,18 +129,24 @@ namespace Host
 			if (target == null) { Console.WriteLine("no active object " + name); return; }
 			var e = new PointerEventData(EventSystem.current) { position = Input.mousePosition, pointerDrag = target, pointerPress = target, dragging = true };
 			e.pointerCurrentRaycast = new RaycastResult { gameObject = target };
+			EventSystem.pointed = target;
 			Send<IPointerDownHandler>(target, h => h.OnPointerDown(e));
 			Send<IBeginDragHandler>(target, h => h.OnBeginDrag(e));
 			int steps = Math.Max(1, (int)Math.Ceiling(Math.Max(Math.Abs(dx), Math.Abs(dy)) / 20f));
+			var step = new Vector2(dx / steps, dy / steps);
+			Gesture("OnDrag", new DragGesture { Phase = ContinuousGesturePhase.Started, Position = e.position, DeltaMove = step });
 			for (int i = 0; i < steps; i++)
 			{
-				e.delta = new Vector2(dx / steps, dy / steps);
+				e.delta = step;
 				e.position += e.delta;
 				Send<IDragHandler>(target, h => h.OnDrag(e));
+				Gesture("OnDrag", new DragGesture { Phase = ContinuousGesturePhase.Updated, Position = e.position, DeltaMove = step, TotalMove = step * (i + 1) });
 				Engine.Step();
 			}
 			Send<IEndDragHandler>(target, h => h.OnEndDrag(e));
+			Gesture("OnDrag", new DragGesture { Phase = ContinuousGesturePhase.Ended, Position = e.position, TotalMove = new Vector2(dx, dy) });
 			Send<IPointerUpHandler>(target, h => h.OnPointerUp(e));
+			EventSystem.pointed = null;
 			Engine.Step();
 		}
 

@@ -67,6 +67,7 @@ namespace Host
 				Resources.RegisterPrefab(p.Key, () => Build(make()));
 			}
 			Resources.Register("CustomSoundMapping", () => ScriptableObject.CreateInstance<CustomSoundMapping>());
+			foreach (var a in assets) Resources.Register(a.Key, a.Value);
 		}
 
 		static void BuildScene(string name)
@@ -83,15 +84,15 @@ namespace Host
 		public static GameObject Build(Node n)
 		{
 			var g = Create(n, null);
-			g.SetActive(false);
 			Fill(g.transform, n);
 			return g;
 		}
 
 		static GameObject Create(Node n, Transform parent)
 		{
-			var g = new GameObject(n.name, n.components.Any(t => typeof(Graphic).IsAssignableFrom(t) || typeof(Selectable).IsAssignableFrom(t)) ? new[] { typeof(RectTransform) } : new Type[0]);
-			if (parent != null) { g.SetActive(false); g.transform.SetParent(parent, false); }
+			var g = new GameObject(n.name, n.components.Any(t => typeof(UIBehaviour).IsAssignableFrom(t)) ? new[] { typeof(RectTransform) } : new Type[0]);
+			g.SetActive(false);
+			if (parent != null) g.transform.SetParent(parent, false);
 			if (n.tag != null) g.tag = n.tag;
 			foreach (var t in n.components) g.AddComponent(t);
 			foreach (var c in n.children) Create(c, g.transform);

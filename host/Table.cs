@@ -1,6 +1,7 @@
 // The table itself: each scene name and each prefab path the code loads.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using TabTale;
 using TabTale.Zenmenia;
 using UnityEngine;
@@ -18,9 +19,36 @@ namespace Host
 					N("PlayButton", typeof(Image), typeof(Button), typeof(GameLoadLevelButtonView), Set<GameLoadLevelButtonView>(v => v.targetSceneId = GameSceneId.Map)),
 					ButtonTo<GameMusicSettingButtonView>("MusicButton", v => v.OnClick(), typeof(GameMusicSettingButtonView))),
 			} },
-			{ "Map", () => new Node[0] },
+			{ "Map", () => new[] {
+				N("Canvas", typeof(Canvas),
+					N("DressButton", typeof(Image), typeof(Button), typeof(GameLoadLevelButtonView), Set<GameLoadLevelButtonView>(v => v.targetSceneId = GameSceneId.Dress))),
+			} },
 			{ "Home", () => new Node[0] },
-			{ "Dressup", () => new Node[0] },
+			{ "Dressup", () => new[] {
+				N("Camera_UI", typeof(Camera)),
+				N("Canvas_SceneBg_Texture", typeof(RawImage)),
+				N("Canvas", typeof(Canvas), typeof(GameDressupSceneManager),
+					N("Grid_Categories"),
+					N("ItemPanel", typeof(Image),
+						N("ScrollRect", typeof(ScrollRect),
+							N("Gride_CategoryItems", typeof(GridLayoutGroup), Set<GridLayoutGroup>(g => g.constraintCount = 2)))),
+					N("ColorGroup", typeof(Image),
+						Swatch("White", Color.white, ChangeColorType.White),
+						Swatch("Red", Color.red),
+						Swatch("Blue", Color.blue)),
+					N("Mask", typeof(Image), "inactive"),
+					N("AnchorBottom"),
+					N("statesIcon", typeof(Image)),
+					N("MapButton", typeof(Image), typeof(Button), typeof(GameLoadLevelButtonView), Set<GameLoadLevelButtonView>(v => v.targetSceneId = GameSceneId.Map)),
+					N("NextButton", typeof(Image), typeof(Button), typeof(GameLoadLevelButtonView)),
+					N("GameGenerateStarView", typeof(GameGenerateStarView), Set<GameGenerateStarView>(v => { v.starRange = Enumerable.Range(0, 7).Select(i => new Vector2(-300 + i * 90, -240 + i * 90)).ToArray(); v.y = 200; })),
+					Set<GameDressupSceneManager>(v =>
+					{
+						v.nextButton = v.transform.Find("NextButton").gameObject;
+						v.mItemParentObj = v.transform.Find("ItemPanel").gameObject;
+						v.mMaskObj = v.transform.Find("Mask").gameObject;
+					})),
+			} },
 			{ "MakeUp", () => new Node[0] },
 			{ "Spa", () => new Node[0] },
 			{ "HairSalon", () => new Node[0] },
@@ -31,6 +59,16 @@ namespace Host
 			{ "Show", () => new Node[0] },
 		};
 
+		static readonly Dictionary<string, Func<UnityEngine.Object>> assets = new Dictionary<string, Func<UnityEngine.Object>>
+		{
+			{ "brush/AvatarMask", () => new Texture2D(80, 80) { name = "AvatarMask" } },
+		};
+
+		static Node Swatch(string name, Color color, ChangeColorType type = default(ChangeColorType))
+		{
+			return N(name, typeof(Image), typeof(GameDressupChangeColorView), Set<GameDressupChangeColorView>(v => { v.targetColorType = type; v.targetChangeColor = color; }));
+		}
+
 		static readonly Dictionary<string, Func<Node>> prefabs = new Dictionary<string, Func<Node>>
 		{
 			{ "doll", () => N("doll", typeof(Animator)) },
@@ -40,6 +78,10 @@ namespace Host
 			{ "UIPrefabs/MiniStorePrefab", () => N("MiniStorePrefab") },
 			{ "UIPrefabs/NormalStorePrefab", () => N("NormalStorePrefab") },
 			{ "UIPrefabs/SceneLockMaskPerfab", () => N("SceneLockMaskPerfab") },
+			{ "UIPrefabs/DressupCategoryButton", () => ButtonTo<GameDressupCategoryView>("DressupCategoryButton", v => v.OnClick(), typeof(GameDressupCategoryView), Set<Image>(i => i.sprite = new Sprite { name = "tab" })) },
+			{ "UIPrefabs/DressupItemButton", () => N("DressupItemButton", typeof(Image), typeof(GameDressupItemView), N("mTargetImage", typeof(Image))) },
+			{ "UIPrefabs/AdsBannerPopupPrefab", () => N("AdsBannerPopupPrefab", typeof(GameAdsBannerPopupView), N("grayBg", typeof(Image))) },
+			{ "UIPrefabs/Gold", () => N("Gold", N("Gold", typeof(Image), typeof(Animation), typeof(BoxCollider), typeof(GameRestaurantGoldMoveView))) },
 		};
 	}
 }

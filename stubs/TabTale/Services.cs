@@ -58,6 +58,7 @@ namespace TabTale
 		public string id;
 		public Dictionary<string, string> properties = new Dictionary<string, string>();
 		public string GetProperty(string key) { string v; return properties != null && properties.TryGetValue(key, out v) ? v : null; }
+		public int index { get { int i; return int.TryParse(GetProperty("index"), out i) ? i : 0; } }
 	}
 
 	/// <summary>The item catalogue, read from ItemConfig.json next to the game's assembly.</summary>

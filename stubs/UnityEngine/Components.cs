@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine's art assets and built-in components. Art is a blank placeholder of
 // the asked type; Animator, Animation, ParticleSystem and AudioSource keep their state only;
-// colliders are boxes around their objects that rays hit.
+// colliders are boxes around their objects that rays hit; Physics.Raycast hits the object the
+// host's pointer names.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -206,6 +207,23 @@ namespace UnityEngine
 	}
 	public static class Physics
 	{
+		/// <summary>A ray hits the object the host's pointer names (EventSystem.pointed), if it holds an enabled collider on a layer of the mask.</summary>
+		public static bool Raycast(Ray ray, out RaycastHit hit) { return Raycast(ray, out hit, float.PositiveInfinity, -1); }
+		public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance) { return Raycast(ray, out hit, maxDistance, -1); }
+		public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance, int layerMask)
+		{
+			var hits = RaycastAll(ray, maxDistance, layerMask);
+			hit = hits.FirstOrDefault();
+			return hits.Length > 0;
+		}
+		public static RaycastHit[] RaycastAll(Ray ray) { return RaycastAll(ray, float.PositiveInfinity, -1); }
+		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance) { return RaycastAll(ray, maxDistance, -1); }
+		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance, int layerMask)
+		{
+			var g = EventSystems.EventSystem.pointed;
+			var c = g != null && g.activeInHierarchy && (layerMask & (1 << g.layer)) != 0 ? g.GetComponents<Collider>().FirstOrDefault(x => x.enabled) : null;
+			return c == null ? new RaycastHit[0] : new[] { new RaycastHit { collider = c, point = g.transform.position, distance = Vector3.Distance(ray.origin, g.transform.position) } };
+		}
 		public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hit)
 		{
 			hit = new RaycastHit();
@@ -469,7 +487,7 @@ namespace UnityEngine
 	/// <summary>
 	/// No bundle files exist: a bundle holds a blank asset named after its file, of the kind its
 	/// folder names: "icons" a Texture2D, "materials" a Material, anything else a mesh object
-	/// with a SkinnedMeshRenderer.
+	/// with a SkinnedMeshRenderer and a blank mesh of that name.
 	/// </summary>
 	public class AssetBundle : Object
 	{
@@ -488,6 +506,7 @@ namespace UnityEngine
 				Engine.roots.Remove(g);
 				g.activeSelf_ = false;
 				mainAsset = g.AddComponent<SkinnedMeshRenderer>();
+				((SkinnedMeshRenderer)mainAsset).sharedMesh = new Mesh { name = name };
 			}
 			assets = new[] { mainAsset };
 		}

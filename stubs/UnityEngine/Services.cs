@@ -167,7 +167,7 @@ namespace UnityEngine
 
 	public static class Resources
 	{
-		static readonly Dictionary<string, Func<Object>> assets = new Dictionary<string, Func<Object>>();
+		static readonly Dictionary<string, Func<Object>> assets = new Dictionary<string, Func<Object>>(StringComparer.OrdinalIgnoreCase);
 
 		/// <summary>Names the asset a path loads.</summary>
 		public static void Register(string path, Func<Object> make) { assets[path] = make; }
@@ -199,7 +199,7 @@ namespace UnityEngine
 				Debug.LogWarning("Resources.Load: nothing at " + path);
 				return null;
 			}
-			var blank = (Object)Activator.CreateInstance(type);
+			var blank = (Object)Activator.CreateInstance(type == typeof(Texture) ? typeof(Texture2D) : type);
 			blank.name = Path.GetFileName(path);
 			return blank;
 		}

@@ -74,11 +74,14 @@ namespace UnityEngine.EventSystems
 	public class EventSystem : UIBehaviour
 	{
 		public static EventSystem current;
+		/// <summary>The object under the pointer, as the host names it; null when no pointer is down.</summary>
+		public static GameObject pointed;
 		public int pixelDragThreshold = 10;
 		public GameObject currentSelectedGameObject;
 		void OnEnable() { current = this; }
-		public bool IsPointerOverGameObject() { return false; }
-		public bool IsPointerOverGameObject(int id) { return false; }
+		/// <summary>True while the pointer is on a UI object: one with a graphic that takes raycasts.</summary>
+		public bool IsPointerOverGameObject() { return pointed != null && pointed.activeInHierarchy && pointed.GetComponents<UnityEngine.UI.Graphic>().Any(g => g.raycastTarget); }
+		public bool IsPointerOverGameObject(int id) { return IsPointerOverGameObject(); }
 		public void SetSelectedGameObject(GameObject g) { currentSelectedGameObject = g; }
 		public void RaycastAll(PointerEventData e, List<RaycastResult> results) { }
 	}

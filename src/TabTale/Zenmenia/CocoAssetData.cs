@@ -18,6 +18,14 @@ namespace TabTale.Zenmenia
 		public GameObject[] targetGameObjs = new GameObject[0];
 		public Material[] targetMats = new Material[0];
 		public Texture2D[] targetIcons = new Texture2D[0];
+		public bool lockDefault;
+		public AssetColorType targetColorType = ClothColorType.Normal;
+		public int targetIndex;
+	}
+
+	public static class ClothColorType
+	{
+		public const AssetColorType Normal = AssetColorType.Default;
 	}
 
 	public class TallenorAssetData : CocoAssetData
@@ -26,7 +34,16 @@ namespace TabTale.Zenmenia
 
 	public class CocoUICategoryData
 	{
+		public string categoryName;
 		public AssetCategoryType[] assetCategoryTypes = new AssetCategoryType[0];
+		public GameSceneId targetSceneId;
+		public string itemPrefabName;
+		public Vector2 itemGrideCellVec;
+		public Vector2 itemGrideSpace;
+		public float itemGrideX;
+		public bool canChangeColor;
+		public Vector3 cameraPos;
+		public Vector3 characterPos;
 	}
 
 	public class CocoCharacterData

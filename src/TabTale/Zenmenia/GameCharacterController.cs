@@ -20,6 +20,12 @@ namespace TabTale.Zenmenia
 		public ResultClothAssetBundleSignal resultClothSignal { get; set; }
 		[Inject]
 		public GameRecordStateModel recordStateModel { get; set; }
+		[Inject]
+		public RequestAddClothGroupSignal requestClothGroupSignal { get; set; }
+		[Inject]
+		public UICategoryItemButtonSelectSignal itemButtonSelectSignal { get; set; }
+		[Inject]
+		public GameData gameData { get; set; }
 
 		private Dictionary<AssetCategoryType, CocoAssetData> mDressupStatus = new Dictionary<AssetCategoryType, CocoAssetData>();
 		private List<CocoAssetData> mRequestingCloth = new List<CocoAssetData>();
@@ -36,12 +42,14 @@ namespace TabTale.Zenmenia
 			base.OnRegister();
 			initCharacterSignal.AddListener(OnInitCharacter);
 			resultClothSignal.AddListener(OnClothReady);
+			requestClothGroupSignal.AddListener(OnRequestClothGroup);
 		}
 
 		protected override void OnUnRegister()
 		{
 			initCharacterSignal.RemoveListener(OnInitCharacter);
 			resultClothSignal.RemoveListener(OnClothReady);
+			requestClothGroupSignal.RemoveListener(OnRequestClothGroup);
 			base.OnUnRegister();
 		}
 
@@ -53,8 +61,71 @@ namespace TabTale.Zenmenia
 				Debug.LogWarning("No item " + pItemId + " in the catalogue");
 				return;
 			}
-			mRequestingCloth.Add(tData);
-			requestClothSignal.Dispatch(tData);
+			RequestNewClothByClothAssetData(tData, false);
+		}
+
+		/// <summary>
+		/// Wears the item; with pSelectButton the item buttons of its category mark it as selected.
+		/// </summary>
+		public void RequestNewClothByClothAssetData(CocoAssetData pData, bool pSelectButton = true)
+		{
+			mRequestingCloth.Add(pData);
+			requestClothSignal.Dispatch(pData);
+			if (pSelectButton)
+				itemButtonSelectSignal.Dispatch(pData);
+		}
+
+		/// <summary>
+		/// Takes the item off if it is worn; with pSelectButton the buttons of its category lose their mark.
+		/// </summary>
+		public void RemoveClothByClothAssetData(CocoAssetData pData, bool pSelectButton = true)
+		{
+			CocoAssetData tWorn = GetDressupStatusRef(pData.targetCategoryType);
+			if (tWorn != null && tWorn.targetAssetId == pData.targetAssetId)
+			{
+				foreach (GameObject item in tWorn.targetGameObjs.Where(item => item != null))
+					Destroy(item);
+				mDressupStatus.Remove(pData.targetCategoryType);
+			}
+			if (pSelectButton)
+				itemButtonSelectSignal.Dispatch(new CocoAssetData { targetCategoryType = pData.targetCategoryType });
+		}
+
+		public Dictionary<AssetCategoryType, SkinnedMeshRenderer[]> GetDressupSkinedMeshRendersDic
+		{
+			get { return mDressupStatus.ToDictionary(item => item.Key, item => item.Value.targetSMRs); }
+		}
+
+		/// <summary>
+		/// Turns the target, or this doll, about its vertical axis to face the camera.
+		/// </summary>
+		public void MakeCharacterFaceToCamera(Transform pTargetCameraTrans = null, Transform pTargetTrans = null)
+		{
+			Transform tCamera = pTargetCameraTrans ?? Camera.main.transform;
+			Transform tTarget = pTargetTrans ?? transform;
+			Vector3 tDir = tCamera.position - tTarget.position;
+			tDir.y = 0f;
+			if (tDir.sqrMagnitude > 0f)
+				tTarget.rotation = Quaternion.LookRotation(tDir);
+		}
+
+		/// <summary>
+		/// 100 for each worn piece of the dress code's main property, 50 for its second one, at most 600.
+		/// </summary>
+		public int GetDressScore()
+		{
+			int tScore = 0;
+			foreach (CocoAssetData item in mDressupStatus.Values)
+			{
+				string tProperty = itemConfigModel.GetItem(item.targetAssetId).GetProperty("property");
+				if (tProperty == null)
+					continue;
+				if (tProperty == gameData.CurMasterProperty)
+					tScore += 100;
+				else if (tProperty == gameData.CurDeputyProperty)
+					tScore += 50;
+			}
+			return Mathf.Min(tScore, 600);
 		}
 
 		public CocoAssetData GetDressupStatusRef(AssetCategoryType pCategoryType)
@@ -83,7 +154,24 @@ namespace TabTale.Zenmenia
 		private void OnInitCharacter(CocoCharacterData pData)
 		{
 			if (pData.targetBoneTrans == transform)
+			{
 				selfCharacterName = pData.targetPersonName;
+				name = pData.targetPersonName;
+			}
+		}
+
+		/// <summary>
+		/// The main doll wears the saved outfit, else its role's outfit.
+		/// </summary>
+		private void OnRequestClothGroup(string pCharacterName, GameDressGroup pGroup)
+		{
+			if (pCharacterName != selfCharacterName)
+				return;
+			List<string> tCloth = recordStateModel.GetCharacterRecordData.clothContent;
+			if (tCloth == null || tCloth.Count == 0)
+				tCloth = gameData.GameDesignDressInfos(gameData.curRole);
+			foreach (string item in tCloth)
+				RequestNewClothByDesign(item);
 		}
 
 		private void OnClothReady(CocoAssetData pData)

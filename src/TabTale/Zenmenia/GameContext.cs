@@ -40,10 +40,14 @@ namespace TabTale.Zenmenia
 			injectionBinder.Bind<ILocationManager>().To<LocationManager>().ToSingleton();
 			injectionBinder.Bind<IAnalyticsService>().To<AnalyticsService>().ToSingleton();
 			injectionBinder.Bind<IRateUsService>().To<RateUsService>().ToSingleton();
+			injectionBinder.Bind<IRewardedAds>().To<RewardedAds>().ToSingleton();
+			injectionBinder.Bind<CocoUICategoryData>();
+			injectionBinder.Bind<CocoAssetData>();
 
 			injectionBinder.Bind<GameMainController>().ToValue(mControllers.AddComponent<GameMainController>());
 			injectionBinder.Bind<GamePluginManager>().ToValue(mControllers.AddComponent<GamePluginManager>());
 			injectionBinder.Bind<GamePlayerDressController>().ToValue(mControllers.AddComponent<GamePlayerDressController>());
+			mControllers.AddComponent<GameGestureEventView>();
 
 			commandBinder.Bind<GameLoadLevelSignal>().To<GameLoadLevelButtonCommand>();
 			commandBinder.Bind<GameShowRateUsSignal>().To<GameShowRateUsCommand>();
@@ -56,6 +60,8 @@ namespace TabTale.Zenmenia
 			commandBinder.Bind<GameShowMiniStoreSignal>().To<GameShowMiniStoreCommand>();
 			commandBinder.Bind<GameShowNormalStoreSignal>().To<GameShowNormalStoreCommand>();
 			commandBinder.Bind<GameSceneLockMaskSignal>().To<GameSceneLockMaskCommand>();
+			commandBinder.Bind<CreateUICategorySignal>().To<CreateUICategoryCommand>();
+			commandBinder.Bind<CreateUICategoryItemsSignal>().To<CreateUICategoryItemsCommand>();
 		}
 	}
 }

@@ -35,6 +35,11 @@ namespace TabTale.Zenmenia
 				.OrderBy(item => int.Parse(item.GetProperty("index") ?? "0"));
 		}
 
+		public static IEnumerable<ItemConfigData> GetItemsByCategoryAndScene(this ItemConfigModel pModel, AssetCategoryType pCategory, GameSceneId pSceneId)
+		{
+			return pModel.GetItemsByCategory(pCategory).Where(item => item.GetProperty("scene") == pSceneId.ToString());
+		}
+
 		public static bool GetLockDefault(ItemConfigModel pModel, string pItemId)
 		{
 			var tItem = pModel.GetItem(pItemId);
@@ -52,6 +57,10 @@ namespace TabTale.Zenmenia
 			tData.targetSMRPaths = new[] { "meshes/" + pItemId };
 			tData.targetMatPaths = new[] { "materials/" + pItemId };
 			tData.targetIconPaths = new[] { "icons/" + pItemId };
+			tData.lockDefault = GetLockDefault(pModel, pItemId);
+			tData.targetIndex = tItem.index - 1;
+			if (tItem.GetProperty("color") != null)
+				tData.targetColorType = (AssetColorType)Enum.Parse(typeof(AssetColorType), tItem.GetProperty("color"));
 			return tData;
 		}
 	}

@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.EventSystems;
 
 namespace TabTale.Zenmenia
 {
@@ -15,6 +16,11 @@ namespace TabTale.Zenmenia
 		public bool SceneTranstionFinished { get; set; }
 
 		public bool shouldShowInsterstitial { get; set; }
+
+		public bool IsUGUITouched
+		{
+			get { return EventSystem.current != null && EventSystem.current.IsPointerOverGameObject(); }
+		}
 
 		protected override void Awake()
 		{

@@ -6,7 +6,6 @@ namespace TabTale.Zenmenia
 	public class UICategoryButtonSelectSignal : Signal<CocoUICategoryData> { }
 	public class SetButtonStateSignal : Signal<bool> { }
 	public class RequestAddClothGroupSignal : Signal<string, GameDressGroup> { }
-	public class ChangeColorSignal : Signal<Color> { }
 	public class GiftGoldMoveFinishSignal : Signal { }
 	public class CanClickButtonSignal : Signal { }
 	public class ForbidButtonUITouchSignal : Signal<ButtonLayerType> { }
