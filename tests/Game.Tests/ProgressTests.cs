@@ -35,13 +35,12 @@ namespace Game.Tests
 		{
 			EnterDressup();
 			var record = Play.Get<GameRecordStateModel>();
-			int stars = record.currentStar;
+			int stars = record.currentStar, times = record.dressSceneTimes;
 			Assert.Equal("0/100", Score());
 			Assert.False(Play.Find("Bubble").transform.Find("NextButton").gameObject.activeSelf);
 
-			var coin = Play.Get<GoldMoveFinishSignal>();
-			for (int i = 0; i < 4; i++) coin.Dispatch(25);
-			Engine.Run(5f);
+			Play.Get<GenerateStarSingal>().Dispatch(4, 100);
+			Engine.Run(15f);
 
 			Assert.Equal("100/100", Score());
 			Assert.NotNull(Play.Find("Gift(Clone)"));
@@ -59,6 +58,7 @@ namespace Game.Tests
 			Assert.NotNull(Play.Find("NextButton"));
 			Assert.NotNull(Play.Find("BubbleShowTip"));
 			Assert.Equal(1, Logged("End_Scene_PopUp"));
+			Assert.Equal(times + 1, record.dressSceneTimes);
 		}
 
 		[Fact]
@@ -123,7 +123,8 @@ namespace Game.Tests
 		public void TheButtonLogRecordsNothingForUnpairedNamesAndEndsTheCompletionFirstAtAFullBar()
 		{
 			EnterDressup();
-			var button = Play.Find("Bubble").transform.Find("NextButton").GetComponent<GameButtonFlurryView>();
+			Play.Get<GiftGoldMoveFinishSignal>().Dispatch();
+			var button = Play.Find("NextButton").GetComponent<GameButtonFlurryView>();
 			button.parameterValues = new string[0];
 			button.SendFlurryData();
 			Assert.Equal(1, mLog.Count(l => l.Contains("NextButton Flurry Parameter Count Error")));
