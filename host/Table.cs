@@ -45,7 +45,7 @@ namespace Host
 					N("MapButton", typeof(Image), typeof(Button), typeof(GameLoadLevelButtonView), Set<GameLoadLevelButtonView>(v => v.targetSceneId = GameSceneId.Map)),
 					N("Bubble", typeof(GameBubbleView),
 						Set<GameBubbleView>(v => { v.next = v.transform.Find("NextButton").gameObject; v.bubbleTip = v.transform.Find("BubbleBg").gameObject; v.bubbleShowTip = v.transform.Find("BubbleShowTip").gameObject; }),
-						N("NextButton", typeof(Image), typeof(Button), typeof(GameLoadLevelButtonView), typeof(GameButtonFlurryView),
+						N("NextButton", typeof(Image), typeof(GameButtonFlurryView), typeof(Button), typeof(GameLoadLevelButtonView),
 							Set<GameButtonFlurryView>(v => { v.sceneId = GameSceneId.Dress; v.needSceneId = true; v.eventName = "Next_Button"; v.parameterNams = new[] { "Click" }; v.parameterValues = new[] { "Next" }; })),
 						N("BubbleBg", typeof(Image), typeof(Button), typeof(GameLoadLevelButtonView), typeof(GameBubbleClickFlurryView),
 							Set<GameLoadLevelButtonView>(v => v.targetSceneId = GameSceneId.MakeUp), Set<GameBubbleClickFlurryView>(v => v.sceneId = GameSceneId.Dress)),
