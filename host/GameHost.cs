@@ -75,13 +75,14 @@ namespace Host
 			return Engine.AllObjects().LastOrDefault(g => g.activeInHierarchy && g.name == name);
 		}
 
-		/// <summary>Sends the event to the nearest enabled handler on the target or its parents, if any.</summary>
+		/// <summary>Sends the event to every enabled handler on the nearest of the target and its parents that has one.</summary>
 		static void Send<T>(GameObject target, Action<T> send) where T : class
 		{
 			for (var t = target.transform; t != null; t = t.parent)
 			{
-				var h = t.gameObject.GetComponents<T>().FirstOrDefault(c => !(c is Behaviour) || ((Behaviour)(object)c).isActiveAndEnabled);
-				if (h != null) { send(h); return; }
+				var handlers = t.gameObject.GetComponents<T>().Where(c => !(c is Behaviour) || ((Behaviour)(object)c).isActiveAndEnabled).ToList();
+				foreach (var h in handlers) send(h);
+				if (handlers.Count > 0) return;
 			}
 		}
 

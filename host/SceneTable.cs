@@ -53,7 +53,7 @@ namespace Host
 		{
 			var list = new List<object> { typeof(Image), typeof(Button) };
 			list.AddRange(items);
-			list.Add((Action<GameObject>)(g => { var v = g.GetComponentInParent<T>(); g.GetComponent<Button>().onClick.AddListener(() => onClick(v)); }));
+			list.Add((Action<GameObject>)(g => { var v = g.GetComponentInParent<T>(); g.GetComponent<Button>().onClick.AddPersistentListener(() => onClick(v)); }));
 			return N(name, list.ToArray());
 		}
 
@@ -83,7 +83,6 @@ namespace Host
 		public static GameObject Build(Node n)
 		{
 			var g = Create(n, null);
-			g.SetActive(false);
 			Fill(g.transform, n);
 			return g;
 		}
@@ -91,7 +90,8 @@ namespace Host
 		static GameObject Create(Node n, Transform parent)
 		{
 			var g = new GameObject(n.name, n.components.Any(t => typeof(Graphic).IsAssignableFrom(t) || typeof(Selectable).IsAssignableFrom(t)) ? new[] { typeof(RectTransform) } : new Type[0]);
-			if (parent != null) { g.SetActive(false); g.transform.SetParent(parent, false); }
+			g.SetActive(false);
+			if (parent != null) g.transform.SetParent(parent, false);
 			if (n.tag != null) g.tag = n.tag;
 			foreach (var t in n.components) g.AddComponent(t);
 			foreach (var c in n.children) Create(c, g.transform);

@@ -76,6 +76,7 @@ public class GameAgeGateManagerView : MonoBehaviour
 
     protected void OnUnRegister()
     {
+        ButtonClick.OnButtonClicked -= OnButtonClickWithButtonName;
         itemPrefab = null;
         scrollRect = null;
         scaleParent = null;
@@ -91,6 +92,11 @@ public class GameAgeGateManagerView : MonoBehaviour
         imageBgUI.GetComponent<GameAgeGateDragView>().onBeginDragSignal.RemoveListener(onBeginDragEvent);
         imageBgUI.GetComponent<GameAgeGateDragView>().onDragSignal.RemoveListener(onDragEvent);
         imageBgUI.GetComponent<GameAgeGateDragView>().onEndDragSignal.RemoveListener(onEndDragEvent);
+    }
+
+    void OnDestroy()
+    {
+        OnUnRegister();
     }
 
     /// <summary>

@@ -8,14 +8,14 @@ namespace TabTale
 	{
 		static GameApplication instance;
 		public static GameApplication Instance { get { return instance ?? (instance = new GameApplication()); } }
-		public readonly SceneManager SceneManager = new SceneManager();
+		public readonly AppSceneManager SceneManager = new AppSceneManager();
 	}
 
-	public class SceneManager
+	public class AppSceneManager
 	{
 		public event Action<string> SceneLoaded;
 
-		public SceneManager()
+		public AppSceneManager()
 		{
 			UnityEngine.SceneManagement.SceneManager.sceneLoaded += (scene, mode) => { if (SceneLoaded != null) SceneLoaded(scene.name); };
 		}

@@ -1,6 +1,6 @@
 // Stand-in for the publisher's billing and store: nothing is ever paid. The store's purchase
-// attempts end as failed results on PurchasedIAPSignal; IAP ids are the item config ids.
-// Only a test's own call (BillingService.MarkPurchased) makes an item count as paid.
+// attempts ask billing and end as failed results on PurchasedIAPSignal; IAP ids are the item
+// config ids. Only a test's own call (BillingService.MarkPurchased) makes an item count as paid.
 using System.Collections.Generic;
 using strange.extensions.signal.impl;
 using UnityEngine;
@@ -45,21 +45,23 @@ namespace TabTale
 
 	public enum CurrencyType { AutoDetect }
 
-	/// <summary>A purchase attempt: logged, then reported failed because no payment can be made.</summary>
+	/// <summary>A purchase attempt: logged, then reported failed unless billing has it paid.</summary>
 	public class StoreManager
 	{
 		[Inject] public PurchasedIAPSignal purchasedIAPSignal { get; set; }
+		[Inject] public IBillingService billingService { get; set; }
 
 		public void BuyItem(string itemId, CurrencyType currency)
 		{
-			Debug.Log("store buy " + itemId + " failed (no payment)");
-			purchasedIAPSignal.Dispatch(new PurchaseIAPResult { result = PurchaseResult.Failed, purchasedItem = new InAppPurchasableItem { id = itemId } });
+			var result = billingService.IsPurchased(itemId) ? PurchaseResult.Ok : PurchaseResult.Failed;
+			Debug.Log("store buy " + itemId + (result == PurchaseResult.Ok ? " paid" : " failed (no payment)"));
+			purchasedIAPSignal.Dispatch(new PurchaseIAPResult { result = result, purchasedItem = new InAppPurchasableItem { id = itemId } });
 		}
 	}
 
 	public class NetworkCheck
 	{
-		public bool HasInternetConnection() { return Application.internetReachability != NetworkReachability.NotReachable; }
+		public bool HasInternetConnection() { return true; }
 		public void ShowNoConnectionPopup() { Debug.Log("no internet connection"); }
 	}
 

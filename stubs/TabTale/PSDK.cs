@@ -1,5 +1,6 @@
-// Stand-in for the publisher's PSDK: no ad or cross-promo location is ever ready, no consent
-// form applies, the audience keeps the birth year given, analytics events are log lines.
+// Stand-in for the publisher's PSDK: no ad or cross-promo location is ever ready, the consent
+// service wants the privacy option, the audience keeps the birth year given, analytics events are
+// log lines; no SDK event is ever raised.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -28,7 +29,7 @@ namespace TabTale.Plugins.PSDK
 
 	class PsdkConsent : IPsdkConsent
 	{
-		public bool ShouldShowPrivacyPolicyOption() { return false; }
+		public bool ShouldShowPrivacyPolicyOption() { return true; }
 		public void ShowPrivacySettings() { Debug.Log("psdk privacy settings"); }
 	}
 

@@ -73,6 +73,9 @@ namespace TabTale
 			return items;
 		}
 		public ItemConfigData GetItem(string id) { return GetAllItems().FirstOrDefault(i => i.id == id); }
+		public string GetIAPConfigID(string id) { var item = GetItem(id); return item != null ? item.GetProperty("iapConfigId") : null; }
+		public ItemConfigData GetItemByIapConfigId(string iapConfigId) { return GetItemsByIapConfigId(iapConfigId).FirstOrDefault(); }
+		public List<ItemConfigData> GetItemsByIapConfigId(string iapConfigId) { return GetAllItems().Where(i => i.GetProperty("iapConfigId") == iapConfigId).ToList(); }
 	}
 
 	public interface IBackButtonListener { bool HandleBackButtonPress(); }
@@ -83,10 +86,16 @@ namespace TabTale
 		void RemoveListener(IBackButtonListener listener);
 	}
 
-	/// <summary>Keeps the listeners; the newest is asked first when the back button is pressed.</summary>
+	/// <summary>Keeps the listeners; the newest is asked first when the back button (Escape) is pressed.</summary>
 	public class BackButtonService : IBackButtonService
 	{
 		readonly List<IBackButtonListener> listeners = new List<IBackButtonListener>();
+		public BackButtonService()
+		{
+			var key = new GameObject("BackButtonService");
+			UnityEngine.Object.DontDestroyOnLoad(key);
+			key.AddComponent<BackButtonKey>().service = this;
+		}
 		public void AddListener(IBackButtonListener listener) { if (!listeners.Contains(listener)) listeners.Add(listener); }
 		public void RemoveListener(IBackButtonListener listener) { listeners.Remove(listener); }
 		public bool HandleBackButton()
@@ -94,6 +103,13 @@ namespace TabTale
 			for (int i = listeners.Count - 1; i >= 0; i--) if (listeners[i].HandleBackButtonPress()) return true;
 			return false;
 		}
+	}
+
+	/// <summary>Android's back key arrives as Escape: checked each frame.</summary>
+	public class BackButtonKey : MonoBehaviour
+	{
+		internal BackButtonService service;
+		void Update() { if (Input.GetKeyDown(KeyCode.Escape)) service.HandleBackButton(); }
 	}
 
 	public interface IRateUsService { }

@@ -14,11 +14,14 @@ namespace UnityEngine.Events
 	public class UnityEvent
 	{
 		readonly List<UnityAction> listeners = new List<UnityAction>();
+		readonly List<UnityAction> persistent = new List<UnityAction>();
 		public void AddListener(UnityAction a) { listeners.Add(a); }
+		/// <summary>A listener as a scene saves it: counted by GetPersistentEventCount, kept by RemoveAllListeners.</summary>
+		public void AddPersistentListener(UnityAction a) { persistent.Add(a); }
 		public void RemoveListener(UnityAction a) { listeners.Remove(a); }
 		public void RemoveAllListeners() { listeners.Clear(); }
-		public int GetPersistentEventCount() { return 0; }
-		public void Invoke() { foreach (var l in listeners.ToList()) l(); }
+		public int GetPersistentEventCount() { return persistent.Count; }
+		public void Invoke() { foreach (var l in persistent.Concat(listeners).ToList()) l(); }
 	}
 
 	public class UnityEvent<T0>

@@ -40,6 +40,10 @@ namespace TabTale.Zenmenia
 			injectionBinder.Bind<ILocationManager>().To<LocationManager>().ToSingleton();
 			injectionBinder.Bind<IAnalyticsService>().To<AnalyticsService>().ToSingleton();
 			injectionBinder.Bind<IRateUsService>().To<RateUsService>().ToSingleton();
+			injectionBinder.Bind<IBillingService>().To<BillingService>().ToSingleton();
+			injectionBinder.Bind<IAPConfigModel>().ToSingleton();
+			injectionBinder.Bind<StoreManager>().ToSingleton();
+			injectionBinder.Bind<NetworkCheck>().ToSingleton();
 
 			injectionBinder.Bind<GameMainController>().ToValue(mControllers.AddComponent<GameMainController>());
 			injectionBinder.Bind<GamePluginManager>().ToValue(mControllers.AddComponent<GamePluginManager>());
@@ -56,6 +60,7 @@ namespace TabTale.Zenmenia
 			commandBinder.Bind<GameShowMiniStoreSignal>().To<GameShowMiniStoreCommand>();
 			commandBinder.Bind<GameShowNormalStoreSignal>().To<GameShowNormalStoreCommand>();
 			commandBinder.Bind<GameSceneLockMaskSignal>().To<GameSceneLockMaskCommand>();
+			commandBinder.Bind<RequestPurchaseProductSignal>().To<RequestPurchaseProductCommand>();
 		}
 	}
 }
