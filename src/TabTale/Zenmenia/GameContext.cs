@@ -56,6 +56,7 @@ namespace TabTale.Zenmenia
 			commandBinder.Bind<GameShowMiniStoreSignal>().To<GameShowMiniStoreCommand>();
 			commandBinder.Bind<GameShowNormalStoreSignal>().To<GameShowNormalStoreCommand>();
 			commandBinder.Bind<GameSceneLockMaskSignal>().To<GameSceneLockMaskCommand>();
+			commandBinder.Bind<GamePhoneMessageSignal>().To<GamePhoneMessageCommand>();
 		}
 	}
 }

@@ -76,11 +76,14 @@ namespace TabTale.Zenmenia
 
 	public enum TShowSceneStatus { None, Enter, Show, Finished }
 
-	public enum MsgTransgromType { }
-
 	public enum MakeupStepType { EyeShadow, EyeLine, EyeBrow, Cheek, LipStick, LipGloss, FacePainting, PimpleSwab }
 
 	public enum LockGameObjectType { UI, Three_DIm }
 
 	public enum EnteySceneClickType { From_Other, From_Done_Click, From_Phone_Click, From_Map_Click, From_Invite_Click, From_Thought_Bubble_Click }
+}
+
+namespace TabTale
+{
+	public enum MsgTransgromType { }
 }

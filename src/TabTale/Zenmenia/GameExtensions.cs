@@ -23,6 +23,14 @@ namespace TabTale.Zenmenia
 		}
 	}
 
+	public static class JsonDataExtensions
+	{
+		public static bool Contains(this LitJson.JsonData pData, string pKey)
+		{
+			return pData.ContainsKey(pKey);
+		}
+	}
+
 	/// <summary>
 	/// The game's reading of the item catalogue: each item's category, index, lock, dress-code
 	/// property, and the bundle paths of its mesh, material and icon.

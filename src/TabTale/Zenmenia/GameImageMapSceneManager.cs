@@ -375,8 +375,7 @@ namespace TabTale.Zenmenia
 
                 yield return new WaitForSeconds(1);
                 phone.GetComponent<Image>().sprite = oriPhoneHead;
-                // Stops the phone shake and snaps it back upright; the two branches below cancel
-                // tweens on this view's own object instead.
+                // Stops the phone shake and snaps it back upright.
                 LeanTween.cancel(phone.transform.gameObject);
                 LeanTween.rotateZ(phone.transform.gameObject, 0, 0.1f);
                 gameData.curMsg = PhoneMsgType.FirstPlay;
@@ -389,8 +388,8 @@ namespace TabTale.Zenmenia
 
                 yield return new WaitForSeconds(1);
                 phone.GetComponent<Image>().sprite = oriPhoneHead;
-                LeanTween.cancel(transform.gameObject);
-                LeanTween.rotateZ(transform.gameObject, 0, 0.1f);
+                LeanTween.cancel(phone);
+                LeanTween.rotateZ(phone, 0, 0.1f);
                 gameData.curMsg = PhoneMsgType.FirstPlayNextTwo;
                 CreatePhoneMessage();
                 gameData.isFristFlowOpenVideo = true;
@@ -403,8 +402,8 @@ namespace TabTale.Zenmenia
 
                 yield return new WaitForSeconds(1);
                 phone.GetComponent<Image>().sprite = oriPhoneHead;
-                LeanTween.cancel(transform.gameObject);
-                LeanTween.rotateZ(transform.gameObject, 0, 0.1f);
+                LeanTween.cancel(phone);
+                LeanTween.rotateZ(phone, 0, 0.1f);
                 gameData.curMsg = PhoneMsgType.FirstHomeFinish;
                 CreatePhoneMessage();
             }
@@ -448,8 +447,8 @@ namespace TabTale.Zenmenia
 
                 yield return new WaitForSeconds(1);
                 phone.GetComponent<Image>().sprite = oriPhoneHead;
-                LeanTween.cancel(transform.gameObject);
-                LeanTween.rotateZ(transform.gameObject, 0, 0.1f);
+                LeanTween.cancel(phone);
+                LeanTween.rotateZ(phone, 0, 0.1f);
                 CreatePhoneMessage();
             }
 
@@ -521,6 +520,9 @@ namespace TabTale.Zenmenia
         /// the map.
         /// </summary>
         void PhoneControl(GameSceneId gameSceneID, PhoneMsgType msgType) {
+            if (gameSceneID == GameSceneId.None) {
+                gameSceneID = GameSceneId.Map;
+            }
             switch (msgType) {
             case PhoneMsgType.FirstPlay:
                 gameData.curMsg = PhoneMsgType.FirstPlayNext;

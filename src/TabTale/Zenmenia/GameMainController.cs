@@ -11,6 +11,20 @@ namespace TabTale.Zenmenia
 		public GameData gameData { get; set; }
 		[Inject]
 		public InventoryStateModel inventoryStateModel { get; set; }
+		[Inject]
+		public GameRecordStateModel recordStateModel { get; set; }
+
+		public bool isCanDrag { get; set; }
+
+		public bool canShowRateus
+		{
+			get { return recordStateModel.getCanRateus() && gameData.isCanShowRateUs && gameData.RateusSceneList.Count > 0; }
+		}
+
+		public System.TimeSpan dailyRemaining
+		{
+			get { return recordStateModel.nextDailyTime - System.DateTime.Now; }
+		}
 
 		public bool SceneTranstionFinished { get; set; }
 

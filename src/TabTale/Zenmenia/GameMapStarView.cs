@@ -59,6 +59,7 @@ namespace TabTale.Zenmenia
             {
                 star = Instantiate(mapStar);
                 star.transform.SetParent(createPos);
+                star.GetComponent<GameMapStarMove>().targetPos = targetPos;
             }
             // currentStar is capped at maxStar so the bar never overfills; for example 5 of 3 is
             // stored as 3, fill 1.0.

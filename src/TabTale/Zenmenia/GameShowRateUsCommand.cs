@@ -20,11 +20,9 @@ namespace TabTale.Zenmenia {
         public SetButtonStateSignal SetButtonStateSignal { get; set; }
 
         private string mTargetPrefabName = "UIPrefabs/RateUsPrefab";
-		/// <summary>
-		/// No prefab is opened here. This only dispatches RateUsCloseSignal, and its listeners
-		/// decide what follows.
-		/// </summary>
 		public override void Execute() {
+			SetButtonStateSignal.Dispatch(false);
+			modalityManager.Add(new AppModalHandle(mTargetPrefabName), true, false);
 			rateUsClosesignal.Dispatch();
 		}
 	}
