@@ -61,6 +61,7 @@ namespace TabTale.Zenmenia
 			commandBinder.Bind<GameShowNormalStoreSignal>().To<GameShowNormalStoreCommand>();
 			commandBinder.Bind<GameSceneLockMaskSignal>().To<GameSceneLockMaskCommand>();
 			commandBinder.Bind<RequestPurchaseProductSignal>().To<RequestPurchaseProductCommand>();
+			commandBinder.Bind<GamePhoneMessageSignal>().To<GamePhoneMessageCommand>();
 		}
 	}
 }
