@@ -27,6 +27,7 @@ namespace TabTale
 	{
 		string PrefabName { get; }
 		GameObject Parent { get; }
+		void Close();
 	}
 
 	public class AppModalHandle : IModalHandle
@@ -36,6 +37,7 @@ namespace TabTale
 		public GameObject Parent { get; internal set; }
 		public AppModalHandle(string prefabName) : this(prefabName, IModalMaskType.Masked) { }
 		public AppModalHandle(string prefabName, IModalMaskType maskType) { PrefabName = prefabName; MaskType = maskType; }
+		public void Close() { if (Parent != null) Parent.GetComponent<AppModalView>().Close(); }
 	}
 
 	/// <summary>The root of an open popup; Close removes it.</summary>
@@ -52,6 +54,7 @@ namespace TabTale
 	public interface IModalityManager
 	{
 		IModalHandle Add(AppModalHandle handle);
+		IModalHandle Add(AppModalHandle handle, bool closeOthers);
 		IModalHandle Add(AppModalHandle handle, bool closeOthers, bool queue);
 		IModalHandle Current { get; }
 	}
@@ -61,6 +64,7 @@ namespace TabTale
 	{
 		public IModalHandle Current { get; private set; }
 		public IModalHandle Add(AppModalHandle handle) { return Add(handle, true, false); }
+		public IModalHandle Add(AppModalHandle handle, bool closeOthers) { return Add(handle, closeOthers, false); }
 		public IModalHandle Add(AppModalHandle handle, bool closeOthers, bool queue)
 		{
 			var prefab = Resources.Load(handle.PrefabName, typeof(GameObject)) as GameObject;

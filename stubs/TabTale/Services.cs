@@ -27,6 +27,8 @@ namespace TabTale
 		}
 		public void StopSoundLayer(SoundLayer layer) { playing.Remove(layer); Debug.Log("sound " + layer + " stop"); }
 		public bool IsLayerMuted(SoundLayer layer) { return muted.Contains(layer); }
+		public void PauseSoundLayer(SoundLayer layer) { Debug.Log("sound " + layer + " paused"); }
+		public void UnPauseSoundLayer(SoundLayer layer) { Debug.Log("sound " + layer + " resumed"); }
 		public void MuteLayer(SoundLayer layer) { muted.Add(layer); Debug.Log("sound " + layer + " muted"); }
 		public void UnMuteLayer(SoundLayer layer) { muted.Remove(layer); Debug.Log("sound " + layer + " unmuted"); }
 		public void MuteAllLayers() { foreach (SoundLayer l in Enum.GetValues(typeof(SoundLayer))) MuteLayer(l); }

@@ -40,6 +40,14 @@ namespace TabTale.Zenmenia
 			injectionBinder.Bind<ILocationManager>().To<LocationManager>().ToSingleton();
 			injectionBinder.Bind<IAnalyticsService>().To<AnalyticsService>().ToSingleton();
 			injectionBinder.Bind<IRateUsService>().To<RateUsService>().ToSingleton();
+			var tBillingService = new BillingService();
+			injectionBinder.Bind<BillingService>().ToValue(tBillingService);
+			injectionBinder.Bind<IBillingService>().ToValue(tBillingService);
+			injectionBinder.Bind<IAPConfigModel>().ToSingleton();
+			injectionBinder.Bind<StoreManager>().ToSingleton();
+			injectionBinder.Bind<NetworkCheck>().ToSingleton();
+			injectionBinder.Bind<ModelSyncService>().ToSingleton();
+			injectionBinder.Bind<IRewardedAds>().To<RewardedAds>().ToSingleton();
 
 			injectionBinder.Bind<GameMainController>().ToValue(mControllers.AddComponent<GameMainController>());
 			injectionBinder.Bind<GamePluginManager>().ToValue(mControllers.AddComponent<GamePluginManager>());
