@@ -48,10 +48,13 @@ namespace TabTale.Zenmenia
 			injectionBinder.Bind<NetworkCheck>().ToSingleton();
 			injectionBinder.Bind<ModelSyncService>().ToSingleton();
 			injectionBinder.Bind<IRewardedAds>().To<RewardedAds>().ToSingleton();
+			injectionBinder.Bind<CocoUICategoryData>();
+			injectionBinder.Bind<CocoAssetData>();
 
 			injectionBinder.Bind<GameMainController>().ToValue(mControllers.AddComponent<GameMainController>());
 			injectionBinder.Bind<GamePluginManager>().ToValue(mControllers.AddComponent<GamePluginManager>());
 			injectionBinder.Bind<GamePlayerDressController>().ToValue(mControllers.AddComponent<GamePlayerDressController>());
+			mControllers.AddComponent<GameGestureEventView>();
 
 			commandBinder.Bind<GameLoadLevelSignal>().To<GameLoadLevelButtonCommand>();
 			commandBinder.Bind<GameShowRateUsSignal>().To<GameShowRateUsCommand>();
@@ -66,6 +69,8 @@ namespace TabTale.Zenmenia
 			commandBinder.Bind<GameSceneLockMaskSignal>().To<GameSceneLockMaskCommand>();
 			commandBinder.Bind<RequestPurchaseProductSignal>().To<RequestPurchaseProductCommand>();
 			commandBinder.Bind<GamePhoneMessageSignal>().To<GamePhoneMessageCommand>();
+			commandBinder.Bind<CreateUICategorySignal>().To<CreateUICategoryCommand>();
+			commandBinder.Bind<CreateUICategoryItemsSignal>().To<CreateUICategoryItemsCommand>();
 		}
 	}
 }
