@@ -53,7 +53,7 @@ namespace Host
 		{
 			var list = new List<object> { typeof(Image), typeof(Button) };
 			list.AddRange(items);
-			list.Add((Action<GameObject>)(g => { var v = g.GetComponentInParent<T>(); g.GetComponent<Button>().onClick.AddListener(() => onClick(v)); }));
+			list.Add((Action<GameObject>)(g => { var v = g.GetComponentInParent<T>(); g.GetComponent<Button>().onClick.AddPersistentListener(() => onClick(v)); }));
 			return N(name, list.ToArray());
 		}
 
