@@ -70,18 +70,28 @@ namespace Host
 
 		static float Number(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
 
+		/// <summary>The active object of that name; a name may be a path of parents, as "Parent/Child".</summary>
 		public static GameObject Find(string name)
 		{
-			return Engine.AllObjects().LastOrDefault(g => g.activeInHierarchy && g.name == name);
+			return Engine.AllObjects().LastOrDefault(g => g.activeInHierarchy && Named(g.transform, name));
 		}
 
-		/// <summary>Sends the event to the nearest enabled handler on the target or its parents, if any.</summary>
+		static bool Named(Transform t, string path)
+		{
+			var parts = path.Split('/');
+			for (int i = parts.Length - 1; i >= 0; i--, t = t.parent)
+				if (t == null || t.name != parts[i]) return false;
+			return true;
+		}
+
+		/// <summary>Sends the event to every enabled handler on the nearest of the target and its parents that has one.</summary>
 		static void Send<T>(GameObject target, Action<T> send) where T : class
 		{
 			for (var t = target.transform; t != null; t = t.parent)
 			{
-				var h = t.gameObject.GetComponents<T>().FirstOrDefault(c => !(c is Behaviour) || ((Behaviour)(object)c).isActiveAndEnabled);
-				if (h != null) { send(h); return; }
+				var handlers = t.gameObject.GetComponents<T>().Where(c => !(c is Behaviour) || ((Behaviour)(object)c).isActiveAndEnabled).ToList();
+				foreach (var h in handlers) send(h);
+				if (handlers.Count > 0) return;
 			}
 		}
 

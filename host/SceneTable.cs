@@ -91,7 +91,8 @@ namespace Host
 		static GameObject Create(Node n, Transform parent)
 		{
 			var g = new GameObject(n.name, n.components.Any(t => typeof(Graphic).IsAssignableFrom(t) || typeof(Selectable).IsAssignableFrom(t)) ? new[] { typeof(RectTransform) } : new Type[0]);
-			if (parent != null) { g.SetActive(false); g.transform.SetParent(parent, false); }
+			g.SetActive(false);
+			if (parent != null) g.transform.SetParent(parent, false);
 			if (n.tag != null) g.tag = n.tag;
 			foreach (var t in n.components) g.AddComponent(t);
 			foreach (var c in n.children) Create(c, g.transform);

@@ -202,11 +202,13 @@ namespace strange.extensions.context.impl
 		protected virtual void mapBindings() { }
 		public virtual void Launch() { }
 
-		/// <summary>Injects the view, then tells it that it is registered.</summary>
+		/// <summary>Registers the views below it first, then injects the view and tells it that it is registered.</summary>
 		public virtual void AddView(View view)
 		{
 			if (view.registeredWithContext) return;
 			view.registeredWithContext = true;
+			foreach (var child in view.GetComponentsInChildren<View>(true).Reverse())
+				if (child != view) AddView(child);
 			injectionBinder.InjectInto(view);
 			view.OnViewRegistered();
 		}

@@ -1,0 +1,285 @@
+using System;
+using System.IO;
+using System.Linq;
+using Host;
+using LitJson;
+using TabTale;
+using TabTale.Zenmenia;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+	public class MapTests
+	{
+		const string Returning = "\"firstEnterScenes\":\";Dress;Home\",\"showTimes\":2,\"isFirstFlow\":false";
+
+		/// <summary>Starts from a saved record (JSON members), presses Play and waits out the map's intro.</summary>
+		static GameData EnterMap(string record = Returning, Action<GameData> before = null)
+		{
+			var folder = Play.NewDataFolder();
+			Directory.CreateDirectory(Path.Combine(folder, "data", "DB"));
+			File.WriteAllText(Path.Combine(folder, "data", "DB", "game.db"), "{\"GameRecordStateModel\":{" + record + "}}");
+			GameHost.Start();
+			var gameData = Play.Get<GameData>();
+			if (before != null) before(gameData);
+			GameHost.Click("PlayButton");
+			Engine.Run(8f);
+			return gameData;
+		}
+
+		static string Text(string name) { return Play.Find(name).GetComponent<Text>().text; }
+
+		static PhoneMsgType Popup() { return (PhoneMsgType)typeof(GamePhoneMessageAutoCountoller).GetField("_CurPopupMsgType", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(Play.Find("MobileMessagePopup(Clone)").GetComponent<GamePhoneMessageAutoCountoller>()); }
+
+		static string Scene() { return UnityEngine.SceneManagement.SceneManager.GetActiveScene().name; }
+
+		[Fact]
+		public void FirstVisitShowsLabelsStarsAndTheFirstMessagesWhileDragStaysLocked()
+		{
+			var gameData = EnterMap("", g => g.sceneIdList.Add(GameSceneId.Dress));
+			var main = Play.Get<GameMainController>();
+
+			Assert.Equal("0", Text("fansText"));
+			Assert.Equal("20", Text("rankText"));
+			Assert.True(Play.Find("MapScene").transform.Find("mapStar5").gameObject.activeSelf);
+			Assert.Equal(1, gameData.lastStarCount);
+			Assert.Equal("1 / 3", Text("starText"));
+			Assert.Empty(gameData.sceneIdList);
+			Assert.Equal(PhoneMsgType.FirstPlay, Popup());
+			Assert.False(gameData.hasMsg);
+
+			GameHost.Click("MapBackButtonEvent");
+			GameHost.Click("Close");
+			Engine.Run(1f);
+			Assert.False(main.isCanDrag);
+			Assert.Equal(PhoneMsgType.FirstPlayNext, Popup());
+			Assert.Equal("Map", Scene());
+
+			GameHost.Click("Close");
+			Engine.Run(1f);
+			Assert.True(main.isCanDrag);
+			Assert.Null(Play.Find("MobileMessagePopup(Clone)"));
+		}
+
+		[Fact]
+		public void DragScrollsTheMapWithinItsBounds()
+		{
+			EnterMap();
+			var map = Play.Find("Map").transform;
+			Assert.Equal(4f, map.position.x, 3);
+
+			var drag = Play.Get<DragGestureSignal>();
+			foreach (var phase in new[] { ContinuousGesturePhase.Started, ContinuousGesturePhase.Updated, ContinuousGesturePhase.Ended })
+				drag.Dispatch(new DragGesture { Phase = phase, DeltaMove = new Vector2(-60, 0) });
+			Assert.Equal(4f - 60 * Time.deltaTime * 0.6f, map.position.x, 3);
+
+			drag.Dispatch(new DragGesture { Phase = ContinuousGesturePhase.Updated, DeltaMove = new Vector2(-100000, 0) });
+			Assert.Equal(-4f, map.position.x, 3);
+		}
+
+		[Fact]
+		public void VenueButtonLoadsItsVenueAndBackGoesToTheCover()
+		{
+			EnterMap();
+			GameHost.Click("Dress");
+			Engine.Run(1f);
+			Assert.Equal("Map", Scene());
+			Engine.Run(5f);
+			Assert.Equal("Dressup", Scene());
+			Assert.Equal(EnteySceneClickType.From_Map_Click, Play.Get<GameData>().ClickEnteySceneType);
+
+			EnterMap();
+			GameHost.Click("MapBackButtonEvent");
+			Engine.Run(3f);
+			Assert.Equal("CoverPage", Scene());
+		}
+
+		[Fact]
+		public void IdlePhoneRingsAndItsMessageStaysOrGoesToItsTarget()
+		{
+			var gameData = EnterMap();
+			Engine.Run(31f);
+			Assert.True(gameData.hasMsg);
+			Assert.Equal(PhoneMsgType.DailyInviation, gameData.curMsg);
+			Assert.Equal("sender_Ada", Play.Find("PhoneButton").GetComponent<Image>().sprite.name);
+
+			GameHost.Click("PhoneButton");
+			Engine.Run(1f);
+			Assert.Equal(PhoneMsgType.DailyInviation, Popup());
+			GameHost.Click("Close");
+			Engine.Run(3f);
+			Assert.Equal("Map", Scene());
+			Assert.True(Play.Get<GameMainController>().isCanDrag);
+
+			gameData.curMsg = PhoneMsgType.DailyInviation;
+			GameHost.Click("PhoneButton");
+			Engine.Run(1f);
+			GameHost.Click("Go");
+			Engine.Run(1f);
+			Assert.NotNull(Play.Find("VideoBackground(Clone)"));
+
+			gameData.curMsg = PhoneMsgType.EndDress;
+			Play.Get<GamePhoneMessageSignal>().Dispatch();
+			Engine.Run(1f);
+			GameHost.Click("Go");
+			Engine.Run(6f);
+			Assert.Equal("MakeUp", Scene());
+			Assert.Equal(EnteySceneClickType.From_Phone_Click, gameData.ClickEnteySceneType);
+		}
+
+		[Fact]
+		public void RankPopupListsTheRowsRenamesAndTheIconGoesHome()
+		{
+			var gameData = EnterMap(Returning + ",\"fansValue\":600,\"stringKeyValueDic\":{\"characterName\":\"Lina\"}");
+			Assert.Equal(PhoneMsgType.ShowRank, Popup());
+			Assert.Equal("16", Text("PhoneRankText"));
+			GameHost.Click("Go");
+			Engine.Run(2f);
+
+			var rows = Play.Find("rankGride").GetComponentsInChildren<RankItemView>();
+			Assert.Equal("9500", rows[0].mPlayerFans.text);
+			Assert.Equal("Lina", rows[15].mPlayerName.text);
+			Assert.Equal("600", rows[15].mPlayerFans.text);
+			Assert.True(Play.Get<GameRecordStateModel>().GetBool("RankBar"));
+			Assert.False(Play.Find("RankBadge").transform.Find("TargetObj").gameObject.activeSelf);
+
+			GameHost.Click("Row15/mPlayerNameBG");
+			Engine.Run(1f);
+			var edit = Play.Find("targetEditText").GetComponent<Text>();
+			edit.text = "Mira";
+			Play.Find("HomeEditNameUIPrefab(Clone)").GetComponent<TextEditView>().ProcessTextChangeEvent();
+			GameHost.Click("HomeEditNameOk");
+			Assert.Equal("Mira", Play.Get<GameRecordStateModel>().GetString(gameData.characterNameKey));
+
+			GameHost.Click("Row15/mPlayerIcon");
+			Engine.Run(5f);
+			Assert.Equal("Home", Scene());
+			Assert.True(gameData.isRankPopPlayerIconClick);
+		}
+
+		[Fact]
+		public void SavedShowsListNewestFirstPlayHandsTheNameAndDeleteSaves()
+		{
+			var shows = System.Text.Json.JsonSerializer.Serialize(new[] {
+				"{\"showName\":\"ShowA\",\"showTimesIndex\":1,\"fansNum\":120,\"isNew\":false}",
+				"{\"showName\":\"ShowB\",\"showTimesIndex\":2,\"fansNum\":340,\"isNew\":true}" });
+			var gameData = EnterMap(Returning + ",\"showRecordList\":" + shows);
+			string played = null;
+			gameData.playRecordVideoSignal.AddListener((name, flag) => played = name);
+			Play.Get<GameLoadMyStatusSignal>().Dispatch(MyStatusType.Video);
+			Engine.Run(1f);
+
+			var items = Play.Find("targetGride").GetComponentsInChildren<ShowRecordVideoItemView>();
+			Assert.Equal(new[] { "340", "120" }, items.Select(i => i.fansNumText.text));
+			Assert.True(items[0].newTagObj.activeSelf);
+			Assert.Equal(4, Play.Find("targetGride").transform.childCount);
+
+			items[0].PlayTargetVideo();
+			Assert.Equal("ShowB", played);
+
+			items[0].DeleteTargetVideo();
+			Engine.Run(0.5f);
+			Assert.Equal(3, Play.Find("targetGride").transform.childCount);
+			var saved = JsonMapper.ToObject(File.ReadAllText(GameRecordStateModel.DbPath))["GameRecordStateModel"]["showRecordList"];
+			Assert.Equal(1, saved.Count);
+			Assert.Contains("ShowA", (string)saved[0]);
+		}
+
+		[Fact]
+		public void MapStatusShowsDressCodeTimerLocksAndBadges()
+		{
+			var gameData = EnterMap(Returning + ",\"dailyTime\":\"" + DateTime.Now.AddHours(2).ToString("o") + "\"");
+			Assert.Equal(gameData.CurMasterProperty + " & " + gameData.CurDeputyProperty, Play.Find("DressCode").GetComponent<TextMesh>().text);
+			Assert.True(Play.Find("RankBadge").transform.Find("TargetObj").gameObject.activeSelf);
+
+			Assert.Null(Play.Find("SpaOpen"));
+			var spaOpen = Play.Find("Map").transform.Find("SpaOpen").gameObject;
+			Play.Get<PurchasedIAPSignal>().Dispatch(new PurchaseIAPResult { result = PurchaseResult.Ok });
+			Engine.Run(0.2f);
+			Assert.False(spaOpen.activeSelf);
+			Play.Get<InventoryStateModel>().SetQuantity(gameData.GetProductBundleIdentifier(GameProductId.Spa), 1);
+			Play.Get<PurchasedIAPSignal>().Dispatch(new PurchaseIAPResult { result = PurchaseResult.Ok });
+			Engine.Run(0.2f);
+			Assert.True(spaOpen.activeSelf);
+
+			gameData.curMsg = PhoneMsgType.DailyInviation;
+			Play.Get<GamePhoneMessageSignal>().Dispatch();
+			Engine.Run(1.5f);
+			Assert.StartsWith("01:5", Text("Timer"));
+			Assert.Equal(gameData.CurMasterProperty, Text("Master"));
+		}
+
+		[Fact]
+		public void RateUsOpensOnceAfterAVenue()
+		{
+			var gameData = EnterMap();
+			var load = Play.Get<GameLoadLevelSignal>();
+			load.Dispatch(GameSceneId.Dress);
+			Engine.Run(5f);
+			load.Dispatch(GameSceneId.Map);
+			Engine.Run(8f);
+			Assert.NotNull(Play.Find("RateUsPrefab(Clone)"));
+			Assert.Empty(gameData.RateusSceneList);
+
+			GameHost.Click("Later");
+			Engine.Run(1f);
+			Assert.Null(Play.Find("RateUsPrefab(Clone)"));
+			Assert.False(gameData.isCanShowRateUs);
+
+			load.Dispatch(GameSceneId.Dress);
+			Engine.Run(5f);
+			load.Dispatch(GameSceneId.Map);
+			Engine.Run(8f);
+			Assert.Null(Play.Find("RateUsPrefab(Clone)"));
+		}
+
+		[Fact]
+		public void RankChangesQueueTheirMessageOnlyAboveOneStar()
+		{
+			var gameData = EnterMap(Returning + ",\"fansValue\":600");
+			Assert.Equal(16, Play.Get<GameRecordStateModel>().lastRank);
+			Assert.False(gameData.isRankDrop);
+
+			gameData = EnterMap("\"firstEnterScenes\":\";Dress;Home\",\"showTimes\":2,\"fansValue\":600");
+			Assert.Equal(PhoneMsgType.ShowRankFirst, Popup());
+			Assert.Equal("16", Text("PhoneRankTextOne"));
+
+			gameData = EnterMap(Returning + ",\"fansValue\":0,\"lastRank\":10,\"rankValue\":10");
+			Assert.Equal(PhoneMsgType.ShowRankDrop, gameData.curMsg);
+			Assert.True(gameData.isRankDrop);
+			Assert.Null(Play.Find("MobileMessagePopup(Clone)"));
+			Assert.Equal(20, Play.Get<GameRecordStateModel>().rankValue);
+
+			gameData = EnterMap("\"firstEnterScenes\":\";Dress;Home\",\"showTimes\":1,\"isFirstFlow\":false,\"fansValue\":600");
+			Assert.Equal(1, Play.Get<GameRecordStateModel>().maxStar);
+			Assert.Equal(20, Play.Get<GameRecordStateModel>().lastRank);
+			Assert.Null(Play.Find("MobileMessagePopup(Clone)"));
+		}
+
+		[Fact]
+		public void StarCapFollowsShowTimesAndThePurchase()
+		{
+			EnterMap(Returning + ",\"currentStar\":5");
+			Assert.Equal(3, Play.Get<GameRecordStateModel>().maxStar);
+			Assert.Equal("3 / 3", Text("starText"));
+			Assert.Equal(PhoneMsgType.StarEnough, Play.Get<GameData>().curMsg);
+
+			var gameData = EnterMap(Returning, g => Play.Get<InventoryStateModel>().SetQuantity(g.GetProductBundleIdentifier(GameProductId.UltimateDance), 1));
+			Assert.Equal(3, gameData.lastStarCount);
+			Assert.Equal(1f, Play.Find("starProcessImage").GetComponent<Image>().fillAmount);
+			Assert.NotEqual(PhoneMsgType.StarEnough, gameData.curMsg);
+		}
+
+		[Fact]
+		public void ClosingTheFirstRankMessageOnTheMapQueuesTheFirstFinishMessage()
+		{
+			var gameData = EnterMap("\"firstEnterScenes\":\";Dress;Home\",\"showTimes\":2,\"fansValue\":600");
+			GameHost.Click("Close");
+			Engine.Run(1f);
+			Assert.Equal(PhoneMsgType.FirstMainFinish, Popup());
+			Assert.False(Play.Get<GameMainController>().isCanDrag);
+		}
+	}
+}
