@@ -132,7 +132,7 @@ namespace Game.Tests
 		[Fact]
 		public void RankPopupListsTheRowsRenamesAndTheIconGoesHome()
 		{
-			var gameData = EnterMap(Returning + ",\"fansValue\":600,\"stringKeyValueDic\":{\"characterName\":\"Lina\"}");
+			var gameData = EnterMap(Returning + ",\"fansValue\":600,\"stringKeyValueDic\":{\"CharacterName\":\"Lina\"}");
 			Assert.Equal(PhoneMsgType.ShowRank, Popup());
 			Assert.Equal("16", Text("PhoneRankText"));
 			GameHost.Click("Go");
