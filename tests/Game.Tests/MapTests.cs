@@ -70,12 +70,10 @@ namespace Game.Tests
 			var map = Play.Find("Map").transform;
 			Assert.Equal(4f, map.position.x, 3);
 
-			var drag = Play.Get<DragGestureSignal>();
-			foreach (var phase in new[] { ContinuousGesturePhase.Started, ContinuousGesturePhase.Updated, ContinuousGesturePhase.Ended })
-				drag.Dispatch(new DragGesture { Phase = phase, DeltaMove = new Vector2(-60, 0) });
-			Assert.Equal(4f - 60 * Time.deltaTime * 0.6f, map.position.x, 3);
+			GameHost.Drag("Map", -300, 0);
+			Assert.Equal(4f - 300 * Time.deltaTime * 0.6f, map.position.x, 3);
 
-			drag.Dispatch(new DragGesture { Phase = ContinuousGesturePhase.Updated, DeltaMove = new Vector2(-100000, 0) });
+			GameHost.Drag("Map", -300, 0);
 			Assert.Equal(-4f, map.position.x, 3);
 		}
 
