@@ -27,6 +27,8 @@ namespace TabTale
 		}
 		public void StopSoundLayer(SoundLayer layer) { playing.Remove(layer); Debug.Log("sound " + layer + " stop"); }
 		public bool IsLayerMuted(SoundLayer layer) { return muted.Contains(layer); }
+		public void PauseSoundLayer(SoundLayer layer) { Debug.Log("sound " + layer + " paused"); }
+		public void UnPauseSoundLayer(SoundLayer layer) { Debug.Log("sound " + layer + " resumed"); }
 		public void MuteLayer(SoundLayer layer) { muted.Add(layer); Debug.Log("sound " + layer + " muted"); }
 		public void UnMuteLayer(SoundLayer layer) { muted.Remove(layer); Debug.Log("sound " + layer + " unmuted"); }
 		public void MuteAllLayers() { foreach (SoundLayer l in Enum.GetValues(typeof(SoundLayer))) MuteLayer(l); }
@@ -88,10 +90,16 @@ namespace TabTale
 		void RemoveListener(IBackButtonListener listener);
 	}
 
-	/// <summary>Keeps the listeners; the newest is asked first when the back button is pressed.</summary>
+	/// <summary>Keeps the listeners; the newest is asked first when the back button (Escape) is pressed.</summary>
 	public class BackButtonService : IBackButtonService
 	{
 		readonly List<IBackButtonListener> listeners = new List<IBackButtonListener>();
+		public BackButtonService()
+		{
+			var key = new GameObject("BackButtonService");
+			UnityEngine.Object.DontDestroyOnLoad(key);
+			key.AddComponent<BackButtonKey>().service = this;
+		}
 		public void AddListener(IBackButtonListener listener) { if (!listeners.Contains(listener)) listeners.Add(listener); }
 		public void RemoveListener(IBackButtonListener listener) { listeners.Remove(listener); }
 		public bool HandleBackButton()
@@ -99,6 +107,13 @@ namespace TabTale
 			for (int i = listeners.Count - 1; i >= 0; i--) if (listeners[i].HandleBackButtonPress()) return true;
 			return false;
 		}
+	}
+
+	/// <summary>Android's back key arrives as Escape: checked each frame.</summary>
+	public class BackButtonKey : MonoBehaviour
+	{
+		internal BackButtonService service;
+		void Update() { if (Input.GetKeyDown(KeyCode.Escape)) service.HandleBackButton(); }
 	}
 
 	public interface IRateUsService { }
