@@ -55,6 +55,8 @@ namespace TabTale.Zenmenia
 			injectionBinder.Bind<GamePluginManager>().ToValue(mControllers.AddComponent<GamePluginManager>());
 			injectionBinder.Bind<GamePlayerDressController>().ToValue(mControllers.AddComponent<GamePlayerDressController>());
 			mControllers.AddComponent<GameGestureEventView>();
+			injectionBinder.Bind<GameMakeupController>().ToValue(mControllers.AddComponent<GameMakeupController>());
+			injectionBinder.Bind<MakeupStepData>();
 
 			commandBinder.Bind<GameLoadLevelSignal>().To<GameLoadLevelButtonCommand>();
 			commandBinder.Bind<GameShowRateUsSignal>().To<GameShowRateUsCommand>();
@@ -69,6 +71,7 @@ namespace TabTale.Zenmenia
 			commandBinder.Bind<GameSceneLockMaskSignal>().To<GameSceneLockMaskCommand>();
 			commandBinder.Bind<CreateUICategorySignal>().To<CreateUICategoryCommand>();
 			commandBinder.Bind<CreateUICategoryItemsSignal>().To<CreateUICategoryItemsCommand>();
+			commandBinder.Bind<GameMakeupSetupSignal>().To<GameMakeupSetupCommand>();
 		}
 	}
 }

@@ -80,6 +80,8 @@ namespace TabTale.Zenmenia
 
 	public enum MakeupStepType { EyeShadow, EyeLine, EyeBrow, Cheek, LipStick, LipGloss, FacePainting, PimpleSwab }
 
+	public enum CharacterLogicAnimaitonId { WhatCanHelpYou, AfterMakeUp, RandomChangeState }
+
 	public enum LockGameObjectType { UI, Three_DIm }
 
 	public enum EnteySceneClickType { From_Other, From_Done_Click, From_Phone_Click, From_Map_Click, From_Invite_Click, From_Thought_Bubble_Click }

@@ -23,7 +23,7 @@ namespace TabTale.Zenmenia
 		public int EnterSceneCountWithRankPopClose;
 		public int RankPopShowLevel = GameData.LevelCount;
 		public int restaurantSceneTimes;
-		public int makeupSceneTimes;
+		public int makeupSceneTimes = 1;
 		public int ropeJumpSceneTimes;
 		public int SpineSceneTimes;
 		public bool firstRestaurantClickNextButton = true;

@@ -484,7 +484,5 @@ namespace TabTale.Zenmenia
         {
         }
     }
-    public class SpaCategoryOverSignal : Signal<AssetCategoryType>
-    { }
 
 }

@@ -1,0 +1,7 @@
+using strange.extensions.signal.impl;
+
+namespace TabTale.Zenmenia
+{
+    public class SpaCategoryOverSignal : Signal<AssetCategoryType>
+    { }
+}
