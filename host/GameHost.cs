@@ -139,6 +139,7 @@ namespace Host
 			{
 				e.delta = step;
 				e.position += e.delta;
+				Input.mousePosition = e.position;
 				Send<IDragHandler>(target, h => h.OnDrag(e));
 				Gesture("OnDrag", new DragGesture { Phase = ContinuousGesturePhase.Updated, Position = e.position, DeltaMove = step, TotalMove = step * (i + 1) });
 				Engine.Step();

@@ -21,7 +21,8 @@ namespace Host
 			} },
 			{ "Map", () => new[] {
 				N("Canvas", typeof(Canvas),
-					N("DressButton", typeof(Image), typeof(Button), typeof(GameLoadLevelButtonView), Set<GameLoadLevelButtonView>(v => v.targetSceneId = GameSceneId.Dress))),
+					N("DressButton", typeof(Image), typeof(Button), typeof(GameLoadLevelButtonView), Set<GameLoadLevelButtonView>(v => v.targetSceneId = GameSceneId.Dress)),
+					N("MakeUpButton", typeof(Image), typeof(Button), typeof(GameLoadLevelButtonView), Set<GameLoadLevelButtonView>(v => v.targetSceneId = GameSceneId.MakeUp))),
 			} },
 			{ "Home", () => new Node[0] },
 			{ "Dressup", () => new[] {
@@ -49,7 +50,22 @@ namespace Host
 						v.mMaskObj = v.transform.Find("Mask").gameObject;
 					})),
 			} },
-			{ "MakeUp", () => new Node[0] },
+			{ "MakeUp", () => new[] {
+				N("Camera_UI", typeof(Camera)),
+				N("Canvas", typeof(Canvas),
+					N("Grid_Categories"),
+					N("ItemPanel", typeof(Image),
+						N("ScrollRect", typeof(ScrollRect),
+							N("Gride_CategoryItems", typeof(GridLayoutGroup), Set<GridLayoutGroup>(g => g.constraintCount = 2)))),
+					N("ToolTips", typeof(GameToolTipView),
+						N("Makeup_Lipstick", typeof(Image)), N("Makeup_Lipgloss", typeof(Image)), N("Makeup_Cheek", typeof(Image)), N("Makeup_Eyeline", typeof(Image)), N("Makeup_EyeShadow", typeof(Image))),
+					N("AnchorBottom"),
+					N("statesIcon", typeof(Image)),
+					N("Button_Next_Spa", typeof(Image), typeof(Button), typeof(GameLoadLevelButtonView), Set<GameLoadLevelButtonView>(v => v.targetSceneId = GameSceneId.Spa)),
+					N("Button_Next_TShow", typeof(Image), typeof(Button), typeof(GameLoadLevelButtonView), Set<GameLoadLevelButtonView>(v => v.targetSceneId = GameSceneId.TShow)),
+					N("GameGenerateStarView", typeof(GameGenerateStarView), Set<GameGenerateStarView>(v => { v.starRange = Enumerable.Range(0, 5).Select(i => new Vector2(-300 + i * 120, -180 + i * 120)).ToArray(); v.y = 200; }))),
+				N("MakeUp", typeof(GameMakeupSceneManager)),
+			} },
 			{ "Spa", () => new Node[0] },
 			{ "HairSalon", () => new Node[0] },
 			{ "Clinic", () => new Node[0] },
@@ -62,7 +78,19 @@ namespace Host
 		static readonly Dictionary<string, Func<UnityEngine.Object>> assets = new Dictionary<string, Func<UnityEngine.Object>>
 		{
 			{ "brush/AvatarMask", () => new Texture2D(80, 80) { name = "AvatarMask" } },
+			{ "brush/brush", () => White("brush") },
+			{ "Makeup/lipstick_mask", () => White("lipstick_mask") },
+			{ "Makeup/cheek_mask", () => White("cheek_mask") },
+			{ "Makeup/eyeline_mask", () => White("eyeline_mask") },
+			{ "Makeup/eyeshadow_mask", () => White("eyeshadow_mask") },
 		};
+
+		static Texture2D White(string name)
+		{
+			var texture = new Texture2D(64, 64) { name = name };
+			texture.SetPixels(Enumerable.Repeat(Color.white, 64 * 64).ToArray());
+			return texture;
+		}
 
 		static Node Swatch(string name, Color color, ChangeColorType type = default(ChangeColorType))
 		{
@@ -71,7 +99,7 @@ namespace Host
 
 		static readonly Dictionary<string, Func<Node>> prefabs = new Dictionary<string, Func<Node>>
 		{
-			{ "doll", () => N("doll", typeof(Animator)) },
+			{ "doll", () => N("doll", typeof(Animator), typeof(GameAnimtorController)) },
 			{ "UI Scene Transition", () => N("UI Scene Transition", typeof(Animator)) },
 			{ "UIPrefabs/RankBackground", () => N("RankBackground") },
 			{ "UIPrefabs/VideoBackground", () => N("VideoBackground") },
@@ -80,6 +108,7 @@ namespace Host
 			{ "UIPrefabs/SceneLockMaskPerfab", () => N("SceneLockMaskPerfab") },
 			{ "UIPrefabs/DressupCategoryButton", () => ButtonTo<GameDressupCategoryView>("DressupCategoryButton", v => v.OnClick(), typeof(GameDressupCategoryView), Set<Image>(i => i.sprite = new Sprite { name = "tab" })) },
 			{ "UIPrefabs/DressupItemButton", () => N("DressupItemButton", typeof(Image), typeof(GameDressupItemView), N("mTargetImage", typeof(Image))) },
+			{ "UIPrefabs/MakeupItemButton", () => N("MakeupItemButton", typeof(Image), typeof(GameMakeupWearItemView), N("mTargetImage", typeof(Image))) },
 			{ "UIPrefabs/AdsBannerPopupPrefab", () => N("AdsBannerPopupPrefab", typeof(GameAdsBannerPopupView), N("grayBg", typeof(Image))) },
 			{ "UIPrefabs/Gold", () => N("Gold", N("Gold", typeof(Image), typeof(Animation), typeof(BoxCollider), typeof(GameRestaurantGoldMoveView))) },
 		};

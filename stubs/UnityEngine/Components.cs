@@ -167,7 +167,7 @@ namespace UnityEngine
 	}
 	public class MeshFilter : Component { public Mesh mesh = new Mesh(); public Mesh sharedMesh { get { return mesh; } set { mesh = value; } } }
 	public class TextMesh : Component { public string text = ""; public Color color = Color.white; public int fontSize; }
-	/// <summary>An axis-aligned box around its object; rays hit the box.</summary>
+	/// <summary>A ray hits while the host's pointer (EventSystem.pointed) is on the collider's object or one above it; the hit's textureCoord is the pointer's place across the screen.</summary>
 	public class Collider : Component
 	{
 		public bool enabled = true;
@@ -175,19 +175,10 @@ namespace UnityEngine
 		public bool Raycast(Ray ray, out RaycastHit hit, float maxDistance)
 		{
 			hit = new RaycastHit();
-			var b = bounds;
-			float near = 0, far = maxDistance;
-			for (int i = 0; i < 3; i++)
-			{
-				if (Math.Abs(ray.direction[i]) < 1e-6f) { if (ray.origin[i] < b.min[i] || ray.origin[i] > b.max[i]) return false; continue; }
-				float t1 = (b.min[i] - ray.origin[i]) / ray.direction[i], t2 = (b.max[i] - ray.origin[i]) / ray.direction[i];
-				near = Math.Max(near, Math.Min(t1, t2));
-				far = Math.Min(far, Math.Max(t1, t2));
-				if (near > far) return false;
-			}
-			var p = ray.GetPoint(near);
-			var uv = new Vector2(b.size.x > 0 ? (p.x - b.min.x) / b.size.x : 0, b.size.y > 0 ? (p.y - b.min.y) / b.size.y : 0);
-			hit = new RaycastHit { collider = this, point = p, distance = near, textureCoord = uv };
+			var g = EventSystems.EventSystem.pointed;
+			if (!enabled || g == null || !g.activeInHierarchy || !transform.IsChildOf(g.transform)) return false;
+			var uv = new Vector2(Input.mousePosition.x / Screen.width, Input.mousePosition.y / Screen.height);
+			hit = new RaycastHit { collider = this, point = transform.position, distance = Vector3.Distance(ray.origin, transform.position), textureCoord = uv };
 			return true;
 		}
 	}
@@ -486,7 +477,7 @@ namespace UnityEngine
 
 	/// <summary>
 	/// No bundle files exist: a bundle holds a blank asset named after its file, of the kind its
-	/// folder names: "icons" a Texture2D, "materials" a Material, anything else a mesh object
+	/// folder names: "icons" a Texture2D, "materials" a Material with a white texture, anything else a mesh object
 	/// with a SkinnedMeshRenderer and a blank mesh of that name.
 	/// </summary>
 	public class AssetBundle : Object
@@ -499,7 +490,7 @@ namespace UnityEngine
 			name = parts[parts.Length - 1];
 			var folder = parts.Length > 1 ? parts[parts.Length - 2] : "";
 			if (folder == "icons") mainAsset = new Texture2D(64, 64) { name = name };
-			else if (folder == "materials") mainAsset = new Material { name = name };
+			else if (folder == "materials") { var t = Texture2D.whiteTexture; t.name = name; mainAsset = new Material { name = name, mainTexture = t }; }
 			else
 			{
 				var g = new GameObject(name);

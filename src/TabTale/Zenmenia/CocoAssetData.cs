@@ -44,6 +44,7 @@ namespace TabTale.Zenmenia
 		public bool canChangeColor;
 		public Vector3 cameraPos;
 		public Vector3 characterPos;
+		public float cameraView;
 	}
 
 	public class CocoCharacterData

@@ -26,15 +26,30 @@ namespace TabTale.Zenmenia
 		public UICategoryItemButtonSelectSignal itemButtonSelectSignal { get; set; }
 		[Inject]
 		public GameData gameData { get; set; }
+		[Inject]
+		public GameMakeupSetupSignal makeupSetupSignal { get; set; }
 
 		private Dictionary<AssetCategoryType, CocoAssetData> mDressupStatus = new Dictionary<AssetCategoryType, CocoAssetData>();
 		private List<CocoAssetData> mRequestingCloth = new List<CocoAssetData>();
+		private Dictionary<AssetCategoryType, CocoAssetData> mPaintedStatus = new Dictionary<AssetCategoryType, CocoAssetData>();
 
 		public string selfCharacterName { get; private set; }
 
 		public bool IsAllClothReady
 		{
 			get { return mRequestingCloth.Count == 0; }
+		}
+
+		public bool IsProcessCloth
+		{
+			get { return mRequestingCloth.Count > 0; }
+		}
+
+		public bool IsFacingCamera { get; private set; }
+
+		public Transform mCharacterTrans
+		{
+			get { return transform; }
 		}
 
 		protected override void OnRegister()
@@ -81,7 +96,7 @@ namespace TabTale.Zenmenia
 		public void RemoveClothByClothAssetData(CocoAssetData pData, bool pSelectButton = true)
 		{
 			CocoAssetData tWorn = GetDressupStatusRef(pData.targetCategoryType);
-			if (tWorn != null && tWorn.targetAssetId == pData.targetAssetId)
+			if (tWorn != null && tWorn.targetAssetId == pData.targetAssetId && !mPaintedStatus.Remove(pData.targetCategoryType))
 			{
 				foreach (GameObject item in tWorn.targetGameObjs.Where(item => item != null))
 					Destroy(item);
@@ -131,6 +146,8 @@ namespace TabTale.Zenmenia
 		public CocoAssetData GetDressupStatusRef(AssetCategoryType pCategoryType)
 		{
 			CocoAssetData tData;
+			if (mPaintedStatus.TryGetValue(pCategoryType, out tData))
+				return tData;
 			return mDressupStatus.TryGetValue(pCategoryType, out tData) ? tData : null;
 		}
 
@@ -179,6 +196,12 @@ namespace TabTale.Zenmenia
 			if (!mRequestingCloth.Remove(pData))
 				return;
 			CocoAssetData tOld = GetDressupStatusRef(pData.targetCategoryType);
+			if (pData.targetSMRPaths.Length == 0)
+			{
+				OnPaintedItemReady(pData);
+				return;
+			}
+			mPaintedStatus.Remove(pData.targetCategoryType);
 			if (tOld != null)
 			{
 				foreach (GameObject item in tOld.targetGameObjs.Where(item => item != null))
@@ -193,6 +216,21 @@ namespace TabTale.Zenmenia
 				item.gameObject.SetActive(true);
 			}
 			mDressupStatus[pData.targetCategoryType] = pData;
+		}
+
+		/// <summary>
+		/// A painted item has a material and no model: its texture becomes the paint, and the
+		/// category keeps its model.
+		/// </summary>
+		private void OnPaintedItemReady(CocoAssetData pData)
+		{
+			CocoAssetData tModel;
+			if (mDressupStatus.TryGetValue(pData.targetCategoryType, out tModel))
+				pData.targetSMRs = tModel.targetSMRs;
+			mPaintedStatus[pData.targetCategoryType] = pData;
+			if (!gameData.MakeupToolsRecordNameList.Contains(pData.targetAssetId))
+				gameData.MakeupToolsRecordNameList.Add(pData.targetAssetId);
+			makeupSetupSignal.Dispatch(pData.targetCategoryType, pData.targetMats.Length > 0 && pData.targetMats[0] != null ? pData.targetMats[0].mainTexture as Texture2D : null);
 		}
 	}
 }

@@ -54,7 +54,7 @@ namespace TabTale.Zenmenia
 			var tData = new CocoAssetData();
 			tData.targetAssetId = pItemId;
 			tData.targetCategoryType = (AssetCategoryType)Enum.Parse(typeof(AssetCategoryType), tItem.GetProperty("category"));
-			tData.targetSMRPaths = new[] { "meshes/" + pItemId };
+			tData.targetSMRPaths = tItem.GetProperty("model") == "none" ? new string[0] : new[] { "meshes/" + pItemId };
 			tData.targetMatPaths = new[] { "materials/" + pItemId };
 			tData.targetIconPaths = new[] { "icons/" + pItemId };
 			tData.lockDefault = GetLockDefault(pModel, pItemId);

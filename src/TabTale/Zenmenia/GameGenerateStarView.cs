@@ -152,6 +152,14 @@ namespace TabTale.Zenmenia
             }
         }
     }
-    public class GenerateStarSingal : strange.extensions.signal.impl.Signal<int, int> { }
+    public class GenerateStarSingal : strange.extensions.signal.impl.Signal<int, int>
+    {
+        public enum HanderTypeEnum { MakeupScene_Reward, MakeupScene_DressClick }
+
+        public void Dispatch(HanderTypeEnum pHanderType, int pValue)
+        {
+            Dispatch(5, pValue);
+        }
+    }
     public class DestoryStarSingal : strange.extensions.signal.impl.Signal { }
 }
