@@ -118,16 +118,24 @@ namespace Game.Tests
 			Assert.Equal(eyeShadow, makeup.MakeupTargetTrans);
 
 			setup.Dispatch(AssetCategoryType.Makeup_Cheek, Texture2D.whiteTexture);
-			var cheekKit = makeup.MakeupKit;
 			Assert.Equal(head.transform, makeup.MakeupTargetTrans);
-			Assert.Equal(100f, cheekKit.CurrentBrush.Size);
-			cheekKit.Paint(new Vector2(0.5f, 0.5f));
+			Assert.Equal(100f, makeup.MakeupKit.CurrentBrush.Size);
+			makeup.MakeupKit.Paint(new Vector2(0.5f, 0.5f));
 			Assert.Equal(Color.white, Canvas(head, 2).GetPixel(256, 256));
 			Assert.Null(Canvas(head, 1));
 
+			Tap("Grid_Categories/Makeup_EyeShadow");
+			Tap("Gride_CategoryItems/makeup_eyeshadow_item_002_1");
+			Assert.Equal("makeup_eyeshadow_item_002_1", doll.GetDressupStatusRef(AssetCategoryType.Makeup_EyeShadow).targetAssetId);
+			Assert.Equal(eyeShadow, makeup.MakeupTargetTrans);
+			Tap("Gride_CategoryItems/makeup_eyeshadow_item_002_1");
+			Assert.Equal(eyeShadow, Mesh(doll, AssetCategoryType.Makeup_EyeShadow).transform);
+			Assert.True(eyeShadow.gameObject.activeSelf);
+
+			var eyeKit = makeup.MakeupKit;
 			setup.Dispatch(AssetCategoryType.Makeup_Painting, Texture2D.whiteTexture);
 			setup.Dispatch(AssetCategoryType.Makeup_Eyecolor, Texture2D.whiteTexture);
-			Assert.Same(cheekKit, makeup.MakeupKit);
+			Assert.Same(eyeKit, makeup.MakeupKit);
 		}
 
 		[Fact]
