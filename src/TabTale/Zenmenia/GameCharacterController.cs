@@ -195,13 +195,13 @@ namespace TabTale.Zenmenia
 		{
 			if (!mRequestingCloth.Remove(pData))
 				return;
-			CocoAssetData tOld = GetDressupStatusRef(pData.targetCategoryType);
 			if (pData.targetSMRPaths.Length == 0)
 			{
 				OnPaintedItemReady(pData);
 				return;
 			}
 			mPaintedStatus.Remove(pData.targetCategoryType);
+			CocoAssetData tOld = GetDressupStatusRef(pData.targetCategoryType);
 			if (tOld != null)
 			{
 				foreach (GameObject item in tOld.targetGameObjs.Where(item => item != null))
