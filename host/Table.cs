@@ -62,7 +62,7 @@ namespace Host
 			{ "Spa", () => new Node[0] },
 			{ "HairSalon", () => new[] { N("Canvas", typeof(Canvas), CrossPromoButton()) } },
 			{ "Clinic", () => new Node[0] },
-			{ "Restaurant", () => new Node[0] },
+			{ "Restaurant", RestaurantScene },
 			{ "TrainingRoom", () => new[] { N("Canvas", typeof(Canvas), CrossPromoButton()) } },
 			{ "PhotoStudio", () => new Node[0] },
 			{ "Show", () => new Node[0] },

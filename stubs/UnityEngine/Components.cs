@@ -271,7 +271,21 @@ namespace UnityEngine
 		public Vector3 GetPoint(float d) { return origin + direction * d; }
 	}
 
-	public class RuntimeAnimatorController : Object { }
+	/// <summary>
+	/// What a controller asset would say: each state's length (one second if not named), its clip
+	/// and its transitions on a bool parameter (from "Any" or a named state).
+	/// </summary>
+	public class RuntimeAnimatorController : Object
+	{
+		public readonly Dictionary<string, float> lengths = new Dictionary<string, float>();
+		public readonly List<string[]> transitions = new List<string[]>();
+		public RuntimeAnimatorController Transition(string from, string parameter, string to) { transitions.Add(new[] { from, parameter, to }); return this; }
+		public RuntimeAnimatorController Length(string state, float seconds) { lengths[state] = seconds; return this; }
+		internal float LengthOf(string state) { float l; return lengths.TryGetValue(state, out l) ? l : 1f; }
+		public readonly Dictionary<string, string> clips = new Dictionary<string, string>();
+		public RuntimeAnimatorController Clip(string state, string clip) { clips[state] = clip; return this; }
+		internal string ClipOf(string state) { string c; return clips.TryGetValue(state, out c) ? c : state; }
+	}
 	public class Avatar : Object { }
 
 	public struct AnimatorStateInfo
@@ -289,10 +303,11 @@ namespace UnityEngine
 
 	public struct AnimatorClipInfo { public AnimationClip clip; public float weight; }
 
-	/// <summary>Keeps the current state and the parameters; a state lasts one second, then goes back to Idle.</summary>
+	/// <summary>Keeps the current state and the parameters; a state lasts its controller's length (else one second), then goes back to Idle; a true bool parameter takes its controller's transition from the frame after it was set, as after the engine's animation pass.</summary>
 	public class Animator : Behaviour
 	{
 		readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
+		readonly Dictionary<string, float> changed = new Dictionary<string, float>();
 		string state = "Idle";
 		float started;
 		public RuntimeAnimatorController runtimeAnimatorController;
@@ -311,19 +326,27 @@ namespace UnityEngine
 		public void CrossFade(string stateName, float duration, int layer) { Play(stateName); }
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer)
 		{
-			if (state != "Idle" && Time.time - started >= 1f) state = "Idle";
-			return new AnimatorStateInfo { state = state, time = Time.time - started, length = 1f };
+			var c = runtimeAnimatorController;
+			float length = c != null ? c.LengthOf(state) : 1f;
+			if (state != "Idle" && Time.time - started >= length) { state = "Idle"; started = Time.time; }
+			if (c != null)
+				foreach (var t in c.transitions)
+					if ((t[0] == "Any" || t[0] == state) && t[2] != state && GetBool(t[1]) && SetBefore(t[1])) { Play(t[2]); break; }
+			length = c != null ? c.LengthOf(state) : 1f;
+			return new AnimatorStateInfo { state = state, time = Time.time - started, length = length };
 		}
 		public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layer)
 		{
-			return new[] { new AnimatorClipInfo { clip = new AnimationClip { name = GetCurrentAnimatorStateInfo(layer).state }, weight = 1 } };
+			var state = GetCurrentAnimatorStateInfo(layer).state;
+			return new[] { new AnimatorClipInfo { clip = new AnimationClip { name = runtimeAnimatorController != null ? runtimeAnimatorController.ClipOf(state) : state }, weight = 1 } };
 		}
 		public AnimatorStateInfo GetNextAnimatorStateInfo(int layer) { return GetCurrentAnimatorStateInfo(layer); }
 		public bool IsInTransition(int layer) { return false; }
 		T Get<T>(string k) { object v; return parameters.TryGetValue(k, out v) && v is T ? (T)v : default(T); }
 		public void SetFloat(string k, float v) { parameters[k] = v; }
 		public float GetFloat(string k) { return Get<float>(k); }
-		public void SetBool(string k, bool v) { parameters[k] = v; }
+		public void SetBool(string k, bool v) { if (GetBool(k) != v) changed[k] = Time.time; parameters[k] = v; }
+		bool SetBefore(string k) { float t; return !changed.TryGetValue(k, out t) || t < Time.time; }
 		public bool GetBool(string k) { return Get<bool>(k); }
 		public void SetInteger(string k, int v) { parameters[k] = v; }
 		public int GetInteger(string k) { return Get<int>(k); }
@@ -345,7 +368,7 @@ namespace UnityEngine
 		public bool enabled;
 	}
 
-	/// <summary>Keeps which clip plays; a clip plays for its length.</summary>
+	/// <summary>Keeps which clip plays; a clip plays for its length, or on while it loops or clamps forever.</summary>
 	public class Animation : Behaviour, System.Collections.IEnumerable
 	{
 		readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
@@ -364,7 +387,7 @@ namespace UnityEngine
 			}
 		}
 		public System.Collections.IEnumerator GetEnumerator() { return states.Values.ToList().GetEnumerator(); }
-		public bool isPlaying { get { return playing != null && (this[playing].wrapMode == WrapMode.Loop || Time.time - startedAt < this[playing].length); } }
+		public bool isPlaying { get { return playing != null && (this[playing].wrapMode == WrapMode.Loop || this[playing].wrapMode == WrapMode.ClampForever || Time.time - startedAt < this[playing].length); } }
 		public bool IsPlaying(string name) { return playing == name && isPlaying; }
 		public bool Play() { return Play(clip != null ? clip.name : "Default"); }
 		public bool Play(string name) { playing = name; startedAt = Time.time; this[name].enabled = true; return true; }

@@ -29,7 +29,7 @@ namespace TabTale.Zenmenia
 
 	public enum GameClinicItemId { Stethoscope, Termomete, Injector, Pill, Spray, IceBag, Corron, Perspective }
 
-	public enum GameRestaurantItemId { Hamburg, Cake, Salad, Juice, coffee }
+	public enum GameRestaurantItemId { Hamburg = 1, Cake, Salad, Juice, coffee }
 
 	public enum GameSalonItemId { Shampo, Shower, Drier, Bacteria_comb, Dye, Comb }
 
