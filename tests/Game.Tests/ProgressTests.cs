@@ -117,6 +117,7 @@ namespace Game.Tests
 			Engine.Run(5f);
 			Assert.Equal(1, Logged("Scene_Thougth_Bubble_Clicked"));
 			Assert.Equal(GameSceneId.MakeUp, Play.Get<GameData>().currentSceneId);
+			Assert.Equal(EnteySceneClickType.From_Thought_Bubble_Click, Play.Get<GameData>().ClickEnteySceneType);
 		}
 
 		[Fact]
