@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine's art assets and built-in components. Art is a blank placeholder of
 // the asked type; Animator, Animation, ParticleSystem and AudioSource keep their state only;
-// colliders are boxes around their objects that rays hit; Physics.Raycast hits the object the
-// host's pointer names.
+// rays from the host's pointer hit the object it names, other rays the colliders' boxes they pass
+// through.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -167,7 +167,7 @@ namespace UnityEngine
 	}
 	public class MeshFilter : Component { public Mesh mesh = new Mesh(); public Mesh sharedMesh { get { return mesh; } set { mesh = value; } } }
 	public class TextMesh : Component { public string text = ""; public Color color = Color.white; public int fontSize; }
-	/// <summary>A ray hits while the host's pointer (EventSystem.pointed) is on the collider's object or one above it; the hit's textureCoord is the pointer's place across the screen.</summary>
+	/// <summary>A ray from the host's pointer (Physics.FromPointer) hits while the pointer (EventSystem.pointed) is on the collider's object or one above it, its textureCoord the pointer's place across the screen; any other ray hits where it passes through the collider's box.</summary>
 	public class Collider : Component
 	{
 		public bool enabled = true;
@@ -175,10 +175,28 @@ namespace UnityEngine
 		public bool Raycast(Ray ray, out RaycastHit hit, float maxDistance)
 		{
 			hit = new RaycastHit();
-			var g = EventSystems.EventSystem.pointed;
-			if (!enabled || g == null || !g.activeInHierarchy || !transform.IsChildOf(g.transform)) return false;
-			var uv = new Vector2(Input.mousePosition.x / Screen.width, Input.mousePosition.y / Screen.height);
-			hit = new RaycastHit { collider = this, point = transform.position, distance = Vector3.Distance(ray.origin, transform.position), textureCoord = uv };
+			if (!enabled || !gameObject.activeInHierarchy) return false;
+			if (Physics.FromPointer(ray))
+			{
+				var g = EventSystems.EventSystem.pointed;
+				if (g == null || !g.activeInHierarchy || !transform.IsChildOf(g.transform)) return false;
+				var tUV = new Vector2(Input.mousePosition.x / Screen.width, Input.mousePosition.y / Screen.height);
+				hit = new RaycastHit { collider = this, point = transform.position, distance = Vector3.Distance(ray.origin, transform.position), textureCoord = tUV };
+				return hit.distance <= maxDistance;
+			}
+			var b = bounds;
+			float near = 0, far = maxDistance;
+			for (int i = 0; i < 3; i++)
+			{
+				if (Math.Abs(ray.direction[i]) < 1e-6f) { if (ray.origin[i] < b.min[i] || ray.origin[i] > b.max[i]) return false; continue; }
+				float t1 = (b.min[i] - ray.origin[i]) / ray.direction[i], t2 = (b.max[i] - ray.origin[i]) / ray.direction[i];
+				near = Math.Max(near, Math.Min(t1, t2));
+				far = Math.Min(far, Math.Max(t1, t2));
+				if (near > far) return false;
+			}
+			var p = ray.GetPoint(near);
+			var uv = new Vector2(b.size.x > 0 ? (p.x - b.min.x) / b.size.x : 0, b.size.y > 0 ? (p.y - b.min.y) / b.size.y : 0);
+			hit = new RaycastHit { collider = this, point = p, distance = near, textureCoord = uv };
 			return true;
 		}
 	}
@@ -198,7 +216,12 @@ namespace UnityEngine
 	}
 	public static class Physics
 	{
-		/// <summary>A ray hits the object the host's pointer names (EventSystem.pointed), if it holds an enabled collider on a layer of the mask.</summary>
+		/// <summary>Whether the ray starts at the host's pointer as a camera places it (ScreenPointToRay or ScreenToWorldPoint of Input.mousePosition).</summary>
+		public static bool FromPointer(Ray ray)
+		{
+			return Object.FindObjectsOfType<Camera>().Any(c => Vector3.Distance(c.ScreenToWorldPoint(Input.mousePosition), ray.origin) < 1e-3f);
+		}
+		/// <summary>A ray from the host's pointer hits the object the pointer names (EventSystem.pointed), if it holds an enabled collider on a layer of the mask; any other ray hits the boxes it passes through, nearest first.</summary>
 		public static bool Raycast(Ray ray, out RaycastHit hit) { return Raycast(ray, out hit, float.PositiveInfinity, -1); }
 		public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance) { return Raycast(ray, out hit, maxDistance, -1); }
 		public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance, int layerMask)
@@ -212,20 +235,18 @@ namespace UnityEngine
 		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance, int layerMask)
 		{
 			var g = EventSystems.EventSystem.pointed;
-			var c = g != null && g.activeInHierarchy && (layerMask & (1 << g.layer)) != 0 ? g.GetComponents<Collider>().FirstOrDefault(x => x.enabled) : null;
-			return c == null ? new RaycastHit[0] : new[] { new RaycastHit { collider = c, point = g.transform.position, distance = Vector3.Distance(ray.origin, g.transform.position) } };
+			var colliders = FromPointer(ray) ? (g != null && g.activeInHierarchy ? g.GetComponents<Collider>().Where(x => x.enabled).Take(1) : new Collider[0]) : Object.FindObjectsOfType<Collider>();
+			var hits = new List<RaycastHit>();
+			foreach (var c in colliders.Where(x => (layerMask & (1 << x.gameObject.layer)) != 0))
+			{
+				RaycastHit h;
+				if (c.Raycast(ray, out h, maxDistance)) hits.Add(h);
+			}
+			return hits.OrderBy(h => h.distance).ToArray();
 		}
 		public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hit)
 		{
-			hit = new RaycastHit();
-			var ray = new Ray(start, (end - start).normalized);
-			bool found = false;
-			foreach (var c in Object.FindObjectsOfType<Collider>())
-			{
-				RaycastHit h;
-				if (c.enabled && c.Raycast(ray, out h, Vector3.Distance(start, end)) && (!found || h.distance < hit.distance)) { hit = h; found = true; }
-			}
-			return found;
+			return Raycast(new Ray(start, (end - start).normalized), out hit, Vector3.Distance(start, end));
 		}
 	}
 	public class Light : Behaviour { public Color color = Color.white; public float intensity = 1; }

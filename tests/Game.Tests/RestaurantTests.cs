@@ -25,7 +25,7 @@ namespace Game.Tests
 
 		static string State() { return Play.Get<GamePlayerDressController>().mCharacterTrans.GetComponent<Animator>().CurrentState; }
 
-		static void Feed(string pDish) { GameHost.Drag(pDish, 512, 534); }
+		static void Feed(string pDish) { Input.mousePosition = Vector3.zero; GameHost.Drag(pDish, 512, 534); }
 
 		static List<int> Pays()
 		{
