@@ -27,6 +27,7 @@ namespace TabTale
 	{
 		string PrefabName { get; }
 		GameObject Parent { get; }
+		void Close();
 	}
 
 	public class AppModalHandle : IModalHandle
@@ -36,6 +37,7 @@ namespace TabTale
 		public GameObject Parent { get; internal set; }
 		public AppModalHandle(string prefabName) : this(prefabName, IModalMaskType.Masked) { }
 		public AppModalHandle(string prefabName, IModalMaskType maskType) { PrefabName = prefabName; MaskType = maskType; }
+		public void Close() { if (Parent != null) Parent.GetComponent<AppModalView>().Close(); }
 	}
 
 	/// <summary>The root of an open popup; Close removes it.</summary>

@@ -27,6 +27,8 @@ namespace TabTale
 		}
 		public void StopSoundLayer(SoundLayer layer) { playing.Remove(layer); Debug.Log("sound " + layer + " stop"); }
 		public bool IsLayerMuted(SoundLayer layer) { return muted.Contains(layer); }
+		public void PauseSoundLayer(SoundLayer layer) { Debug.Log("sound " + layer + " pause"); }
+		public void UnPauseSoundLayer(SoundLayer layer) { Debug.Log("sound " + layer + " unpause"); }
 		public void MuteLayer(SoundLayer layer) { muted.Add(layer); Debug.Log("sound " + layer + " muted"); }
 		public void UnMuteLayer(SoundLayer layer) { muted.Remove(layer); Debug.Log("sound " + layer + " unmuted"); }
 		public void MuteAllLayers() { foreach (SoundLayer l in Enum.GetValues(typeof(SoundLayer))) MuteLayer(l); }
@@ -114,6 +116,32 @@ namespace TabTale.Publishing
 	public interface ILocationManager { bool IsReady(string location); }
 	/// <summary>Ad locations: never ready.</summary>
 	public class LocationManager : ILocationManager { public bool IsReady(string location) { return false; } }
+
+	/// <summary>Rewarded ads: never ready; a request is answered not watched.</summary>
+	public interface IRewardedAds { bool IsAdReady(); }
+	public class RewardedAds : IRewardedAds { public bool IsAdReady() { return false; } }
+
+	public enum GameElementType { State, Item }
+	public class GameElementData
+	{
+		public GameElementType type;
+		public string key;
+		public int count;
+		public GameElementData(GameElementType pType, string pKey, int pCount = 0) { type = pType; key = pKey; count = pCount; }
+	}
+	public class RequestRewardedAdsSignal : strange.extensions.signal.impl.Signal<GameElementData> { }
+	public class RewardedAdResultSignal : strange.extensions.signal.impl.Signal<bool, GameElementData> { }
+	/// <summary>A rewarded-ad request: no ad is shown, the answer is not watched.</summary>
+	public class RequestRewardedAdsCommand : strange.extensions.command.impl.Command
+	{
+		[Inject] public GameElementData data { get; set; }
+		[Inject] public RewardedAdResultSignal resultSignal { get; set; }
+		public override void Execute()
+		{
+			Debug.Log("rewarded ad " + data.key + ": not watched");
+			resultSignal.Dispatch(false, data);
+		}
+	}
 
 	public class SettingsData { public bool showingAds = true; }
 	public class SettingsStateModel : StateModel<SettingsData>

@@ -396,6 +396,7 @@ namespace UnityEngine
 		}
 		public override bool keepWaiting { get { return false; } }
 		public bool isDone { get { return true; } }
+		public float progress { get { return 1f; } }
 		public string text { get { return System.Text.Encoding.UTF8.GetString(bytes); } }
 		public Texture2D texture { get { var t = new Texture2D(2, 2); t.LoadImage(bytes); return t; } }
 		public void LoadImageIntoTexture(Texture2D t) { t.LoadImage(bytes); }

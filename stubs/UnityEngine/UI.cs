@@ -198,6 +198,8 @@ namespace UnityEngine.UI
 		public bool horizontal = true, vertical = true, inertia = true;
 		public float decelerationRate = 0.135f, elasticity = 0.1f, scrollSensitivity = 1f;
 		public Vector2 velocity;
+		public enum MovementType { Unrestricted, Elastic, Clamped }
+		public MovementType movementType = MovementType.Elastic;
 		public Vector2 normalizedPosition { get { return new Vector2(horizontalNormalizedPosition, verticalNormalizedPosition); } set { horizontalNormalizedPosition = value.x; verticalNormalizedPosition = value.y; } }
 		float h, v = 1;
 		public float horizontalNormalizedPosition { get { return h; } set { h = Mathf.Clamp01(value); onValueChanged.Invoke(normalizedPosition); } }

@@ -18,6 +18,14 @@ namespace TabTale.Zenmenia
 		public GameObject[] targetGameObjs = new GameObject[0];
 		public Material[] targetMats = new Material[0];
 		public Texture2D[] targetIcons = new Texture2D[0];
+
+		public void CleanAll()
+		{
+			targetSMRs = new SkinnedMeshRenderer[0];
+			targetGameObjs = new GameObject[0];
+			targetMats = new Material[0];
+			targetIcons = new Texture2D[0];
+		}
 	}
 
 	public class TallenorAssetData : CocoAssetData

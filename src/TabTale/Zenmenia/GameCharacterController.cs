@@ -20,6 +20,8 @@ namespace TabTale.Zenmenia
 		public ResultClothAssetBundleSignal resultClothSignal { get; set; }
 		[Inject]
 		public GameRecordStateModel recordStateModel { get; set; }
+		[Inject]
+		public GameData gameData { get; set; }
 
 		private Dictionary<AssetCategoryType, CocoAssetData> mDressupStatus = new Dictionary<AssetCategoryType, CocoAssetData>();
 		private List<CocoAssetData> mRequestingCloth = new List<CocoAssetData>();
@@ -55,6 +57,56 @@ namespace TabTale.Zenmenia
 			}
 			mRequestingCloth.Add(tData);
 			requestClothSignal.Dispatch(tData);
+		}
+
+		public void RequestNewClothByDesign(string pItemId, bool pSendSelect)
+		{
+			RequestNewClothByDesign(pItemId);
+		}
+
+		public Transform mCharacterTrans
+		{
+			get { return transform; }
+		}
+
+		public Transform mCharacterRootTrans
+		{
+			get { return transform.parent; }
+		}
+
+		public Dictionary<AssetCategoryType, CocoAssetData> GetDressupStatusDic
+		{
+			get { return mDressupStatus; }
+		}
+
+		/// <summary>
+		/// 100 for each worn piece of the dress code's main property, 50 for its second one, up to
+		/// the result bar's 600.
+		/// </summary>
+		public int GetDressScore()
+		{
+			int tScore = 0;
+			foreach (CocoAssetData item in mDressupStatus.Values)
+			{
+				ItemConfigData tItem = itemConfigModel.GetItem(item.targetAssetId);
+				string tProperty = tItem == null ? null : tItem.GetProperty("property");
+				if (string.IsNullOrEmpty(tProperty))
+					continue;
+				if (tProperty == gameData.CurMasterProperty)
+					tScore += 100;
+				else if (tProperty == gameData.CurDeputyProperty)
+					tScore += 50;
+			}
+			return Mathf.Min(tScore, 600);
+		}
+
+		public void MakeCharacterFaceToCamera(Transform pTargetCameraTrans = null, Transform pTargetTrans = null)
+		{
+			Transform tCamera = pTargetCameraTrans != null ? pTargetCameraTrans : (Camera.main != null ? Camera.main.transform : null);
+			Transform tTarget = pTargetTrans != null ? pTargetTrans : transform;
+			if (tCamera == null)
+				return;
+			tTarget.LookAt(new Vector3(tCamera.position.x, tTarget.position.y, tCamera.position.z));
 		}
 
 		public CocoAssetData GetDressupStatusRef(AssetCategoryType pCategoryType)

@@ -40,6 +40,7 @@ namespace TabTale.Zenmenia
 			injectionBinder.Bind<ILocationManager>().To<LocationManager>().ToSingleton();
 			injectionBinder.Bind<IAnalyticsService>().To<AnalyticsService>().ToSingleton();
 			injectionBinder.Bind<IRateUsService>().To<RateUsService>().ToSingleton();
+			injectionBinder.Bind<IRewardedAds>().To<RewardedAds>().ToSingleton();
 
 			injectionBinder.Bind<GameMainController>().ToValue(mControllers.AddComponent<GameMainController>());
 			injectionBinder.Bind<GamePluginManager>().ToValue(mControllers.AddComponent<GamePluginManager>());
@@ -56,6 +57,7 @@ namespace TabTale.Zenmenia
 			commandBinder.Bind<GameShowMiniStoreSignal>().To<GameShowMiniStoreCommand>();
 			commandBinder.Bind<GameShowNormalStoreSignal>().To<GameShowNormalStoreCommand>();
 			commandBinder.Bind<GameSceneLockMaskSignal>().To<GameSceneLockMaskCommand>();
+			commandBinder.Bind<RequestRewardedAdsSignal>().To<RequestRewardedAdsCommand>();
 		}
 	}
 }

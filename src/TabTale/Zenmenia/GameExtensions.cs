@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using LitJson;
 using UnityEngine;
 
 namespace TabTale.Zenmenia
@@ -53,6 +54,37 @@ namespace TabTale.Zenmenia
 			tData.targetMatPaths = new[] { "materials/" + pItemId };
 			tData.targetIconPaths = new[] { "icons/" + pItemId };
 			return tData;
+		}
+	}
+
+	public static class JsonDataExtensions
+	{
+		public static bool Contains(this JsonData pData, string pKey)
+		{
+			return pData.IsObject && pData.ContainsKey(pKey);
+		}
+
+		public static void SetBoolean(this JsonData pData, bool pValue)
+		{
+			((IJsonWrapper)pData).SetBoolean(pValue);
+		}
+	}
+
+	public static class RectTransformExtensions
+	{
+		public static float GetWidth(this RectTransform pTrans)
+		{
+			return pTrans.rect.width;
+		}
+
+		public static float GetHeight(this RectTransform pTrans)
+		{
+			return pTrans.rect.height;
+		}
+
+		public static void SetWidth(this RectTransform pTrans, float pWidth)
+		{
+			pTrans.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, pWidth);
 		}
 	}
 }

@@ -95,6 +95,7 @@ namespace TabTale.Zenmenia
 
 			gameData.playRecordVideoSignal.AddListener(StartInitVideoData);
 			nameButtonSignal.AddListener(ProcessNameButtonClickEvent);
+			handleNameButtonSignal.AddListener(nameButtonSignal.Dispatch);
 			resultMatSignal.AddListener(ProcessMakeupData);
             SubscribeToBackButtonEvent();
 
@@ -131,6 +132,7 @@ namespace TabTale.Zenmenia
             UnSubscribeFromBackButtonEvent();
 			gameData.playRecordVideoSignal.RemoveListener(StartInitVideoData);
 			nameButtonSignal.RemoveListener(ProcessNameButtonClickEvent);
+			handleNameButtonSignal.RemoveListener(nameButtonSignal.Dispatch);
 			resultMatSignal.RemoveListener(ProcessMakeupData);
 
 			// Frees the assets the show loaded once the view goes away.
