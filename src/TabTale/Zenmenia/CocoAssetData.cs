@@ -26,6 +26,15 @@ namespace TabTale.Zenmenia
 			targetMats = new Material[0];
 			targetIcons = new Texture2D[0];
 		}
+
+		public bool lockDefault;
+		public AssetColorType targetColorType = ClothColorType.Normal;
+		public int targetIndex;
+	}
+
+	public static class ClothColorType
+	{
+		public const AssetColorType Normal = AssetColorType.Default;
 	}
 
 	public class TallenorAssetData : CocoAssetData
@@ -34,7 +43,16 @@ namespace TabTale.Zenmenia
 
 	public class CocoUICategoryData
 	{
+		public string categoryName;
 		public AssetCategoryType[] assetCategoryTypes = new AssetCategoryType[0];
+		public GameSceneId targetSceneId;
+		public string itemPrefabName;
+		public Vector2 itemGrideCellVec;
+		public Vector2 itemGrideSpace;
+		public float itemGrideX;
+		public bool canChangeColor;
+		public Vector3 cameraPos;
+		public Vector3 characterPos;
 	}
 
 	public class CocoCharacterData

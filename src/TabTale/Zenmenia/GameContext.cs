@@ -41,10 +41,13 @@ namespace TabTale.Zenmenia
 			injectionBinder.Bind<IAnalyticsService>().To<AnalyticsService>().ToSingleton();
 			injectionBinder.Bind<IRateUsService>().To<RateUsService>().ToSingleton();
 			injectionBinder.Bind<IRewardedAds>().To<RewardedAds>().ToSingleton();
+			injectionBinder.Bind<CocoUICategoryData>();
+			injectionBinder.Bind<CocoAssetData>();
 
 			injectionBinder.Bind<GameMainController>().ToValue(mControllers.AddComponent<GameMainController>());
 			injectionBinder.Bind<GamePluginManager>().ToValue(mControllers.AddComponent<GamePluginManager>());
 			injectionBinder.Bind<GamePlayerDressController>().ToValue(mControllers.AddComponent<GamePlayerDressController>());
+			mControllers.AddComponent<GameGestureEventView>();
 
 			commandBinder.Bind<GameLoadLevelSignal>().To<GameLoadLevelButtonCommand>();
 			commandBinder.Bind<GameShowRateUsSignal>().To<GameShowRateUsCommand>();
@@ -58,6 +61,8 @@ namespace TabTale.Zenmenia
 			commandBinder.Bind<GameShowNormalStoreSignal>().To<GameShowNormalStoreCommand>();
 			commandBinder.Bind<GameSceneLockMaskSignal>().To<GameSceneLockMaskCommand>();
 			commandBinder.Bind<GamePhoneMessageSignal>().To<GamePhoneMessageCommand>();
+			commandBinder.Bind<CreateUICategorySignal>().To<CreateUICategoryCommand>();
+			commandBinder.Bind<CreateUICategoryItemsSignal>().To<CreateUICategoryItemsCommand>();
 		}
 	}
 }
