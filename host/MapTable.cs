@@ -158,8 +158,9 @@ namespace Host
 		static Node HomeEditNamePrefab()
 		{
 			return N("HomeEditNameUIPrefab", typeof(Image), typeof(AppModalView), typeof(TextEditView),
-				N("targetEditText", typeof(Text), typeof(InputField), N("Placeholder", typeof(Text)),
-					Set<InputField>(f => f.placeholder = f.transform.Find("Placeholder").GetComponent<Text>())),
+				N("NameInput", typeof(Text), typeof(InputField), N("Placeholder", typeof(Text)),
+					Set<InputField>(f => { f.placeholder = f.transform.Find("Placeholder").GetComponent<Text>(); f.textComponent = f.GetComponent<Text>(); })),
+				Set<TextEditView>(v => { v.targetEditText = v.transform.Find("NameInput").GetComponent<Text>(); v.targetEditText.GetComponent<InputField>().onValueChanged.AddListener(s => v.ProcessTextChangeEvent()); }),
 				ButtonTo<AppModalView>("HomeEditNameOk", v => v.Close(), typeof(GameCommonNameButtonView)),
 				ButtonTo<AppModalView>("HomeEditNameClose", v => v.Close(), typeof(GameCommonNameButtonView)));
 		}

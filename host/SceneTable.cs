@@ -68,6 +68,7 @@ namespace Host
 			}
 			Resources.Register("CustomSoundMapping", () => ScriptableObject.CreateInstance<CustomSoundMapping>());
 			foreach (var a in assets) Resources.Register(a.Key, a.Value);
+			AssetBundle.ModelComponents = ModelComponents;
 		}
 
 		static void BuildScene(string name)

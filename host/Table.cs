@@ -20,7 +20,7 @@ namespace Host
 					ButtonTo<GameMusicSettingButtonView>("MusicButton", v => v.OnClick(), typeof(GameMusicSettingButtonView))),
 			} },
 			{ "Map", MapScene },
-			{ "Home", () => new Node[0] },
+			{ "Home", HomeScene },
 			{ "Dressup", () => new[] {
 				N("Camera_UI", typeof(Camera)),
 				N("Canvas_SceneBg_Texture", typeof(RawImage)),
@@ -79,7 +79,7 @@ namespace Host
 
 		static readonly Dictionary<string, Func<Node>> prefabs = new Dictionary<string, Func<Node>>
 		{
-			{ "doll", () => N("doll", typeof(Animator)) },
+			{ "doll", () => N("doll", typeof(Animator), typeof(GameMorphController), typeof(GameAnimtorController)) },
 			{ "UI Scene Transition", () => N("UI Scene Transition", typeof(Animator)) },
 			{ "UIPrefabs/RankBackground", RankBackground },
 			{ "UIPrefabs/VideoBackground", VideoBackground },
@@ -96,6 +96,11 @@ namespace Host
 			{ "UIPrefabs/DressupCategoryButton", () => ButtonTo<GameDressupCategoryView>("DressupCategoryButton", v => v.OnClick(), typeof(GameDressupCategoryView), Set<Image>(i => i.sprite = new Sprite { name = "tab" })) },
 			{ "UIPrefabs/DressupItemButton", () => N("DressupItemButton", typeof(Image), typeof(GameDressupItemView), N("mTargetImage", typeof(Image))) },
 			{ "UIPrefabs/AdsBannerPopupPrefab", () => N("AdsBannerPopupPrefab", typeof(GameAdsBannerPopupView), N("grayBg", typeof(Image))) },
+			{ "UIPrefabs/Home_Items_Face", () => HomeItems(DesignFaceStep.Face) },
+			{ "UIPrefabs/Home_Items_Eye", () => HomeItems(DesignFaceStep.Eye) },
+			{ "UIPrefabs/Home_Items_Nose", () => HomeItems(DesignFaceStep.Nose) },
+			{ "UIPrefabs/Home_Items_Mouth", () => HomeItems(DesignFaceStep.Mouth) },
+			{ "UIPrefabs/Home_Items_Skin", () => HomeItems(DesignFaceStep.Skin) },
 			{ "UIPrefabs/Gold", () => N("Gold", N("Gold", typeof(Image), typeof(Animation), typeof(BoxCollider), typeof(GameRestaurantGoldMoveView))) },
 		};
 	}

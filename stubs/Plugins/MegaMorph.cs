@@ -1,9 +1,7 @@
-// Stand-in for the MegaFiers morph component: keeps the percent set on each morph channel.
-using System.Collections.Generic;
+// Stand-in for the MegaFiers morph component: a channel's percent is its renderer's blend-shape weight.
 using UnityEngine;
 
 public class MegaMorph : MonoBehaviour
 {
-	readonly Dictionary<int, float> percents = new Dictionary<int, float>();
-	public void SetPercent(int channel, float percent) { percents[channel] = percent; }
+	public void SetPercent(int channel, float percent) { GetComponent<SkinnedMeshRenderer>().SetBlendShapeWeight(channel, percent); }
 }

@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine's art assets and built-in components. Art is a blank placeholder of
 // the asked type; Animator, Animation, ParticleSystem and AudioSource keep their state only;
-// colliders are boxes around their objects that rays hit; Physics.Raycast hits the object the
-// host's pointer names.
+// colliders are boxes around their objects that rays hit; Physics.Raycast and Linecast hit the
+// object the host's pointer names.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -224,17 +224,10 @@ namespace UnityEngine
 			var c = g != null && g.activeInHierarchy && (layerMask & (1 << g.layer)) != 0 ? g.GetComponents<Collider>().FirstOrDefault(x => x.enabled) : null;
 			return c == null ? new RaycastHit[0] : new[] { new RaycastHit { collider = c, point = g.transform.position, distance = Vector3.Distance(ray.origin, g.transform.position) } };
 		}
+		/// <summary>As Raycast, if the object lies within the segment's length of its start.</summary>
 		public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hit)
 		{
-			hit = new RaycastHit();
-			var ray = new Ray(start, (end - start).normalized);
-			bool found = false;
-			foreach (var c in Object.FindObjectsOfType<Collider>())
-			{
-				RaycastHit h;
-				if (c.enabled && c.Raycast(ray, out h, Vector3.Distance(start, end)) && (!found || h.distance < hit.distance)) { hit = h; found = true; }
-			}
-			return found;
+			return Raycast(new Ray(start, (end - start).normalized), out hit) && hit.distance <= Vector3.Distance(start, end);
 		}
 	}
 	public class Light : Behaviour { public Color color = Color.white; public float intensity = 1; }
@@ -259,7 +252,7 @@ namespace UnityEngine
 		public float aspect { get { return (float)Screen.width / Screen.height; } }
 		public void Render() { }
 		public Vector3 WorldToScreenPoint(Vector3 p) { return new Vector3(p.x * 100 + Screen.width / 2f, p.y * 100 + Screen.height / 2f, p.z); }
-		public Vector3 ScreenToWorldPoint(Vector3 p) { return new Vector3((p.x - Screen.width / 2f) / 100, (p.y - Screen.height / 2f) / 100, p.z); }
+		public Vector3 ScreenToWorldPoint(Vector3 p) { return transform.position + new Vector3((p.x - Screen.width / 2f) / 100, (p.y - Screen.height / 2f) / 100, p.z); }
 		public Vector3 WorldToViewportPoint(Vector3 p) { var s = WorldToScreenPoint(p); return new Vector3(s.x / Screen.width, s.y / Screen.height, s.z); }
 		public Vector3 ViewportToWorldPoint(Vector3 p) { return ScreenToWorldPoint(new Vector3(p.x * Screen.width, p.y * Screen.height, p.z)); }
 		public Ray ScreenPointToRay(Vector3 p) { return new Ray(ScreenToWorldPoint(p), transform.forward); }
@@ -491,6 +484,8 @@ namespace UnityEngine
 	/// </summary>
 	public class AssetBundle : Object
 	{
+		/// <summary>The components, besides its renderer, that a model of that name comes with; the host names them.</summary>
+		public static Func<string, Type[]> ModelComponents = name => new Type[0];
 		readonly Object[] assets;
 		public Object mainAsset { get; private set; }
 		internal AssetBundle(string url)
@@ -507,6 +502,7 @@ namespace UnityEngine
 				g.activeSelf_ = false;
 				mainAsset = g.AddComponent<SkinnedMeshRenderer>();
 				((SkinnedMeshRenderer)mainAsset).sharedMesh = new Mesh { name = name };
+				foreach (var t in ModelComponents(name)) g.AddComponent(t);
 			}
 			assets = new[] { mainAsset };
 		}

@@ -43,6 +43,16 @@ namespace UnityEngine
 		public static Touch GetTouch(int i) { return new Touch(); }
 		public static Touch[] touches { get { return new Touch[0]; } }
 		public static bool anyKeyDown { get { return down.Count > 0; } }
+		/// <summary>The characters the keys down this frame type: letters in lower case, digits, space, backspace as '\b'.</summary>
+		public static string inputString
+		{
+			get
+			{
+				return string.Concat(down.Select(k => k >= KeyCode.A && k <= KeyCode.Z ? ((char)('a' + (k - KeyCode.A))).ToString()
+					: k >= KeyCode.Alpha0 && k <= KeyCode.Alpha9 ? ((char)('0' + (k - KeyCode.Alpha0))).ToString()
+					: k == KeyCode.Space ? " " : k == KeyCode.Backspace ? "\b" : ""));
+			}
+		}
 		/// <summary>Holds a key for the next frame; the host's "key" command.</summary>
 		public static void Press(KeyCode k) { down.Add(k); held.Add(k); }
 		public static bool GetKey(KeyCode k) { return held.Contains(k); }

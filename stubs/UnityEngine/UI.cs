@@ -178,20 +178,29 @@ namespace UnityEngine.UI
 
 	public class Scrollbar : Selectable { public float value, size; }
 
-	public class InputField : Selectable
+	/// <summary>A click focuses it; while focused, the typed keys go into its text, its text component and onValueChanged.</summary>
+	public class InputField : Selectable, IPointerClickHandler
 	{
 		public class SubmitEvent : Events.UnityEvent<string> { }
 		public class OnChangeEvent : Events.UnityEvent<string> { }
 		public SubmitEvent onEndEdit = new SubmitEvent();
 		public OnChangeEvent onValueChanged = new OnChangeEvent();
 		string mText = "";
-		public string text { get { return mText; } set { mText = value ?? ""; onValueChanged.Invoke(mText); } }
+		public string text { get { return mText; } set { mText = value ?? ""; if (textComponent != null) textComponent.text = mText; onValueChanged.Invoke(mText); } }
 		public int characterLimit;
 		public Text textComponent;
 		public Graphic placeholder;
 		public bool isFocused;
 		public void ActivateInputField() { isFocused = true; }
 		public void DeactivateInputField() { isFocused = false; }
+		public void OnPointerClick(PointerEventData e) { if (IsInteractable()) ActivateInputField(); }
+		void Update()
+		{
+			if (!isFocused) return;
+			foreach (char c in Input.inputString)
+				if (c != '\b') text = mText + c;
+				else if (mText.Length > 0) text = mText.Substring(0, mText.Length - 1);
+		}
 	}
 
 	public class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler

@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -26,6 +27,10 @@ namespace TabTale.Zenmenia
 		public UICategoryItemButtonSelectSignal itemButtonSelectSignal { get; set; }
 		[Inject]
 		public GameData gameData { get; set; }
+		[Inject]
+		public GameRoleSignal roleSignal { get; set; }
+		[Inject]
+		public GameDesignCharacterFinishedSignal designFinishedSignal { get; set; }
 
 		private Dictionary<AssetCategoryType, CocoAssetData> mDressupStatus = new Dictionary<AssetCategoryType, CocoAssetData>();
 		private List<CocoAssetData> mRequestingCloth = new List<CocoAssetData>();
@@ -43,6 +48,7 @@ namespace TabTale.Zenmenia
 			initCharacterSignal.AddListener(OnInitCharacter);
 			resultClothSignal.AddListener(OnClothReady);
 			requestClothGroupSignal.AddListener(OnRequestClothGroup);
+			roleSignal.AddListener(OnRoleSignal);
 		}
 
 		protected override void OnUnRegister()
@@ -50,6 +56,7 @@ namespace TabTale.Zenmenia
 			initCharacterSignal.RemoveListener(OnInitCharacter);
 			resultClothSignal.RemoveListener(OnClothReady);
 			requestClothGroupSignal.RemoveListener(OnRequestClothGroup);
+			roleSignal.RemoveListener(OnRoleSignal);
 			base.OnUnRegister();
 		}
 
@@ -96,8 +103,10 @@ namespace TabTale.Zenmenia
 			get { return mDressupStatus.ToDictionary(item => item.Key, item => item.Value.targetSMRs); }
 		}
 
+		public bool IsFacingCamera { get; private set; }
+
 		/// <summary>
-		/// Turns the target, or this doll, about its vertical axis to face the camera.
+		/// Turns the target, or this doll, about its vertical axis to face the camera, in 0.2 s.
 		/// </summary>
 		public void MakeCharacterFaceToCamera(Transform pTargetCameraTrans = null, Transform pTargetTrans = null)
 		{
@@ -105,8 +114,13 @@ namespace TabTale.Zenmenia
 			Transform tTarget = pTargetTrans ?? transform;
 			Vector3 tDir = tCamera.position - tTarget.position;
 			tDir.y = 0f;
-			if (tDir.sqrMagnitude > 0f)
-				tTarget.rotation = Quaternion.LookRotation(tDir);
+			if (tDir.sqrMagnitude <= 0f)
+				return;
+			Quaternion tRotation = Quaternion.LookRotation(tDir);
+			if (tTarget.parent != null)
+				tRotation = Quaternion.Inverse(tTarget.parent.rotation) * tRotation;
+			IsFacingCamera = true;
+			LeanTween.rotateLocal(tTarget.gameObject, tRotation.eulerAngles, 0.2f).setOnComplete(() => IsFacingCamera = false);
 		}
 
 		/// <summary>
@@ -192,6 +206,29 @@ namespace TabTale.Zenmenia
 				tCloth = gameData.GameDesignDressInfos(gameData.curRole);
 			foreach (string item in tCloth)
 				RequestNewClothByDesign(item);
+		}
+
+		/// <summary>
+		/// The named doll wears the role's outfit; the main doll then tells when all of it is worn.
+		/// </summary>
+		private void OnRoleSignal(GameCharacterTypes pRole, GameCharacterController pController, bool pIsMain)
+		{
+			if (pController != this)
+				return;
+			List<string> tCloth = gameData.GameDesignDressInfos(pRole);
+			foreach (CocoAssetData item in mDressupStatus.Values.Where(item => !tCloth.Contains(item.targetAssetId)).ToList())
+				RemoveClothByClothAssetData(item, false);
+			foreach (string item in tCloth)
+				RequestNewClothByDesign(item);
+			if (pIsMain)
+				StartCoroutine(SendDesignFinished());
+		}
+
+		private IEnumerator SendDesignFinished()
+		{
+			while (!IsAllClothReady)
+				yield return null;
+			designFinishedSignal.Dispatch();
 		}
 
 		private void OnClothReady(CocoAssetData pData)

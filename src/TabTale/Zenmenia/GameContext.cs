@@ -63,6 +63,7 @@ namespace TabTale.Zenmenia
 			commandBinder.Bind<GamePhoneMessageSignal>().To<GamePhoneMessageCommand>();
 			commandBinder.Bind<CreateUICategorySignal>().To<CreateUICategoryCommand>();
 			commandBinder.Bind<CreateUICategoryItemsSignal>().To<CreateUICategoryItemsCommand>();
+			commandBinder.Bind<GameMegaMorphSignal>().To<GameMegaMorphCommand>();
 		}
 	}
 }

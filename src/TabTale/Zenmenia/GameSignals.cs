@@ -29,6 +29,7 @@ namespace TabTale.Zenmenia
 	public class GenerateTraningStarSignal : Signal<int> { }
 	public class GameRoleSignal : Signal<GameCharacterTypes, GameCharacterController, bool> { }
 	public class GameDesignCharacterFinishedSignal : Signal { }
+	public class GameRoleUiSwitchButtonSignal : Signal<GameHomeCharacterView> { }
 	public class GameDesignFaceliftSignal : Signal { }
 	public class GameDesignSkinColorByTextureSignal : Signal { }
 	public class PhotoInitBgImageByTypeSignal : Signal<PhotoBgType, bool> { }
