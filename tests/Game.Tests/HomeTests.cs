@@ -1,0 +1,180 @@
+using System.IO;
+using System.Linq;
+using Host;
+using TabTale;
+using TabTale.Zenmenia;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+	public class HomeTests
+	{
+		static void EnterHome()
+		{
+			Play.Start();
+			Play.Get<GameLoadLevelSignal>().Dispatch(GameSceneId.Home);
+			Engine.Run(5f);
+		}
+
+		static string SceneName() { return UnityEngine.SceneManagement.SceneManager.GetActiveScene().name; }
+
+		static GameCharacterController MainDoll() { return Play.Get<GamePlayerDressController>().mCharacterController; }
+
+		static SkinnedMeshRenderer Worn(AssetCategoryType pType) { return MainDoll().GetDressupStatusRef(pType).targetSMRs[0]; }
+
+		static float[] HeadChannels(int pStart) { return Enumerable.Range(pStart, 6).Select(i => Worn(AssetCategoryType.Basic_Head).GetBlendShapeWeight(i)).ToArray(); }
+
+		static bool Selected(string pItem) { return Play.Find(pItem).transform.Find("selectEffectObj").gameObject.activeSelf; }
+
+		static void OpenTab(string pTab)
+		{
+			GameHost.Click(pTab);
+			Engine.Run(1f);
+		}
+
+		[Fact]
+		public void FaceItemsMorphTheHeadAndSkinItemsTintHeadAndBody()
+		{
+			EnterHome();
+			OpenTab("Tab_Nose");
+			GameHost.Click("Nose_2");
+
+			Assert.Equal(new float[] { 0, 0, 100, 0, 0, 0 }, HeadChannels(12));
+			Assert.Equal(2, Play.Get<GameData>().DesignFaceDataDic[DesignFaceStep.Nose]);
+
+			OpenTab("Tab_Skin");
+			GameHost.Click("Skin_3");
+
+			var tSkin = new Color(0.9254902f, 0.7137255f, 0.5921569f, 0f);
+			Assert.Equal(tSkin, Worn(AssetCategoryType.Basic_Head).materials[0].color);
+			Assert.Equal(tSkin, Worn(AssetCategoryType.Basic_Body).materials[0].color);
+		}
+
+		[Fact]
+		public void APickMovesTheHighlightAndTheListAndTabsAreExclusive()
+		{
+			EnterHome();
+			Assert.Equal("tab_selected", Play.Find("Tab_Skin").GetComponent<Image>().sprite.name);
+			OpenTab("Tab_Nose");
+			Assert.Equal("tab_selected", Play.Find("Tab_Nose").GetComponent<Image>().sprite.name);
+			Assert.Equal("tab", Play.Find("Tab_Skin").GetComponent<Image>().sprite.name);
+
+			GameHost.Click("Nose_2");
+			GameHost.Click("Nose_3");
+
+			Assert.False(Selected("Nose_2"));
+			Assert.True(Selected("Nose_3"));
+			Assert.Equal(new[] { "Nose_3" }, Play.Get<GameData>().designFaceDataList);
+		}
+
+		[Fact]
+		public void ALockedItemStaysLockedWithoutAnAdUntilAllItemsIsOwned()
+		{
+			EnterHome();
+			OpenTab("Tab_Nose");
+			GameHost.Click("Nose_5");
+
+			Assert.Equal(0, HeadChannels(12)[5]);
+			Assert.False(Play.Get<GameData>().DesignFaceDataDic.ContainsKey(DesignFaceStep.Nose));
+			Assert.True(Play.Find("Nose_5").transform.Find("getFreeObj").gameObject.activeSelf);
+
+			var tData = Play.Get<GameData>();
+			Play.Get<InventoryStateModel>().SetQuantity(tData.GetProductBundleIdentifier(GameProductId.AllItems), 1);
+			Play.Get<RequestRefreshButtonRvSignal>().Dispatch();
+			GameHost.Click("Nose_5");
+
+			Assert.Equal(100, HeadChannels(12)[5]);
+		}
+
+		[Fact]
+		public void NextANameOkAndNextSavePictureAndNameAndLoadTheMap()
+		{
+			EnterHome();
+			GameHost.Click("NextButton");
+			GameHost.Click("NameInput");
+			foreach (var tKey in new[] { "M", "I", "A" })
+				GameHost.Execute("key " + tKey);
+			GameHost.Click("HomeEditNameOk");
+
+			Assert.Null(Play.Find("NameInput"));
+			Assert.Equal("mia", Play.Find("characterNameText").GetComponent<Text>().text);
+
+			GameHost.Click("NextButton");
+			Engine.Run(3f);
+
+			Assert.Equal("Map", SceneName());
+			var tPlugins = Play.Get<GamePluginManager>();
+			Assert.True(File.Exists(tPlugins.GetTexturePersistentDataPath(tPlugins.characterAvatarImagePath)));
+			Assert.Equal("mia", Play.Get<GameRecordStateModel>().GetString(Play.Get<GameData>().characterNameKey));
+		}
+
+		[Fact]
+		public void NextOpensThePopupOnceAndAnEmptyOkKeepsTheName()
+		{
+			Play.Start();
+			Play.Get<GameData>().curCharacterName = "Zoe";
+			Play.Get<GameLoadLevelSignal>().Dispatch(GameSceneId.Home);
+			Engine.Run(5f);
+			GameHost.Click("NextButton");
+			GameHost.Click("NextButton");
+			Engine.Run(1f);
+
+			Assert.Single(Engine.AllObjects(), g => g.name == "NameInput");
+			Assert.Equal("Home", SceneName());
+
+			Play.Find("NameInput").GetComponent<InputField>().text = string.Empty;
+			GameHost.Click("HomeEditNameOk");
+			Assert.Equal("Zoe", Play.Get<GameData>().curCharacterName);
+
+			GameHost.Click("NextButton");
+			Engine.Run(3f);
+			Assert.Equal("Map", SceneName());
+		}
+
+		[Fact]
+		public void CloseThenNextCaptureAndLoadTheMapOnce()
+		{
+			EnterHome();
+			int tMapLoads = 0;
+			Play.Get<GameLoadLevelSignal>().AddListener(id => tMapLoads += id == GameSceneId.Map ? 1 : 0);
+			GameHost.Click("NextButton");
+			GameHost.Click("HomeEditNameClose");
+			GameHost.Click("NextButton");
+			Engine.Run(3f);
+
+			Assert.Equal(1, tMapLoads);
+			Assert.Equal("Map", SceneName());
+		}
+
+		[Fact]
+		public void ATapOnBellaSavesHerRecordDressesTheMainDollAndLoadsTheMap()
+		{
+			EnterHome();
+			var tData = Play.Get<GameData>();
+			tData.curCharacterName = "mia";
+			OpenTab("Tab_Nose");
+			GameHost.Click("Nose_2");
+			GameHost.Click("Ada");
+			Engine.Run(3f);
+
+			Assert.Equal("Home", SceneName());
+			Assert.Equal(string.Empty, Play.Get<GameRecordStateModel>().GetCharacterRecordData.characterType);
+
+			GameHost.Click("Bella");
+			Engine.Run(5f);
+
+			var tRecord = Play.Get<GameRecordStateModel>().GetCharacterRecordData;
+			Assert.Equal("Bella", tRecord.characterType);
+			Assert.Equal("mia", tRecord.characterName);
+			Assert.Equal("Nose,2;", tRecord.faceData);
+			Assert.Equal(tData.GameDesignDressInfos(GameCharacterTypes.Bella), tRecord.clothContent);
+			Assert.Equal(tRecord.clothContent.OrderBy(id => id), MainDoll().GetDressupStatusDic.Values.Select(item => item.targetAssetId).OrderBy(id => id));
+			Assert.Equal("Map", SceneName());
+
+			GameHost.Start();
+			Assert.Equal(GameCharacterTypes.Bella, Play.Get<GameData>().curRole);
+		}
+	}
+}
