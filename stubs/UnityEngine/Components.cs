@@ -244,6 +244,7 @@ namespace UnityEngine
 			}
 			return hits.OrderBy(h => h.distance).ToArray();
 		}
+		/// <summary>As Raycast, within the segment's length.</summary>
 		public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hit)
 		{
 			return Raycast(new Ray(start, (end - start).normalized), out hit, Vector3.Distance(start, end));
@@ -271,7 +272,7 @@ namespace UnityEngine
 		public float aspect { get { return (float)Screen.width / Screen.height; } }
 		public void Render() { }
 		public Vector3 WorldToScreenPoint(Vector3 p) { return new Vector3(p.x * 100 + Screen.width / 2f, p.y * 100 + Screen.height / 2f, p.z); }
-		public Vector3 ScreenToWorldPoint(Vector3 p) { return new Vector3((p.x - Screen.width / 2f) / 100, (p.y - Screen.height / 2f) / 100, p.z); }
+		public Vector3 ScreenToWorldPoint(Vector3 p) { return transform.position + new Vector3((p.x - Screen.width / 2f) / 100, (p.y - Screen.height / 2f) / 100, p.z); }
 		public Vector3 WorldToViewportPoint(Vector3 p) { var s = WorldToScreenPoint(p); return new Vector3(s.x / Screen.width, s.y / Screen.height, s.z); }
 		public Vector3 ViewportToWorldPoint(Vector3 p) { return ScreenToWorldPoint(new Vector3(p.x * Screen.width, p.y * Screen.height, p.z)); }
 		public Ray ScreenPointToRay(Vector3 p) { return new Ray(ScreenToWorldPoint(p), transform.forward); }
@@ -526,6 +527,8 @@ namespace UnityEngine
 	/// </summary>
 	public class AssetBundle : Object
 	{
+		/// <summary>The components, besides its renderer, that a model of that name comes with; the host names them.</summary>
+		public static Func<string, Type[]> ModelComponents = name => new Type[0];
 		readonly Object[] assets;
 		public Object mainAsset { get; private set; }
 		internal AssetBundle(string url)
@@ -542,6 +545,7 @@ namespace UnityEngine
 				g.activeSelf_ = false;
 				mainAsset = g.AddComponent<SkinnedMeshRenderer>();
 				((SkinnedMeshRenderer)mainAsset).sharedMesh = new Mesh { name = name };
+				foreach (var t in ModelComponents(name)) g.AddComponent(t);
 			}
 			assets = new[] { mainAsset };
 		}
