@@ -37,14 +37,23 @@ namespace Host
 						Swatch("Blue", Color.blue)),
 					N("Mask", typeof(Image), "inactive"),
 					N("AnchorBottom"),
-					N("statesIcon", typeof(Image)),
+					N("StatesBar", typeof(GameAddValueView), typeof(GameShowGift),
+						Set<GameAddValueView>(v => { v.sceneId = GameSceneId.Dress; v.starAnima = v.transform.Find("statesIcon").GetComponent<Animation>(); }),
+						Set<GameShowGift>(v => v.StarPrefab = v.transform.Find("statesIcon").gameObject),
+						N("BarImage", typeof(Image)), N("scoreText", typeof(Text)), N("statesIcon", typeof(Image), typeof(Animation)), N("Effect", "inactive")),
 					N("MapButton", typeof(Image), typeof(Button), typeof(GameLoadLevelButtonView), Set<GameLoadLevelButtonView>(v => v.targetSceneId = GameSceneId.Map)),
-					N("NextButton", typeof(Image), typeof(Button), typeof(GameLoadLevelButtonView)),
+					N("Bubble", typeof(GameBubbleView),
+						Set<GameBubbleView>(v => { v.next = v.transform.Find("NextButton").gameObject; v.bubbleTip = v.transform.Find("BubbleBg").gameObject; v.bubbleShowTip = v.transform.Find("BubbleShowTip").gameObject; }),
+						N("NextButton", typeof(Image), typeof(Button), typeof(GameLoadLevelButtonView), typeof(GameButtonFlurryView),
+							Set<GameButtonFlurryView>(v => { v.sceneId = GameSceneId.Dress; v.needSceneId = true; v.eventName = "Next_Button"; v.parameterNams = new[] { "Click" }; v.parameterValues = new[] { "Next" }; })),
+						N("BubbleBg", typeof(Image), typeof(Button), typeof(GameLoadLevelButtonView), typeof(GameBubbleClickFlurryView),
+							Set<GameLoadLevelButtonView>(v => v.targetSceneId = GameSceneId.MakeUp), Set<GameBubbleClickFlurryView>(v => v.sceneId = GameSceneId.Dress)),
+						N("BubbleShowTip", typeof(Image), "inactive", N("gray", typeof(Image), Set<Image>(i => i.enabled = false)))),
 					CrossPromoButton(),
 					N("GameGenerateStarView", typeof(GameGenerateStarView), Set<GameGenerateStarView>(v => { v.starRange = Enumerable.Range(0, 7).Select(i => new Vector2(-300 + i * 90, -240 + i * 90)).ToArray(); v.y = 200; })),
 					Set<GameDressupSceneManager>(v =>
 					{
-						v.nextButton = v.transform.Find("NextButton").gameObject;
+						v.nextButton = v.transform.Find("Bubble/NextButton").gameObject;
 						v.mItemParentObj = v.transform.Find("ItemPanel").gameObject;
 						v.mMaskObj = v.transform.Find("Mask").gameObject;
 					})),
@@ -94,6 +103,7 @@ namespace Host
 			{ "UIPrefabs/DressupItemButton", () => N("DressupItemButton", typeof(Image), typeof(GameDressupItemView), N("mTargetImage", typeof(Image))) },
 			{ "UIPrefabs/AdsBannerPopupPrefab", () => N("AdsBannerPopupPrefab", typeof(GameAdsBannerPopupView), N("grayBg", typeof(Image))) },
 			{ "UIPrefabs/Gold", () => N("Gold", N("Gold", typeof(Image), typeof(Animation), typeof(BoxCollider), typeof(GameRestaurantGoldMoveView))) },
+			{ "UIPrefabs/Gift", () => N("Gift", N("Gift", N("Gift", typeof(Image), typeof(GameGiftView)))) },
 		};
 	}
 }
