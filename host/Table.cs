@@ -63,7 +63,7 @@ namespace Host
 			{ "HairSalon", () => new[] { N("Canvas", typeof(Canvas), CrossPromoButton()) } },
 			{ "Clinic", () => new Node[0] },
 			{ "Restaurant", () => new Node[0] },
-			{ "TrainingRoom", () => new[] { N("Canvas", typeof(Canvas), CrossPromoButton()) } },
+			{ "TrainingRoom", TrainingScene },
 			{ "PhotoStudio", () => new Node[0] },
 			{ "Show", () => new Node[0] },
 		};
@@ -104,6 +104,9 @@ namespace Host
 			{ "UIPrefabs/AdsBannerPopupPrefab", () => N("AdsBannerPopupPrefab", typeof(GameAdsBannerPopupView), N("grayBg", typeof(Image))) },
 			{ "UIPrefabs/Gold", () => N("Gold", N("Gold", typeof(Image), typeof(Animation), typeof(BoxCollider), typeof(GameRestaurantGoldMoveView))) },
 			{ "UIPrefabs/Gift", () => N("Gift", N("Gift", N("Gift", typeof(Image), typeof(GameGiftView)))) },
+			{ "UIPrefabs/TrainingSelectPrefab", TrainingSelectPrefab },
+			{ "UIPrefabs/TrainingFinishedPrefab", TrainingFinishedPrefab },
+			{ "UIPrefabs/ScoreParent", () => N("ScoreParent", N("Score", typeof(Text), Set<Text>(t => t.text = "+1"))) },
 		};
 	}
 }

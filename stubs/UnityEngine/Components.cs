@@ -271,7 +271,18 @@ namespace UnityEngine
 		public Vector3 GetPoint(float d) { return origin + direction * d; }
 	}
 
-	public class RuntimeAnimatorController : Object { }
+	/// <summary>
+	/// What a controller asset would say: each state's length (one second if not named) and its
+	/// transitions on a bool parameter (from "Any" or a named state).
+	/// </summary>
+	public class RuntimeAnimatorController : Object
+	{
+		public readonly Dictionary<string, float> lengths = new Dictionary<string, float>();
+		public readonly List<string[]> transitions = new List<string[]>();
+		public RuntimeAnimatorController Transition(string from, string parameter, string to) { transitions.Add(new[] { from, parameter, to }); return this; }
+		public RuntimeAnimatorController Length(string state, float seconds) { lengths[state] = seconds; return this; }
+		internal float LengthOf(string state) { float l; return lengths.TryGetValue(state, out l) ? l : 1f; }
+	}
 	public class Avatar : Object { }
 
 	public struct AnimatorStateInfo
@@ -289,7 +300,7 @@ namespace UnityEngine
 
 	public struct AnimatorClipInfo { public AnimationClip clip; public float weight; }
 
-	/// <summary>Keeps the current state and the parameters; a state lasts one second, then goes back to Idle.</summary>
+	/// <summary>Keeps the current state and the parameters; a state lasts its controller's length (else one second), then goes back to Idle; a true bool parameter takes its controller's transition.</summary>
 	public class Animator : Behaviour
 	{
 		readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
@@ -311,8 +322,14 @@ namespace UnityEngine
 		public void CrossFade(string stateName, float duration, int layer) { Play(stateName); }
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer)
 		{
-			if (state != "Idle" && Time.time - started >= 1f) state = "Idle";
-			return new AnimatorStateInfo { state = state, time = Time.time - started, length = 1f };
+			var c = runtimeAnimatorController;
+			float length = c != null ? c.LengthOf(state) : 1f;
+			if (state != "Idle" && Time.time - started >= length) { state = "Idle"; started = Time.time; }
+			if (c != null)
+				foreach (var t in c.transitions)
+					if ((t[0] == "Any" || t[0] == state) && t[2] != state && GetBool(t[1])) { Play(t[2]); break; }
+			length = c != null ? c.LengthOf(state) : 1f;
+			return new AnimatorStateInfo { state = state, time = Time.time - started, length = length };
 		}
 		public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layer)
 		{
@@ -339,47 +356,63 @@ namespace UnityEngine
 	public class AnimationState
 	{
 		public string name;
-		public float speed = 1f, time, normalizedTime, length = 1f, weight = 1f;
+		public float speed = 1f, time, weight = 1f;
 		public WrapMode wrapMode;
 		public AnimationClip clip;
 		public bool enabled;
+		public float length { get { return clip != null ? clip.length : 1f; } }
+		public float normalizedTime { get { return length <= 0 ? 0 : time / length; } set { time = value * length; } }
 	}
 
-	/// <summary>Keeps which clip plays; a clip plays for its length.</summary>
+	/// <summary>Keeps which clip plays; its state's time goes with game time times its speed (0 holds it, still playing); a clip that does not loop stops and rewinds at its end, as does Stop.</summary>
 	public class Animation : Behaviour, System.Collections.IEnumerable
 	{
 		readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
 		string playing;
-		float startedAt;
+		float tickedAt;
 		public AnimationClip clip;
 		public bool playAutomatically = true;
 		public WrapMode wrapMode;
-		public AnimationState this[string name]
+		public AnimationState this[string name] { get { Tick(); return State(name); } }
+		AnimationState State(string name)
 		{
-			get
-			{
-				AnimationState s;
-				if (!states.TryGetValue(name, out s)) states[name] = s = new AnimationState { name = name, clip = new AnimationClip { name = name } };
-				return s;
-			}
+			AnimationState s;
+			if (!states.TryGetValue(name, out s)) states[name] = s = new AnimationState { name = name, clip = new AnimationClip { name = name } };
+			return s;
 		}
-		public System.Collections.IEnumerator GetEnumerator() { return states.Values.ToList().GetEnumerator(); }
-		public bool isPlaying { get { return playing != null && (this[playing].wrapMode == WrapMode.Loop || Time.time - startedAt < this[playing].length); } }
-		public bool IsPlaying(string name) { return playing == name && isPlaying; }
+		void Tick()
+		{
+			float dt = Time.time - tickedAt;
+			tickedAt = Time.time;
+			if (playing == null) return;
+			var s = State(playing);
+			s.time += dt * s.speed;
+			var mode = s.wrapMode != WrapMode.Default ? s.wrapMode : s.clip.wrapMode != WrapMode.Default ? s.clip.wrapMode : wrapMode;
+			if (mode != WrapMode.Loop && s.time >= s.length) { s.time = 0; playing = null; }
+		}
+		public System.Collections.IEnumerator GetEnumerator() { Tick(); return states.Values.ToList().GetEnumerator(); }
+		public bool isPlaying { get { Tick(); return playing != null; } }
+		public bool IsPlaying(string name) { Tick(); return playing == name; }
 		public bool Play() { return Play(clip != null ? clip.name : "Default"); }
-		public bool Play(string name) { playing = name; startedAt = Time.time; this[name].enabled = true; return true; }
+		public bool Play(string name)
+		{
+			Tick();
+			if (playing != name) { if (playing != null) State(playing).time = 0; playing = name; State(name).time = 0; }
+			State(name).enabled = true;
+			return true;
+		}
 		public bool Play(string name, PlayMode mode) { return Play(name); }
 		public bool Play(PlayMode mode) { return Play(); }
 		public void CrossFade(string name) { Play(name); }
 		public void CrossFade(string name, float fade) { Play(name); }
 		public AnimationState PlayQueued(string name) { Play(name); return this[name]; }
-		public void Stop() { playing = null; }
-		public void Stop(string name) { if (playing == name) playing = null; }
-		public void Rewind() { startedAt = Time.time; }
-		public void Rewind(string name) { startedAt = Time.time; }
+		public void Stop() { Tick(); playing = null; Rewind(); }
+		public void Stop(string name) { Tick(); if (playing == name) playing = null; Rewind(name); }
+		public void Rewind() { foreach (var s in states.Values) s.time = 0; }
+		public void Rewind(string name) { State(name).time = 0; }
 		public void Sample() { }
-		public AnimationClip GetClip(string name) { return this[name].clip; }
-		public void AddClip(AnimationClip c, string name) { this[name].clip = c; }
+		public AnimationClip GetClip(string name) { return State(name).clip; }
+		public void AddClip(AnimationClip c, string name) { State(name).clip = c; }
 		public int GetClipCount() { return states.Count; }
 	}
 

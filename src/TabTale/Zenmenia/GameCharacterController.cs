@@ -37,6 +37,11 @@ namespace TabTale.Zenmenia
 			get { return mRequestingCloth.Count == 0; }
 		}
 
+		public Transform mCharacterTrans
+		{
+			get { return transform; }
+		}
+
 		protected override void OnRegister()
 		{
 			base.OnRegister();

@@ -18,6 +18,9 @@ namespace TabTale.Zenmenia
         public GenerateStarSingal mGenerateStarSingal { get; set; }
 
         [Inject]
+        public GenerateTraningStarSignal mGenerateTraningStarSignal { get; set; }
+
+        [Inject]
         public GameData mGameData { get; set; }
 
         public Vector2[] starRange;
@@ -31,6 +34,7 @@ namespace TabTale.Zenmenia
         {
             base.OnRegister();
             mGenerateStarSingal.AddListener(startGenerateStar);
+            mGenerateTraningStarSignal.AddListener(startGenerateTraningStar);
             // One slot per range: count must not be greater than starRange.Length, or both the
             // range lookup and the stars store go out of bounds.
             stars = new GameObject[starRange.Length];
@@ -40,12 +44,18 @@ namespace TabTale.Zenmenia
         {
 
             mGenerateStarSingal.RemoveListener(startGenerateStar);
+            mGenerateTraningStarSignal.RemoveListener(startGenerateTraningStar);
             base.OnUnRegister();
         }
 
         void startGenerateStar(int count, int value)
         {
             StartCoroutine(GenerateArrayStar(count, value));
+        }
+
+        void startGenerateTraningStar(int value)
+        {
+            startGenerateStar(1, value);
         }
 
         void DestoryAllStar()

@@ -190,7 +190,8 @@ namespace TabTale.Zenmenia
 					ropeAnimation.clip = ropeAnimation.GetClip ("rope02");
 					ropeAnimation.Play ();
 					AddCount = false;
-					yield return new WaitForEndOfFrame ();
+					while (ropeAnimation.IsPlaying ("rope02"))
+						yield return new WaitForEndOfFrame ();
 				}
 				yield return new WaitForEndOfFrame ();
 				StartCoroutine ("StartGame");

@@ -1,0 +1,81 @@
+// The training room and its popups: the exercise choice, the finished panel and the score pop-up.
+using System.Linq;
+using TabTale;
+using TabTale.Zenmenia;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Host
+{
+	public static partial class SceneTable
+	{
+		static Node[] TrainingScene()
+		{
+			return new[] {
+				N("Camera_UI", typeof(Camera)),
+				N("Canvas", typeof(Canvas), typeof(GameTrainingSceneManager),
+					N("Timer", typeof(Text), typeof(GameTrainingTimerView), Set<Text>(t => t.text = "30"), Set<GameTrainingTimerView>(v => v.fullTime = 30)),
+					N("JumpCountText", typeof(Text), Set<Text>(t => t.text = "0")),
+					N("Tip", typeof(Image), "inactive"),
+					N("countDown", typeof(Text), "inactive", Set<Text>(t => t.text = "3")),
+					N("scoreParentTrans"),
+					N("TimeOut", typeof(Image), typeof(Animation), "inactive", Set<Animation>(a => { a.clip = new AnimationClip { name = "TimeOut", length = 1.5f }; a.AddClip(a.clip, a.clip.name); })),
+					N("uiParent"),
+					N("AnchorBottom"),
+					N("StatesBar", typeof(GameAddValueView), typeof(GameShowGift),
+						Set<GameAddValueView>(v => { v.sceneId = GameSceneId.TrainingRoom; v.starAnima = v.transform.Find("statesIcon").GetComponent<Animation>(); }),
+						Set<GameShowGift>(v => v.StarPrefab = v.transform.Find("statesIcon").gameObject),
+						N("BarImage", typeof(Image)), N("scoreText", typeof(Text)), N("statesIcon", typeof(Image), typeof(Animation)), N("Effect", "inactive")),
+					N("MapButton", typeof(Image), typeof(Button), typeof(GameLoadLevelButtonView), Set<GameLoadLevelButtonView>(v => v.targetSceneId = GameSceneId.Map)),
+					N("Bubble", typeof(GameBubbleView),
+						Set<GameBubbleView>(v => { v.next = v.transform.Find("NextButton").gameObject; v.bubbleTip = v.transform.Find("BubbleBg").gameObject; v.bubbleShowTip = v.transform.Find("BubbleShowTip").gameObject; }),
+						N("NextButton", typeof(Image), typeof(Button), typeof(GameLoadLevelButtonView), typeof(GameButtonFlurryView),
+							Set<GameLoadLevelButtonView>(v => v.targetSceneId = GameSceneId.Restaurant),
+							Set<GameButtonFlurryView>(v => { v.sceneId = GameSceneId.TrainingRoom; v.needSceneId = true; v.eventName = "Next_Button"; v.parameterNams = new[] { "Click" }; v.parameterValues = new[] { "Next" }; })),
+						N("BubbleBg", typeof(Image), typeof(Button), typeof(GameLoadLevelButtonView), typeof(GameBubbleClickFlurryView),
+							Set<GameLoadLevelButtonView>(v => v.targetSceneId = GameSceneId.Restaurant), Set<GameBubbleClickFlurryView>(v => v.sceneId = GameSceneId.TrainingRoom)),
+						N("BubbleShowTip", typeof(Image), "inactive", N("gray", typeof(Image), Set<Image>(i => i.enabled = false)))),
+					CrossPromoButton(),
+					N("GameGenerateStarView", typeof(GameGenerateStarView), Set<GameGenerateStarView>(v => { v.starRange = new[] { new Vector2(-300, 300) }; v.y = 200; })),
+					N("JumpTraining", typeof(GameJumpTrainingView), typeof(AudioSource),
+						N("rope", typeof(Animation), "inactive", Set<Animation>(a => { foreach (var c in new[] { Clip("rope01", 1f), Clip("rope02", 2.5f), Clip("rope03", 1f) }) a.AddClip(c, c.name); })),
+						Set<GameJumpTrainingView>(v =>
+						{
+							var ui = v.transform.parent;
+							v.ropeTrans = v.transform.Find("rope");
+							v.JumpCountText = ui.Find("JumpCountText").GetComponent<Text>();
+							v.Tip = ui.Find("Tip").gameObject;
+							v.countDown = ui.Find("countDown").gameObject;
+						})),
+					Set<GameTrainingSceneManager>(v =>
+					{
+						v.targetAnimController = new RuntimeAnimatorController { name = "TrainingAnimator" }
+							.Transition("Any", "StartJump", "JumpTree").Transition("Any", "StartFall", "Jump_Fall").Length("JumpTree", 0.6f).Length("Jump_Fall", 1f);
+						v.scoreParentTrans = v.transform.Find("scoreParentTrans");
+						v.TimeOutGameObject = v.transform.Find("TimeOut").gameObject;
+						v.uiParent = v.transform.Find("uiParent").gameObject;
+					})),
+			};
+		}
+
+		static AnimationClip Clip(string name, float length) { return new AnimationClip { name = name, length = length }; }
+
+		/// <summary>A button that sends its name and, as its persistent listener, closes the popup it sits in.</summary>
+		static Node NameButtonClosingPopup(string name)
+		{
+			return N(name, typeof(Image), typeof(Button), typeof(GameCommonNameButtonView),
+				Set<Button>(b => b.onClick.AddPersistentListener(() => b.GetComponentInParent<AppModalView>().Close())));
+		}
+
+		static Node TrainingSelectPrefab()
+		{
+			return N("TrainingSelectPrefab", N("grayBg", typeof(Image)), NameButtonClosingPopup("Training_Jumping"));
+		}
+
+		static Node TrainingFinishedPrefab()
+		{
+			return N("TrainingFinishedPrefab", N("grayBg", typeof(Image)), NameButtonClosingPopup("Training_Jumping"),
+				N("MapButton", typeof(Image), typeof(Button), typeof(GameLoadLevelButtonView), Set<GameLoadLevelButtonView>(v => v.targetSceneId = GameSceneId.Map)));
+		}
+	}
+}
