@@ -80,7 +80,7 @@ namespace Host
 			{ "HairSalon", () => new[] { N("Canvas", typeof(Canvas), CrossPromoButton()) } },
 			{ "Clinic", () => new Node[0] },
 			{ "Restaurant", RestaurantScene },
-			{ "TrainingRoom", () => new[] { N("Canvas", typeof(Canvas), CrossPromoButton()) } },
+			{ "TrainingRoom", TrainingScene },
 			{ "PhotoStudio", () => new Node[0] },
 			{ "Show", () => new Node[0] },
 		};
@@ -139,6 +139,9 @@ namespace Host
 			{ "UIPrefabs/Home_Items_Skin", () => HomeItems(DesignFaceStep.Skin) },
 			{ "UIPrefabs/Gold", () => N("Gold", N("Gold", typeof(Image), typeof(Animation), typeof(BoxCollider), typeof(GameRestaurantGoldMoveView))) },
 			{ "UIPrefabs/Gift", () => N("Gift", N("Gift", N("Gift", typeof(Image), typeof(GameGiftView)))) },
+			{ "UIPrefabs/TrainingSelectPrefab", TrainingSelectPrefab },
+			{ "UIPrefabs/TrainingFinishedPrefab", TrainingFinishedPrefab },
+			{ "UIPrefabs/ScoreParent", () => N("ScoreParent", N("Score", typeof(Text), Set<Text>(t => t.text = "+1"))) },
 		};
 	}
 }

@@ -375,47 +375,63 @@ namespace UnityEngine
 	public class AnimationState
 	{
 		public string name;
-		public float speed = 1f, time, normalizedTime, length = 1f, weight = 1f;
+		public float speed = 1f, time, weight = 1f;
 		public WrapMode wrapMode;
 		public AnimationClip clip;
 		public bool enabled;
+		public float length { get { return clip != null ? clip.length : 1f; } }
+		public float normalizedTime { get { return length <= 0 ? 0 : time / length; } set { time = value * length; } }
 	}
 
-	/// <summary>Keeps which clip plays; a clip plays for its length, or on while it loops or clamps forever.</summary>
+	/// <summary>Keeps which clip plays; its state's time goes with game time times its speed (0 holds it, still playing); a clip that neither loops nor clamps forever stops and rewinds at its end, as does Stop.</summary>
 	public class Animation : Behaviour, System.Collections.IEnumerable
 	{
 		readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
 		string playing;
-		float startedAt;
+		float tickedAt;
 		public AnimationClip clip;
 		public bool playAutomatically = true;
 		public WrapMode wrapMode;
-		public AnimationState this[string name]
+		public AnimationState this[string name] { get { Tick(); return State(name); } }
+		AnimationState State(string name)
 		{
-			get
-			{
-				AnimationState s;
-				if (!states.TryGetValue(name, out s)) states[name] = s = new AnimationState { name = name, clip = new AnimationClip { name = name } };
-				return s;
-			}
+			AnimationState s;
+			if (!states.TryGetValue(name, out s)) states[name] = s = new AnimationState { name = name, clip = new AnimationClip { name = name } };
+			return s;
 		}
-		public System.Collections.IEnumerator GetEnumerator() { return states.Values.ToList().GetEnumerator(); }
-		public bool isPlaying { get { return playing != null && (this[playing].wrapMode == WrapMode.Loop || this[playing].wrapMode == WrapMode.ClampForever || Time.time - startedAt < this[playing].length); } }
-		public bool IsPlaying(string name) { return playing == name && isPlaying; }
+		void Tick()
+		{
+			float dt = Time.time - tickedAt;
+			tickedAt = Time.time;
+			if (playing == null) return;
+			var s = State(playing);
+			s.time += dt * s.speed;
+			var mode = s.wrapMode != WrapMode.Default ? s.wrapMode : s.clip.wrapMode != WrapMode.Default ? s.clip.wrapMode : wrapMode;
+			if (mode != WrapMode.Loop && mode != WrapMode.ClampForever && s.time >= s.length) { s.time = 0; playing = null; }
+		}
+		public System.Collections.IEnumerator GetEnumerator() { Tick(); return states.Values.ToList().GetEnumerator(); }
+		public bool isPlaying { get { Tick(); return playing != null; } }
+		public bool IsPlaying(string name) { Tick(); return playing == name; }
 		public bool Play() { return Play(clip != null ? clip.name : "Default"); }
-		public bool Play(string name) { playing = name; startedAt = Time.time; this[name].enabled = true; return true; }
+		public bool Play(string name)
+		{
+			Tick();
+			if (playing != name) { if (playing != null) State(playing).time = 0; playing = name; State(name).time = 0; }
+			State(name).enabled = true;
+			return true;
+		}
 		public bool Play(string name, PlayMode mode) { return Play(name); }
 		public bool Play(PlayMode mode) { return Play(); }
 		public void CrossFade(string name) { Play(name); }
 		public void CrossFade(string name, float fade) { Play(name); }
 		public AnimationState PlayQueued(string name) { Play(name); return this[name]; }
-		public void Stop() { playing = null; }
-		public void Stop(string name) { if (playing == name) playing = null; }
-		public void Rewind() { startedAt = Time.time; }
-		public void Rewind(string name) { startedAt = Time.time; }
+		public void Stop() { Tick(); playing = null; Rewind(); }
+		public void Stop(string name) { Tick(); if (playing == name) playing = null; Rewind(name); }
+		public void Rewind() { foreach (var s in states.Values) s.time = 0; }
+		public void Rewind(string name) { State(name).time = 0; }
 		public void Sample() { }
-		public AnimationClip GetClip(string name) { return this[name].clip; }
-		public void AddClip(AnimationClip c, string name) { this[name].clip = c; }
+		public AnimationClip GetClip(string name) { return State(name).clip; }
+		public void AddClip(AnimationClip c, string name) { State(name).clip = c; }
 		public int GetClipCount() { return states.Count; }
 	}
 
