@@ -55,7 +55,7 @@ namespace Host
 			{ "Clinic", () => new Node[0] },
 			{ "Restaurant", () => new Node[0] },
 			{ "TrainingRoom", () => new[] { N("Canvas", typeof(Canvas), CrossPromoButton()) } },
-			{ "PhotoStudio", () => new Node[0] },
+			{ "PhotoStudio", PhotoScene },
 			{ "Show", () => new Node[0] },
 		};
 
@@ -93,6 +93,8 @@ namespace Host
 			{ "UIPrefabs/DressupCategoryButton", () => ButtonTo<GameDressupCategoryView>("DressupCategoryButton", v => v.OnClick(), typeof(GameDressupCategoryView), Set<Image>(i => i.sprite = new Sprite { name = "tab" })) },
 			{ "UIPrefabs/DressupItemButton", () => N("DressupItemButton", typeof(Image), typeof(GameDressupItemView), N("mTargetImage", typeof(Image))) },
 			{ "UIPrefabs/AdsBannerPopupPrefab", () => N("AdsBannerPopupPrefab", typeof(GameAdsBannerPopupView), N("grayBg", typeof(Image))) },
+			{ "UIPrefabs/PhotoStudio_Photo_Prefab", PhotoPrefab },
+			{ "UIPrefabs/ShowAlertViewUIPrefab", AlertPrefab },
 			{ "UIPrefabs/Gold", () => N("Gold", N("Gold", typeof(Image), typeof(Animation), typeof(BoxCollider), typeof(GameRestaurantGoldMoveView))) },
 		};
 	}

@@ -72,6 +72,24 @@ namespace UnityEngine
 		public void Release() { }
 	}
 
+	public struct WebCamDevice
+	{
+		public string name;
+		public bool isFrontFacing;
+	}
+
+	/// <summary>A device camera: a back and a front one; the picture is blank, only the play state is kept.</summary>
+	public class WebCamTexture : Texture
+	{
+		public static WebCamDevice[] devices { get { return new[] { new WebCamDevice { name = "Back Camera" }, new WebCamDevice { name = "Front Camera", isFrontFacing = true } }; } }
+		public string deviceName;
+		public bool isPlaying { get; private set; }
+		public WebCamTexture() { }
+		public WebCamTexture(string deviceName) { this.deviceName = deviceName; }
+		public void Play() { isPlaying = true; Debug.Log("camera " + deviceName + " playing"); }
+		public void Stop() { isPlaying = false; Debug.Log("camera " + deviceName + " stopped"); }
+	}
+
 	public class Sprite : Object
 	{
 		public Texture2D texture;
@@ -536,11 +554,12 @@ namespace UnityEngine
 	public class AndroidJavaObject : IDisposable
 	{
 		public AndroidJavaObject(string className, params object[] args) { }
-		public T Call<T>(string method, params object[] args) { return default(T); }
+		public T Call<T>(string method, params object[] args) { return Blank<T>(); }
 		public void Call(string method, params object[] args) { }
-		public T CallStatic<T>(string method, params object[] args) { return default(T); }
+		public T CallStatic<T>(string method, params object[] args) { return Blank<T>(); }
 		public void CallStatic(string method, params object[] args) { }
-		public T GetStatic<T>(string field) { return default(T); }
+		public T GetStatic<T>(string field) { return Blank<T>(); }
+		static T Blank<T>() { return typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject(null) : default(T); }
 		public T Get<T>(string field) { return default(T); }
 		public void Dispose() { }
 	}

@@ -50,6 +50,7 @@ namespace TabTale.Zenmenia
 			injectionBinder.Bind<IRewardedAds>().To<RewardedAds>().ToSingleton();
 			injectionBinder.Bind<CocoUICategoryData>();
 			injectionBinder.Bind<CocoAssetData>();
+			injectionBinder.Bind<TallenorAssetData>();
 
 			injectionBinder.Bind<GameMainController>().ToValue(mControllers.AddComponent<GameMainController>());
 			injectionBinder.Bind<GamePluginManager>().ToValue(mControllers.AddComponent<GamePluginManager>());
@@ -71,6 +72,8 @@ namespace TabTale.Zenmenia
 			commandBinder.Bind<GamePhoneMessageSignal>().To<GamePhoneMessageCommand>();
 			commandBinder.Bind<CreateUICategorySignal>().To<CreateUICategoryCommand>();
 			commandBinder.Bind<CreateUICategoryItemsSignal>().To<CreateUICategoryItemsCommand>();
+			commandBinder.Bind<RequestPickImageByAlbumSignal>().To<RequestPickImageByAlbumCommand>();
+			commandBinder.Bind<PhotoAlbumSaveImageSignal>().To<PhotoAlbumSaveImageCommand>();
 		}
 	}
 }

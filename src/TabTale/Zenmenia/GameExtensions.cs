@@ -54,6 +54,11 @@ namespace TabTale.Zenmenia
 			return tItem != null && tItem.GetProperty("lockDefault") == "true";
 		}
 
+		public static List<CocoAssetData> GetCocoAssetDatasByCategory(this ItemConfigModel pModel, AssetCategoryType pCategory)
+		{
+			return pModel.GetItemsByCategory(pCategory).Select(item => pModel.GetCocoAssetDataById(item.id)).ToList();
+		}
+
 		public static CocoAssetData GetCocoAssetDataById(this ItemConfigModel pModel, string pItemId)
 		{
 			var tItem = pModel.GetItem(pItemId);

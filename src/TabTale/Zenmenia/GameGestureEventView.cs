@@ -14,6 +14,12 @@ namespace TabTale.Zenmenia
 		[Inject]
 		public PinchGestureSignal pinchGestureSignal { get; set; }
 
+		[Inject]
+		public SwipeGestureSignal swipeGestureSignal { get; set; }
+
+		[Inject]
+		public TwoFingerDragGestureSignal twoFingerDragGestureSignal { get; set; }
+
 		public void OnTap(TapGesture pGesture)
 		{
 			tapGestureSignal.Dispatch(pGesture);
@@ -27,6 +33,16 @@ namespace TabTale.Zenmenia
 		public void OnPinch(PinchGesture pGesture)
 		{
 			pinchGestureSignal.Dispatch(pGesture);
+		}
+
+		public void OnSwipe(SwipeGesture pGesture)
+		{
+			swipeGestureSignal.Dispatch(pGesture);
+		}
+
+		public void OnTwoFingerDrag(DragGesture pGesture)
+		{
+			twoFingerDragGestureSignal.Dispatch(pGesture);
 		}
 	}
 }
