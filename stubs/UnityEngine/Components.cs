@@ -85,7 +85,7 @@ namespace UnityEngine
 		public string deviceName;
 		public bool isPlaying { get; private set; }
 		public WebCamTexture() { }
-		public WebCamTexture(string deviceName) { this.deviceName = deviceName; }
+		public WebCamTexture(string deviceName) { this.deviceName = name = deviceName; }
 		public void Play() { isPlaying = true; Debug.Log("camera " + deviceName + " playing"); }
 		public void Stop() { isPlaying = false; Debug.Log("camera " + deviceName + " stopped"); }
 	}
