@@ -81,7 +81,7 @@ namespace Host
 			{ "Clinic", () => new Node[0] },
 			{ "Restaurant", RestaurantScene },
 			{ "TrainingRoom", TrainingScene },
-			{ "PhotoStudio", () => new Node[0] },
+			{ "PhotoStudio", PhotoScene },
 			{ "Show", () => new Node[0] },
 		};
 
@@ -137,6 +137,8 @@ namespace Host
 			{ "UIPrefabs/Home_Items_Nose", () => HomeItems(DesignFaceStep.Nose) },
 			{ "UIPrefabs/Home_Items_Mouth", () => HomeItems(DesignFaceStep.Mouth) },
 			{ "UIPrefabs/Home_Items_Skin", () => HomeItems(DesignFaceStep.Skin) },
+			{ "UIPrefabs/PhotoStudio_Photo_Prefab", PhotoPrefab },
+			{ "UIPrefabs/ShowAlertViewUIPrefab", AlertPrefab },
 			{ "UIPrefabs/Gold", () => N("Gold", N("Gold", typeof(Image), typeof(Animation), typeof(BoxCollider), typeof(GameRestaurantGoldMoveView))) },
 			{ "UIPrefabs/Gift", () => N("Gift", N("Gift", N("Gift", typeof(Image), typeof(GameGiftView)))) },
 			{ "UIPrefabs/TrainingSelectPrefab", TrainingSelectPrefab },
