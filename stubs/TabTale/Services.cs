@@ -117,32 +117,6 @@ namespace TabTale.Publishing
 	/// <summary>Ad locations: never ready.</summary>
 	public class LocationManager : ILocationManager { public bool IsReady(string location) { return false; } }
 
-	/// <summary>Rewarded ads: never ready; a request is answered not watched.</summary>
-	public interface IRewardedAds { bool IsAdReady(); }
-	public class RewardedAds : IRewardedAds { public bool IsAdReady() { return false; } }
-
-	public enum GameElementType { State, Item }
-	public class GameElementData
-	{
-		public GameElementType type;
-		public string key;
-		public int count;
-		public GameElementData(GameElementType pType, string pKey, int pCount = 0) { type = pType; key = pKey; count = pCount; }
-	}
-	public class RequestRewardedAdsSignal : strange.extensions.signal.impl.Signal<GameElementData> { }
-	public class RewardedAdResultSignal : strange.extensions.signal.impl.Signal<bool, GameElementData> { }
-	/// <summary>A rewarded-ad request: no ad is shown, the answer is not watched.</summary>
-	public class RequestRewardedAdsCommand : strange.extensions.command.impl.Command
-	{
-		[Inject] public GameElementData data { get; set; }
-		[Inject] public RewardedAdResultSignal resultSignal { get; set; }
-		public override void Execute()
-		{
-			Debug.Log("rewarded ad " + data.key + ": not watched");
-			resultSignal.Dispatch(false, data);
-		}
-	}
-
 	public class SettingsData { public bool showingAds = true; }
 	public class SettingsStateModel : StateModel<SettingsData>
 	{

@@ -57,7 +57,6 @@ namespace TabTale.Zenmenia
 			commandBinder.Bind<GameShowMiniStoreSignal>().To<GameShowMiniStoreCommand>();
 			commandBinder.Bind<GameShowNormalStoreSignal>().To<GameShowNormalStoreCommand>();
 			commandBinder.Bind<GameSceneLockMaskSignal>().To<GameSceneLockMaskCommand>();
-			commandBinder.Bind<RequestRewardedAdsSignal>().To<RequestRewardedAdsCommand>();
 		}
 	}
 }
