@@ -90,12 +90,16 @@ namespace Host
 		{
 			var target = Find(name);
 			if (target == null) { Console.WriteLine("no active object " + name); return; }
+			var graphic = target.GetComponent<Graphic>();
+			if (graphic != null && !graphic.raycastTarget) { Console.WriteLine("not a raycast target " + name); return; }
 			var e = new PointerEventData(EventSystem.current) { position = Input.mousePosition, pointerPress = target, pointerEnter = target };
 			e.pointerCurrentRaycast = new RaycastResult { gameObject = target };
+			Send<IPointerEnterHandler>(target, h => h.OnPointerEnter(e));
 			Send<IPointerDownHandler>(target, h => h.OnPointerDown(e));
 			Engine.Step();
 			Send<IPointerUpHandler>(target, h => h.OnPointerUp(e));
 			Send<IPointerClickHandler>(target, h => h.OnPointerClick(e));
+			Send<IPointerExitHandler>(target, h => h.OnPointerExit(e));
 			Engine.Step();
 		}
 
@@ -140,6 +144,7 @@ namespace Host
 				if (c is Text) parts.Add("text \"" + ((Text)c).text + "\"");
 				else if (c is Image && ((Image)c).sprite != null) parts.Add("image " + ((Image)c).sprite.name + (((Image)c).fillAmount < 1 ? " fill " + ((Image)c).fillAmount.ToString("0.00", CultureInfo.InvariantCulture) : ""));
 				else if (c is Animator) parts.Add("animator " + ((Animator)c).CurrentState);
+				else if (c is Animation && ((Animation)c).isPlaying) parts.Add("animation " + ((Animation)c).clip.name);
 				else if (c is Button && !((Button)c).interactable) parts.Add("disabled");
 				else if (c is MonoBehaviour && !(c is Graphic) && !(c is Selectable)) parts.Add(c.GetType().Name);
 				else if (c is SkinnedMeshRenderer && ((Renderer)c).enabled) parts.Add("mesh");

@@ -253,7 +253,18 @@ namespace UnityEngine
 		public Vector3 GetPoint(float d) { return origin + direction * d; }
 	}
 
-	public class RuntimeAnimatorController : Object { }
+	/// <summary>
+	/// What a controller asset would say: each state's length (one second if not named) and its
+	/// transitions on a bool parameter (from "Any" or a named state).
+	/// </summary>
+	public class RuntimeAnimatorController : Object
+	{
+		public readonly Dictionary<string, float> lengths = new Dictionary<string, float>();
+		public readonly List<string[]> transitions = new List<string[]>();
+		public RuntimeAnimatorController Transition(string from, string parameter, string to) { transitions.Add(new[] { from, parameter, to }); return this; }
+		public RuntimeAnimatorController Length(string state, float seconds) { lengths[state] = seconds; return this; }
+		internal float LengthOf(string state) { float l; return lengths.TryGetValue(state, out l) ? l : 1f; }
+	}
 	public class Avatar : Object { }
 
 	public struct AnimatorStateInfo
@@ -271,7 +282,7 @@ namespace UnityEngine
 
 	public struct AnimatorClipInfo { public AnimationClip clip; public float weight; }
 
-	/// <summary>Keeps the current state and the parameters; a state lasts one second, then goes back to Idle.</summary>
+	/// <summary>Keeps the current state and the parameters; a state lasts its controller's length (else one second), then goes back to Idle; a true bool parameter takes its controller's transition.</summary>
 	public class Animator : Behaviour
 	{
 		readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
@@ -293,8 +304,14 @@ namespace UnityEngine
 		public void CrossFade(string stateName, float duration, int layer) { Play(stateName); }
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer)
 		{
-			if (state != "Idle" && Time.time - started >= 1f) state = "Idle";
-			return new AnimatorStateInfo { state = state, time = Time.time - started, length = 1f };
+			var c = runtimeAnimatorController;
+			float length = c != null ? c.LengthOf(state) : 1f;
+			if (state != "Idle" && Time.time - started >= length) { state = "Idle"; started = Time.time; }
+			if (c != null)
+				foreach (var t in c.transitions)
+					if ((t[0] == "Any" || t[0] == state) && t[2] != state && GetBool(t[1])) { Play(t[2]); break; }
+			length = c != null ? c.LengthOf(state) : 1f;
+			return new AnimatorStateInfo { state = state, time = Time.time - started, length = length };
 		}
 		public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layer)
 		{

@@ -69,22 +69,4 @@ namespace TabTale.Zenmenia
 			((IJsonWrapper)pData).SetBoolean(pValue);
 		}
 	}
-
-	public static class RectTransformExtensions
-	{
-		public static float GetWidth(this RectTransform pTrans)
-		{
-			return pTrans.rect.width;
-		}
-
-		public static float GetHeight(this RectTransform pTrans)
-		{
-			return pTrans.rect.height;
-		}
-
-		public static void SetWidth(this RectTransform pTrans, float pWidth)
-		{
-			pTrans.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, pWidth);
-		}
-	}
 }
