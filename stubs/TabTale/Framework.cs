@@ -54,6 +54,7 @@ namespace TabTale
 	public interface IModalityManager
 	{
 		IModalHandle Add(AppModalHandle handle);
+		IModalHandle Add(AppModalHandle handle, bool closeOthers);
 		IModalHandle Add(AppModalHandle handle, bool closeOthers, bool queue);
 		IModalHandle Current { get; }
 	}
@@ -63,6 +64,7 @@ namespace TabTale
 	{
 		public IModalHandle Current { get; private set; }
 		public IModalHandle Add(AppModalHandle handle) { return Add(handle, true, false); }
+		public IModalHandle Add(AppModalHandle handle, bool closeOthers) { return Add(handle, closeOthers, false); }
 		public IModalHandle Add(AppModalHandle handle, bool closeOthers, bool queue)
 		{
 			var prefab = Resources.Load(handle.PrefabName, typeof(GameObject)) as GameObject;

@@ -27,8 +27,8 @@ namespace TabTale
 		}
 		public void StopSoundLayer(SoundLayer layer) { playing.Remove(layer); Debug.Log("sound " + layer + " stop"); }
 		public bool IsLayerMuted(SoundLayer layer) { return muted.Contains(layer); }
-		public void PauseSoundLayer(SoundLayer layer) { Debug.Log("sound " + layer + " pause"); }
-		public void UnPauseSoundLayer(SoundLayer layer) { Debug.Log("sound " + layer + " unpause"); }
+		public void PauseSoundLayer(SoundLayer layer) { Debug.Log("sound " + layer + " paused"); }
+		public void UnPauseSoundLayer(SoundLayer layer) { Debug.Log("sound " + layer + " resumed"); }
 		public void MuteLayer(SoundLayer layer) { muted.Add(layer); Debug.Log("sound " + layer + " muted"); }
 		public void UnMuteLayer(SoundLayer layer) { muted.Remove(layer); Debug.Log("sound " + layer + " unmuted"); }
 		public void MuteAllLayers() { foreach (SoundLayer l in Enum.GetValues(typeof(SoundLayer))) MuteLayer(l); }
@@ -75,6 +75,10 @@ namespace TabTale
 			return items;
 		}
 		public ItemConfigData GetItem(string id) { return GetAllItems().FirstOrDefault(i => i.id == id); }
+		/// <summary>The IAP config id of an item: the product that sells it (its "iapConfigId" property).</summary>
+		public string GetIAPConfigID(string id) { var item = GetItem(id); return item != null ? item.GetProperty("iapConfigId") : null; }
+		public IEnumerable<ItemConfigData> GetItemsByIapConfigId(string iapConfigId) { return GetAllItems().Where(i => i.GetProperty("iapConfigId") == iapConfigId); }
+		public ItemConfigData GetItemByIapConfigId(string iapConfigId) { return GetItemsByIapConfigId(iapConfigId).FirstOrDefault(); }
 	}
 
 	public interface IBackButtonListener { bool HandleBackButtonPress(); }
