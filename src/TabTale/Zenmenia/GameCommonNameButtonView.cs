@@ -3,16 +3,16 @@ using UnityEngine.EventSystems;
 namespace TabTale.Zenmenia
 {
 	/// <summary>
-	/// A button that sends its object's name on the name-button signal when clicked.
+	/// A button that sends its object's name when tapped.
 	/// </summary>
-	public class GameCommonNameButtonView : GameUIButtonView, IPointerClickHandler
+	public class GameCommonNameButtonView : GameView, IPointerClickHandler
 	{
 		[Inject]
 		public GameCommonNameButtonSignal nameButtonSignal { get; set; }
 
 		public void OnPointerClick(PointerEventData eventData)
 		{
-			nameButtonSignal.Dispatch(transform.name);
+			nameButtonSignal.Dispatch(gameObject.name);
 		}
 	}
 }

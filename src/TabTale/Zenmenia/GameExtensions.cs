@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using LitJson;
 using UnityEngine;
 
 namespace TabTale.Zenmenia
@@ -21,6 +20,19 @@ namespace TabTale.Zenmenia
 		public static T GetRandomItem<T>(this IList<T> pList)
 		{
 			return pList.Count == 0 ? default(T) : pList[UnityEngine.Random.Range(0, pList.Count)];
+		}
+	}
+
+	public static class JsonDataExtensions
+	{
+		public static bool Contains(this LitJson.JsonData pData, string pKey)
+		{
+			return pData.ContainsKey(pKey);
+		}
+
+		public static void SetBoolean(this LitJson.JsonData pData, bool pValue)
+		{
+			((LitJson.IJsonWrapper)pData).SetBoolean(pValue);
 		}
 	}
 
@@ -54,19 +66,6 @@ namespace TabTale.Zenmenia
 			tData.targetMatPaths = new[] { "materials/" + pItemId };
 			tData.targetIconPaths = new[] { "icons/" + pItemId };
 			return tData;
-		}
-	}
-
-	public static class JsonDataExtensions
-	{
-		public static bool Contains(this JsonData pData, string pKey)
-		{
-			return pData.IsObject && pData.ContainsKey(pKey);
-		}
-
-		public static void SetBoolean(this JsonData pData, bool pValue)
-		{
-			((IJsonWrapper)pData).SetBoolean(pValue);
 		}
 	}
 }
