@@ -31,7 +31,7 @@ namespace Host
 				N("StarBar", typeof(GameMapStarView), Set<GameMapStarView>(v => v.mapStar = Resources.Load<GameObject>("MapStar")),
 					N("createPos"), N("targetPos", Set<Transform>(t => t.localPosition = new Vector3(-400, 300, 0)))),
 				N("MapScene", typeof(GameImageMapSceneManager), "mapStar=7",
-					N("moveParent"), N("topLeft"), N("imageTopLeft", Set<Transform>(t => t.position = new Vector3(-4, 0, 0))),
+					N("moveParent"), N("videoImage", typeof(RawImage), "inactive"), N("topLeft"), N("imageTopLeft", Set<Transform>(t => t.position = new Vector3(-4, 0, 0))),
 					N("Map", N("buttonParent", venues.ToArray()), N("createPos", typeof(Image)),
 						N("SpaOpen", typeof(MapSceneLockView), Set<MapSceneLockView>(v => { v.lockType = LockGameObjectType.UI; v.gameProductId = GameProductId.Spa; })),
 						N("ClinicHouse", typeof(MapSceneLockView), Set<MapSceneLockView>(v => { v.lockType = LockGameObjectType.Three_DIm; v.gameProductId = GameProductId.Clinic; }),
@@ -134,7 +134,8 @@ namespace Host
 
 		static Node VideoBackground()
 		{
-			return N("VideoBackground", typeof(Image), typeof(AppModalView), typeof(ShowRecordVideoUIPopupView),
+			return N("VideoBackground", typeof(Image), typeof(AppModalView), typeof(ShowRecordVideoUIPopupView), typeof(ShowRecordVideoManagerView),
+				N("showTargetParent", NameButton("VideoPause"), NameButton("VideoBack")),
 				typeof(ScrollRect), N("targetGride", typeof(Image), typeof(GridLayoutGroup)),
 				ButtonTo<AppModalView>("Close", v => v.Close()));
 		}

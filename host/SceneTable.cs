@@ -67,6 +67,7 @@ namespace Host
 				Resources.RegisterPrefab(p.Key, () => Build(make()));
 			}
 			Resources.Register("CustomSoundMapping", () => ScriptableObject.CreateInstance<CustomSoundMapping>());
+			InstallShow();
 		}
 
 		static void BuildScene(string name)

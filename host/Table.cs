@@ -28,12 +28,12 @@ namespace Host
 			{ "Restaurant", () => new Node[0] },
 			{ "TrainingRoom", () => new Node[0] },
 			{ "PhotoStudio", () => new Node[0] },
-			{ "Show", () => new Node[0] },
+			{ "Show", ShowScene },
 		};
 
 		static readonly Dictionary<string, Func<Node>> prefabs = new Dictionary<string, Func<Node>>
 		{
-			{ "doll", () => N("doll", typeof(Animator)) },
+			{ "doll", () => N("doll", typeof(Animator), typeof(GamePlayerShadowController), N("Bip001")) },
 			{ "UI Scene Transition", () => N("UI Scene Transition", typeof(Animator)) },
 			{ "UIPrefabs/RankBackground", RankBackground },
 			{ "UIPrefabs/VideoBackground", VideoBackground },
