@@ -136,6 +136,7 @@ namespace Host
 		{
 			return N("VideoBackground", typeof(Image), typeof(AppModalView), typeof(ShowRecordVideoUIPopupView), typeof(ShowRecordVideoManagerView),
 				N("showTargetParent", NameButton("VideoPause"), NameButton("VideoBack")),
+				Set<ShowRecordVideoManagerView>(v => v.hideTargetParent = v.transform.Find("targetGride").gameObject),
 				typeof(ScrollRect), N("targetGride", typeof(Image), typeof(GridLayoutGroup)),
 				ButtonTo<AppModalView>("Close", v => v.Close()));
 		}

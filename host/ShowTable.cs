@@ -153,7 +153,7 @@ namespace Host
 		static Node ShowFinalScorePopup()
 		{
 			var bars = new[] { "Stage_Score", "Dance_Score", "Effects_Score", "Dressup_Score", "MakeupSalon_Score", "HairSalon_Score" }.Select(n => (object)N(n, typeof(Image), N("Value", typeof(Text))));
-			return N("ShowFinalScoreUIPrefab", typeof(Image), typeof(ShowFinalUIPopupViw), "yellowStars=5", Set<ShowFinalUIPopupViw>(v => v.targetDanceStep = DanceStep.ShowFinalScore),
+			return N("ShowFinalScoreUIPrefab", typeof(Image), typeof(ShowFinalUIPopupViw), "yellowStars=5", Set<ShowFinalUIPopupViw>(v => { v.targetDanceStep = DanceStep.ShowFinalScore; foreach (var star in v.yellowStars) star.transform.localScale = Vector3.zero; }),
 				N("scoreTextParent", new object[] { N("Total_Score", typeof(Text)), N("Fans_Score", typeof(Text)) }.Concat(bars).ToArray()),
 				N("titleText", typeof(Text)),
 				NameButton("ShowFinalScoreClose"), NameButton("ShowFinalScoreNext"),

@@ -378,7 +378,7 @@ namespace UnityEngine
 		public void Rewind(string name) { startedAt = Time.time; }
 		public void Sample() { }
 		public AnimationClip GetClip(string name) { return this[name].clip; }
-		public void AddClip(AnimationClip c, string name) { this[name].clip = c; }
+		public void AddClip(AnimationClip c, string name) { this[name].clip = c; this[name].length = c.length; }
 		public int GetClipCount() { return states.Count; }
 	}
 

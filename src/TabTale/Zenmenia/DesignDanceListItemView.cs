@@ -12,15 +12,12 @@ namespace TabTale.Zenmenia
 		public GameData gameData { get; set; }
 
 		public int targetIndex;
-		public Image targetImage;
+		private Image mTargetImage;
 
 		protected override void OnRegister()
 		{
 			base.OnRegister();
-			if (targetImage == null)
-			{
-				targetImage = GetComponent<Image>();
-			}
+			mTargetImage = GetComponent<Image>();
 			gameData.listAvailableDanceItem.Add(this);
 			gameData.initDanceListItemSignal.AddListener(ProcessInitDanceListItemEvent);
 			gameData.setDanceItemListItemDataSignal.AddListener(ProcessSetDataEvent);
@@ -52,7 +49,7 @@ namespace TabTale.Zenmenia
 				gameData.designDanceDataArray[targetIndex] = -1;
 				gameData.designDanceAdvancedArray[targetIndex] = false;
 			}
-			targetImage.sprite = pImage == null ? null : Sprite.Create(pImage, new Rect(0, 0, pImage.width, pImage.height), Vector2.one * 0.5f);
+			mTargetImage.sprite = pImage == null ? null : Sprite.Create(pImage, new Rect(0, 0, pImage.width, pImage.height), Vector2.one * 0.5f);
 		}
 	}
 }
