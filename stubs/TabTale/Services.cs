@@ -60,6 +60,7 @@ namespace TabTale
 		public string id;
 		public Dictionary<string, string> properties = new Dictionary<string, string>();
 		public string GetProperty(string key) { string v; return properties != null && properties.TryGetValue(key, out v) ? v : null; }
+		public int index { get { int i; return int.TryParse(GetProperty("index"), out i) ? i : 0; } }
 	}
 
 	/// <summary>The item catalogue, read from ItemConfig.json next to the game's assembly.</summary>
@@ -89,10 +90,16 @@ namespace TabTale
 		void RemoveListener(IBackButtonListener listener);
 	}
 
-	/// <summary>Keeps the listeners; the newest is asked first when the back button is pressed.</summary>
+	/// <summary>Keeps the listeners; the newest is asked first when the back button (Escape) is pressed.</summary>
 	public class BackButtonService : IBackButtonService
 	{
 		readonly List<IBackButtonListener> listeners = new List<IBackButtonListener>();
+		public BackButtonService()
+		{
+			var key = new GameObject("BackButtonService");
+			UnityEngine.Object.DontDestroyOnLoad(key);
+			key.AddComponent<BackButtonKey>().service = this;
+		}
 		public void AddListener(IBackButtonListener listener) { if (!listeners.Contains(listener)) listeners.Add(listener); }
 		public void RemoveListener(IBackButtonListener listener) { listeners.Remove(listener); }
 		public bool HandleBackButton()
@@ -100,6 +107,13 @@ namespace TabTale
 			for (int i = listeners.Count - 1; i >= 0; i--) if (listeners[i].HandleBackButtonPress()) return true;
 			return false;
 		}
+	}
+
+	/// <summary>Android's back key arrives as Escape: checked each frame.</summary>
+	public class BackButtonKey : MonoBehaviour
+	{
+		internal BackButtonService service;
+		void Update() { if (Input.GetKeyDown(KeyCode.Escape)) service.HandleBackButton(); }
 	}
 
 	public interface IRateUsService { }

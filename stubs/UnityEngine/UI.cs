@@ -14,11 +14,14 @@ namespace UnityEngine.Events
 	public class UnityEvent
 	{
 		readonly List<UnityAction> listeners = new List<UnityAction>();
+		readonly List<UnityAction> persistent = new List<UnityAction>();
 		public void AddListener(UnityAction a) { listeners.Add(a); }
+		/// <summary>A listener as a scene saves it: counted by GetPersistentEventCount, kept by RemoveAllListeners.</summary>
+		public void AddPersistentListener(UnityAction a) { persistent.Add(a); }
 		public void RemoveListener(UnityAction a) { listeners.Remove(a); }
 		public void RemoveAllListeners() { listeners.Clear(); }
-		public int GetPersistentEventCount() { return 0; }
-		public void Invoke() { foreach (var l in listeners.ToList()) l(); }
+		public int GetPersistentEventCount() { return persistent.Count; }
+		public void Invoke() { foreach (var l in persistent.Concat(listeners).ToList()) l(); }
 	}
 
 	public class UnityEvent<T0>
@@ -74,11 +77,14 @@ namespace UnityEngine.EventSystems
 	public class EventSystem : UIBehaviour
 	{
 		public static EventSystem current;
+		/// <summary>The object under the pointer, as the host names it; null when no pointer is down.</summary>
+		public static GameObject pointed;
 		public int pixelDragThreshold = 10;
 		public GameObject currentSelectedGameObject;
 		void OnEnable() { current = this; }
-		public bool IsPointerOverGameObject() { return false; }
-		public bool IsPointerOverGameObject(int id) { return false; }
+		/// <summary>True while the pointer is on a UI object: one with a graphic that takes raycasts.</summary>
+		public bool IsPointerOverGameObject() { return pointed != null && pointed.activeInHierarchy && pointed.GetComponents<UnityEngine.UI.Graphic>().Any(g => g.raycastTarget); }
+		public bool IsPointerOverGameObject(int id) { return IsPointerOverGameObject(); }
 		public void SetSelectedGameObject(GameObject g) { currentSelectedGameObject = g; }
 		public void RaycastAll(PointerEventData e, List<RaycastResult> results) { }
 	}

@@ -70,12 +70,10 @@ namespace Game.Tests
 			var map = Play.Find("Map").transform;
 			Assert.Equal(4f, map.position.x, 3);
 
-			var drag = Play.Get<DragGestureSignal>();
-			foreach (var phase in new[] { ContinuousGesturePhase.Started, ContinuousGesturePhase.Updated, ContinuousGesturePhase.Ended })
-				drag.Dispatch(new DragGesture { Phase = phase, DeltaMove = new Vector2(-60, 0) });
-			Assert.Equal(4f - 60 * Time.deltaTime * 0.6f, map.position.x, 3);
+			GameHost.Drag("Map", -300, 0);
+			Assert.Equal(4f - 300 * Time.deltaTime * 0.6f, map.position.x, 3);
 
-			drag.Dispatch(new DragGesture { Phase = ContinuousGesturePhase.Updated, DeltaMove = new Vector2(-100000, 0) });
+			GameHost.Drag("Map", -300, 0);
 			Assert.Equal(-4f, map.position.x, 3);
 		}
 
@@ -132,7 +130,7 @@ namespace Game.Tests
 		[Fact]
 		public void RankPopupListsTheRowsRenamesAndTheIconGoesHome()
 		{
-			var gameData = EnterMap(Returning + ",\"fansValue\":600,\"stringKeyValueDic\":{\"characterName\":\"Lina\"}");
+			var gameData = EnterMap(Returning + ",\"fansValue\":600,\"stringKeyValueDic\":{\"CharacterName\":\"Lina\"}");
 			Assert.Equal(PhoneMsgType.ShowRank, Popup());
 			Assert.Equal("16", Text("PhoneRankText"));
 			GameHost.Click("Go");

@@ -152,8 +152,9 @@ namespace Game.Tests
 			Tap("VotingStarFinished", 8f);
 			Assert.False(gameData.isPlayingRecord);
 			Assert.Equal(DanceStep.ShowFinalScore, gameData.curDanceStep);
-			Assert.Equal(80 + 900 + 40, record.fansValue);
-			Assert.Equal("1020", Play.Find("Total_Score").GetComponent<Text>().text);
+			int total = 80 + 900 + 40 + gameData.DressUpScore + gameData.MakeUpScore + gameData.HairSalonScore;
+			Assert.Equal(total, record.fansValue);
+			Assert.Equal(total.ToString(), Play.Find("Total_Score").GetComponent<Text>().text);
 
 			Tap("ShowFinalScoreReplay");
 			Assert.Equal(DanceStep.ShowFinalScore, gameData.curDanceStep);
@@ -164,6 +165,7 @@ namespace Game.Tests
 		{
 			var gameData = EnterShow(Stars);
 			var bands = new[] { 599, 600, 1000, 1900, 2800 };
+			gameData.DressUpScore = gameData.MakeUpScore = gameData.HairSalonScore = 0;
 			for (int i = 0; i < bands.Length; i++)
 			{
 				gameData.DanceScore = bands[i];
