@@ -29,11 +29,6 @@ namespace TabTale.Zenmenia
 		{
 			return pData.ContainsKey(pKey);
 		}
-
-		public static void SetBoolean(this LitJson.JsonData pData, bool pValue)
-		{
-			((LitJson.IJsonWrapper)pData).SetBoolean(pValue);
-		}
 	}
 
 	/// <summary>
