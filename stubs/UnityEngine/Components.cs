@@ -167,7 +167,7 @@ namespace UnityEngine
 	}
 	public class MeshFilter : Component { public Mesh mesh = new Mesh(); public Mesh sharedMesh { get { return mesh; } set { mesh = value; } } }
 	public class TextMesh : Component { public string text = ""; public Color color = Color.white; public int fontSize; }
-	/// <summary>An axis-aligned box around its object; rays hit the box.</summary>
+	/// <summary>A ray hits while the host's pointer (EventSystem.pointed) is on the collider's object or one above it; the hit's textureCoord is the pointer's place across the screen.</summary>
 	public class Collider : Component
 	{
 		public bool enabled = true;
@@ -175,19 +175,10 @@ namespace UnityEngine
 		public bool Raycast(Ray ray, out RaycastHit hit, float maxDistance)
 		{
 			hit = new RaycastHit();
-			var b = bounds;
-			float near = 0, far = maxDistance;
-			for (int i = 0; i < 3; i++)
-			{
-				if (Math.Abs(ray.direction[i]) < 1e-6f) { if (ray.origin[i] < b.min[i] || ray.origin[i] > b.max[i]) return false; continue; }
-				float t1 = (b.min[i] - ray.origin[i]) / ray.direction[i], t2 = (b.max[i] - ray.origin[i]) / ray.direction[i];
-				near = Math.Max(near, Math.Min(t1, t2));
-				far = Math.Min(far, Math.Max(t1, t2));
-				if (near > far) return false;
-			}
-			var p = ray.GetPoint(near);
-			var uv = new Vector2(b.size.x > 0 ? (p.x - b.min.x) / b.size.x : 0, b.size.y > 0 ? (p.y - b.min.y) / b.size.y : 0);
-			hit = new RaycastHit { collider = this, point = p, distance = near, textureCoord = uv };
+			var g = EventSystems.EventSystem.pointed;
+			if (!enabled || g == null || !g.activeInHierarchy || !transform.IsChildOf(g.transform)) return false;
+			var uv = new Vector2(Input.mousePosition.x / Screen.width, Input.mousePosition.y / Screen.height);
+			hit = new RaycastHit { collider = this, point = transform.position, distance = Vector3.Distance(ray.origin, transform.position), textureCoord = uv };
 			return true;
 		}
 	}
@@ -272,8 +263,8 @@ namespace UnityEngine
 	}
 
 	/// <summary>
-	/// What a controller asset would say: each state's length (one second if not named) and its
-	/// transitions on a bool parameter (from "Any" or a named state).
+	/// What a controller asset would say: each state's length (one second if not named), its clip
+	/// and its transitions on a bool parameter (from "Any" or a named state).
 	/// </summary>
 	public class RuntimeAnimatorController : Object
 	{
@@ -282,6 +273,9 @@ namespace UnityEngine
 		public RuntimeAnimatorController Transition(string from, string parameter, string to) { transitions.Add(new[] { from, parameter, to }); return this; }
 		public RuntimeAnimatorController Length(string state, float seconds) { lengths[state] = seconds; return this; }
 		internal float LengthOf(string state) { float l; return lengths.TryGetValue(state, out l) ? l : 1f; }
+		public readonly Dictionary<string, string> clips = new Dictionary<string, string>();
+		public RuntimeAnimatorController Clip(string state, string clip) { clips[state] = clip; return this; }
+		internal string ClipOf(string state) { string c; return clips.TryGetValue(state, out c) ? c : state; }
 	}
 	public class Avatar : Object { }
 
@@ -300,10 +294,11 @@ namespace UnityEngine
 
 	public struct AnimatorClipInfo { public AnimationClip clip; public float weight; }
 
-	/// <summary>Keeps the current state and the parameters; a state lasts its controller's length (else one second), then goes back to Idle; a true bool parameter takes its controller's transition.</summary>
+	/// <summary>Keeps the current state and the parameters; a state lasts its controller's length (else one second), then goes back to Idle; a true bool parameter takes its controller's transition from the frame after it was set, as after the engine's animation pass.</summary>
 	public class Animator : Behaviour
 	{
 		readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
+		readonly Dictionary<string, float> changed = new Dictionary<string, float>();
 		string state = "Idle";
 		float started;
 		public RuntimeAnimatorController runtimeAnimatorController;
@@ -327,20 +322,22 @@ namespace UnityEngine
 			if (state != "Idle" && Time.time - started >= length) { state = "Idle"; started = Time.time; }
 			if (c != null)
 				foreach (var t in c.transitions)
-					if ((t[0] == "Any" || t[0] == state) && t[2] != state && GetBool(t[1])) { Play(t[2]); break; }
+					if ((t[0] == "Any" || t[0] == state) && t[2] != state && GetBool(t[1]) && SetBefore(t[1])) { Play(t[2]); break; }
 			length = c != null ? c.LengthOf(state) : 1f;
 			return new AnimatorStateInfo { state = state, time = Time.time - started, length = length };
 		}
 		public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layer)
 		{
-			return new[] { new AnimatorClipInfo { clip = new AnimationClip { name = GetCurrentAnimatorStateInfo(layer).state }, weight = 1 } };
+			var state = GetCurrentAnimatorStateInfo(layer).state;
+			return new[] { new AnimatorClipInfo { clip = new AnimationClip { name = runtimeAnimatorController != null ? runtimeAnimatorController.ClipOf(state) : state }, weight = 1 } };
 		}
 		public AnimatorStateInfo GetNextAnimatorStateInfo(int layer) { return GetCurrentAnimatorStateInfo(layer); }
 		public bool IsInTransition(int layer) { return false; }
 		T Get<T>(string k) { object v; return parameters.TryGetValue(k, out v) && v is T ? (T)v : default(T); }
 		public void SetFloat(string k, float v) { parameters[k] = v; }
 		public float GetFloat(string k) { return Get<float>(k); }
-		public void SetBool(string k, bool v) { parameters[k] = v; }
+		public void SetBool(string k, bool v) { if (GetBool(k) != v) changed[k] = Time.time; parameters[k] = v; }
+		bool SetBefore(string k) { float t; return !changed.TryGetValue(k, out t) || t < Time.time; }
 		public bool GetBool(string k) { return Get<bool>(k); }
 		public void SetInteger(string k, int v) { parameters[k] = v; }
 		public int GetInteger(string k) { return Get<int>(k); }
@@ -362,7 +359,7 @@ namespace UnityEngine
 		public bool enabled;
 	}
 
-	/// <summary>Keeps which clip plays; a clip plays for its length.</summary>
+	/// <summary>Keeps which clip plays; a clip plays for its length, or on while it loops or clamps forever.</summary>
 	public class Animation : Behaviour, System.Collections.IEnumerable
 	{
 		readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
@@ -381,7 +378,7 @@ namespace UnityEngine
 			}
 		}
 		public System.Collections.IEnumerator GetEnumerator() { return states.Values.ToList().GetEnumerator(); }
-		public bool isPlaying { get { return playing != null && (this[playing].wrapMode == WrapMode.Loop || Time.time - startedAt < this[playing].length); } }
+		public bool isPlaying { get { return playing != null && (this[playing].wrapMode == WrapMode.Loop || this[playing].wrapMode == WrapMode.ClampForever || Time.time - startedAt < this[playing].length); } }
 		public bool IsPlaying(string name) { return playing == name && isPlaying; }
 		public bool Play() { return Play(clip != null ? clip.name : "Default"); }
 		public bool Play(string name) { playing = name; startedAt = Time.time; this[name].enabled = true; return true; }
@@ -503,7 +500,7 @@ namespace UnityEngine
 
 	/// <summary>
 	/// No bundle files exist: a bundle holds a blank asset named after its file, of the kind its
-	/// folder names: "icons" a Texture2D, "materials" a Material, anything else a mesh object
+	/// folder names: "icons" a Texture2D, "materials" a Material with a white texture, anything else a mesh object
 	/// with a SkinnedMeshRenderer and a blank mesh of that name.
 	/// </summary>
 	public class AssetBundle : Object
@@ -516,7 +513,7 @@ namespace UnityEngine
 			name = parts[parts.Length - 1];
 			var folder = parts.Length > 1 ? parts[parts.Length - 2] : "";
 			if (folder == "icons") mainAsset = new Texture2D(64, 64) { name = name };
-			else if (folder == "materials") mainAsset = new Material { name = name };
+			else if (folder == "materials") { var t = Texture2D.whiteTexture; t.name = name; mainAsset = new Material { name = name, mainTexture = t }; }
 			else
 			{
 				var g = new GameObject(name);
