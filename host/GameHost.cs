@@ -100,14 +100,18 @@ namespace Host
 		{
 			var target = Find(name);
 			if (target == null) { Console.WriteLine("no active object " + name); return; }
+			var graphic = target.GetComponent<Graphic>();
+			if (graphic != null && !graphic.raycastTarget) { Console.WriteLine("not a raycast target " + name); return; }
 			var e = new PointerEventData(EventSystem.current) { position = Input.mousePosition, pointerPress = target, pointerEnter = target };
 			e.pointerCurrentRaycast = new RaycastResult { gameObject = target };
+			Send<IPointerEnterHandler>(target, h => h.OnPointerEnter(e));
 			EventSystem.pointed = target;
 			Send<IPointerDownHandler>(target, h => h.OnPointerDown(e));
 			Engine.Step();
 			Gesture("OnTap", new TapGesture { Position = e.position });
 			Send<IPointerUpHandler>(target, h => h.OnPointerUp(e));
 			Send<IPointerClickHandler>(target, h => h.OnPointerClick(e));
+			Send<IPointerExitHandler>(target, h => h.OnPointerExit(e));
 			EventSystem.pointed = null;
 			Engine.Step();
 		}

@@ -82,7 +82,7 @@ namespace Host
 			{ "Restaurant", RestaurantScene },
 			{ "TrainingRoom", TrainingScene },
 			{ "PhotoStudio", PhotoScene },
-			{ "Show", () => new Node[0] },
+			{ "Show", ShowScene },
 		};
 
 		static readonly Dictionary<string, Func<UnityEngine.Object>> assets = new Dictionary<string, Func<UnityEngine.Object>>
@@ -109,7 +109,7 @@ namespace Host
 
 		static readonly Dictionary<string, Func<Node>> prefabs = new Dictionary<string, Func<Node>>
 		{
-			{ "doll", () => N("doll", typeof(Animator), typeof(GameMorphController), typeof(GameAnimtorController)) },
+			{ "doll", () => N("doll", typeof(Animator), typeof(GameMorphController), typeof(GameAnimtorController), typeof(GamePlayerShadowController), N("Bip001")) },
 			{ "UI Scene Transition", () => N("UI Scene Transition", typeof(Animator)) },
 			{ "UIPrefabs/RankBackground", RankBackground },
 			{ "UIPrefabs/VideoBackground", VideoBackground },
