@@ -60,7 +60,7 @@ namespace Host
 			} },
 			{ "MakeUp", () => new[] { N("Canvas", typeof(Canvas), CrossPromoButton()) } },
 			{ "Spa", () => new Node[0] },
-			{ "HairSalon", () => new[] { N("Canvas", typeof(Canvas), CrossPromoButton()) } },
+			{ "HairSalon", SalonScene },
 			{ "Clinic", () => new Node[0] },
 			{ "Restaurant", () => new Node[0] },
 			{ "TrainingRoom", () => new[] { N("Canvas", typeof(Canvas), CrossPromoButton()) } },
@@ -103,6 +103,7 @@ namespace Host
 			{ "UIPrefabs/DressupItemButton", () => N("DressupItemButton", typeof(Image), typeof(GameDressupItemView), N("mTargetImage", typeof(Image))) },
 			{ "UIPrefabs/AdsBannerPopupPrefab", () => N("AdsBannerPopupPrefab", typeof(GameAdsBannerPopupView), N("grayBg", typeof(Image))) },
 			{ "UIPrefabs/Gold", () => N("Gold", N("Gold", typeof(Image), typeof(Animation), typeof(BoxCollider), typeof(GameRestaurantGoldMoveView))) },
+			{ "UIPrefabs/little_foam", () => N("little_foam", typeof(Image), typeof(Animation), Set<Image>(i => i.color = new Color(1, 1, 1, 0))) },
 			{ "UIPrefabs/Gift", () => N("Gift", N("Gift", N("Gift", typeof(Image), typeof(GameGiftView)))) },
 		};
 	}

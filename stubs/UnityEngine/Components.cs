@@ -271,7 +271,8 @@ namespace UnityEngine
 		public Vector3 GetPoint(float d) { return origin + direction * d; }
 	}
 
-	public class RuntimeAnimatorController : Object { }
+	/// <summary>Holds the state each bool parameter leads to while it is set true.</summary>
+	public class RuntimeAnimatorController : Object { public readonly Dictionary<string, string> boolStates = new Dictionary<string, string>(); }
 	public class Avatar : Object { }
 
 	public struct AnimatorStateInfo
@@ -289,7 +290,7 @@ namespace UnityEngine
 
 	public struct AnimatorClipInfo { public AnimationClip clip; public float weight; }
 
-	/// <summary>Keeps the current state and the parameters; a state lasts one second, then goes back to Idle.</summary>
+	/// <summary>Keeps the current state and the parameters; a bool set true enters the state its controller ties to it; a state lasts one second, then goes back to Idle.</summary>
 	public class Animator : Behaviour
 	{
 		readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
@@ -323,7 +324,12 @@ namespace UnityEngine
 		T Get<T>(string k) { object v; return parameters.TryGetValue(k, out v) && v is T ? (T)v : default(T); }
 		public void SetFloat(string k, float v) { parameters[k] = v; }
 		public float GetFloat(string k) { return Get<float>(k); }
-		public void SetBool(string k, bool v) { parameters[k] = v; }
+		public void SetBool(string k, bool v)
+		{
+			parameters[k] = v;
+			string tState;
+			if (v && runtimeAnimatorController != null && runtimeAnimatorController.boolStates.TryGetValue(k, out tState)) Play(tState);
+		}
 		public bool GetBool(string k) { return Get<bool>(k); }
 		public void SetInteger(string k, int v) { parameters[k] = v; }
 		public int GetInteger(string k) { return Get<int>(k); }

@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 
 namespace TabTale.Zenmenia
@@ -21,6 +22,21 @@ namespace TabTale.Zenmenia
 		public bool lockDefault;
 		public AssetColorType targetColorType = ClothColorType.Normal;
 		public int targetIndex;
+
+		public Transform[] GetSubCategoryRoot(AssetParamType pParamType)
+		{
+			return targetGameObjs.Where(item => item != null).Select(item => item.transform).ToArray();
+		}
+
+		public string[] GetCategories()
+		{
+			return new[] { targetCategoryType.ToString() };
+		}
+
+		public string GetDesignToken()
+		{
+			return targetAssetId;
+		}
 	}
 
 	public static class ClothColorType

@@ -32,6 +32,8 @@ namespace TabTale.Zenmenia
 
 		public string selfCharacterName { get; private set; }
 
+		public readonly GameDataManager gameDataManager = new GameDataManager();
+
 		public bool IsAllClothReady
 		{
 			get { return mRequestingCloth.Count == 0; }
@@ -53,7 +55,7 @@ namespace TabTale.Zenmenia
 			base.OnUnRegister();
 		}
 
-		public void RequestNewClothByDesign(string pItemId)
+		public void RequestNewClothByDesign(string pItemId, bool pSelectButton = false)
 		{
 			CocoAssetData tData = itemConfigModel.GetCocoAssetDataById(pItemId);
 			if (tData == null)
@@ -61,16 +63,20 @@ namespace TabTale.Zenmenia
 				Debug.LogWarning("No item " + pItemId + " in the catalogue");
 				return;
 			}
-			RequestNewClothByClothAssetData(tData, false);
+			RequestNewClothByClothAssetData(tData, pSelectButton);
 		}
 
 		/// <summary>
-		/// Wears the item; with pSelectButton the item buttons of its category mark it as selected.
+		/// Wears the item unless it is worn or loading; with pSelectButton the item buttons of its category mark it as selected.
 		/// </summary>
 		public void RequestNewClothByClothAssetData(CocoAssetData pData, bool pSelectButton = true)
 		{
-			mRequestingCloth.Add(pData);
-			requestClothSignal.Dispatch(pData);
+			CocoAssetData tWorn = GetDressupStatusRef(pData.targetCategoryType);
+			if ((tWorn == null || tWorn.targetAssetId != pData.targetAssetId) && !mRequestingCloth.Any(item => item.targetAssetId == pData.targetAssetId))
+			{
+				mRequestingCloth.Add(pData);
+				requestClothSignal.Dispatch(pData);
+			}
 			if (pSelectButton)
 				itemButtonSelectSignal.Dispatch(pData);
 		}
@@ -149,6 +155,37 @@ namespace TabTale.Zenmenia
 			CocoCharacterRecordData tRecord = recordStateModel.GetCharacterRecordData;
 			tRecord.SetClothContentString(mDressupStatus.Values.Select(item => item.targetAssetId).ToList());
 			recordStateModel.SetCharacterRecord(tRecord);
+		}
+
+		/// <summary>
+		/// With no saved cloth record, the role's outfit becomes the record.
+		/// </summary>
+		public void InitClothRecordData()
+		{
+			CocoCharacterRecordData tRecord = recordStateModel.GetCharacterRecordData;
+			if (tRecord.clothContent.Count > 0)
+				return;
+			tRecord.SetClothContentString(gameData.GameDesignDressInfos(gameData.curRole));
+			recordStateModel.SetCharacterRecord(tRecord);
+		}
+
+		/// <summary>
+		/// The hair goes under the hair key and in place of the previous hair in the cloth record.
+		/// </summary>
+		public void SaveHairRecord(string pHairId, string pPreviousHairId)
+		{
+			recordStateModel.SetString(gameDataManager.hairKey, pHairId);
+			CocoCharacterRecordData tRecord = recordStateModel.GetCharacterRecordData;
+			int tIndex = tRecord.clothContent.IndexOf(pPreviousHairId);
+			if (tIndex < 0)
+				return;
+			tRecord.clothContent[tIndex] = pHairId;
+			recordStateModel.SetCharacterRecord(tRecord);
+		}
+
+		public Transform FindSubTransformByName(Transform pRoot, string pName)
+		{
+			return pRoot.GetComponentsInChildren<Transform>(true).FirstOrDefault(item => item.name == pName);
 		}
 
 		private void OnInitCharacter(CocoCharacterData pData)

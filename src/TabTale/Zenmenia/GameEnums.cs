@@ -64,6 +64,10 @@ namespace TabTale.Zenmenia
 
 	public enum HairType { Default, Hair_02, Hair_03, Hair_04, Hair_05, Hair_06, Hair_07 }
 
+	public enum CharacterFoodColorType { Black, LightBrown, Cyan, Yellow, Purple, Red, Pink, Yellow_Green, White, Orange }
+
+	public enum AssetParamType { Cloth }
+
 	public enum ChangeColorType { Appear, Disappear, UnSelect, BeDefault, White }
 
 	public enum StoreType { Mini, Normal }

@@ -101,16 +101,21 @@ namespace TabTale.Zenmenia
 
         IEnumerator InitCharacter()
         {
-            Transform characterTrans = ZenmeNiaBundleManager.CloneCharacter(gameData.characterAssetsId,LoadingBar.Instance.showLoadingProgress,LoadingBar.Instance.hideLoadingProgress);
+            Transform characterTrans = dressController.CreateMainCharacter(true).transform;
 
             mCharacterTrans = characterTrans;
 
-            mSceneRootTrans = characterTrans.parent.parent;
+            mSceneRootTrans = characterTrans.parent;
                 
             mSceneRootTrans.localPosition = Vector3.zero;
             characterTrans.localPosition = Vector3.zero;
 
             characterController = characterTrans.gameObject.GetComponent<GameCharacterController>();
+
+            characterAnimator = characterTrans.GetComponent<Animator>();
+            characterAnimator.runtimeAnimatorController = targetAnimatorController;
+            audioSource = GetComponent<AudioSource>()==null?gameObject.AddComponent<AudioSource>():GetComponent<AudioSource>();
+            audioSource.playOnAwake = false;
 
             // An empty stored hair record marks the first visit to this scene; the cloth record is
             // initialised and the hair record is seeded with the initial hair id.
@@ -121,7 +126,7 @@ namespace TabTale.Zenmenia
                 recordStateModel.SetString(characterController.gameDataManager.hairKey,GameDataManager.HairId_Init);
             }
 
-            DebugLogger.Log("A55 : record!! : " + recordStateModel.GetString(characterController.gameDataManager.hairKey));
+            Debug.Log("A55 : record!! : " + recordStateModel.GetString(characterController.gameDataManager.hairKey));
 
             CharacterFoodColorType curHairColor = GameDataManager.GetHairColorTypeByHairId(recordStateModel.GetString(characterController.gameDataManager.hairKey));
 
@@ -159,6 +164,8 @@ namespace TabTale.Zenmenia
                 break;
             }
 
+            hairId = recordStateModel.GetString(characterController.gameDataManager.hairKey);
+
             RestHairType();
 
             // HairTypeID is looked up first by style and then by colour, so both keys must exist
@@ -187,7 +194,7 @@ namespace TabTale.Zenmenia
             initPos = mSceneRootTrans.localPosition;
 
             yield return null;
-            CocoAssetData cocoAssetData = characterTrans.gameObject.GetComponent<CocoAssetData>();
+            CocoAssetData cocoAssetData = characterController.GetDressupStatusRef(AssetCategoryType.HairSalon_Hair);
 
             // Disables the skinned meshes of every cloth piece whose design token does not contain
             // hairId, so only matching hair pieces stay visible.
@@ -208,11 +215,11 @@ namespace TabTale.Zenmenia
                                     continue;
                                 }
 
-                                Transform tempTrans = FindSubTransformByName(mCharacterTrans, targetTrans.name);
+                                Transform tempTrans = characterController.FindSubTransformByName(mCharacterTrans, targetTrans.name);
 
                                 if (tempTrans == null) 
                                 {
-                                    DebugLogger.LogError(string.Format("can find target trans for item with id {0} !!", targetTrans.name));
+                                    Debug.LogError(string.Format("can find target trans for item with id {0} !!", targetTrans.name));
                                 }
 
                                 // When no matching transform is found the error is logged, but
@@ -622,7 +629,7 @@ namespace TabTale.Zenmenia
             // before that only hairColor changes.
             if (ItemCompleteState[GameSalonItemId.Comb])
             {
-                characterController.SaveHairRecord(hairId, gamedata.HairTypeID[hairType][hairColor]);
+                characterController.SaveHairRecord(gamedata.HairTypeID[hairType][hairColor], hairId);
 
                 hairId = gamedata.HairTypeID[hairType][hairColor];
             }
