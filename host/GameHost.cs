@@ -139,6 +139,7 @@ namespace Host
 			{
 				e.delta = step;
 				e.position += e.delta;
+				Input.mousePosition = e.position;
 				Send<IDragHandler>(target, h => h.OnDrag(e));
 				Gesture("OnDrag", new DragGesture { Phase = ContinuousGesturePhase.Updated, Position = e.position, DeltaMove = step, TotalMove = step * (i + 1) });
 				Engine.Step();
@@ -169,6 +170,7 @@ namespace Host
 				if (c is Text) parts.Add("text \"" + ((Text)c).text + "\"");
 				else if (c is Image && ((Image)c).sprite != null) parts.Add("image " + ((Image)c).sprite.name + (((Image)c).fillAmount < 1 ? " fill " + ((Image)c).fillAmount.ToString("0.00", CultureInfo.InvariantCulture) : ""));
 				else if (c is Animator) parts.Add("animator " + ((Animator)c).CurrentState);
+				else if (c is Animation && ((Animation)c).isPlaying) parts.Add("animation " + ((Animation)c).Cast<AnimationState>().First(a => ((Animation)c).IsPlaying(a.name)).name);
 				else if (c is Button && !((Button)c).interactable) parts.Add("disabled");
 				else if (c is MonoBehaviour && !(c is Graphic) && !(c is Selectable)) parts.Add(c.GetType().Name);
 				else if (c is SkinnedMeshRenderer && ((Renderer)c).enabled) parts.Add("mesh");

@@ -12,7 +12,8 @@ namespace Host
 	{
 		static readonly string[] salonTools = { "ShampooTool", "ShowerTool", "DrierTool", "CombTool", "DyeTool", "StyleTool" };
 
-		/// <summary>Foam slots lie where a drag from the screen's corner by 400 pixels to the right passes.</summary>
+		/// <summary>Foam slots lie where a drag from the screen's corner by 400 pixels to the right passes; the shower's nozzle
+		/// reaches them from the next 400 pixels, and the comb's spot lies up and down from the second drag's end.</summary>
 		static Node[] FoamSlots()
 		{
 			return Enumerable.Range(1, 10).Select(i => N("Foam_Slot_" + i, typeof(Image),
@@ -50,12 +51,8 @@ namespace Host
 
 		static Node[] SalonScene()
 		{
-			var controller = new RuntimeAnimatorController { name = "SalonController" };
-			controller.boolStates["IsSmile"] = "Smile";
-			controller.boolStates["IsMirror01"] = "Mirror_01";
-			controller.boolStates["IsMirror02"] = "Mirror_02";
-			controller.boolStates["IsWin"] = "Win";
-			controller.boolStates["IsStandLook"] = "Stand_look";
+			var controller = new RuntimeAnimatorController { name = "SalonController" }.Transition("Any", "IsSmile", "Smile").Transition("Any", "IsMirror01", "Mirror_01")
+				.Transition("Any", "IsMirror02", "Mirror_02").Transition("Any", "IsWin", "Win").Transition("Any", "IsStandLook", "Stand_look");
 			return new[] {
 				N("Camera_UI", typeof(Camera)),
 				N("Canvas", typeof(Canvas),
@@ -70,7 +67,7 @@ namespace Host
 					N("Tools",
 						N("ShampooTool", Shampoo("Shampoo"), Shampoo("Shampoo2")),
 						N("ShowerTool", "inactive",
-							N("Shower", typeof(Image), typeof(GameSalonShowerItemView), AtRest(), N("Spray", "inactive", N("Trigger")),
+							N("Shower", typeof(Image), typeof(GameSalonShowerItemView), AtRest(), N("Spray", "inactive", N("Trigger", Set<Transform>(t => t.localPosition = new Vector3(-4, 0, 0)))),
 								Set<GameSalonShowerItemView>(v =>
 								{
 									v.TargetGameObject = v.transform.Find("Spray").gameObject;
@@ -79,7 +76,7 @@ namespace Host
 								}))),
 						N("DrierTool", "inactive"),
 						N("CombTool", "inactive",
-							N("Spot", typeof(BoxCollider), Set<BoxCollider>(b => { b.size = new Vector3(1, 8, 1); b.transform.localPosition = new Vector3(-5.12f, 0, 0); })),
+							N("Spot", typeof(BoxCollider), Set<BoxCollider>(b => { b.size = new Vector3(1, 8, 1); b.transform.localPosition = new Vector3(2.88f, 0, 0); })),
 							N("BacteriaComb", typeof(Image), typeof(GameSalonBacteriaVombItemView),
 								Set<GameSalonBacteriaVombItemView>(v =>
 								{

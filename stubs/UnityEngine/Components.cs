@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine's art assets and built-in components. Art is a blank placeholder of
 // the asked type; Animator, Animation, ParticleSystem and AudioSource keep their state only;
-// colliders are boxes around their objects that rays hit; Physics.Raycast hits the object the
-// host's pointer names.
+// rays from the host's pointer hit the object it names, other rays the colliders' boxes they pass
+// through.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -167,7 +167,7 @@ namespace UnityEngine
 	}
 	public class MeshFilter : Component { public Mesh mesh = new Mesh(); public Mesh sharedMesh { get { return mesh; } set { mesh = value; } } }
 	public class TextMesh : Component { public string text = ""; public Color color = Color.white; public int fontSize; }
-	/// <summary>An axis-aligned box around its object; rays hit the box.</summary>
+	/// <summary>A ray from the host's pointer (Physics.FromPointer) hits while the pointer (EventSystem.pointed) is on the collider's object or one above it, its textureCoord the pointer's place across the screen; any other ray hits where it passes through the collider's box.</summary>
 	public class Collider : Component
 	{
 		public bool enabled = true;
@@ -175,6 +175,15 @@ namespace UnityEngine
 		public bool Raycast(Ray ray, out RaycastHit hit, float maxDistance)
 		{
 			hit = new RaycastHit();
+			if (!enabled || !gameObject.activeInHierarchy) return false;
+			if (Physics.FromPointer(ray))
+			{
+				var g = EventSystems.EventSystem.pointed;
+				if (g == null || !g.activeInHierarchy || !transform.IsChildOf(g.transform)) return false;
+				var tUV = new Vector2(Input.mousePosition.x / Screen.width, Input.mousePosition.y / Screen.height);
+				hit = new RaycastHit { collider = this, point = transform.position, distance = Vector3.Distance(ray.origin, transform.position), textureCoord = tUV };
+				return hit.distance <= maxDistance;
+			}
 			var b = bounds;
 			float near = 0, far = maxDistance;
 			for (int i = 0; i < 3; i++)
@@ -207,7 +216,12 @@ namespace UnityEngine
 	}
 	public static class Physics
 	{
-		/// <summary>A ray hits the object the host's pointer names (EventSystem.pointed), if it holds an enabled collider on a layer of the mask.</summary>
+		/// <summary>Whether the ray starts at the host's pointer as a camera places it (ScreenPointToRay or ScreenToWorldPoint of Input.mousePosition).</summary>
+		public static bool FromPointer(Ray ray)
+		{
+			return Object.FindObjectsOfType<Camera>().Any(c => Vector3.Distance(c.ScreenToWorldPoint(Input.mousePosition), ray.origin) < 1e-3f);
+		}
+		/// <summary>A ray from the host's pointer hits the object the pointer names (EventSystem.pointed), if it holds an enabled collider on a layer of the mask; any other ray hits the boxes it passes through, nearest first.</summary>
 		public static bool Raycast(Ray ray, out RaycastHit hit) { return Raycast(ray, out hit, float.PositiveInfinity, -1); }
 		public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance) { return Raycast(ray, out hit, maxDistance, -1); }
 		public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance, int layerMask)
@@ -221,20 +235,18 @@ namespace UnityEngine
 		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance, int layerMask)
 		{
 			var g = EventSystems.EventSystem.pointed;
-			var c = g != null && g.activeInHierarchy && (layerMask & (1 << g.layer)) != 0 ? g.GetComponents<Collider>().FirstOrDefault(x => x.enabled) : null;
-			return c == null ? new RaycastHit[0] : new[] { new RaycastHit { collider = c, point = g.transform.position, distance = Vector3.Distance(ray.origin, g.transform.position) } };
+			var colliders = FromPointer(ray) ? (g != null && g.activeInHierarchy ? g.GetComponents<Collider>().Where(x => x.enabled).Take(1) : new Collider[0]) : Object.FindObjectsOfType<Collider>();
+			var hits = new List<RaycastHit>();
+			foreach (var c in colliders.Where(x => (layerMask & (1 << x.gameObject.layer)) != 0))
+			{
+				RaycastHit h;
+				if (c.Raycast(ray, out h, maxDistance)) hits.Add(h);
+			}
+			return hits.OrderBy(h => h.distance).ToArray();
 		}
 		public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hit)
 		{
-			hit = new RaycastHit();
-			var ray = new Ray(start, (end - start).normalized);
-			bool found = false;
-			foreach (var c in Object.FindObjectsOfType<Collider>())
-			{
-				RaycastHit h;
-				if (c.enabled && c.Raycast(ray, out h, Vector3.Distance(start, end)) && (!found || h.distance < hit.distance)) { hit = h; found = true; }
-			}
-			return found;
+			return Raycast(new Ray(start, (end - start).normalized), out hit, Vector3.Distance(start, end));
 		}
 	}
 	public class Light : Behaviour { public Color color = Color.white; public float intensity = 1; }
@@ -271,8 +283,21 @@ namespace UnityEngine
 		public Vector3 GetPoint(float d) { return origin + direction * d; }
 	}
 
-	/// <summary>Holds the state each bool parameter leads to while it is set true.</summary>
-	public class RuntimeAnimatorController : Object { public readonly Dictionary<string, string> boolStates = new Dictionary<string, string>(); }
+	/// <summary>
+	/// What a controller asset would say: each state's length (one second if not named), its clip
+	/// and its transitions on a bool parameter (from "Any" or a named state).
+	/// </summary>
+	public class RuntimeAnimatorController : Object
+	{
+		public readonly Dictionary<string, float> lengths = new Dictionary<string, float>();
+		public readonly List<string[]> transitions = new List<string[]>();
+		public RuntimeAnimatorController Transition(string from, string parameter, string to) { transitions.Add(new[] { from, parameter, to }); return this; }
+		public RuntimeAnimatorController Length(string state, float seconds) { lengths[state] = seconds; return this; }
+		internal float LengthOf(string state) { float l; return lengths.TryGetValue(state, out l) ? l : 1f; }
+		public readonly Dictionary<string, string> clips = new Dictionary<string, string>();
+		public RuntimeAnimatorController Clip(string state, string clip) { clips[state] = clip; return this; }
+		internal string ClipOf(string state) { string c; return clips.TryGetValue(state, out c) ? c : state; }
+	}
 	public class Avatar : Object { }
 
 	public struct AnimatorStateInfo
@@ -290,10 +315,11 @@ namespace UnityEngine
 
 	public struct AnimatorClipInfo { public AnimationClip clip; public float weight; }
 
-	/// <summary>Keeps the current state and the parameters; a bool set true enters the state its controller ties to it; a state lasts one second, then goes back to Idle.</summary>
+	/// <summary>Keeps the current state and the parameters; a state lasts its controller's length (else one second), then goes back to Idle; a true bool parameter takes its controller's transition from the frame after it was set, as after the engine's animation pass.</summary>
 	public class Animator : Behaviour
 	{
 		readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
+		readonly Dictionary<string, float> changed = new Dictionary<string, float>();
 		string state = "Idle";
 		float started;
 		public RuntimeAnimatorController runtimeAnimatorController;
@@ -312,24 +338,27 @@ namespace UnityEngine
 		public void CrossFade(string stateName, float duration, int layer) { Play(stateName); }
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer)
 		{
-			if (state != "Idle" && Time.time - started >= 1f) state = "Idle";
-			return new AnimatorStateInfo { state = state, time = Time.time - started, length = 1f };
+			var c = runtimeAnimatorController;
+			float length = c != null ? c.LengthOf(state) : 1f;
+			if (state != "Idle" && Time.time - started >= length) { state = "Idle"; started = Time.time; }
+			if (c != null)
+				foreach (var t in c.transitions)
+					if ((t[0] == "Any" || t[0] == state) && t[2] != state && GetBool(t[1]) && SetBefore(t[1])) { Play(t[2]); break; }
+			length = c != null ? c.LengthOf(state) : 1f;
+			return new AnimatorStateInfo { state = state, time = Time.time - started, length = length };
 		}
 		public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layer)
 		{
-			return new[] { new AnimatorClipInfo { clip = new AnimationClip { name = GetCurrentAnimatorStateInfo(layer).state }, weight = 1 } };
+			var state = GetCurrentAnimatorStateInfo(layer).state;
+			return new[] { new AnimatorClipInfo { clip = new AnimationClip { name = runtimeAnimatorController != null ? runtimeAnimatorController.ClipOf(state) : state }, weight = 1 } };
 		}
 		public AnimatorStateInfo GetNextAnimatorStateInfo(int layer) { return GetCurrentAnimatorStateInfo(layer); }
 		public bool IsInTransition(int layer) { return false; }
 		T Get<T>(string k) { object v; return parameters.TryGetValue(k, out v) && v is T ? (T)v : default(T); }
 		public void SetFloat(string k, float v) { parameters[k] = v; }
 		public float GetFloat(string k) { return Get<float>(k); }
-		public void SetBool(string k, bool v)
-		{
-			parameters[k] = v;
-			string tState;
-			if (v && runtimeAnimatorController != null && runtimeAnimatorController.boolStates.TryGetValue(k, out tState)) Play(tState);
-		}
+		public void SetBool(string k, bool v) { if (GetBool(k) != v) changed[k] = Time.time; parameters[k] = v; }
+		bool SetBefore(string k) { float t; return !changed.TryGetValue(k, out t) || t < Time.time; }
 		public bool GetBool(string k) { return Get<bool>(k); }
 		public void SetInteger(string k, int v) { parameters[k] = v; }
 		public int GetInteger(string k) { return Get<int>(k); }
@@ -351,7 +380,7 @@ namespace UnityEngine
 		public bool enabled;
 	}
 
-	/// <summary>Keeps which clip plays; a clip plays for its length.</summary>
+	/// <summary>Keeps which clip plays; a clip plays for its length, or on while it loops or clamps forever.</summary>
 	public class Animation : Behaviour, System.Collections.IEnumerable
 	{
 		readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
@@ -370,7 +399,7 @@ namespace UnityEngine
 			}
 		}
 		public System.Collections.IEnumerator GetEnumerator() { return states.Values.ToList().GetEnumerator(); }
-		public bool isPlaying { get { return playing != null && (this[playing].wrapMode == WrapMode.Loop || Time.time - startedAt < this[playing].length); } }
+		public bool isPlaying { get { return playing != null && (this[playing].wrapMode == WrapMode.Loop || this[playing].wrapMode == WrapMode.ClampForever || Time.time - startedAt < this[playing].length); } }
 		public bool IsPlaying(string name) { return playing == name && isPlaying; }
 		public bool Play() { return Play(clip != null ? clip.name : "Default"); }
 		public bool Play(string name) { playing = name; startedAt = Time.time; this[name].enabled = true; return true; }
@@ -492,7 +521,7 @@ namespace UnityEngine
 
 	/// <summary>
 	/// No bundle files exist: a bundle holds a blank asset named after its file, of the kind its
-	/// folder names: "icons" a Texture2D, "materials" a Material, anything else a mesh object
+	/// folder names: "icons" a Texture2D, "materials" a Material with a white texture, anything else a mesh object
 	/// with a SkinnedMeshRenderer and a blank mesh of that name.
 	/// </summary>
 	public class AssetBundle : Object
@@ -505,7 +534,7 @@ namespace UnityEngine
 			name = parts[parts.Length - 1];
 			var folder = parts.Length > 1 ? parts[parts.Length - 2] : "";
 			if (folder == "icons") mainAsset = new Texture2D(64, 64) { name = name };
-			else if (folder == "materials") mainAsset = new Material { name = name };
+			else if (folder == "materials") { var t = Texture2D.whiteTexture; t.name = name; mainAsset = new Material { name = name, mainTexture = t }; }
 			else
 			{
 				var g = new GameObject(name);

@@ -26,7 +26,12 @@ namespace Game.Tests
 
 		static void Click(string name, float wait = 0.5f) { GameHost.Click(name); Engine.Run(wait); }
 
-		static void Drag(string name, float dx, float dy, float wait = 0.5f) { GameHost.Drag(name, dx, dy); Engine.Run(wait); }
+		static void Drag(string name, float fromX, float dx, float dy, float wait = 0.5f)
+		{
+			Input.mousePosition = new Vector3(fromX, 0, 0);
+			GameHost.Drag(name, dx, dy);
+			Engine.Run(wait);
+		}
 
 		static string Hair(HairType style, AssetColorType color) { return Play.Get<GameData>().HairTypeID[style][color]; }
 
@@ -38,15 +43,15 @@ namespace Game.Tests
 
 		static string AvatarPath() { return Path.Combine(Application.persistentDataPath, "characterAvatarImage.png"); }
 
-		static void CombToPanel() { Drag("BacteriaComb", 0, 700, 1f); }
+		static void CombToPanel() { Drag("BacteriaComb", 800, 0, 700, 1f); }
 
 		[Fact]
 		public void AVisitWashesCombsDyesAndStylesThenLeavingSavesHairClothesAndAvatar()
 		{
 			var doll = EnterSalon();
 			Assert.Equal(GameDataManager.HairId_Init, Worn(doll));
-			Drag("Shampoo", 400, 0, 4f);
-			Drag("Shower", 400, 0, 4f);
+			Drag("Shampoo", 0, 400, 0, 4f);
+			Drag("Shower", 400, 400, 0, 4f);
 			Click("Next", 2.5f);
 			CombToPanel();
 			foreach (var bug in new[] { "Bug1", "Bug2", "Bug3", "Bug4" })
@@ -131,17 +136,17 @@ namespace Game.Tests
 			var water = new List<int>();
 			Play.Get<SetWaterActiveSignal>().AddListener(water.Add);
 			var foam = Play.Find("Foam").transform;
-			Drag("Shampoo", 400, 0);
+			Drag("Shampoo", 0, 400, 0);
 			Assert.Equal(Play.Find("FoamSlots").GetComponentsInChildren<Transform>().Length - 6, foam.childCount);
 			Assert.False(Play.Find("Shampoo2").GetComponent<GameButtonTouchDownUpView>().allowTouch);
 			Assert.False(Play.Find("Shampoo2").GetComponent<GameSalonShampooItemView>().enabled);
-			Drag("Shampoo2", 400, 0, 4f);
+			Drag("Shampoo2", 0, 400, 0, 4f);
 			Assert.Equal(5, foam.childCount);
 
-			Drag("Shower", 100, 0);
+			Drag("Shower", 400, 100, 0);
 			Assert.Equal(new[] { 1, 2 }, water);
-			Drag("Shower", 400, 0);
-			Drag("Shower", 400, 0);
+			Drag("Shower", 500, 300, 0);
+			Drag("Shower", 400, 400, 0);
 			Assert.Equal(new[] { 1, 2, 3, 4, 5 }, water);
 			Assert.All(foam.GetComponentsInChildren<Image>(), i => Assert.Equal(0f, i.color.a));
 			Assert.Equal(2, mPays.Count);

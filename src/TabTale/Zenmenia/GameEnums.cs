@@ -2,7 +2,7 @@ using System;
 
 namespace TabTale.Zenmenia
 {
-	public enum GameSceneId { None, CoverPage, Home, Map, Dress, MakeUp, Spa, HairSalon, Clinic, Restaurant, TrainingRoom, PhotoStudio, Show, Store, Rank, Video }
+	public enum GameSceneId { None, CoverPage, Home, Map, Dress, MakeUp, Spa, HairSalon, Clinic, Restaurant, TrainingRoom, PhotoStudio, Show, Store, Rank, Video, TShow }
 
 	public enum AssetCategoryType
 	{
@@ -29,7 +29,7 @@ namespace TabTale.Zenmenia
 
 	public enum GameClinicItemId { Stethoscope, Termomete, Injector, Pill, Spray, IceBag, Corron, Perspective }
 
-	public enum GameRestaurantItemId { Hamburg, Cake, Salad, Juice, coffee }
+	public enum GameRestaurantItemId { Hamburg = 1, Cake, Salad, Juice, coffee }
 
 	public enum GameSalonItemId { Shampo, Shower, Drier, Bacteria_comb, Dye, Comb }
 
@@ -81,6 +81,8 @@ namespace TabTale.Zenmenia
 	public enum TShowSceneStatus { None, Enter, Show, Finished }
 
 	public enum MakeupStepType { EyeShadow, EyeLine, EyeBrow, Cheek, LipStick, LipGloss, FacePainting, PimpleSwab }
+
+	public enum CharacterLogicAnimaitonId { WhatCanHelpYou, AfterMakeUp, RandomChangeState }
 
 	public enum LockGameObjectType { UI, Three_DIm }
 
