@@ -1,3 +1,4 @@
+// Temporary copy of the salon signals GameHomeSceneManager.cs declares, until issue 9 takes that file off the remove list; delete it then.
 using UnityEngine;
 using UnityEngine.UI;
 using strange.extensions.signal.impl;
