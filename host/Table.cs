@@ -81,7 +81,7 @@ namespace Host
 			{ "Clinic", () => new Node[0] },
 			{ "Restaurant", RestaurantScene },
 			{ "TrainingRoom", () => new[] { N("Canvas", typeof(Canvas), CrossPromoButton()) } },
-			{ "PhotoStudio", () => new Node[0] },
+			{ "PhotoStudio", PhotoScene },
 			{ "Show", () => new Node[0] },
 		};
 
@@ -132,6 +132,8 @@ namespace Host
 			{ "UIPrefabs/DressupItemButton", () => N("DressupItemButton", typeof(Image), typeof(GameDressupItemView), N("mTargetImage", typeof(Image))) },
 			{ "UIPrefabs/MakeupItemButton", () => N("MakeupItemButton", typeof(Image), typeof(GameMakeupWearItemView), N("mTargetImage", typeof(Image))) },
 			{ "UIPrefabs/AdsBannerPopupPrefab", () => N("AdsBannerPopupPrefab", typeof(GameAdsBannerPopupView), N("grayBg", typeof(Image))) },
+			{ "UIPrefabs/PhotoStudio_Photo_Prefab", PhotoPrefab },
+			{ "UIPrefabs/ShowAlertViewUIPrefab", AlertPrefab },
 			{ "UIPrefabs/Gold", () => N("Gold", N("Gold", typeof(Image), typeof(Animation), typeof(BoxCollider), typeof(GameRestaurantGoldMoveView))) },
 			{ "UIPrefabs/Gift", () => N("Gift", N("Gift", N("Gift", typeof(Image), typeof(GameGiftView)))) },
 		};
