@@ -108,7 +108,9 @@ namespace Host
 						Msg(PhoneMsgType.FirstHomeFinish, layout("Invite"), GameSceneId.Home, "0.4", "go", "close"),
 						Msg(PhoneMsgType.FirstMainFinish, layout("Invite"), GameSceneId.Spa, "2.9", "go", "close"),
 						Msg(PhoneMsgType.EndDress, layout("Invite"), GameSceneId.MakeUp, "3.2", "go", "close", "later"),
-						Msg(PhoneMsgType.EndMakeUp, layout("Invite"), GameSceneId.Spa, "4.7", "go", "close", "later"),
+						new PhoneMsgContent { type = PhoneMsgType.EndMakeUp, trans = layout("Invite"), content = new[] {
+							Msg(PhoneMsgType.EndMakeUp, null, GameSceneId.Spa, "4.7", "go", "close", "later").content[0],
+							Msg(PhoneMsgType.EndMakeUp, null, GameSceneId.CoverShoot, "4.8", "go", "close", "later").content[0] } },
 						Msg(PhoneMsgType.EndSpa, layout("Invite"), GameSceneId.Show, "7.4", "go", "close", "later"),
 						Msg(PhoneMsgType.DailyInviation, layout("Invite"), GameSceneId.Video, "1.3", "go", "close", "later"),
 						Msg(PhoneMsgType.StarEnough, layout("Invite"), GameSceneId.Show, "1.2", "go", "close", "later"),

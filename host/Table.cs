@@ -73,6 +73,7 @@ namespace Host
 					N("statesIcon", typeof(Image)),
 					N("Button_Next_Spa", typeof(Image), typeof(Button), typeof(GameLoadLevelButtonView), Set<GameLoadLevelButtonView>(v => v.targetSceneId = GameSceneId.Spa)),
 					N("Button_Next_TShow", typeof(Image), typeof(Button), typeof(GameLoadLevelButtonView), Set<GameLoadLevelButtonView>(v => v.targetSceneId = GameSceneId.TShow)),
+					N("MapButton", typeof(Image), typeof(Button), typeof(GameLoadLevelButtonView), Set<GameLoadLevelButtonView>(v => v.targetSceneId = GameSceneId.Map)),
 					N("GameGenerateStarView", typeof(GameGenerateStarView), Set<GameGenerateStarView>(v => { v.starRange = Enumerable.Range(0, 5).Select(i => new Vector2(-300 + i * 120, -180 + i * 120)).ToArray(); v.y = 200; }))),
 				N("MakeUp", typeof(GameMakeupSceneManager)),
 			} },
@@ -83,6 +84,7 @@ namespace Host
 			{ "TrainingRoom", () => new[] { N("Canvas", typeof(Canvas), CrossPromoButton()) } },
 			{ "PhotoStudio", PhotoScene },
 			{ "Show", () => new Node[0] },
+			{ "CoverShoot", CoverShootScene },
 		};
 
 		static readonly Dictionary<string, Func<UnityEngine.Object>> assets = new Dictionary<string, Func<UnityEngine.Object>>
@@ -134,6 +136,8 @@ namespace Host
 			{ "UIPrefabs/AdsBannerPopupPrefab", () => N("AdsBannerPopupPrefab", typeof(GameAdsBannerPopupView), N("grayBg", typeof(Image))) },
 			{ "UIPrefabs/PhotoStudio_Photo_Prefab", PhotoPrefab },
 			{ "UIPrefabs/ShowAlertViewUIPrefab", AlertPrefab },
+			{ "UIPrefabs/CoverShoot_SelectCover_Prefab", CoverShootCoverPrefab },
+			{ "UIPrefabs/CoverShoot_SelectPhoto_Prefab", CoverShootPhotoPrefab },
 			{ "UIPrefabs/Gold", () => N("Gold", N("Gold", typeof(Image), typeof(Animation), typeof(BoxCollider), typeof(GameRestaurantGoldMoveView))) },
 			{ "UIPrefabs/Gift", () => N("Gift", N("Gift", N("Gift", typeof(Image), typeof(GameGiftView)))) },
 		};

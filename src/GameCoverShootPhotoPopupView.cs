@@ -102,6 +102,7 @@ public class GameCoverShootPhotoPopupView : GameView
     void popupViewAppear()
     {
         StartCoroutine(showAppear());
+        StartCoroutine("Countdown");
     }
 
     /// <summary>

@@ -2,7 +2,7 @@ using System;
 
 namespace TabTale.Zenmenia
 {
-	public enum GameSceneId { None, CoverPage, Home, Map, Dress, MakeUp, Spa, HairSalon, Clinic, Restaurant, TrainingRoom, PhotoStudio, Show, Store, Rank, Video, TShow }
+	public enum GameSceneId { None, CoverPage, Home, Map, Dress, MakeUp, Spa, HairSalon, Clinic, Restaurant, TrainingRoom, PhotoStudio, Show, Store, Rank, Video, TShow, CoverShoot }
 
 	public enum AssetCategoryType
 	{
