@@ -23,7 +23,7 @@ namespace Host
 				N("Main Camera", typeof(Camera), typeof(CoverShootCameraAni), "tag:MainCamera", Set<CoverShootCameraAni>(v =>
 				{
 					v.mCameraPos = new[] { new Vector3(0, 1.2f, -3f), new Vector3(-0.6f, 1.4f, -2.6f), new Vector3(0.6f, 1f, -2.4f) };
-					v.mCameraAngel = new[] { Vector3.zero, new Vector3(5, 12, 0), new Vector3(-3, -12, 2) };
+					v.mCameraAngel = new[] { Vector3.zero, new Vector3(5, 12, 0), new Vector3(3, 348, 2) };
 				})),
 				N("GameCoverShootSceneManager", typeof(GameCoverShootSceneManager)),
 				N("Canvas", typeof(Canvas),
