@@ -22,7 +22,7 @@ namespace Host
 				AgeGate(),
 			} },
 			{ "Map", MapScene },
-			{ "Home", () => new Node[0] },
+			{ "Home", HomeScene },
 			{ "Dressup", () => new[] {
 				N("Camera_UI", typeof(Camera)),
 				N("Canvas_SceneBg_Texture", typeof(RawImage)),
@@ -111,7 +111,7 @@ namespace Host
 
 		static readonly Dictionary<string, Func<Node>> prefabs = new Dictionary<string, Func<Node>>
 		{
-			{ "doll", () => N("doll", typeof(Animator), typeof(GameAnimtorController)) },
+			{ "doll", () => N("doll", typeof(Animator), typeof(GameMorphController), typeof(GameAnimtorController)) },
 			{ "UI Scene Transition", () => N("UI Scene Transition", typeof(Animator)) },
 			{ "UIPrefabs/RankBackground", RankBackground },
 			{ "UIPrefabs/VideoBackground", VideoBackground },
@@ -138,6 +138,11 @@ namespace Host
 			{ "UIPrefabs/ShowAlertViewUIPrefab", AlertPrefab },
 			{ "UIPrefabs/CoverShoot_SelectCover_Prefab", CoverShootCoverPrefab },
 			{ "UIPrefabs/CoverShoot_SelectPhoto_Prefab", CoverShootPhotoPrefab },
+			{ "UIPrefabs/Home_Items_Face", () => HomeItems(DesignFaceStep.Face) },
+			{ "UIPrefabs/Home_Items_Eye", () => HomeItems(DesignFaceStep.Eye) },
+			{ "UIPrefabs/Home_Items_Nose", () => HomeItems(DesignFaceStep.Nose) },
+			{ "UIPrefabs/Home_Items_Mouth", () => HomeItems(DesignFaceStep.Mouth) },
+			{ "UIPrefabs/Home_Items_Skin", () => HomeItems(DesignFaceStep.Skin) },
 			{ "UIPrefabs/Gold", () => N("Gold", N("Gold", typeof(Image), typeof(Animation), typeof(BoxCollider), typeof(GameRestaurantGoldMoveView))) },
 			{ "UIPrefabs/Gift", () => N("Gift", N("Gift", N("Gift", typeof(Image), typeof(GameGiftView)))) },
 		};

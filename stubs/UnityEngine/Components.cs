@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine's art assets and built-in components. Art is a blank placeholder of
 // the asked type; Animator, Animation, ParticleSystem and AudioSource keep their state only;
-// colliders are boxes around their objects that rays hit; Physics.Raycast hits the object the
-// host's pointer names.
+// rays from the host's pointer hit the object it names, other rays the colliders' boxes they pass
+// through.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -185,7 +185,7 @@ namespace UnityEngine
 	}
 	public class MeshFilter : Component { public Mesh mesh = new Mesh(); public Mesh sharedMesh { get { return mesh; } set { mesh = value; } } }
 	public class TextMesh : Component { public string text = ""; public Color color = Color.white; public int fontSize; }
-	/// <summary>A ray hits while the host's pointer (EventSystem.pointed) is on the collider's object or one above it; the hit's textureCoord is the pointer's place across the screen.</summary>
+	/// <summary>A ray from the host's pointer (Physics.FromPointer) hits while the pointer (EventSystem.pointed) is on the collider's object or one above it, its textureCoord the pointer's place across the screen; any other ray hits where it passes through the collider's box.</summary>
 	public class Collider : Component
 	{
 		public bool enabled = true;
@@ -193,10 +193,28 @@ namespace UnityEngine
 		public bool Raycast(Ray ray, out RaycastHit hit, float maxDistance)
 		{
 			hit = new RaycastHit();
-			var g = EventSystems.EventSystem.pointed;
-			if (!enabled || g == null || !g.activeInHierarchy || !transform.IsChildOf(g.transform)) return false;
-			var uv = new Vector2(Input.mousePosition.x / Screen.width, Input.mousePosition.y / Screen.height);
-			hit = new RaycastHit { collider = this, point = transform.position, distance = Vector3.Distance(ray.origin, transform.position), textureCoord = uv };
+			if (!enabled || !gameObject.activeInHierarchy) return false;
+			if (Physics.FromPointer(ray))
+			{
+				var g = EventSystems.EventSystem.pointed;
+				if (g == null || !g.activeInHierarchy || !transform.IsChildOf(g.transform)) return false;
+				var tUV = new Vector2(Input.mousePosition.x / Screen.width, Input.mousePosition.y / Screen.height);
+				hit = new RaycastHit { collider = this, point = transform.position, distance = Vector3.Distance(ray.origin, transform.position), textureCoord = tUV };
+				return hit.distance <= maxDistance;
+			}
+			var b = bounds;
+			float near = 0, far = maxDistance;
+			for (int i = 0; i < 3; i++)
+			{
+				if (Math.Abs(ray.direction[i]) < 1e-6f) { if (ray.origin[i] < b.min[i] || ray.origin[i] > b.max[i]) return false; continue; }
+				float t1 = (b.min[i] - ray.origin[i]) / ray.direction[i], t2 = (b.max[i] - ray.origin[i]) / ray.direction[i];
+				near = Math.Max(near, Math.Min(t1, t2));
+				far = Math.Min(far, Math.Max(t1, t2));
+				if (near > far) return false;
+			}
+			var p = ray.GetPoint(near);
+			var uv = new Vector2(b.size.x > 0 ? (p.x - b.min.x) / b.size.x : 0, b.size.y > 0 ? (p.y - b.min.y) / b.size.y : 0);
+			hit = new RaycastHit { collider = this, point = p, distance = near, textureCoord = uv };
 			return true;
 		}
 	}
@@ -216,7 +234,12 @@ namespace UnityEngine
 	}
 	public static class Physics
 	{
-		/// <summary>A ray hits the object the host's pointer names (EventSystem.pointed), if it holds an enabled collider on a layer of the mask.</summary>
+		/// <summary>Whether the ray starts at the host's pointer as a camera places it (ScreenPointToRay or ScreenToWorldPoint of Input.mousePosition).</summary>
+		public static bool FromPointer(Ray ray)
+		{
+			return Object.FindObjectsOfType<Camera>().Any(c => Vector3.Distance(c.ScreenToWorldPoint(Input.mousePosition), ray.origin) < 1e-3f);
+		}
+		/// <summary>A ray from the host's pointer hits the object the pointer names (EventSystem.pointed), if it holds an enabled collider on a layer of the mask; any other ray hits the boxes it passes through, nearest first.</summary>
 		public static bool Raycast(Ray ray, out RaycastHit hit) { return Raycast(ray, out hit, float.PositiveInfinity, -1); }
 		public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance) { return Raycast(ray, out hit, maxDistance, -1); }
 		public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance, int layerMask)
@@ -230,20 +253,19 @@ namespace UnityEngine
 		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance, int layerMask)
 		{
 			var g = EventSystems.EventSystem.pointed;
-			var c = g != null && g.activeInHierarchy && (layerMask & (1 << g.layer)) != 0 ? g.GetComponents<Collider>().FirstOrDefault(x => x.enabled) : null;
-			return c == null ? new RaycastHit[0] : new[] { new RaycastHit { collider = c, point = g.transform.position, distance = Vector3.Distance(ray.origin, g.transform.position) } };
-		}
-		public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hit)
-		{
-			hit = new RaycastHit();
-			var ray = new Ray(start, (end - start).normalized);
-			bool found = false;
-			foreach (var c in Object.FindObjectsOfType<Collider>())
+			var colliders = FromPointer(ray) ? (g != null && g.activeInHierarchy ? g.GetComponents<Collider>().Where(x => x.enabled).Take(1) : new Collider[0]) : Object.FindObjectsOfType<Collider>();
+			var hits = new List<RaycastHit>();
+			foreach (var c in colliders.Where(x => (layerMask & (1 << x.gameObject.layer)) != 0))
 			{
 				RaycastHit h;
-				if (c.enabled && c.Raycast(ray, out h, Vector3.Distance(start, end)) && (!found || h.distance < hit.distance)) { hit = h; found = true; }
+				if (c.Raycast(ray, out h, maxDistance)) hits.Add(h);
 			}
-			return found;
+			return hits.OrderBy(h => h.distance).ToArray();
+		}
+		/// <summary>As Raycast, within the segment's length.</summary>
+		public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hit)
+		{
+			return Raycast(new Ray(start, (end - start).normalized), out hit, Vector3.Distance(start, end));
 		}
 	}
 	public class Light : Behaviour { public Color color = Color.white; public float intensity = 1; }
@@ -268,7 +290,7 @@ namespace UnityEngine
 		public float aspect { get { return (float)Screen.width / Screen.height; } }
 		public void Render() { }
 		public Vector3 WorldToScreenPoint(Vector3 p) { return new Vector3(p.x * 100 + Screen.width / 2f, p.y * 100 + Screen.height / 2f, p.z); }
-		public Vector3 ScreenToWorldPoint(Vector3 p) { return new Vector3((p.x - Screen.width / 2f) / 100, (p.y - Screen.height / 2f) / 100, p.z); }
+		public Vector3 ScreenToWorldPoint(Vector3 p) { return transform.position + new Vector3((p.x - Screen.width / 2f) / 100, (p.y - Screen.height / 2f) / 100, p.z); }
 		public Vector3 WorldToViewportPoint(Vector3 p) { var s = WorldToScreenPoint(p); return new Vector3(s.x / Screen.width, s.y / Screen.height, s.z); }
 		public Vector3 ViewportToWorldPoint(Vector3 p) { return ScreenToWorldPoint(new Vector3(p.x * Screen.width, p.y * Screen.height, p.z)); }
 		public Ray ScreenPointToRay(Vector3 p) { return new Ray(ScreenToWorldPoint(p), transform.forward); }
@@ -523,6 +545,8 @@ namespace UnityEngine
 	/// </summary>
 	public class AssetBundle : Object
 	{
+		/// <summary>The components, besides its renderer, that a model of that name comes with; the host names them.</summary>
+		public static Func<string, Type[]> ModelComponents = name => new Type[0];
 		readonly Object[] assets;
 		public Object mainAsset { get; private set; }
 		internal AssetBundle(string url)
@@ -539,6 +563,7 @@ namespace UnityEngine
 				g.activeSelf_ = false;
 				mainAsset = g.AddComponent<SkinnedMeshRenderer>();
 				((SkinnedMeshRenderer)mainAsset).sharedMesh = new Mesh { name = name };
+				foreach (var t in ModelComponents(name)) g.AddComponent(t);
 			}
 			assets = new[] { mainAsset };
 		}

@@ -181,32 +181,41 @@ namespace UnityEngine.UI
 
 	public class Scrollbar : Selectable { public float value, size; }
 
-	public class InputField : Selectable
+	/// <summary>A click focuses it; while focused, the typed keys go into its text, its text component and onValueChanged.</summary>
+	public class InputField : Selectable, IPointerClickHandler
 	{
 		public class SubmitEvent : Events.UnityEvent<string> { }
 		public class OnChangeEvent : Events.UnityEvent<string> { }
 		public SubmitEvent onEndEdit = new SubmitEvent();
 		public OnChangeEvent onValueChanged = new OnChangeEvent();
 		string mText = "";
-		public string text { get { return mText; } set { mText = value ?? ""; onValueChanged.Invoke(mText); } }
+		public string text { get { return mText; } set { mText = value ?? ""; if (textComponent != null) textComponent.text = mText; onValueChanged.Invoke(mText); } }
 		public int characterLimit;
 		public Text textComponent;
 		public Graphic placeholder;
 		public bool isFocused;
 		public void ActivateInputField() { isFocused = true; }
 		public void DeactivateInputField() { isFocused = false; }
+		public void OnPointerClick(PointerEventData e) { if (IsInteractable()) ActivateInputField(); }
+		void Update()
+		{
+			if (!isFocused) return;
+			foreach (char c in Input.inputString)
+				if (c != '\b') text = mText + c;
+				else if (mText.Length > 0) text = mText.Substring(0, mText.Length - 1);
+		}
 	}
 
 	public class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
 	{
 		public class ScrollRectEvent : Events.UnityEvent<Vector2> { }
-		public enum MovementType { Unrestricted, Elastic, Clamped }
-		public MovementType movementType = MovementType.Elastic;
 		public ScrollRectEvent onValueChanged = new ScrollRectEvent();
 		public RectTransform content, viewport;
 		public bool horizontal = true, vertical = true, inertia = true;
 		public float decelerationRate = 0.135f, elasticity = 0.1f, scrollSensitivity = 1f;
 		public Vector2 velocity;
+		public enum MovementType { Unrestricted, Elastic, Clamped }
+		public MovementType movementType = MovementType.Elastic;
 		public Vector2 normalizedPosition { get { return new Vector2(horizontalNormalizedPosition, verticalNormalizedPosition); } set { horizontalNormalizedPosition = value.x; verticalNormalizedPosition = value.y; } }
 		float h, v = 1;
 		public float horizontalNormalizedPosition { get { return h; } set { h = Mathf.Clamp01(value); onValueChanged.Invoke(normalizedPosition); } }

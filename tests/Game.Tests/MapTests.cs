@@ -130,7 +130,7 @@ namespace Game.Tests
 		[Fact]
 		public void RankPopupListsTheRowsRenamesAndTheIconGoesHome()
 		{
-			var gameData = EnterMap(Returning + ",\"fansValue\":600,\"stringKeyValueDic\":{\"CharacterName\":\"Lina\"}");
+			var gameData = EnterMap(Returning + ",\"fansValue\":600,\"stringKeyValueDic\":{\"characterName\":\"Lina\"}");
 			Assert.Equal(PhoneMsgType.ShowRank, Popup());
 			Assert.Equal("16", Text("PhoneRankText"));
 			GameHost.Click("Go");
@@ -145,9 +145,7 @@ namespace Game.Tests
 
 			GameHost.Click("Row15/mPlayerNameBG");
 			Engine.Run(1f);
-			var edit = Play.Find("targetEditText").GetComponent<Text>();
-			edit.text = "Mira";
-			Play.Find("HomeEditNameUIPrefab(Clone)").GetComponent<TextEditView>().ProcessTextChangeEvent();
+			Play.Find("NameInput").GetComponent<InputField>().text = "Mira";
 			GameHost.Click("HomeEditNameOk");
 			Assert.Equal("Mira", Play.Get<GameRecordStateModel>().GetString(gameData.characterNameKey));
 

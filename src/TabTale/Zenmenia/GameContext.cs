@@ -77,6 +77,7 @@ namespace TabTale.Zenmenia
 			commandBinder.Bind<GameMakeupSetupSignal>().To<GameMakeupSetupCommand>();
 			commandBinder.Bind<RequestPickImageByAlbumSignal>().To<RequestPickImageByAlbumCommand>();
 			commandBinder.Bind<PhotoAlbumSaveImageSignal>().To<PhotoAlbumSaveImageCommand>();
+			commandBinder.Bind<GameMegaMorphSignal>().To<GameMegaMorphCommand>();
 		}
 	}
 }
