@@ -73,6 +73,7 @@ namespace Host
 					N("statesIcon", typeof(Image)),
 					N("Button_Next_Spa", typeof(Image), typeof(Button), typeof(GameLoadLevelButtonView), Set<GameLoadLevelButtonView>(v => v.targetSceneId = GameSceneId.Spa)),
 					N("Button_Next_TShow", typeof(Image), typeof(Button), typeof(GameLoadLevelButtonView), Set<GameLoadLevelButtonView>(v => v.targetSceneId = GameSceneId.TShow)),
+					N("MapButton", typeof(Image), typeof(Button), typeof(GameLoadLevelButtonView), Set<GameLoadLevelButtonView>(v => v.targetSceneId = GameSceneId.Map)),
 					N("GameGenerateStarView", typeof(GameGenerateStarView), Set<GameGenerateStarView>(v => { v.starRange = Enumerable.Range(0, 5).Select(i => new Vector2(-300 + i * 120, -180 + i * 120)).ToArray(); v.y = 200; }))),
 				N("MakeUp", typeof(GameMakeupSceneManager)),
 			} },
@@ -83,6 +84,7 @@ namespace Host
 			{ "TrainingRoom", TrainingScene },
 			{ "PhotoStudio", PhotoScene },
 			{ "Show", ShowScene },
+			{ "CoverShoot", CoverShootScene },
 		};
 
 		static readonly Dictionary<string, Func<UnityEngine.Object>> assets = new Dictionary<string, Func<UnityEngine.Object>>
@@ -132,6 +134,8 @@ namespace Host
 			{ "UIPrefabs/DressupItemButton", () => N("DressupItemButton", typeof(Image), typeof(GameDressupItemView), N("mTargetImage", typeof(Image))) },
 			{ "UIPrefabs/MakeupItemButton", () => N("MakeupItemButton", typeof(Image), typeof(GameMakeupWearItemView), N("mTargetImage", typeof(Image))) },
 			{ "UIPrefabs/AdsBannerPopupPrefab", () => N("AdsBannerPopupPrefab", typeof(GameAdsBannerPopupView), N("grayBg", typeof(Image))) },
+			{ "UIPrefabs/CoverShoot_SelectCover_Prefab", CoverShootCoverPrefab },
+			{ "UIPrefabs/CoverShoot_SelectPhoto_Prefab", CoverShootPhotoPrefab },
 			{ "UIPrefabs/Home_Items_Face", () => HomeItems(DesignFaceStep.Face) },
 			{ "UIPrefabs/Home_Items_Eye", () => HomeItems(DesignFaceStep.Eye) },
 			{ "UIPrefabs/Home_Items_Nose", () => HomeItems(DesignFaceStep.Nose) },
