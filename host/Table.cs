@@ -83,6 +83,7 @@ namespace Host
 			{ "TrainingRoom", () => new[] { N("Canvas", typeof(Canvas), CrossPromoButton()) } },
 			{ "PhotoStudio", () => new Node[0] },
 			{ "Show", () => new Node[0] },
+			{ "TShow", TShowScene },
 		};
 
 		static readonly Dictionary<string, Func<UnityEngine.Object>> assets = new Dictionary<string, Func<UnityEngine.Object>>
@@ -134,6 +135,11 @@ namespace Host
 			{ "UIPrefabs/AdsBannerPopupPrefab", () => N("AdsBannerPopupPrefab", typeof(GameAdsBannerPopupView), N("grayBg", typeof(Image))) },
 			{ "UIPrefabs/Gold", () => N("Gold", N("Gold", typeof(Image), typeof(Animation), typeof(BoxCollider), typeof(GameRestaurantGoldMoveView))) },
 			{ "UIPrefabs/Gift", () => N("Gift", N("Gift", N("Gift", typeof(Image), typeof(GameGiftView)))) },
+			{ "UIPrefabs/TShow_Turital_Prefab", TShowTuritalPrefab },
+			{ "UIPrefabs/TShow_Pause_Prefab", TShowPausePrefab },
+			{ "TShow/DanceButton", () => DanceButtonPrefab<DanceSceneButton>("DanceButton", "Button_Dance", (v, b) => v.mButtonObj = b) },
+			{ "TShow/DanceCameraButton", () => DanceButtonPrefab<DanceSceneCameraButton>("DanceCameraButton", "Button_Camera", (v, b) => v.mButtonObj = b) },
+			{ "TShow/DanceDoubleButton", DanceDoubleButtonPrefab },
 		};
 	}
 }

@@ -322,7 +322,7 @@ namespace UnityEngine
 			if (state != "Idle" && Time.time - started >= length) { state = "Idle"; started = Time.time; }
 			if (c != null)
 				foreach (var t in c.transitions)
-					if ((t[0] == "Any" || t[0] == state) && t[2] != state && GetBool(t[1]) && SetBefore(t[1])) { Play(t[2]); break; }
+					if ((t[0] == "Any" || t[0] == state) && t[2] != state && Holds(t[1])) { Play(t[2]); break; }
 			length = c != null ? c.LengthOf(state) : 1f;
 			return new AnimatorStateInfo { state = state, time = Time.time - started, length = length };
 		}
@@ -339,7 +339,14 @@ namespace UnityEngine
 		public void SetBool(string k, bool v) { if (GetBool(k) != v) changed[k] = Time.time; parameters[k] = v; }
 		bool SetBefore(string k) { float t; return !changed.TryGetValue(k, out t) || t < Time.time; }
 		public bool GetBool(string k) { return Get<bool>(k); }
-		public void SetInteger(string k, int v) { parameters[k] = v; }
+		public void SetInteger(string k, int v) { if (GetInteger(k) != v) changed[k] = Time.time; parameters[k] = v; }
+		bool Holds(string condition)
+		{
+			int i = condition.IndexOf('=');
+			if (i < 0) return GetBool(condition) && SetBefore(condition);
+			string k = condition.Substring(0, i);
+			return GetInteger(k).ToString() == condition.Substring(i + 1) && SetBefore(k);
+		}
 		public int GetInteger(string k) { return Get<int>(k); }
 		public void SetTrigger(string k) { parameters[k] = true; Play(k); }
 		public void ResetTrigger(string k) { parameters.Remove(k); }

@@ -12,15 +12,15 @@ namespace UnityEngine
 		public static float time { get; private set; }
 		public static float deltaTime { get; private set; }
 		public static float smoothDeltaTime { get { return deltaTime; } }
-		public static float unscaledDeltaTime { get { return deltaTime; } }
-		public static float unscaledTime { get { return time; } }
-		public static float realtimeSinceStartup { get { return time; } }
+		public static float unscaledDeltaTime { get; private set; }
+		public static float unscaledTime { get; private set; }
+		public static float realtimeSinceStartup { get { return unscaledTime; } }
 		public static float timeSinceLevelLoad { get { return time; } }
 		public static float fixedDeltaTime = 0.02f;
 		public static float timeScale = 1f;
 		public static int frameCount { get; private set; }
-		internal static void Advance(float step) { deltaTime = step * timeScale; time += step; frameCount++; }
-		internal static void Reset() { time = 0; deltaTime = 0; frameCount = 0; timeScale = 1; }
+		internal static void Advance(float step) { unscaledDeltaTime = step; deltaTime = step * timeScale; time += deltaTime; unscaledTime += step; frameCount++; }
+		internal static void Reset() { time = 0; deltaTime = 0; unscaledTime = 0; unscaledDeltaTime = 0; frameCount = 0; timeScale = 1; }
 	}
 
 	public enum KeyCode { None, Escape, Space, Return, Backspace, Tab, A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,

@@ -75,6 +75,7 @@ namespace TabTale.Zenmenia
 	public enum GameLanguage { English, ChineseSimplified, ChineseTraditional, Japanese, Korean, Russia }
 
 	public enum TShowSceneStatus { None, Enter, Show, Finished }
+	public enum TShowAniName { AniName_Error, AniName_Win }
 
 	public enum MakeupStepType { EyeShadow, EyeLine, EyeBrow, Cheek, LipStick, LipGloss, FacePainting, PimpleSwab }
 

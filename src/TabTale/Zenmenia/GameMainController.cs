@@ -72,6 +72,11 @@ namespace TabTale.Zenmenia
 			get { return GetSceneIsLocked(gameData.currentSceneId); }
 		}
 
+		public void SetNextDailyTime()
+		{
+			recordStateModel.nextDailyTime = System.DateTime.Now.AddDays(1);
+		}
+
 		public void StartActivityIndicator(string pText)
 		{
 			Debug.Log("activity indicator: " + pText);
