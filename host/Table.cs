@@ -22,7 +22,7 @@ namespace Host
 				AgeGate(),
 			} },
 			{ "Map", MapScene },
-			{ "Home", () => new Node[0] },
+			{ "Home", HomeScene },
 			{ "Dressup", () => new[] {
 				N("Camera_UI", typeof(Camera)),
 				N("Canvas_SceneBg_Texture", typeof(RawImage)),
@@ -80,7 +80,7 @@ namespace Host
 			{ "HairSalon", () => new[] { N("Canvas", typeof(Canvas), CrossPromoButton()) } },
 			{ "Clinic", () => new Node[0] },
 			{ "Restaurant", RestaurantScene },
-			{ "TrainingRoom", () => new[] { N("Canvas", typeof(Canvas), CrossPromoButton()) } },
+			{ "TrainingRoom", TrainingScene },
 			{ "PhotoStudio", () => new Node[0] },
 			{ "Show", () => new Node[0] },
 			{ "TShow", TShowScene },
@@ -110,7 +110,7 @@ namespace Host
 
 		static readonly Dictionary<string, Func<Node>> prefabs = new Dictionary<string, Func<Node>>
 		{
-			{ "doll", () => N("doll", typeof(Animator), typeof(GameAnimtorController)) },
+			{ "doll", () => N("doll", typeof(Animator), typeof(GameMorphController), typeof(GameAnimtorController)) },
 			{ "UI Scene Transition", () => N("UI Scene Transition", typeof(Animator)) },
 			{ "UIPrefabs/RankBackground", RankBackground },
 			{ "UIPrefabs/VideoBackground", VideoBackground },
@@ -133,8 +133,16 @@ namespace Host
 			{ "UIPrefabs/DressupItemButton", () => N("DressupItemButton", typeof(Image), typeof(GameDressupItemView), N("mTargetImage", typeof(Image))) },
 			{ "UIPrefabs/MakeupItemButton", () => N("MakeupItemButton", typeof(Image), typeof(GameMakeupWearItemView), N("mTargetImage", typeof(Image))) },
 			{ "UIPrefabs/AdsBannerPopupPrefab", () => N("AdsBannerPopupPrefab", typeof(GameAdsBannerPopupView), N("grayBg", typeof(Image))) },
+			{ "UIPrefabs/Home_Items_Face", () => HomeItems(DesignFaceStep.Face) },
+			{ "UIPrefabs/Home_Items_Eye", () => HomeItems(DesignFaceStep.Eye) },
+			{ "UIPrefabs/Home_Items_Nose", () => HomeItems(DesignFaceStep.Nose) },
+			{ "UIPrefabs/Home_Items_Mouth", () => HomeItems(DesignFaceStep.Mouth) },
+			{ "UIPrefabs/Home_Items_Skin", () => HomeItems(DesignFaceStep.Skin) },
 			{ "UIPrefabs/Gold", () => N("Gold", N("Gold", typeof(Image), typeof(Animation), typeof(BoxCollider), typeof(GameRestaurantGoldMoveView))) },
 			{ "UIPrefabs/Gift", () => N("Gift", N("Gift", N("Gift", typeof(Image), typeof(GameGiftView)))) },
+			{ "UIPrefabs/TrainingSelectPrefab", TrainingSelectPrefab },
+			{ "UIPrefabs/TrainingFinishedPrefab", TrainingFinishedPrefab },
+			{ "UIPrefabs/ScoreParent", () => N("ScoreParent", N("Score", typeof(Text), Set<Text>(t => t.text = "+1"))) },
 			{ "UIPrefabs/TShow_Turital_Prefab", TShowTuritalPrefab },
 			{ "UIPrefabs/TShow_Pause_Prefab", TShowPausePrefab },
 			{ "TShow/DanceButton", () => DanceButtonPrefab<DanceSceneButton>("DanceButton", "Button_Dance", (v, b) => v.mButtonObj = b) },

@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine's art assets and built-in components. Art is a blank placeholder of
 // the asked type; Animator, Animation, ParticleSystem and AudioSource keep their state only;
-// colliders are boxes around their objects that rays hit; Physics.Raycast hits the object the
-// host's pointer names.
+// rays from the host's pointer hit the object it names, other rays the colliders' boxes they pass
+// through.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -167,7 +167,7 @@ namespace UnityEngine
 	}
 	public class MeshFilter : Component { public Mesh mesh = new Mesh(); public Mesh sharedMesh { get { return mesh; } set { mesh = value; } } }
 	public class TextMesh : Component { public string text = ""; public Color color = Color.white; public int fontSize; }
-	/// <summary>A ray hits while the host's pointer (EventSystem.pointed) is on the collider's object or one above it; the hit's textureCoord is the pointer's place across the screen.</summary>
+	/// <summary>A ray from the host's pointer (Physics.FromPointer) hits while the pointer (EventSystem.pointed) is on the collider's object or one above it, its textureCoord the pointer's place across the screen; any other ray hits where it passes through the collider's box.</summary>
 	public class Collider : Component
 	{
 		public bool enabled = true;
@@ -175,10 +175,28 @@ namespace UnityEngine
 		public bool Raycast(Ray ray, out RaycastHit hit, float maxDistance)
 		{
 			hit = new RaycastHit();
-			var g = EventSystems.EventSystem.pointed;
-			if (!enabled || g == null || !g.activeInHierarchy || !transform.IsChildOf(g.transform)) return false;
-			var uv = new Vector2(Input.mousePosition.x / Screen.width, Input.mousePosition.y / Screen.height);
-			hit = new RaycastHit { collider = this, point = transform.position, distance = Vector3.Distance(ray.origin, transform.position), textureCoord = uv };
+			if (!enabled || !gameObject.activeInHierarchy) return false;
+			if (Physics.FromPointer(ray))
+			{
+				var g = EventSystems.EventSystem.pointed;
+				if (g == null || !g.activeInHierarchy || !transform.IsChildOf(g.transform)) return false;
+				var tUV = new Vector2(Input.mousePosition.x / Screen.width, Input.mousePosition.y / Screen.height);
+				hit = new RaycastHit { collider = this, point = transform.position, distance = Vector3.Distance(ray.origin, transform.position), textureCoord = tUV };
+				return hit.distance <= maxDistance;
+			}
+			var b = bounds;
+			float near = 0, far = maxDistance;
+			for (int i = 0; i < 3; i++)
+			{
+				if (Math.Abs(ray.direction[i]) < 1e-6f) { if (ray.origin[i] < b.min[i] || ray.origin[i] > b.max[i]) return false; continue; }
+				float t1 = (b.min[i] - ray.origin[i]) / ray.direction[i], t2 = (b.max[i] - ray.origin[i]) / ray.direction[i];
+				near = Math.Max(near, Math.Min(t1, t2));
+				far = Math.Min(far, Math.Max(t1, t2));
+				if (near > far) return false;
+			}
+			var p = ray.GetPoint(near);
+			var uv = new Vector2(b.size.x > 0 ? (p.x - b.min.x) / b.size.x : 0, b.size.y > 0 ? (p.y - b.min.y) / b.size.y : 0);
+			hit = new RaycastHit { collider = this, point = p, distance = near, textureCoord = uv };
 			return true;
 		}
 	}
@@ -198,7 +216,12 @@ namespace UnityEngine
 	}
 	public static class Physics
 	{
-		/// <summary>A ray hits the object the host's pointer names (EventSystem.pointed), if it holds an enabled collider on a layer of the mask.</summary>
+		/// <summary>Whether the ray starts at the host's pointer as a camera places it (ScreenPointToRay or ScreenToWorldPoint of Input.mousePosition).</summary>
+		public static bool FromPointer(Ray ray)
+		{
+			return Object.FindObjectsOfType<Camera>().Any(c => Vector3.Distance(c.ScreenToWorldPoint(Input.mousePosition), ray.origin) < 1e-3f);
+		}
+		/// <summary>A ray from the host's pointer hits the object the pointer names (EventSystem.pointed), if it holds an enabled collider on a layer of the mask; any other ray hits the boxes it passes through, nearest first.</summary>
 		public static bool Raycast(Ray ray, out RaycastHit hit) { return Raycast(ray, out hit, float.PositiveInfinity, -1); }
 		public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance) { return Raycast(ray, out hit, maxDistance, -1); }
 		public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance, int layerMask)
@@ -212,20 +235,19 @@ namespace UnityEngine
 		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance, int layerMask)
 		{
 			var g = EventSystems.EventSystem.pointed;
-			var c = g != null && g.activeInHierarchy && (layerMask & (1 << g.layer)) != 0 ? g.GetComponents<Collider>().FirstOrDefault(x => x.enabled) : null;
-			return c == null ? new RaycastHit[0] : new[] { new RaycastHit { collider = c, point = g.transform.position, distance = Vector3.Distance(ray.origin, g.transform.position) } };
-		}
-		public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hit)
-		{
-			hit = new RaycastHit();
-			var ray = new Ray(start, (end - start).normalized);
-			bool found = false;
-			foreach (var c in Object.FindObjectsOfType<Collider>())
+			var colliders = FromPointer(ray) ? (g != null && g.activeInHierarchy ? g.GetComponents<Collider>().Where(x => x.enabled).Take(1) : new Collider[0]) : Object.FindObjectsOfType<Collider>();
+			var hits = new List<RaycastHit>();
+			foreach (var c in colliders.Where(x => (layerMask & (1 << x.gameObject.layer)) != 0))
 			{
 				RaycastHit h;
-				if (c.enabled && c.Raycast(ray, out h, Vector3.Distance(start, end)) && (!found || h.distance < hit.distance)) { hit = h; found = true; }
+				if (c.Raycast(ray, out h, maxDistance)) hits.Add(h);
 			}
-			return found;
+			return hits.OrderBy(h => h.distance).ToArray();
+		}
+		/// <summary>As Raycast, within the segment's length.</summary>
+		public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hit)
+		{
+			return Raycast(new Ray(start, (end - start).normalized), out hit, Vector3.Distance(start, end));
 		}
 	}
 	public class Light : Behaviour { public Color color = Color.white; public float intensity = 1; }
@@ -250,7 +272,7 @@ namespace UnityEngine
 		public float aspect { get { return (float)Screen.width / Screen.height; } }
 		public void Render() { }
 		public Vector3 WorldToScreenPoint(Vector3 p) { return new Vector3(p.x * 100 + Screen.width / 2f, p.y * 100 + Screen.height / 2f, p.z); }
-		public Vector3 ScreenToWorldPoint(Vector3 p) { return new Vector3((p.x - Screen.width / 2f) / 100, (p.y - Screen.height / 2f) / 100, p.z); }
+		public Vector3 ScreenToWorldPoint(Vector3 p) { return transform.position + new Vector3((p.x - Screen.width / 2f) / 100, (p.y - Screen.height / 2f) / 100, p.z); }
 		public Vector3 WorldToViewportPoint(Vector3 p) { var s = WorldToScreenPoint(p); return new Vector3(s.x / Screen.width, s.y / Screen.height, s.z); }
 		public Vector3 ViewportToWorldPoint(Vector3 p) { return ScreenToWorldPoint(new Vector3(p.x * Screen.width, p.y * Screen.height, p.z)); }
 		public Ray ScreenPointToRay(Vector3 p) { return new Ray(ScreenToWorldPoint(p), transform.forward); }
@@ -360,47 +382,63 @@ namespace UnityEngine
 	public class AnimationState
 	{
 		public string name;
-		public float speed = 1f, time, normalizedTime, length = 1f, weight = 1f;
+		public float speed = 1f, time, weight = 1f;
 		public WrapMode wrapMode;
 		public AnimationClip clip;
 		public bool enabled;
+		public float length { get { return clip != null ? clip.length : 1f; } }
+		public float normalizedTime { get { return length <= 0 ? 0 : time / length; } set { time = value * length; } }
 	}
 
-	/// <summary>Keeps which clip plays; a clip plays for its length, or on while it loops or clamps forever.</summary>
+	/// <summary>Keeps which clip plays; its state's time goes with game time times its speed (0 holds it, still playing); a clip that neither loops nor clamps forever stops and rewinds at its end, as does Stop.</summary>
 	public class Animation : Behaviour, System.Collections.IEnumerable
 	{
 		readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
 		string playing;
-		float startedAt;
+		float tickedAt;
 		public AnimationClip clip;
 		public bool playAutomatically = true;
 		public WrapMode wrapMode;
-		public AnimationState this[string name]
+		public AnimationState this[string name] { get { Tick(); return State(name); } }
+		AnimationState State(string name)
 		{
-			get
-			{
-				AnimationState s;
-				if (!states.TryGetValue(name, out s)) states[name] = s = new AnimationState { name = name, clip = new AnimationClip { name = name } };
-				return s;
-			}
+			AnimationState s;
+			if (!states.TryGetValue(name, out s)) states[name] = s = new AnimationState { name = name, clip = new AnimationClip { name = name } };
+			return s;
 		}
-		public System.Collections.IEnumerator GetEnumerator() { return states.Values.ToList().GetEnumerator(); }
-		public bool isPlaying { get { return playing != null && (this[playing].wrapMode == WrapMode.Loop || this[playing].wrapMode == WrapMode.ClampForever || Time.time - startedAt < this[playing].length); } }
-		public bool IsPlaying(string name) { return playing == name && isPlaying; }
+		void Tick()
+		{
+			float dt = Time.time - tickedAt;
+			tickedAt = Time.time;
+			if (playing == null) return;
+			var s = State(playing);
+			s.time += dt * s.speed;
+			var mode = s.wrapMode != WrapMode.Default ? s.wrapMode : s.clip.wrapMode != WrapMode.Default ? s.clip.wrapMode : wrapMode;
+			if (mode != WrapMode.Loop && mode != WrapMode.ClampForever && s.time >= s.length) { s.time = 0; playing = null; }
+		}
+		public System.Collections.IEnumerator GetEnumerator() { Tick(); return states.Values.ToList().GetEnumerator(); }
+		public bool isPlaying { get { Tick(); return playing != null; } }
+		public bool IsPlaying(string name) { Tick(); return playing == name; }
 		public bool Play() { return Play(clip != null ? clip.name : "Default"); }
-		public bool Play(string name) { playing = name; startedAt = Time.time; this[name].enabled = true; return true; }
+		public bool Play(string name)
+		{
+			Tick();
+			if (playing != name) { if (playing != null) State(playing).time = 0; playing = name; State(name).time = 0; }
+			State(name).enabled = true;
+			return true;
+		}
 		public bool Play(string name, PlayMode mode) { return Play(name); }
 		public bool Play(PlayMode mode) { return Play(); }
 		public void CrossFade(string name) { Play(name); }
 		public void CrossFade(string name, float fade) { Play(name); }
 		public AnimationState PlayQueued(string name) { Play(name); return this[name]; }
-		public void Stop() { playing = null; }
-		public void Stop(string name) { if (playing == name) playing = null; }
-		public void Rewind() { startedAt = Time.time; }
-		public void Rewind(string name) { startedAt = Time.time; }
+		public void Stop() { Tick(); playing = null; Rewind(); }
+		public void Stop(string name) { Tick(); if (playing == name) playing = null; Rewind(name); }
+		public void Rewind() { foreach (var s in states.Values) s.time = 0; }
+		public void Rewind(string name) { State(name).time = 0; }
 		public void Sample() { }
-		public AnimationClip GetClip(string name) { return this[name].clip; }
-		public void AddClip(AnimationClip c, string name) { this[name].clip = c; }
+		public AnimationClip GetClip(string name) { return State(name).clip; }
+		public void AddClip(AnimationClip c, string name) { State(name).clip = c; }
 		public int GetClipCount() { return states.Count; }
 	}
 
@@ -512,6 +550,8 @@ namespace UnityEngine
 	/// </summary>
 	public class AssetBundle : Object
 	{
+		/// <summary>The components, besides its renderer, that a model of that name comes with; the host names them.</summary>
+		public static Func<string, Type[]> ModelComponents = name => new Type[0];
 		readonly Object[] assets;
 		public Object mainAsset { get; private set; }
 		internal AssetBundle(string url)
@@ -528,6 +568,7 @@ namespace UnityEngine
 				g.activeSelf_ = false;
 				mainAsset = g.AddComponent<SkinnedMeshRenderer>();
 				((SkinnedMeshRenderer)mainAsset).sharedMesh = new Mesh { name = name };
+				foreach (var t in ModelComponents(name)) g.AddComponent(t);
 			}
 			assets = new[] { mainAsset };
 		}

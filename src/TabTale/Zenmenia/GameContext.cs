@@ -74,6 +74,7 @@ namespace TabTale.Zenmenia
 			commandBinder.Bind<CreateUICategorySignal>().To<CreateUICategoryCommand>();
 			commandBinder.Bind<CreateUICategoryItemsSignal>().To<CreateUICategoryItemsCommand>();
 			commandBinder.Bind<GameMakeupSetupSignal>().To<GameMakeupSetupCommand>();
+			commandBinder.Bind<GameMegaMorphSignal>().To<GameMegaMorphCommand>();
 		}
 	}
 }
