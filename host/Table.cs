@@ -85,6 +85,7 @@ namespace Host
 			{ "PhotoStudio", PhotoScene },
 			{ "Show", ShowScene },
 			{ "CoverShoot", CoverShootScene },
+			{ "TShow", TShowScene },
 		};
 
 		static readonly Dictionary<string, Func<UnityEngine.Object>> assets = new Dictionary<string, Func<UnityEngine.Object>>
@@ -149,6 +150,11 @@ namespace Host
 			{ "UIPrefabs/TrainingSelectPrefab", TrainingSelectPrefab },
 			{ "UIPrefabs/TrainingFinishedPrefab", TrainingFinishedPrefab },
 			{ "UIPrefabs/ScoreParent", () => N("ScoreParent", N("Score", typeof(Text), Set<Text>(t => t.text = "+1"))) },
+			{ "UIPrefabs/TShow_Turital_Prefab", TShowTuritalPrefab },
+			{ "UIPrefabs/TShow_Pause_Prefab", TShowPausePrefab },
+			{ "TShow/DanceButton", () => DanceButtonPrefab<DanceSceneButton>("DanceButton", "Button_Dance", (v, b) => v.mButtonObj = b) },
+			{ "TShow/DanceCameraButton", () => DanceButtonPrefab<DanceSceneCameraButton>("DanceCameraButton", "Button_Camera", (v, b) => v.mButtonObj = b) },
+			{ "TShow/DanceDoubleButton", DanceDoubleButtonPrefab },
 		};
 	}
 }
