@@ -78,7 +78,7 @@ namespace Host
 			} },
 			{ "Spa", () => new Node[0] },
 			{ "HairSalon", () => new[] { N("Canvas", typeof(Canvas), CrossPromoButton()) } },
-			{ "Clinic", () => new Node[0] },
+			{ "Clinic", ClinicScene },
 			{ "Restaurant", RestaurantScene },
 			{ "TrainingRoom", () => new[] { N("Canvas", typeof(Canvas), CrossPromoButton()) } },
 			{ "PhotoStudio", () => new Node[0] },

@@ -143,6 +143,11 @@ namespace TabTale.Zenmenia
 			return Mathf.Min(tScore, 600);
 		}
 
+		public void RequestNewClothByDesign(string pItemId, bool pSendSelect)
+		{
+			RequestNewClothByDesign(pItemId);
+		}
+
 		public CocoAssetData GetDressupStatusRef(AssetCategoryType pCategoryType)
 		{
 			CocoAssetData tData;

@@ -263,6 +263,12 @@ namespace TabTale.Zenmenia
                     }
                 }
             }
+            if (itemId == SickItemData.itemId && itemId != GameClinicItemId.Spray && itemId != GameClinicItemId.Corron)
+            {
+                gameData.SetClinicItemState(itemId, true);
+                mClinicPlayAniSignal.Dispatch(itemId);
+                shiledObj.GetComponent<Image>().raycastTarget = false;
+            }
         }
     }
 }

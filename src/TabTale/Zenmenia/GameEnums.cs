@@ -12,7 +12,8 @@ namespace TabTale.Zenmenia
 		HairSalon_Hair,
 		Makeup_Eyecolor, Makeup_Eyebrow, Makeup_Eyelash, Makeup_EyeShadow, Makeup_Eyeline, Makeup_Cheek, Makeup_Lipgloss, Makeup_Lipstick, Makeup_Painting,
 		Spa_Cleanser, Spa_Concealer, Spa_Dry, Spa_Mask, Spa_Nosestrip, Spa_Perfume, Spa_Pimple, Spa_PimpleSwab, Spa_Pouch, Spa_Steam,
-		Photo_AlbumImage, Photo_BgTxture
+		Photo_AlbumImage, Photo_BgTxture,
+		Towel
 	}
 
 	public enum AssetColorType { Default, Color_Black, Color_Blue, Color_Brown, Color_Cyan, Color_Green, Color_LightBrown, Color_Lime, Color_Mauve, Color_Orange, Color_Pink, Color_Purple, Color_Red, Color_White, Color_Yellow, Color_Yellow_Green }
@@ -28,6 +29,8 @@ namespace TabTale.Zenmenia
 	public enum DanceStep { None, Start, DesignStage, DesignDance, PlayDance, ShowFinalScore, ViewVideo, Finished }
 
 	public enum GameClinicItemId { Stethoscope, Termomete, Injector, Pill, Spray, IceBag, Corron, Perspective }
+
+	public enum MoveType { Up, Down }
 
 	public enum GameRestaurantItemId { Hamburg = 1, Cake, Salad, Juice, coffee }
 

@@ -90,6 +90,12 @@ namespace TabTale.Zenmenia
 			return tKit;
 		}
 
+		public void Clean()
+		{
+			mKits.Clear();
+			OnSceneLoaded(default(Scene), LoadSceneMode.Single);
+		}
+
 		private void OnSceneLoaded(Scene pScene, LoadSceneMode pMode)
 		{
 			mIsPainting = false;

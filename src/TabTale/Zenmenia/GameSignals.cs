@@ -19,6 +19,7 @@ namespace TabTale.Zenmenia
 	public class PlayStandLoopSignal : Signal { }
 	public class StopPlayStandLoopSignal : Signal { }
 	public class SprayHandTipSignal : Signal<bool> { }
+	public class ClinicItemUpDownStateSignal : Signal<MoveType> { }
 	public class RestaurantPlayAniSignal : Signal<GameRestaurantItemId> { }
 	public class DressAniPlaySignal : Signal<string> { }
 	public class ChangeColorToNextSignal : Signal { }
