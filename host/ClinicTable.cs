@@ -32,14 +32,14 @@ namespace Host
 			return c.Length("Win", 4f);
 		}
 
-		/// <summary>Places on the canvas, in pixels from the screen's centre: the tools' tray and each tool's spots.</summary>
+		/// <summary>Places on the canvas, in pixels from the screen's centre: the tools' tray and each tool's spots, clear of the patient's collider around the centre.</summary>
 		public static Vector3 ClinicToolPlace(GameClinicItemId pId) { return new Vector3(-350 + (int)pId * 100, -330, 0); }
 
 		public static Vector3[] ClinicSpotPlaces(GameClinicItemId pId)
 		{
 			if (pId == GameClinicItemId.Spray || pId == GameClinicItemId.Corron)
-				return Enumerable.Range(-1, 3).Select(i => new Vector3(i * 240, pId == GameClinicItemId.Spray ? 150 : -60, 0)).ToArray();
-			return new[] { new Vector3(-300 + (int)pId * 100, -220, 0) };
+				return Enumerable.Range(-1, 3).Select(i => new Vector3(i * 240, pId == GameClinicItemId.Spray ? 220 : 110, 0)).ToArray();
+			return new[] { new Vector3(-300 + (int)pId * 100, -200, 0) };
 		}
 
 		static Node ClinicGauge(string name, float from, float to)
@@ -63,7 +63,7 @@ namespace Host
 				N("mCompleteObj", typeof(Image), "inactive", Set<Image>(i => i.sprite = new Sprite { name = "complete" })),
 				dragged,
 				Set<Transform>(t => t.localPosition = ClinicToolPlace(id)),
-				Set<GameClinicSparyView>(v => { v.itemId = id; v.starParPerfab = Resources.Load<GameObject>("ClinicStarPar"); }));
+				Set<GameClinicSparyView>(v => { v.itemId = id; v.Trriger = v.transform.Find("TargetGameObject/Trriger").gameObject; v.starParPerfab = Resources.Load<GameObject>("ClinicStarPar"); }));
 		}
 
 		static Node[] ClinicSpots(GameClinicItemId id)
@@ -73,7 +73,7 @@ namespace Host
 				N("circleTrans", typeof(Image), "inactive"),
 				scars ? N("SpineObj", typeof(MeshRenderer)) : N("SpineObj"),
 				Set<Transform>(t => t.localPosition = p),
-				Set<BoxCollider>(b => b.size = scars ? new Vector3(240, 240, 1) : new Vector3(80, 80, 1)),
+				Set<BoxCollider>(b => b.size = scars ? new Vector3(240, 100, 1) : new Vector3(80, 80, 1)),
 				Set<GameClinicSickItemView>(v => { v.itemId = id; v.time = 0.3f; }))).ToArray();
 		}
 
@@ -102,7 +102,7 @@ namespace Host
 						Set<GameLoadLevelButtonView>(v => v.targetSceneId = GameSceneId.Restaurant), Set<GameBubbleClickFlurryView>(v => v.sceneId = GameSceneId.Clinic),
 						N("BubbleImage", typeof(Image))),
 					N("BubbleShowTip", typeof(Image), "inactive", N("gray", typeof(Image), Set<Image>(i => i.enabled = false)))),
-				N("GameGenerateStarView", typeof(GameGenerateStarView), Set<GameGenerateStarView>(v => { v.starRange = Enumerable.Range(0, 5).Select(i => new Vector2(-300 + i * 120, -180 + i * 120)).ToArray(); v.y = 300; })),
+				N("GameGenerateStarView", typeof(GameGenerateStarView), Set<GameGenerateStarView>(v => { v.starRange = Enumerable.Range(0, 5).Select(i => new Vector2(-300 + i * 120, -180 + i * 120)).ToArray(); v.y = 330; })),
 				Set<Transform>(t => t.localScale = Vector3.one * 0.01f),
 				Set<GameClinicSceneManager>(v => v.targetAnimatorController = ClinicController()),
 			};
