@@ -74,7 +74,7 @@ namespace Host
 				scars ? N("SpineObj", typeof(MeshRenderer)) : N("SpineObj"),
 				Set<Transform>(t => t.localPosition = p),
 				Set<BoxCollider>(b => b.size = scars ? new Vector3(240, 100, 1) : new Vector3(80, 80, 1)),
-				Set<GameClinicSickItemView>(v => { v.itemId = id; v.time = 0.3f; }))).ToArray();
+				Set<GameClinicSickItemView>(v => { v.itemId = id; v.time = 0.3f; v.mUICamera = v.transform.root.GetComponent<Camera>(); }))).ToArray();
 		}
 
 		static Node[] ClinicScene()
@@ -106,10 +106,7 @@ namespace Host
 				Set<Transform>(t => t.localScale = Vector3.one * 0.01f),
 				Set<GameClinicSceneManager>(v => v.targetAnimatorController = ClinicController()),
 			};
-			return new[] {
-				N("Camera_UI", typeof(Camera)),
-				N("Canvas", items),
-			};
+			return new[] { N("Camera_UI", typeof(Camera), N("Canvas", items)) };
 		}
 	}
 }

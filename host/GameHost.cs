@@ -100,14 +100,18 @@ namespace Host
 		{
 			var target = Find(name);
 			if (target == null) { Console.WriteLine("no active object " + name); return; }
+			var graphic = target.GetComponent<Graphic>();
+			if (graphic != null && !graphic.raycastTarget) { Console.WriteLine("not a raycast target " + name); return; }
 			var e = new PointerEventData(EventSystem.current) { position = Input.mousePosition, pointerPress = target, pointerEnter = target };
 			e.pointerCurrentRaycast = new RaycastResult { gameObject = target };
+			Send<IPointerEnterHandler>(target, h => h.OnPointerEnter(e));
 			EventSystem.pointed = target;
 			Send<IPointerDownHandler>(target, h => h.OnPointerDown(e));
 			Engine.Step();
 			Gesture("OnTap", new TapGesture { Position = e.position });
 			Send<IPointerUpHandler>(target, h => h.OnPointerUp(e));
 			Send<IPointerClickHandler>(target, h => h.OnPointerClick(e));
+			Send<IPointerExitHandler>(target, h => h.OnPointerExit(e));
 			EventSystem.pointed = null;
 			Engine.Step();
 		}
@@ -169,6 +173,7 @@ namespace Host
 			{
 				if (c is Text) parts.Add("text \"" + ((Text)c).text + "\"");
 				else if (c is Image && ((Image)c).sprite != null) parts.Add("image " + ((Image)c).sprite.name + (((Image)c).fillAmount < 1 ? " fill " + ((Image)c).fillAmount.ToString("0.00", CultureInfo.InvariantCulture) : ""));
+				else if (c is RawImage && ((RawImage)c).texture != null) parts.Add("texture " + ((RawImage)c).texture.name);
 				else if (c is Animator) parts.Add("animator " + ((Animator)c).CurrentState);
 				else if (c is Animation && ((Animation)c).isPlaying) parts.Add("animation " + ((Animation)c).Cast<AnimationState>().First(a => ((Animation)c).IsPlaying(a.name)).name);
 				else if (c is Button && !((Button)c).interactable) parts.Add("disabled");

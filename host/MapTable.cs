@@ -31,7 +31,7 @@ namespace Host
 				N("StarBar", typeof(GameMapStarView), Set<GameMapStarView>(v => v.mapStar = Resources.Load<GameObject>("MapStar")),
 					N("createPos"), N("targetPos", Set<Transform>(t => t.localPosition = new Vector3(-400, 300, 0)))),
 				N("MapScene", typeof(GameImageMapSceneManager), "mapStar=7",
-					N("moveParent"), N("topLeft"), N("imageTopLeft", Set<Transform>(t => t.position = new Vector3(-4, 0, 0))),
+					N("moveParent"), N("videoImage", typeof(RawImage), "inactive"), N("topLeft"), N("imageTopLeft", Set<Transform>(t => t.position = new Vector3(-4, 0, 0))),
 					N("Map", N("buttonParent", venues.ToArray()), N("createPos", typeof(Image)),
 						N("SpaOpen", typeof(MapSceneLockView), Set<MapSceneLockView>(v => { v.lockType = LockGameObjectType.UI; v.gameProductId = GameProductId.Spa; })),
 						N("ClinicHouse", typeof(MapSceneLockView), Set<MapSceneLockView>(v => { v.lockType = LockGameObjectType.Three_DIm; v.gameProductId = GameProductId.Clinic; }),
@@ -134,7 +134,9 @@ namespace Host
 
 		static Node VideoBackground()
 		{
-			return N("VideoBackground", typeof(Image), typeof(AppModalView), typeof(ShowRecordVideoUIPopupView),
+			return N("VideoBackground", typeof(Image), typeof(AppModalView), typeof(ShowRecordVideoUIPopupView), typeof(ShowRecordVideoManagerView),
+				N("showTargetParent", NameButton("VideoPause"), NameButton("VideoBack")),
+				Set<ShowRecordVideoManagerView>(v => v.hideTargetParent = v.transform.Find("targetGride").gameObject),
 				typeof(ScrollRect), N("targetGride", typeof(Image), typeof(GridLayoutGroup)),
 				ButtonTo<AppModalView>("Close", v => v.Close()));
 		}
@@ -158,8 +160,9 @@ namespace Host
 		static Node HomeEditNamePrefab()
 		{
 			return N("HomeEditNameUIPrefab", typeof(Image), typeof(AppModalView), typeof(TextEditView),
-				N("targetEditText", typeof(Text), typeof(InputField), N("Placeholder", typeof(Text)),
-					Set<InputField>(f => f.placeholder = f.transform.Find("Placeholder").GetComponent<Text>())),
+				N("NameInput", typeof(Text), typeof(InputField), N("Placeholder", typeof(Text)),
+					Set<InputField>(f => { f.placeholder = f.transform.Find("Placeholder").GetComponent<Text>(); f.textComponent = f.GetComponent<Text>(); })),
+				Set<TextEditView>(v => { v.targetEditText = v.transform.Find("NameInput").GetComponent<Text>(); v.targetEditText.GetComponent<InputField>().onValueChanged.AddListener(s => v.ProcessTextChangeEvent()); }),
 				ButtonTo<AppModalView>("HomeEditNameOk", v => v.Close(), typeof(GameCommonNameButtonView)),
 				ButtonTo<AppModalView>("HomeEditNameClose", v => v.Close(), typeof(GameCommonNameButtonView)));
 		}

@@ -72,6 +72,24 @@ namespace UnityEngine
 		public void Release() { }
 	}
 
+	public struct WebCamDevice
+	{
+		public string name;
+		public bool isFrontFacing;
+	}
+
+	/// <summary>A device camera: a back and a front one; the picture is blank, only the play state is kept.</summary>
+	public class WebCamTexture : Texture
+	{
+		public static WebCamDevice[] devices { get { return new[] { new WebCamDevice { name = "Back Camera" }, new WebCamDevice { name = "Front Camera", isFrontFacing = true } }; } }
+		public string deviceName;
+		public bool isPlaying { get; private set; }
+		public WebCamTexture() { }
+		public WebCamTexture(string deviceName) { this.deviceName = name = deviceName; }
+		public void Play() { isPlaying = true; Debug.Log("camera " + deviceName + " playing"); }
+		public void Stop() { isPlaying = false; Debug.Log("camera " + deviceName + " stopped"); }
+	}
+
 	public class Sprite : Object
 	{
 		public Texture2D texture;
@@ -244,6 +262,7 @@ namespace UnityEngine
 			}
 			return hits.OrderBy(h => h.distance).ToArray();
 		}
+		/// <summary>As Raycast, within the segment's length.</summary>
 		public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hit)
 		{
 			return Raycast(new Ray(start, (end - start).normalized), out hit, Vector3.Distance(start, end));
@@ -271,7 +290,7 @@ namespace UnityEngine
 		public float aspect { get { return (float)Screen.width / Screen.height; } }
 		public void Render() { }
 		public Vector3 WorldToScreenPoint(Vector3 p) { return new Vector3(p.x * 100 + Screen.width / 2f, p.y * 100 + Screen.height / 2f, p.z); }
-		public Vector3 ScreenToWorldPoint(Vector3 p) { return new Vector3((p.x - Screen.width / 2f) / 100, (p.y - Screen.height / 2f) / 100, p.z); }
+		public Vector3 ScreenToWorldPoint(Vector3 p) { return transform.position + new Vector3((p.x - Screen.width / 2f) / 100, (p.y - Screen.height / 2f) / 100, p.z); }
 		public Vector3 WorldToViewportPoint(Vector3 p) { var s = WorldToScreenPoint(p); return new Vector3(s.x / Screen.width, s.y / Screen.height, s.z); }
 		public Vector3 ViewportToWorldPoint(Vector3 p) { return ScreenToWorldPoint(new Vector3(p.x * Screen.width, p.y * Screen.height, p.z)); }
 		public Ray ScreenPointToRay(Vector3 p) { return new Ray(ScreenToWorldPoint(p), transform.forward); }
@@ -374,47 +393,63 @@ namespace UnityEngine
 	public class AnimationState
 	{
 		public string name;
-		public float speed = 1f, time, normalizedTime, length = 1f, weight = 1f;
+		public float speed = 1f, time, weight = 1f;
 		public WrapMode wrapMode;
 		public AnimationClip clip;
 		public bool enabled;
+		public float length { get { return clip != null ? clip.length : 1f; } }
+		public float normalizedTime { get { return length <= 0 ? 0 : time / length; } set { time = value * length; } }
 	}
 
-	/// <summary>Keeps which clip plays; a clip plays for its length, or on while it loops or clamps forever.</summary>
+	/// <summary>Keeps which clip plays; its state's time goes with game time times its speed (0 holds it, still playing); a clip that neither loops nor clamps forever stops and rewinds at its end, as does Stop.</summary>
 	public class Animation : Behaviour, System.Collections.IEnumerable
 	{
 		readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
 		string playing;
-		float startedAt;
+		float tickedAt;
 		public AnimationClip clip;
 		public bool playAutomatically = true;
 		public WrapMode wrapMode;
-		public AnimationState this[string name]
+		public AnimationState this[string name] { get { Tick(); return State(name); } }
+		AnimationState State(string name)
 		{
-			get
-			{
-				AnimationState s;
-				if (!states.TryGetValue(name, out s)) states[name] = s = new AnimationState { name = name, clip = new AnimationClip { name = name } };
-				return s;
-			}
+			AnimationState s;
+			if (!states.TryGetValue(name, out s)) states[name] = s = new AnimationState { name = name, clip = new AnimationClip { name = name } };
+			return s;
 		}
-		public System.Collections.IEnumerator GetEnumerator() { return states.Values.ToList().GetEnumerator(); }
-		public bool isPlaying { get { return playing != null && (this[playing].wrapMode == WrapMode.Loop || this[playing].wrapMode == WrapMode.ClampForever || Time.time - startedAt < this[playing].length); } }
-		public bool IsPlaying(string name) { return playing == name && isPlaying; }
+		void Tick()
+		{
+			float dt = Time.time - tickedAt;
+			tickedAt = Time.time;
+			if (playing == null) return;
+			var s = State(playing);
+			s.time += dt * s.speed;
+			var mode = s.wrapMode != WrapMode.Default ? s.wrapMode : s.clip.wrapMode != WrapMode.Default ? s.clip.wrapMode : wrapMode;
+			if (mode != WrapMode.Loop && mode != WrapMode.ClampForever && s.time >= s.length) { s.time = 0; playing = null; }
+		}
+		public System.Collections.IEnumerator GetEnumerator() { Tick(); return states.Values.ToList().GetEnumerator(); }
+		public bool isPlaying { get { Tick(); return playing != null; } }
+		public bool IsPlaying(string name) { Tick(); return playing == name; }
 		public bool Play() { return Play(clip != null ? clip.name : "Default"); }
-		public bool Play(string name) { playing = name; startedAt = Time.time; this[name].enabled = true; return true; }
+		public bool Play(string name)
+		{
+			Tick();
+			if (playing != name) { if (playing != null) State(playing).time = 0; playing = name; State(name).time = 0; }
+			State(name).enabled = true;
+			return true;
+		}
 		public bool Play(string name, PlayMode mode) { return Play(name); }
 		public bool Play(PlayMode mode) { return Play(); }
 		public void CrossFade(string name) { Play(name); }
 		public void CrossFade(string name, float fade) { Play(name); }
 		public AnimationState PlayQueued(string name) { Play(name); return this[name]; }
-		public void Stop() { playing = null; }
-		public void Stop(string name) { if (playing == name) playing = null; }
-		public void Rewind() { startedAt = Time.time; }
-		public void Rewind(string name) { startedAt = Time.time; }
+		public void Stop() { Tick(); playing = null; Rewind(); }
+		public void Stop(string name) { Tick(); if (playing == name) playing = null; Rewind(name); }
+		public void Rewind() { foreach (var s in states.Values) s.time = 0; }
+		public void Rewind(string name) { State(name).time = 0; }
 		public void Sample() { }
-		public AnimationClip GetClip(string name) { return this[name].clip; }
-		public void AddClip(AnimationClip c, string name) { this[name].clip = c; }
+		public AnimationClip GetClip(string name) { return State(name).clip; }
+		public void AddClip(AnimationClip c, string name) { State(name).clip = c; }
 		public int GetClipCount() { return states.Count; }
 	}
 
@@ -526,6 +561,8 @@ namespace UnityEngine
 	/// </summary>
 	public class AssetBundle : Object
 	{
+		/// <summary>The components, besides its renderer, that a model of that name comes with; the host names them.</summary>
+		public static Func<string, Type[]> ModelComponents = name => new Type[0];
 		readonly Object[] assets;
 		public Object mainAsset { get; private set; }
 		internal AssetBundle(string url)
@@ -542,6 +579,7 @@ namespace UnityEngine
 				g.activeSelf_ = false;
 				mainAsset = g.AddComponent<SkinnedMeshRenderer>();
 				((SkinnedMeshRenderer)mainAsset).sharedMesh = new Mesh { name = name };
+				foreach (var t in ModelComponents(name)) g.AddComponent(t);
 			}
 			assets = new[] { mainAsset };
 		}
@@ -571,11 +609,12 @@ namespace UnityEngine
 	public class AndroidJavaObject : IDisposable
 	{
 		public AndroidJavaObject(string className, params object[] args) { }
-		public T Call<T>(string method, params object[] args) { return default(T); }
+		public T Call<T>(string method, params object[] args) { return Blank<T>(); }
 		public void Call(string method, params object[] args) { }
-		public T CallStatic<T>(string method, params object[] args) { return default(T); }
+		public T CallStatic<T>(string method, params object[] args) { return Blank<T>(); }
 		public void CallStatic(string method, params object[] args) { }
-		public T GetStatic<T>(string field) { return default(T); }
+		public T GetStatic<T>(string field) { return Blank<T>(); }
+		static T Blank<T>() { return typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject(null) : default(T); }
 		public T Get<T>(string field) { return default(T); }
 		public void Dispose() { }
 	}

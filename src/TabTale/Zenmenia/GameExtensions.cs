@@ -23,14 +23,6 @@ namespace TabTale.Zenmenia
 		}
 	}
 
-	public static class JsonDataExtensions
-	{
-		public static bool Contains(this LitJson.JsonData pData, string pKey)
-		{
-			return pData.ContainsKey(pKey);
-		}
-	}
-
 	/// <summary>
 	/// The game's reading of the item catalogue: each item's category, index, lock, dress-code
 	/// property, and the bundle paths of its mesh, material and icon.
@@ -52,6 +44,11 @@ namespace TabTale.Zenmenia
 		{
 			var tItem = pModel.GetItem(pItemId);
 			return tItem != null && tItem.GetProperty("lockDefault") == "true";
+		}
+
+		public static List<CocoAssetData> GetCocoAssetDatasByCategory(this ItemConfigModel pModel, AssetCategoryType pCategory)
+		{
+			return pModel.GetItemsByCategory(pCategory).Select(item => pModel.GetCocoAssetDataById(item.id)).ToList();
 		}
 
 		public static CocoAssetData GetCocoAssetDataById(this ItemConfigModel pModel, string pItemId)
