@@ -79,7 +79,7 @@ namespace Host
 			} },
 			{ "Spa", () => new Node[0] },
 			{ "HairSalon", SalonScene },
-			{ "Clinic", () => new Node[0] },
+			{ "Clinic", ClinicScene },
 			{ "Restaurant", RestaurantScene },
 			{ "TrainingRoom", TrainingScene },
 			{ "PhotoStudio", PhotoScene },
