@@ -84,6 +84,14 @@ namespace Host
 			return true;
 		}
 
+		/// <summary>A popup whose grey background catches rays keeps the pointer from what lies outside it.</summary>
+		static bool Covered(GameObject target)
+		{
+			var modal = Engine.AllObjects().LastOrDefault(g => g.transform.parent == null && g.activeInHierarchy && g.name.StartsWith("Modal ")
+				&& g.GetComponentsInChildren<Image>().Any(i => i.name == "grayBg" && i.raycastTarget));
+			return modal != null && !target.transform.IsChildOf(modal.transform);
+		}
+
 		/// <summary>Sends the event to every enabled handler on the nearest of the target and its parents that has one.</summary>
 		static void Send<T>(GameObject target, Action<T> send) where T : class
 		{
@@ -100,6 +108,7 @@ namespace Host
 		{
 			var target = Find(name);
 			if (target == null) { Console.WriteLine("no active object " + name); return; }
+			if (Covered(target)) { Console.WriteLine(name + " is under the open popup's mask"); return; }
 			var e = new PointerEventData(EventSystem.current) { position = Input.mousePosition, pointerPress = target, pointerEnter = target };
 			e.pointerCurrentRaycast = new RaycastResult { gameObject = target };
 			EventSystem.pointed = target;
@@ -127,6 +136,7 @@ namespace Host
 		{
 			var target = Find(name);
 			if (target == null) { Console.WriteLine("no active object " + name); return; }
+			if (Covered(target)) { Console.WriteLine(name + " is under the open popup's mask"); return; }
 			var e = new PointerEventData(EventSystem.current) { position = Input.mousePosition, pointerDrag = target, pointerPress = target, dragging = true };
 			e.pointerCurrentRaycast = new RaycastResult { gameObject = target };
 			EventSystem.pointed = target;

@@ -68,6 +68,7 @@ namespace Host
 			}
 			Resources.Register("CustomSoundMapping", () => ScriptableObject.CreateInstance<CustomSoundMapping>());
 			foreach (var a in assets) Resources.Register(a.Key, a.Value);
+			foreach (var t in spaTextures) Resources.Register("Spa/" + t, () => White(t));
 		}
 
 		static void BuildScene(string name)

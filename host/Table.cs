@@ -76,7 +76,7 @@ namespace Host
 					N("GameGenerateStarView", typeof(GameGenerateStarView), Set<GameGenerateStarView>(v => { v.starRange = Enumerable.Range(0, 5).Select(i => new Vector2(-300 + i * 120, -180 + i * 120)).ToArray(); v.y = 200; }))),
 				N("MakeUp", typeof(GameMakeupSceneManager)),
 			} },
-			{ "Spa", () => new Node[0] },
+			{ "Spa", SpaScene },
 			{ "HairSalon", () => new[] { N("Canvas", typeof(Canvas), CrossPromoButton()) } },
 			{ "Clinic", () => new Node[0] },
 			{ "Restaurant", RestaurantScene },
@@ -133,6 +133,11 @@ namespace Host
 			{ "UIPrefabs/MakeupItemButton", () => N("MakeupItemButton", typeof(Image), typeof(GameMakeupWearItemView), N("mTargetImage", typeof(Image))) },
 			{ "UIPrefabs/AdsBannerPopupPrefab", () => N("AdsBannerPopupPrefab", typeof(GameAdsBannerPopupView), N("grayBg", typeof(Image))) },
 			{ "UIPrefabs/Gold", () => N("Gold", N("Gold", typeof(Image), typeof(Animation), typeof(BoxCollider), typeof(GameRestaurantGoldMoveView))) },
+			{ "UIPrefabs/SpaCategoryButton", () => N("SpaCategoryButton", typeof(Image), typeof(GameSpaCategoryView), Set<Image>(i => i.sprite = new Sprite { name = "tab" })) },
+			{ "Spa/Plate_Mask", SpaDropPlate },
+			{ "Spa/Plate_Nosestrip", SpaNoseStripPlate },
+			{ "Spa/Plate_Steam", () => SpaDragPlate("Plate_Steam", "Steam", AssetCategoryType.Spa_Steam) },
+			{ "Spa/Plate_Perfume", () => SpaDragPlate("Plate_Perfume", "Perfume", AssetCategoryType.Spa_Perfume) },
 			{ "UIPrefabs/Gift", () => N("Gift", N("Gift", N("Gift", typeof(Image), typeof(GameGiftView)))) },
 		};
 	}

@@ -187,7 +187,20 @@ namespace UnityEngine
 		public Vector3 size = Vector3.one, center;
 		public override Bounds bounds { get { return new Bounds(transform.TransformPoint(center), Vector3.Scale(size, transform.lossyScale)); } }
 	}
-	public class MeshCollider : Collider { public Mesh sharedMesh; }
+	/// <summary>A mesh collider called by itself stands for a face that fills the view: a ray hits where it starts on the screen, and that place across the screen (0..1) is the hit's textureCoord, whether the ray comes through the pointer or from a tool.</summary>
+	public class MeshCollider : Collider
+	{
+		public Mesh sharedMesh;
+		public new bool Raycast(Ray ray, out RaycastHit hit, float maxDistance)
+		{
+			hit = new RaycastHit();
+			var p = Camera.main.WorldToScreenPoint(ray.origin);
+			var uv = new Vector2(p.x / Screen.width, p.y / Screen.height);
+			if (!enabled || !gameObject.activeInHierarchy || uv.x < 0 || uv.x > 1 || uv.y < 0 || uv.y > 1) return false;
+			hit = new RaycastHit { collider = this, point = ray.origin, distance = Vector3.Distance(ray.origin, transform.position), textureCoord = uv };
+			return true;
+		}
+	}
 	public struct RaycastHit
 	{
 		public Collider collider;

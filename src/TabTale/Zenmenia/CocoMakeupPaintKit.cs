@@ -22,6 +22,11 @@ namespace TabTale.Zenmenia
 		public CocoMakeupMask CurrentPaintMask { get; set; }
 		public CocoMakeupPattern CurrentPattern { get; set; }
 		public bool IsEraseMode { get; set; }
+		public MakeupStepType CurrentStepType { get; set; }
+
+		public CocoMakeupPaintKit()
+		{
+		}
 
 		public CocoMakeupPaintKit(GameObject pTarget)
 		{
@@ -44,6 +49,11 @@ namespace TabTale.Zenmenia
 		public void SetCurrentCanvasLayer(int pLayerId)
 		{
 			mCurrentCanvas = GetCanvas(pLayerId);
+		}
+
+		public void SetCurrentCanvasLayer(MakeupCanvasLayer pLayer)
+		{
+			SetCurrentCanvasLayer((int)pLayer);
 		}
 
 		/// <summary>

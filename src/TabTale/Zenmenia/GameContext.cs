@@ -57,6 +57,7 @@ namespace TabTale.Zenmenia
 			mControllers.AddComponent<GameGestureEventView>();
 			injectionBinder.Bind<GameMakeupController>().ToValue(mControllers.AddComponent<GameMakeupController>());
 			injectionBinder.Bind<MakeupStepData>();
+			injectionBinder.Bind<CocoMakeupPaintKit>();
 
 			commandBinder.Bind<GameLoadLevelSignal>().To<GameLoadLevelButtonCommand>();
 			commandBinder.Bind<GameShowRateUsSignal>().To<GameShowRateUsCommand>();
@@ -74,6 +75,8 @@ namespace TabTale.Zenmenia
 			commandBinder.Bind<CreateUICategorySignal>().To<CreateUICategoryCommand>();
 			commandBinder.Bind<CreateUICategoryItemsSignal>().To<CreateUICategoryItemsCommand>();
 			commandBinder.Bind<GameMakeupSetupSignal>().To<GameMakeupSetupCommand>();
+			commandBinder.Bind<GameSpaSetupSignal>().To<GameSpaSetupCommand>();
+			commandBinder.Bind<SpaCleanMainPaintSignal>().To<SpaCleanMainPaintCommand>();
 		}
 	}
 }

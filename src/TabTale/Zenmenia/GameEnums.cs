@@ -78,6 +78,8 @@ namespace TabTale.Zenmenia
 
 	public enum MakeupStepType { EyeShadow, EyeLine, EyeBrow, Cheek, LipStick, LipGloss, FacePainting, PimpleSwab }
 
+	public enum MakeupCanvasLayer { LipsArea1 = 1, Mark = 101 }
+
 	public enum CharacterLogicAnimaitonId { WhatCanHelpYou, AfterMakeUp, RandomChangeState }
 
 	public enum LockGameObjectType { UI, Three_DIm }

@@ -54,6 +54,11 @@ namespace TabTale.Zenmenia
 			return tItem != null && tItem.GetProperty("lockDefault") == "true";
 		}
 
+		public static IEnumerable<string> GetAssetDataTags(this ItemConfigModel pModel, string pItemId)
+		{
+			return pModel.GetItem(pItemId).properties.Select(item => item.Key + ": " + item.Value);
+		}
+
 		public static CocoAssetData GetCocoAssetDataById(this ItemConfigModel pModel, string pItemId)
 		{
 			var tItem = pModel.GetItem(pItemId);

@@ -21,8 +21,10 @@ namespace TabTale.Zenmenia
 		private CocoMakeupPaintKit mHeadKit;
 		private CocoMakeupPaintKit mEyeShadowKit;
 		private bool mIsPainting;
+		private bool mHasStep;
 
-		public CocoMakeupPaintKit MakeupKit { get; private set; }
+		public CocoMakeupPaintKit mMainMakeupKit;
+		public CocoMakeupPaintKit MakeupKit { get { return mMainMakeupKit; } private set { mMainMakeupKit = value; } }
 		public Transform MakeupTargetTrans { get; private set; }
 
 		protected override void OnRegister()
@@ -87,22 +89,60 @@ namespace TabTale.Zenmenia
 			tKit.PaintEnd();
 			MakeupKit = tKit;
 			MakeupTargetTrans = tTarget;
+			mHasStep = true;
 			return tKit;
 		}
 
-		private void OnSceneLoaded(Scene pScene, LoadSceneMode pMode)
+		/// <summary>
+		/// Paints on this mesh from now on, with a kit the caller sets; drags no longer paint by themselves.
+		/// </summary>
+		public void SetMakeupTarget(Transform pTarget, string pTextureName)
 		{
+			ResetCurrentStepType();
+			if (pTarget.GetComponent<MeshCollider>() == null)
+				pTarget.gameObject.AddComponent<MeshCollider>();
+			MakeupTargetTrans = pTarget;
+		}
+
+		public void ResetCurrentStepType()
+		{
+			mHasStep = false;
 			mIsPainting = false;
+		}
+
+		public void ResetAll()
+		{
+			ResetCurrentStepType();
 			mHeadKit = null;
 			mEyeShadowKit = null;
 			MakeupKit = null;
 			MakeupTargetTrans = null;
 		}
 
+		public void ClearMakupDataAssets()
+		{
+			mKits.Clear();
+		}
+
+		public void Clean()
+		{
+			ResetAll();
+			ClearMakupDataAssets();
+		}
+
+		/// <summary>
+		/// A scene change ends a makeup step; a target set by SetMakeupTarget stays until its scene calls Clean.
+		/// </summary>
+		private void OnSceneLoaded(Scene pScene, LoadSceneMode pMode)
+		{
+			if (mHasStep)
+				ResetAll();
+		}
+
 		private void ProcessDragGesture(DragGesture pDragGesture)
 		{
 			if (pDragGesture.Phase == ContinuousGesturePhase.Started)
-				mIsPainting = MakeupKit != null && !mainController.IsUGUITouched;
+				mIsPainting = mHasStep && MakeupKit != null && !mainController.IsUGUITouched;
 			if (!mIsPainting)
 				return;
 			if (pDragGesture.Phase == ContinuousGesturePhase.Ended)

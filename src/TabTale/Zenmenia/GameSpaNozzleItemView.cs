@@ -299,9 +299,8 @@ namespace TabTale.Zenmenia
 		/// </summary>
 		private	void CheckHitOverPos (Vector2 pTargetPos)
 		{
-			// A non-empty listSpaPaintPos makes this call reload the check points and count
-			// nothing.
-			if (gameData.listSpaPaintPos.Count > 0) {
+			// Missing check points are loaded first; this call then counts nothing.
+			if (gameData.listSpaPaintPos.Count == 0) {
 				InitPaintOverPosData ();
 				return;
 			}
