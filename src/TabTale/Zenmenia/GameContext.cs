@@ -50,6 +50,7 @@ namespace TabTale.Zenmenia
 			injectionBinder.Bind<IRewardedAds>().To<RewardedAds>().ToSingleton();
 			injectionBinder.Bind<CocoUICategoryData>();
 			injectionBinder.Bind<CocoAssetData>();
+			injectionBinder.Bind<TallenorAssetData>();
 
 			injectionBinder.Bind<GameMainController>().ToValue(mControllers.AddComponent<GameMainController>());
 			injectionBinder.Bind<GamePluginManager>().ToValue(mControllers.AddComponent<GamePluginManager>());
@@ -75,6 +76,9 @@ namespace TabTale.Zenmenia
 			commandBinder.Bind<CreateUICategorySignal>().To<CreateUICategoryCommand>();
 			commandBinder.Bind<CreateUICategoryItemsSignal>().To<CreateUICategoryItemsCommand>();
 			commandBinder.Bind<GameMakeupSetupSignal>().To<GameMakeupSetupCommand>();
+			commandBinder.Bind<GameMegaMorphSignal>().To<GameMegaMorphCommand>();
+			commandBinder.Bind<RequestPickImageByAlbumSignal>().To<RequestPickImageByAlbumCommand>();
+			commandBinder.Bind<PhotoAlbumSaveImageSignal>().To<PhotoAlbumSaveImageCommand>();
 			commandBinder.Bind<GameSpaSetupSignal>().To<GameSpaSetupCommand>();
 			commandBinder.Bind<SpaCleanMainPaintSignal>().To<SpaCleanMainPaintCommand>();
 		}
