@@ -70,6 +70,7 @@ namespace Host
 			foreach (var a in assets) Resources.Register(a.Key, a.Value);
 			AssetBundle.ModelComponents = ModelComponents;
 			InstallShow();
+			foreach (var t in spaTextures) Resources.Register("Spa/" + t, () => White(t));
 		}
 
 		static void BuildScene(string name)

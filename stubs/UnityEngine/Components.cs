@@ -223,7 +223,21 @@ namespace UnityEngine
 		public Vector3 size = Vector3.one, center;
 		public override Bounds bounds { get { return new Bounds(transform.TransformPoint(center), Vector3.Scale(size, transform.lossyScale)); } }
 	}
-	public class MeshCollider : Collider { public Mesh sharedMesh; }
+	/// <summary>A mesh collider called by itself stands for a face that fills the view: a ray from the pointer hits as any collider's does; any other ray hits where it starts on the screen, and that place across the screen (0..1) is the hit's textureCoord, as the pointer's would be.</summary>
+	public class MeshCollider : Collider
+	{
+		public Mesh sharedMesh;
+		public new bool Raycast(Ray ray, out RaycastHit hit, float maxDistance)
+		{
+			if (Physics.FromPointer(ray)) return base.Raycast(ray, out hit, maxDistance);
+			hit = new RaycastHit();
+			var p = Camera.main.WorldToScreenPoint(ray.origin);
+			var uv = new Vector2(p.x / Screen.width, p.y / Screen.height);
+			if (!enabled || !gameObject.activeInHierarchy || uv.x < 0 || uv.x > 1 || uv.y < 0 || uv.y > 1) return false;
+			hit = new RaycastHit { collider = this, point = ray.origin, distance = Vector3.Distance(ray.origin, transform.position), textureCoord = uv };
+			return true;
+		}
+	}
 	public struct RaycastHit
 	{
 		public Collider collider;
@@ -289,7 +303,7 @@ namespace UnityEngine
 		public int pixelHeight { get { return Screen.height; } }
 		public float aspect { get { return (float)Screen.width / Screen.height; } }
 		public void Render() { }
-		public Vector3 WorldToScreenPoint(Vector3 p) { return new Vector3(p.x * 100 + Screen.width / 2f, p.y * 100 + Screen.height / 2f, p.z); }
+		public Vector3 WorldToScreenPoint(Vector3 p) { p -= transform.position; return new Vector3(p.x * 100 + Screen.width / 2f, p.y * 100 + Screen.height / 2f, p.z); }
 		public Vector3 ScreenToWorldPoint(Vector3 p) { return transform.position + new Vector3((p.x - Screen.width / 2f) / 100, (p.y - Screen.height / 2f) / 100, p.z); }
 		public Vector3 WorldToViewportPoint(Vector3 p) { var s = WorldToScreenPoint(p); return new Vector3(s.x / Screen.width, s.y / Screen.height, s.z); }
 		public Vector3 ViewportToWorldPoint(Vector3 p) { return ScreenToWorldPoint(new Vector3(p.x * Screen.width, p.y * Screen.height, p.z)); }

@@ -107,6 +107,7 @@ namespace Game.Tests
 			Assert.True(gameData.isLimitShowScene);
 			Assert.Equal(GameProductId.DanceMoves, gameData.LimitShowSceneProductId);
 			Assert.All(gameData.designDanceDataArray, i => Assert.Equal(-1, i));
+			Tap("CloseButton");
 
 			FillSlots(7);
 			Assert.Equal(new[] { 0, 1, 2, 3, 4, 5, 0, -1 }, gameData.designDanceDataArray);

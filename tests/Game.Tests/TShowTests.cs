@@ -96,6 +96,8 @@ namespace Game.Tests
 		{
 			Play.Start();
 			EnterTShow();
+			Play.Find("TShow_Turital_Prefab(Clone)").GetComponent<AppModalView>().Close();
+			Engine.Run(1f);
 			var scales = new[] { 1f, 0.7f, 0.5f, 0.25f, 0.1f };
 
 			Assert.Equal(new[] { 60, 70, 80, 70, 60 }, scales.Select(s => Tap("TShow/DanceButton", "Image - Button - BG", "Button_Dance", s)));

@@ -58,6 +58,7 @@ namespace TabTale.Zenmenia
 			mControllers.AddComponent<GameGestureEventView>();
 			injectionBinder.Bind<GameMakeupController>().ToValue(mControllers.AddComponent<GameMakeupController>());
 			injectionBinder.Bind<MakeupStepData>();
+			injectionBinder.Bind<CocoMakeupPaintKit>();
 
 			commandBinder.Bind<GameLoadLevelSignal>().To<GameLoadLevelButtonCommand>();
 			commandBinder.Bind<GameShowRateUsSignal>().To<GameShowRateUsCommand>();
@@ -78,6 +79,8 @@ namespace TabTale.Zenmenia
 			commandBinder.Bind<GameMegaMorphSignal>().To<GameMegaMorphCommand>();
 			commandBinder.Bind<RequestPickImageByAlbumSignal>().To<RequestPickImageByAlbumCommand>();
 			commandBinder.Bind<PhotoAlbumSaveImageSignal>().To<PhotoAlbumSaveImageCommand>();
+			commandBinder.Bind<GameSpaSetupSignal>().To<GameSpaSetupCommand>();
+			commandBinder.Bind<SpaCleanMainPaintSignal>().To<SpaCleanMainPaintCommand>();
 		}
 	}
 }

@@ -46,6 +46,11 @@ namespace TabTale.Zenmenia
 			return tItem != null && tItem.GetProperty("lockDefault") == "true";
 		}
 
+		public static IEnumerable<string> GetAssetDataTags(this ItemConfigModel pModel, string pItemId)
+		{
+			return pModel.GetItem(pItemId).properties.Select(item => item.Key + ": " + item.Value);
+		}
+
 		public static List<CocoAssetData> GetCocoAssetDatasByCategory(this ItemConfigModel pModel, AssetCategoryType pCategory)
 		{
 			return pModel.GetItemsByCategory(pCategory).Select(item => pModel.GetCocoAssetDataById(item.id)).ToList();
