@@ -37,10 +37,7 @@ namespace Host
 				Set<GameRestaurantFoodView>(v => { v.itemId = (GameRestaurantItemId)(i + 1); v.mouthObj = v.transform.parent.Find("Tip/mouth").gameObject; })));
 			var items = new object[] {
 				N("AnchorBottom"),
-				N("StatesBar", typeof(GameAddValueView), typeof(GameShowGift),
-					Set<GameAddValueView>(v => { v.sceneId = GameSceneId.Restaurant; v.starAnima = v.transform.Find("statesIcon").GetComponent<Animation>(); }),
-					Set<GameShowGift>(v => v.StarPrefab = v.transform.Find("statesIcon").gameObject),
-					N("BarImage", typeof(Image)), N("scoreText", typeof(Text)), N("statesIcon", typeof(Image), typeof(Animation)), N("Effect", "inactive")),
+				StatesBar(GameSceneId.Restaurant),
 				N("Tip", typeof(GameRestaurantTipView),
 					N("TipTrans", N("Tip1", typeof(Image), "inactive"), N("Tip2", typeof(Image), "inactive"), N("Tip3", typeof(Image), "inactive")),
 					N("handTrans", typeof(Image), "inactive"),

@@ -37,19 +37,10 @@ namespace Host
 						Swatch("Blue", Color.blue)),
 					N("Mask", typeof(Image), "inactive"),
 					N("AnchorBottom"),
-					N("StatesBar", typeof(GameAddValueView), typeof(GameShowGift),
-						Set<GameAddValueView>(v => { v.sceneId = GameSceneId.Dress; v.starAnima = v.transform.Find("statesIcon").GetComponent<Animation>(); }),
-						Set<GameShowGift>(v => v.StarPrefab = v.transform.Find("statesIcon").gameObject),
-						N("BarImage", typeof(Image)), N("scoreText", typeof(Text)), N("statesIcon", typeof(Image), typeof(Animation)), N("Effect", "inactive")),
+					StatesBar(GameSceneId.Dress),
 					N("MapButton", typeof(Image), typeof(Button), typeof(GameLoadLevelButtonView), Set<GameLoadLevelButtonView>(v => v.targetSceneId = GameSceneId.Map)),
-					N("Bubble", typeof(GameBubbleView),
-						Set<GameBubbleView>(v => { v.next = v.transform.Find("NextButton").gameObject; v.bubbleTip = v.transform.Find("BubbleBg").gameObject; v.bubbleShowTip = v.transform.Find("BubbleShowTip").gameObject; }),
-						N("NextButton", typeof(Image), typeof(GameButtonFlurryView), typeof(Button), typeof(GameLoadLevelButtonView),
-							Set<GameButtonFlurryView>(v => { v.sceneId = GameSceneId.Dress; v.needSceneId = true; v.eventName = "Next_Button"; v.parameterNams = new[] { "Click" }; v.parameterValues = new[] { "Next" }; })),
-						N("BubbleBg", typeof(Image), typeof(Button), typeof(GameLoadLevelButtonView), typeof(GameBubbleClickFlurryView), typeof(GameFlurryClickEnterSceneType),
-							Set<GameLoadLevelButtonView>(v => v.targetSceneId = GameSceneId.MakeUp), Set<GameBubbleClickFlurryView>(v => v.sceneId = GameSceneId.Dress),
-							Set<GameFlurryClickEnterSceneType>(v => { v.mType = EnteySceneClickType.From_Thought_Bubble_Click; v.handleClick = true; })),
-						N("BubbleShowTip", typeof(Image), "inactive", N("gray", typeof(Image), Set<Image>(i => i.enabled = false)))),
+					Bubble(GameSceneId.Dress, GameSceneId.Map, GameSceneId.MakeUp, typeof(GameFlurryClickEnterSceneType),
+						Set<GameFlurryClickEnterSceneType>(v => { v.mType = EnteySceneClickType.From_Thought_Bubble_Click; v.handleClick = true; })),
 					CrossPromoButton(),
 					N("GameGenerateStarView", typeof(GameGenerateStarView), Set<GameGenerateStarView>(v => { v.starRange = Enumerable.Range(0, 7).Select(i => new Vector2(-300 + i * 90, -240 + i * 90)).ToArray(); v.y = 200; })),
 					Set<GameDressupSceneManager>(v =>
@@ -161,5 +152,29 @@ namespace Host
 			{ "TShow/DanceCameraButton", () => DanceButtonPrefab<DanceSceneCameraButton>("DanceCameraButton", "Button_Camera", (v, b) => v.mButtonObj = b) },
 			{ "TShow/DanceDoubleButton", DanceDoubleButtonPrefab },
 		};
+
+		/// <summary>A venue's scene bar with its gift.</summary>
+		static Node StatesBar(GameSceneId scene)
+		{
+			return N("StatesBar", typeof(GameAddValueView), typeof(GameShowGift),
+				Set<GameAddValueView>(v => { v.sceneId = scene; v.starAnima = v.transform.Find("statesIcon").GetComponent<Animation>(); }),
+				Set<GameShowGift>(v => v.StarPrefab = v.transform.Find("statesIcon").gameObject),
+				N("BarImage", typeof(Image)), N("scoreText", typeof(Text)), N("statesIcon", typeof(Image), typeof(Animation)), N("Effect", "inactive"));
+		}
+
+		/// <summary>A venue's Next button and thought bubble; the items go on the bubble's button.</summary>
+		static Node Bubble(GameSceneId scene, GameSceneId next, GameSceneId bubble, params object[] bubbleItems)
+		{
+			var bg = new List<object> { typeof(Image), typeof(Button), typeof(GameLoadLevelButtonView), typeof(GameBubbleClickFlurryView),
+				Set<GameLoadLevelButtonView>(v => v.targetSceneId = bubble), Set<GameBubbleClickFlurryView>(v => v.sceneId = scene) };
+			bg.AddRange(bubbleItems);
+			return N("Bubble", typeof(GameBubbleView),
+				Set<GameBubbleView>(v => { v.next = v.transform.Find("NextButton").gameObject; v.bubbleTip = v.transform.Find("BubbleBg").gameObject; v.bubbleShowTip = v.transform.Find("BubbleShowTip").gameObject; }),
+				N("NextButton", typeof(Image), typeof(GameButtonFlurryView), typeof(Button), typeof(GameLoadLevelButtonView),
+					Set<GameLoadLevelButtonView>(v => v.targetSceneId = next),
+					Set<GameButtonFlurryView>(v => { v.sceneId = scene; v.needSceneId = true; v.eventName = "Next_Button"; v.parameterNams = new[] { "Click" }; v.parameterValues = new[] { "Next" }; })),
+				N("BubbleBg", bg.ToArray()),
+				N("BubbleShowTip", typeof(Image), "inactive", N("gray", typeof(Image), Set<Image>(i => i.enabled = false))));
+		}
 	}
 }
