@@ -484,5 +484,7 @@ namespace TabTale.Zenmenia
         {
         }
     }
+    public class SpaCategoryOverSignal : Signal<AssetCategoryType>
+    { }
 
 }

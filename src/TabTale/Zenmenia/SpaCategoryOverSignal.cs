@@ -1,7 +1,0 @@
-using strange.extensions.signal.impl;
-
-namespace TabTale.Zenmenia
-{
-    public class SpaCategoryOverSignal : Signal<AssetCategoryType>
-    { }
-}
