@@ -9,8 +9,8 @@ namespace TabTale.Zenmenia
 	/// </summary>
 	public class CocoMakeupPaintKit
 	{
-		public const int CanvasSize = 512;
-		public const string CanvasPropertyPrefix = "_DetailTex";
+		private const int CanvasSize = 512;
+		private const string CanvasPropertyPrefix = "_DetailTex";
 
 		private Renderer mRenderer;
 		private Dictionary<int, Texture2D> mCanvases = new Dictionary<int, Texture2D>();
@@ -33,7 +33,7 @@ namespace TabTale.Zenmenia
 			mRenderer = pTarget.GetComponent<Renderer>();
 		}
 
-		public Texture2D GetCanvas(int pLayerId)
+		private Texture2D GetCanvas(int pLayerId)
 		{
 			Texture2D tCanvas;
 			if (!mCanvases.TryGetValue(pLayerId, out tCanvas))

@@ -16,15 +16,15 @@ namespace TabTale.Zenmenia
 		[Inject]
 		public GiftGoldMoveFinishSignal giftGoldMoveFinishSignal { get; set; }
 
-		private bool isOpened;
+		private bool mIsOpened;
 
 		public void OnPointerClick(PointerEventData eventData)
 		{
-			if (isOpened)
+			if (mIsOpened)
 			{
 				return;
 			}
-			isOpened = true;
+			mIsOpened = true;
 			StartCoroutine(OpenGift());
 		}
 

@@ -11,9 +11,9 @@ namespace TabTale.Zenmenia
 		public GameRestaurantItemId itemId;
 		public GameObject mouthObj;
 
-		private Vector3 initPosition;
-		private Camera UICamera;
-		private bool IsCanDrag = true;
+		private Vector3 mInitPosition;
+		private Camera mUICamera;
+		private bool mIsCanDrag = true;
 		private bool mIsPlayed;
 
 		[Inject]
@@ -27,20 +27,20 @@ namespace TabTale.Zenmenia
 		{
 			base.OnRegister();
 			mIsCanDragSignal.AddListener(SetIsCanDrag);
-			initPosition = transform.localPosition;
-			UICamera = GameObject.Find("Camera_UI").GetComponent<Camera>();
+			mInitPosition = transform.localPosition;
+			mUICamera = GameObject.Find("Camera_UI").GetComponent<Camera>();
 		}
 
 		protected override void OnUnRegister()
 		{
 			mIsCanDragSignal.RemoveListener(SetIsCanDrag);
-			UICamera = null;
+			mUICamera = null;
 			base.OnUnRegister();
 		}
 
-		private void SetIsCanDrag(bool isCanDrag)
+		private void SetIsCanDrag(bool pIsCanDrag)
 		{
-			IsCanDrag = isCanDrag;
+			mIsCanDrag = pIsCanDrag;
 		}
 
 		public void OnPointerDown(PointerEventData eventData)
@@ -55,9 +55,9 @@ namespace TabTale.Zenmenia
 
 		public void OnDrag(PointerEventData eventData)
 		{
-			if (!IsCanDrag || mIsPlayed)
+			if (!mIsCanDrag || mIsPlayed)
 				return;
-			transform.position = UICamera.ScreenToWorldPoint(eventData.position);
+			transform.position = mUICamera.ScreenToWorldPoint(eventData.position);
 			RaycastHit hit;
 			if (Physics.Linecast(new Vector3(transform.position.x, transform.position.y, -50),
 				new Vector3(transform.position.x, transform.position.y, 50), out hit) && hit.transform.gameObject == mouthObj)
@@ -69,7 +69,7 @@ namespace TabTale.Zenmenia
 
 		public void OnEndDrag(PointerEventData eventData)
 		{
-			transform.localPosition = initPosition;
+			transform.localPosition = mInitPosition;
 		}
 	}
 }

@@ -18,8 +18,8 @@ namespace TabTale.Zenmenia
 
 		public float fullTime = 30f;
 		private float mTimeLeft;
-		private bool isTiming;
-		private bool isPaused;
+		private bool mIsTiming;
+		private bool mIsPaused;
 
 		protected override void OnRegister()
 		{
@@ -38,25 +38,25 @@ namespace TabTale.Zenmenia
 		private void StartTiming()
 		{
 			mTimeLeft = fullTime;
-			isPaused = false;
-			isTiming = true;
+			mIsPaused = false;
+			mIsTiming = true;
 			ShowTime();
 		}
 
 		private void PauseTime(bool pPause)
 		{
-			isPaused = pPause;
+			mIsPaused = pPause;
 		}
 
 		void Update()
 		{
-			if (!isTiming || isPaused)
+			if (!mIsTiming || mIsPaused)
 				return;
 			mTimeLeft = Mathf.Max(0, mTimeLeft - Time.deltaTime);
 			ShowTime();
 			if (mTimeLeft <= 0)
 			{
-				isTiming = false;
+				mIsTiming = false;
 				mTimeOutSignal.Dispatch();
 			}
 		}
