@@ -89,9 +89,9 @@ namespace Host
 				N("Tools", ids.Select(ClinicTool).ToArray()),
 				N("AnchorBottom"),
 				StatesBar(GameSceneId.Clinic),
-				N("MapButton", typeof(Image), typeof(Button), typeof(GameLoadLevelButtonView), Set<GameLoadLevelButtonView>(v => v.targetSceneId = GameSceneId.Map)),
+				LoadButton("MapButton", GameSceneId.Map),
 				Bubble(GameSceneId.Clinic, GameSceneId.Map, GameSceneId.Restaurant, N("BubbleImage", typeof(Image))),
-				N("GameGenerateStarView", typeof(GameGenerateStarView), Set<GameGenerateStarView>(v => { v.starRange = Enumerable.Range(0, 5).Select(i => new Vector2(-300 + i * 120, -180 + i * 120)).ToArray(); v.y = 330; })),
+				Stars(5, 330),
 				Set<Transform>(t => t.localScale = Vector3.one * 0.01f),
 				Set<GameClinicSceneManager>(v => v.targetAnimatorController = ClinicController()),
 			};

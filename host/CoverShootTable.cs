@@ -32,7 +32,7 @@ namespace Host
 					CoverShootPhoto("Thumb1", 0), CoverShootPhoto("Thumb2", 1), CoverShootPhoto("Thumb3", 2),
 					N("CoverShootTutorial", typeof(Image), typeof(AppModalView), typeof(GameCoverShootTurorialPopupView),
 						ButtonTo<GameCoverShootTurorialPopupView>("CloseTutorial", v => v.popupViewDisAppear())),
-					N("MapButton", typeof(Image), typeof(Button), typeof(GameLoadLevelButtonView), Set<GameLoadLevelButtonView>(v => v.targetSceneId = GameSceneId.Map))),
+					LoadButton("MapButton", GameSceneId.Map)),
 			};
 		}
 

@@ -45,17 +45,11 @@ namespace Host
 				Set<PhotoStudioPhotoPrefabView>(v => v.mCloseBtnImage = v.transform.Find("CloseButton").GetComponent<Image>()));
 		}
 
-		static Node AlertButton(string name)
-		{
-			return N(name, typeof(Image), typeof(Button), typeof(GameCommonNameButtonView), N("Text", typeof(Text)),
-				(Action<GameObject>)(g => g.GetComponent<Button>().onClick.AddPersistentListener(() => g.GetComponentInParent<AppModalView>().Close())));
-		}
-
 		static Node AlertPrefab()
 		{
 			return N("ShowAlertViewUIPrefab", typeof(GameUIAlertViewContentAdjuster),
 				N("titleText", typeof(Text)), N("messageText", typeof(Text)),
-				AlertButton("ShowAlertViewOne"), AlertButton("ShowAlertViewTwo"),
+				NameButton("ShowAlertViewOne", N("Text", typeof(Text)), ClosesPopup), NameButton("ShowAlertViewTwo", N("Text", typeof(Text)), ClosesPopup),
 				Set<GameUIAlertViewContentAdjuster>(v =>
 				{
 					v.buttonOneText = v.transform.Find("ShowAlertViewOne/Text").GetComponent<Text>();

@@ -31,6 +31,7 @@ namespace Host
 		static Node[] RestaurantScene()
 		{
 			var mouth = new Vector3(0, 150, 0);
+			var click = ClickTo<GameRestaurantSceneManager>(v => v.ChangeNextSceneId());
 			var dishes = restaurantDishes.Select((d, i) => (object)N(d[0], typeof(Image), typeof(Animation), typeof(GameRestaurantFoodView),
 				Set<Transform>(t => t.localPosition = new Vector3(-300 + i * 150, -250, 0)),
 				Set<Animation>(a => { a.clip = new AnimationClip { name = "dish_" + d[0].ToLower() }; a[a.clip.name].wrapMode = WrapMode.ClampForever; }),
@@ -44,16 +45,8 @@ namespace Host
 					N("mouth", typeof(BoxCollider), Set<Transform>(t => t.localPosition = mouth), Set<BoxCollider>(b => b.size = new Vector3(120, 120, 1))),
 					Set<GameRestaurantTipView>(v => { v.targetPos = mouth; v.ItemTrans = restaurantDishes.Select(d => v.transform.parent.Find(d[0])).ToArray(); })),
 				N("forkAnims", typeof(Animation)),
-				N("Bubble", typeof(GameBubbleView),
-					Set<GameBubbleView>(v => { v.next = v.transform.Find("NextButton").gameObject; v.bubbleTip = v.transform.Find("BubbleBg").gameObject; v.bubbleShowTip = v.transform.Find("BubbleShowTip").gameObject; }),
-					ButtonTo<GameRestaurantSceneManager>("NextButton", v => v.ChangeNextSceneId(), typeof(GameLoadLevelButtonView), typeof(GameButtonFlurryView),
-						Set<GameLoadLevelButtonView>(v => v.targetSceneId = GameSceneId.Map),
-						Set<GameButtonFlurryView>(v => { v.sceneId = GameSceneId.Restaurant; v.needSceneId = true; v.eventName = "Next_Button"; v.parameterNams = new[] { "Click" }; v.parameterValues = new[] { "Next" }; })),
-					ButtonTo<GameRestaurantSceneManager>("BubbleBg", v => v.ChangeNextSceneId(), typeof(GameLoadLevelButtonView), typeof(GameBubbleClickFlurryView),
-						Set<GameLoadLevelButtonView>(v => v.targetSceneId = GameSceneId.Map), Set<GameBubbleClickFlurryView>(v => v.sceneId = GameSceneId.Restaurant),
-						N("BubbleImage", typeof(Image))),
-					N("BubbleShowTip", typeof(Image), "inactive", N("gray", typeof(Image), Set<Image>(i => i.enabled = false)))),
-				N("GameGenerateStarView", typeof(GameGenerateStarView), Set<GameGenerateStarView>(v => { v.starRange = Enumerable.Range(0, 7).Select(i => new Vector2(-300 + i * 90, -240 + i * 90)).ToArray(); v.y = 200; })),
+				Bubble(GameSceneId.Restaurant, GameSceneId.Map, GameSceneId.Map, new object[] { click }, click, N("BubbleImage", typeof(Image))),
+				Stars(7, 200),
 				Set<Transform>(t => t.localScale = Vector3.one * 0.01f),
 				Set<GameRestaurantSceneManager>(v =>
 				{

@@ -97,8 +97,8 @@ namespace Host
 					SalonButton("Previous", v => v.step = -1),
 					N("AnchorBottom"),
 					StatesBar(GameSceneId.HairSalon),
-					N("GameGenerateStarView", typeof(GameGenerateStarView), Set<GameGenerateStarView>(v => { v.starRange = Enumerable.Range(0, 7).Select(i => new Vector2(-300 + i * 90, -240 + i * 90)).ToArray(); v.y = 200; })),
-					N("MapButton", typeof(Image), typeof(Button), typeof(GameLoadLevelButtonView), Set<GameLoadLevelButtonView>(v => v.targetSceneId = GameSceneId.Map)),
+					Stars(7, 200),
+					LoadButton("MapButton", GameSceneId.Map),
 					CrossPromoButton()),
 			};
 		}

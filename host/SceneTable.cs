@@ -53,8 +53,14 @@ namespace Host
 		{
 			var list = new List<object> { typeof(Image), typeof(Button) };
 			list.AddRange(items);
-			list.Add((Action<GameObject>)(g => { var v = g.GetComponentInParent<T>(); g.GetComponent<Button>().onClick.AddPersistentListener(() => onClick(v)); }));
+			list.Add(ClickTo(onClick));
 			return N(name, list.ToArray());
+		}
+
+		/// <summary>A setup step giving the object's button a persistent listener that calls the view's method.</summary>
+		public static Action<GameObject> ClickTo<T>(Action<T> onClick) where T : Component
+		{
+			return g => { var v = g.GetComponentInParent<T>(); g.GetComponent<Button>().onClick.AddPersistentListener(() => onClick(v)); };
 		}
 
 		/// <summary>Registers the scene builder, the prefabs and the assets with the engine.</summary>

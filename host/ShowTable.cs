@@ -19,13 +19,10 @@ namespace Host
 		static readonly string[] lightEffects = { "Light_Effect_1", "Light_Effect_2", "Light_Effect_3" };
 		static readonly string[] viewerEffects = { "Viewer_Effect_1", "Viewer_Effect_2" };
 
-		/// <summary>A button that sends its name; with close, it also closes its popup, as the prefab's own listener does.</summary>
-		static Node NameButton(string name, bool close = false, params object[] items)
+		/// <summary>A button that sends its name.</summary>
+		static Node NameButton(string name, params object[] items)
 		{
-			var list = new List<object> { typeof(Image), typeof(Button), typeof(GameCommonNameButtonView) };
-			list.AddRange(items);
-			if (close) list.Add((Action<GameObject>)(g => g.GetComponent<Button>().onClick.AddListener(() => g.GetComponentInParent<AppModalView>().Close())));
-			return N(name, list.ToArray());
+			return N(name, new object[] { typeof(Image), typeof(Button), typeof(GameCommonNameButtonView) }.Concat(items).ToArray());
 		}
 
 		static Node Prop(string name)
@@ -101,7 +98,7 @@ namespace Host
 					N("animPlayProcessUI", Enumerable.Range(0, 8).Select(i => (object)N("Progress" + i, typeof(Image))).ToArray()),
 					N("designDacneAudio", typeof(AudioSource)),
 					N("votingJudgeUIParent", N("TimerTitle", N("Title", typeof(Text))), N("Timer", N("TimerBg"), N("TimerText", typeof(Text)))),
-					N("votingStarsParent", Enumerable.Range(0, 5).Select(i => (object)NameButton("VotingStar" + i, false, N("Fill"))).Concat(new object[] { NameButton("VotingStarFinished") }).ToArray()),
+					N("votingStarsParent", Enumerable.Range(0, 5).Select(i => (object)NameButton("VotingStar" + i, N("Fill"))).Concat(new object[] { NameButton("VotingStarFinished") }).ToArray()),
 					Set<GameShowSceneManager>(v =>
 					{
 						v.initDanceStep = DanceStep.Start;
@@ -119,7 +116,7 @@ namespace Host
 						N("danceListParent", slots.ToArray()),
 						N("skillListParent", N("SkillScroll", typeof(Image), typeof(ScrollRect),
 							N("SkillGrid", new object[] { typeof(Image), typeof(GridLayoutGroup) }.Concat(Enumerable.Range(0, 12).Select(i => (object)Move(i))).ToArray()))),
-						N("buttonsParent", NameButton("SwitchToDesignStage"), NameButton("SwitchToPlayDance", false, N("OkLabel", typeof(Image)))),
+						N("buttonsParent", NameButton("SwitchToDesignStage"), NameButton("SwitchToPlayDance", N("OkLabel", typeof(Image)))),
 						Set<DesignDanceManagerView>(v => v.designDanceOkButton = v.transform.Find("buttonsParent/SwitchToPlayDance").gameObject)),
 					N("PlayDancePanel", typeof(PlayDanceManagerView),
 						Tab("ParticlesTab", "UIPrefabs/Show_Items_Particles"), Tab("CharactersTab", "UIPrefabs/Show_Items_Characters"),
@@ -177,7 +174,7 @@ namespace Host
 			var prefabs = new Dictionary<string, Func<Node>>
 			{
 				{ "UIPrefabs/ShowEnterLimitUIPrefab", ShowLimitPopup },
-				{ "UIPrefabs/ShowPauseUIPrefab", () => N("ShowPauseUIPrefab", typeof(Image), NameButton("ShowPauseClose", true), NameButton("ShowPauseHome")) },
+				{ "UIPrefabs/ShowPauseUIPrefab", () => N("ShowPauseUIPrefab", typeof(Image), NameButton("ShowPauseClose", ClosesPopup), NameButton("ShowPauseHome")) },
 				{ "UIPrefabs/ShowViewVideoUIPrefab", ShowViewVideoPopup },
 				{ "UIPrefabs/ShowFinalScoreUIPrefab", ShowFinalScorePopup },
 				{ "UIPrefabs/Show_Items_Bgs", () => Menu("Show_Items_Bgs", DanceStep.DesignStage, stageCategories.SelectMany(c => new[] { c + 2, c + 3 }), false) },

@@ -27,7 +27,7 @@ namespace Host
 						N("Spa_ToolsDragParent", typeof(Image), Set<Image>(i => i.enabled = false)),
 						N("ToolTips", typeof(GameToolTipView), N("Spa_Nosestrip", typeof(Image))),
 						N("AnchorBottom"),
-						N("GameGenerateStarView", typeof(GameGenerateStarView), Set<GameGenerateStarView>(v => { v.starRange = Enumerable.Range(0, 5).Select(i => new Vector2(-300 + i * 120, -180 + i * 120)).ToArray(); v.y = 200; })),
+						Stars(5, 200),
 						Set<Transform>(t => t.localScale = Vector3.one * 0.01f)),
 					Set<GameSpaSceneManager>(v => { v.nozzle = v.transform.Find("nozzle").gameObject; v.targetCategoryGridObj = v.transform.Find("Canvas/Grid_Categories").gameObject; })),
 			};

@@ -43,11 +43,6 @@ namespace Host
 			return N(name, Enumerable.Range(0, xz.Length / 2).Select(i => (object)N(name + i, Set<Transform>(t => t.localPosition = new Vector3(xz[2 * i], 0, xz[2 * i + 1])))).ToArray());
 		}
 
-		static Node IdButtonClosingPopup(string name, GameButtonID id)
-		{
-			return IdButton(name, id, Set<Button>(b => b.onClick.AddPersistentListener(() => b.GetComponentInParent<AppModalView>().Close())));
-		}
-
 		static Node[] TShowScene()
 		{
 			var pathNames = new[] { "mCharacterEnterPaths", "mCharacterParagraph1Paths", "mCharacterParagraph2Paths", "mCharacterParagraph3Paths", "mCharacterParagraph4Paths" };
@@ -58,7 +53,7 @@ namespace Host
 				N("DanceButtonPos", "tag:DanceButtonPos"),
 				IdButton("TShow_Pause", GameButtonID.TShow_Pause, typeof(GameButtonFlurryView),
 					Set<GameButtonFlurryView>(v => { v.sceneId = GameSceneId.Show; v.eventName = "TShow_Pause"; v.parameterNams = new string[0]; v.parameterValues = new string[0]; })),
-				N("Button_Home", typeof(Image), typeof(Button), typeof(GameLoadLevelButtonView), Set<GameLoadLevelButtonView>(v => v.targetSceneId = GameSceneId.Map)),
+				LoadButton("Button_Home", GameSceneId.Map),
 				N("FinishPanel", "inactive",
 					N("Verdict", typeof(Text), typeof(TShowDesignerEvaluateView)),
 					IdButton("TShow_Finish_OK", GameButtonID.TShow_Finish_OK, typeof(GameLoadLevelButtonView), Set<GameLoadLevelButtonView>(v => v.targetSceneId = GameSceneId.Map))));
@@ -120,12 +115,12 @@ namespace Host
 
 		static Node TShowTuritalPrefab()
 		{
-			return N("TShow_Turital_Prefab", N("grayBg", typeof(Image)), N("Tip", typeof(Image)), IdButtonClosingPopup("TShow_Turital_OK", GameButtonID.TShow_Turital_OK));
+			return N("TShow_Turital_Prefab", N("grayBg", typeof(Image)), N("Tip", typeof(Image)), IdButton("TShow_Turital_OK", GameButtonID.TShow_Turital_OK, ClosesPopup));
 		}
 
 		static Node TShowPausePrefab()
 		{
-			return N("TShow_Pause_Prefab", N("grayBg", typeof(Image)), IdButtonClosingPopup("TShow_Pause_Continue", GameButtonID.TShow_Pause_Continue),
+			return N("TShow_Pause_Prefab", N("grayBg", typeof(Image)), IdButton("TShow_Pause_Continue", GameButtonID.TShow_Pause_Continue, ClosesPopup),
 				IdButton("TShow_Pause_Map", GameButtonID.TShow_Pause_Map, typeof(GameLoadLevelButtonView), Set<GameLoadLevelButtonView>(v => v.targetSceneId = GameSceneId.Map)));
 		}
 	}

@@ -16,7 +16,7 @@ namespace Host
 			{ "CoverPage", () => new[] {
 				N("CoverPage", typeof(GameCoverPageManager)),
 				N("Canvas", typeof(Canvas),
-					N("PlayButton", typeof(Image), typeof(Button), typeof(GameLoadLevelButtonView), Set<GameLoadLevelButtonView>(v => v.targetSceneId = GameSceneId.Map)),
+					LoadButton("PlayButton", GameSceneId.Map),
 					ButtonTo<GameMusicSettingButtonView>("MusicButton", v => v.OnClick(), typeof(GameMusicSettingButtonView)),
 					PrivacyButton()),
 				AgeGate(),
@@ -28,9 +28,7 @@ namespace Host
 				N("Canvas_SceneBg_Texture", typeof(RawImage)),
 				N("Canvas", typeof(Canvas), typeof(GameDressupSceneManager),
 					N("Grid_Categories"),
-					N("ItemPanel", typeof(Image),
-						N("ScrollRect", typeof(ScrollRect),
-							N("Gride_CategoryItems", typeof(GridLayoutGroup), Set<GridLayoutGroup>(g => g.constraintCount = 2)))),
+					ItemPanel(),
 					N("ColorGroup", typeof(Image),
 						Swatch("White", Color.white, ChangeColorType.White),
 						Swatch("Red", Color.red),
@@ -38,11 +36,11 @@ namespace Host
 					N("Mask", typeof(Image), "inactive"),
 					N("AnchorBottom"),
 					StatesBar(GameSceneId.Dress),
-					N("MapButton", typeof(Image), typeof(Button), typeof(GameLoadLevelButtonView), Set<GameLoadLevelButtonView>(v => v.targetSceneId = GameSceneId.Map)),
+					LoadButton("MapButton", GameSceneId.Map),
 					Bubble(GameSceneId.Dress, GameSceneId.Map, GameSceneId.MakeUp, typeof(GameFlurryClickEnterSceneType),
 						Set<GameFlurryClickEnterSceneType>(v => { v.mType = EnteySceneClickType.From_Thought_Bubble_Click; v.handleClick = true; })),
 					CrossPromoButton(),
-					N("GameGenerateStarView", typeof(GameGenerateStarView), Set<GameGenerateStarView>(v => { v.starRange = Enumerable.Range(0, 7).Select(i => new Vector2(-300 + i * 90, -240 + i * 90)).ToArray(); v.y = 200; })),
+					Stars(7, 200),
 					Set<GameDressupSceneManager>(v =>
 					{
 						v.nextButton = v.transform.Find("Bubble/NextButton").gameObject;
@@ -55,17 +53,15 @@ namespace Host
 				N("Canvas", typeof(Canvas),
 					CrossPromoButton(),
 					N("Grid_Categories"),
-					N("ItemPanel", typeof(Image),
-						N("ScrollRect", typeof(ScrollRect),
-							N("Gride_CategoryItems", typeof(GridLayoutGroup), Set<GridLayoutGroup>(g => g.constraintCount = 2)))),
+					ItemPanel(),
 					N("ToolTips", typeof(GameToolTipView),
 						N("Makeup_Lipstick", typeof(Image)), N("Makeup_Lipgloss", typeof(Image)), N("Makeup_Cheek", typeof(Image)), N("Makeup_Eyeline", typeof(Image)), N("Makeup_EyeShadow", typeof(Image))),
 					N("AnchorBottom"),
 					N("statesIcon", typeof(Image)),
-					N("Button_Next_Spa", typeof(Image), typeof(Button), typeof(GameLoadLevelButtonView), Set<GameLoadLevelButtonView>(v => v.targetSceneId = GameSceneId.Spa)),
-					N("Button_Next_TShow", typeof(Image), typeof(Button), typeof(GameLoadLevelButtonView), Set<GameLoadLevelButtonView>(v => v.targetSceneId = GameSceneId.TShow)),
-					N("MapButton", typeof(Image), typeof(Button), typeof(GameLoadLevelButtonView), Set<GameLoadLevelButtonView>(v => v.targetSceneId = GameSceneId.Map)),
-					N("GameGenerateStarView", typeof(GameGenerateStarView), Set<GameGenerateStarView>(v => { v.starRange = Enumerable.Range(0, 5).Select(i => new Vector2(-300 + i * 120, -180 + i * 120)).ToArray(); v.y = 200; }))),
+					LoadButton("Button_Next_Spa", GameSceneId.Spa),
+					LoadButton("Button_Next_TShow", GameSceneId.TShow),
+					LoadButton("MapButton", GameSceneId.Map),
+					Stars(5, 200)),
 				N("MakeUp", typeof(GameMakeupSceneManager)),
 			} },
 			{ "Spa", SpaScene },
@@ -165,16 +161,43 @@ namespace Host
 		/// <summary>A venue's Next button and thought bubble; the items go on the bubble's button.</summary>
 		static Node Bubble(GameSceneId scene, GameSceneId next, GameSceneId bubble, params object[] bubbleItems)
 		{
-			var bg = new List<object> { typeof(Image), typeof(Button), typeof(GameLoadLevelButtonView), typeof(GameBubbleClickFlurryView),
-				Set<GameLoadLevelButtonView>(v => v.targetSceneId = bubble), Set<GameBubbleClickFlurryView>(v => v.sceneId = scene) };
-			bg.AddRange(bubbleItems);
+			return Bubble(scene, next, bubble, new object[0], bubbleItems);
+		}
+
+		/// <summary>A venue's Next button and thought bubble, with items on each button.</summary>
+		static Node Bubble(GameSceneId scene, GameSceneId next, GameSceneId bubble, object[] nextItems, params object[] bubbleItems)
+		{
 			return N("Bubble", typeof(GameBubbleView),
 				Set<GameBubbleView>(v => { v.next = v.transform.Find("NextButton").gameObject; v.bubbleTip = v.transform.Find("BubbleBg").gameObject; v.bubbleShowTip = v.transform.Find("BubbleShowTip").gameObject; }),
-				N("NextButton", typeof(Image), typeof(GameButtonFlurryView), typeof(Button), typeof(GameLoadLevelButtonView),
+				N("NextButton", new object[] { typeof(Image), typeof(GameButtonFlurryView), typeof(Button), typeof(GameLoadLevelButtonView),
 					Set<GameLoadLevelButtonView>(v => v.targetSceneId = next),
-					Set<GameButtonFlurryView>(v => { v.sceneId = scene; v.needSceneId = true; v.eventName = "Next_Button"; v.parameterNams = new[] { "Click" }; v.parameterValues = new[] { "Next" }; })),
-				N("BubbleBg", bg.ToArray()),
+					Set<GameButtonFlurryView>(v => { v.sceneId = scene; v.needSceneId = true; v.eventName = "Next_Button"; v.parameterNams = new[] { "Click" }; v.parameterValues = new[] { "Next" }; }) }.Concat(nextItems).ToArray()),
+				LoadButton("BubbleBg", bubble, new object[] { typeof(GameBubbleClickFlurryView), Set<GameBubbleClickFlurryView>(v => v.sceneId = scene) }.Concat(bubbleItems).ToArray()),
 				N("BubbleShowTip", typeof(Image), "inactive", N("gray", typeof(Image), Set<Image>(i => i.enabled = false))));
 		}
+
+		/// <summary>A button that loads the scene id.</summary>
+		static Node LoadButton(string name, GameSceneId id, params object[] items)
+		{
+			return N(name, new object[] { typeof(Image), typeof(Button), typeof(GameLoadLevelButtonView), Set<GameLoadLevelButtonView>(v => v.targetSceneId = id) }.Concat(items).ToArray());
+		}
+
+		/// <summary>The stars a venue hands out, on a diagonal ending at (count - 1) steps right of -300 and at 300 up.</summary>
+		static Node Stars(int count, float y)
+		{
+			var step = count == 7 ? 90 : 120;
+			return N("GameGenerateStarView", typeof(GameGenerateStarView),
+				Set<GameGenerateStarView>(v => { v.starRange = Enumerable.Range(0, count).Select(i => new Vector2(-300 + i * step, 300 - (count - 1 - i) * step)).ToArray(); v.y = y; }));
+		}
+
+		static Node ItemPanel()
+		{
+			return N("ItemPanel", typeof(Image),
+				N("ScrollRect", typeof(ScrollRect),
+					N("Gride_CategoryItems", typeof(GridLayoutGroup), Set<GridLayoutGroup>(g => g.constraintCount = 2))));
+		}
+
+		/// <summary>A button's persistent listener closing the popup it sits in.</summary>
+		static readonly Action<GameObject> ClosesPopup = g => g.GetComponent<Button>().onClick.AddPersistentListener(() => g.GetComponentInParent<AppModalView>().Close());
 	}
 }

@@ -23,10 +23,10 @@ namespace Host
 					N("uiParent"),
 					N("AnchorBottom"),
 					StatesBar(GameSceneId.TrainingRoom),
-					N("MapButton", typeof(Image), typeof(Button), typeof(GameLoadLevelButtonView), Set<GameLoadLevelButtonView>(v => v.targetSceneId = GameSceneId.Map)),
+					LoadButton("MapButton", GameSceneId.Map),
 					Bubble(GameSceneId.TrainingRoom, GameSceneId.Restaurant, GameSceneId.Restaurant),
 					CrossPromoButton(),
-					N("GameGenerateStarView", typeof(GameGenerateStarView), Set<GameGenerateStarView>(v => { v.starRange = new[] { new Vector2(-300, 300) }; v.y = 200; })),
+					Stars(1, 200),
 					N("JumpTraining", typeof(GameJumpTrainingView), typeof(AudioSource),
 						N("rope", typeof(Animation), "inactive", Set<Animation>(a => { foreach (var c in new[] { Clip("rope01", 1f), Clip("rope02", 2.5f), Clip("rope03", 1f) }) a.AddClip(c, c.name); })),
 						Set<GameJumpTrainingView>(v =>
@@ -50,22 +50,15 @@ namespace Host
 
 		static AnimationClip Clip(string name, float length) { return new AnimationClip { name = name, length = length }; }
 
-		/// <summary>A button that sends its name and, as its persistent listener, closes the popup it sits in.</summary>
-		static Node NameButtonClosingPopup(string name)
-		{
-			return N(name, typeof(Image), typeof(Button), typeof(GameCommonNameButtonView),
-				Set<Button>(b => b.onClick.AddPersistentListener(() => b.GetComponentInParent<AppModalView>().Close())));
-		}
-
 		static Node TrainingSelectPrefab()
 		{
-			return N("TrainingSelectPrefab", N("grayBg", typeof(Image)), NameButtonClosingPopup("Training_Jumping"));
+			return N("TrainingSelectPrefab", N("grayBg", typeof(Image)), NameButton("Training_Jumping", ClosesPopup));
 		}
 
 		static Node TrainingFinishedPrefab()
 		{
-			return N("TrainingFinishedPrefab", N("grayBg", typeof(Image)), NameButtonClosingPopup("Training_Jumping"),
-				N("MapButton", typeof(Image), typeof(Button), typeof(GameLoadLevelButtonView), Set<GameLoadLevelButtonView>(v => v.targetSceneId = GameSceneId.Map)));
+			return N("TrainingFinishedPrefab", N("grayBg", typeof(Image)), NameButton("Training_Jumping", ClosesPopup),
+				LoadButton("MapButton", GameSceneId.Map));
 		}
 	}
 }
