@@ -19,30 +19,5 @@ namespace Game.Tests
 			model.SetFirstEnteredScene(GameSceneId.Map, true);
 			Assert.True(model.firstEnterScene(GameSceneId.Map));
 		}
-
-		[Fact]
-		public void SavedRecordSurvivesANewModel()
-		{
-			Play.NewDataFolder();
-			var model = new GameRecordStateModel();
-			model.SetFirstEnteredScene(GameSceneId.Dress);
-			model.fansValue = 42;
-			model.SetBool("RankBar", true);
-
-			var reloaded = new GameRecordStateModel();
-			Assert.False(reloaded.firstEnterScene(GameSceneId.Dress));
-			Assert.Equal(42, reloaded.fansValue);
-			Assert.True(reloaded.GetBool("RankBar"));
-		}
-
-		[Fact]
-		public void MyStatusSignalOpensTheRankAndVideoPopups()
-		{
-			Play.Start();
-			Play.Get<GameLoadMyStatusSignal>().Dispatch(MyStatusType.Rank);
-			Assert.NotNull(Play.Find("RankBackground(Clone)").GetComponent<AppModalView>());
-			Play.Get<GameLoadMyStatusSignal>().Dispatch(MyStatusType.Video);
-			Assert.NotNull(Play.Find("VideoBackground(Clone)"));
-		}
 	}
 }

@@ -14,21 +14,16 @@ namespace Game.Tests
 	{
 		static readonly GameClinicItemId[] Others = { GameClinicItemId.Stethoscope, GameClinicItemId.Termomete, GameClinicItemId.Injector, GameClinicItemId.Pill, GameClinicItemId.IceBag, GameClinicItemId.Corron, GameClinicItemId.Perspective };
 
-		readonly List<string> mLog = new List<string>();
-		readonly Action<string> mOldLog = Engine.Log;
+		readonly Play.LogCapture mLog = Play.CaptureLog();
 
-		public ClinicTests() { Engine.Log = mLog.Add; }
-
-		public void Dispose() { Engine.Log = mOldLog; }
+		public void Dispose() { mLog.Dispose(); }
 
 		static GameClinicSceneManager EnterClinic(bool pOwned = true)
 		{
-			Play.Start();
-			Play.Get<GameLoadLevelSignal>().Dispatch(GameSceneId.Map);
-			Engine.Run(5f);
+			Play.Enter(GameSceneId.Map, 5f);
 			Play.Get<GamePlayerDressController>().CreateMainCharacter(true);
 			if (pOwned)
-				Play.Get<InventoryStateModel>().SetQuantity(Play.Get<GameData>().GetProductBundleIdentifier(GameProductId.Clinic), 1);
+				Play.Own(GameProductId.Clinic);
 			Play.Get<GameLoadLevelSignal>().Dispatch(GameSceneId.Clinic);
 			Engine.Run(6f);
 			return Play.Find("Canvas").GetComponent<GameClinicSceneManager>();
@@ -89,7 +84,7 @@ namespace Game.Tests
 			Assert.Equal(104, coins.Sum());
 			GameHost.Click("MapButton");
 			Engine.Run(6f);
-			Assert.Equal("Map", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+			Assert.Equal("Map", Play.Scene());
 			Assert.Null(Play.Find("Stooge_0"));
 			Assert.True(doll.activeSelf);
 			Assert.False(Play.Get<GameData>().GetClinicItemState(GameClinicItemId.Spray));
@@ -213,7 +208,7 @@ namespace Game.Tests
 			Assert.Contains("analytics Clinic_duration_locked (timed)", mLog);
 			Assert.DoesNotContain("analytics Clinic_duration_unlocked (timed)", mLog);
 
-			Play.Get<InventoryStateModel>().SetQuantity(Play.Get<GameData>().GetProductBundleIdentifier(GameProductId.Clinic), 1);
+			Play.Own(GameProductId.Clinic);
 			Engine.Run(2f);
 			Assert.Single(mLog, "analytics end Clinic_duration_locked");
 			Assert.Single(mLog, "analytics Clinic_duration_unlocked (timed)");

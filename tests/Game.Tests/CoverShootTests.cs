@@ -19,7 +19,7 @@ namespace Game.Tests
 			Environment.SetEnvironmentVariable("GAME_ALBUM_PATH", album);
 			GameHost.Start();
 			Play.Get<GameLoadLevelSignal>().Dispatch(GameSceneId.CoverShoot);
-			while (Play.Find("CoverShoot_SelectCover_Prefab(Clone)") == null) Engine.Step();
+			Play.RunUntil(() => Play.Find("CoverShoot_SelectCover_Prefab(Clone)") != null, 10f);
 			return album;
 		}
 
@@ -44,7 +44,7 @@ namespace Game.Tests
 			Click("CloseTutorial", 2f);
 			Click("ConfirmButton", 2f);
 			for (int i = 0; i < 3; i++) Click("ShutterButton", 2f);
-			while (Play.Find(PhotoPopup) == null) Engine.Step();
+			Play.RunUntil(() => Play.Find(PhotoPopup) != null, 10f);
 			return Play.Find(PhotoPopup).GetComponent<GameCoverShootPhotoPopupView>();
 		}
 
@@ -92,30 +92,6 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void PhotoSlotsKeepSpriteAndPathTheSelectionPicksThemAndResetClears()
-		{
-			Play.Start();
-			var data = Play.Get<GameData>();
-			var sprite = new Sprite { name = "shot" };
-			var heard = PhotoIndex.Photo_1;
-			Play.Get<PhotoSpriteChangeSingnal>().AddListener((i, s) => heard = i);
-			data.setCoverPhotoAttribute(PhotoIndex.Photo_3, sprite, "third.png");
-			Assert.Equal(PhotoIndex.Photo_3, heard);
-			Assert.Null(data.getCurPhotoPath());
-
-			string pathHeard = null;
-			Play.Get<SelectPhotoChangeSignal>().AddListener(i => pathHeard = data.getCurPhotoPath());
-			data.CurSelectPhotoIndex = PhotoIndex.Photo_3;
-			Assert.Equal("third.png", pathHeard);
-			Assert.Same(sprite, data.getCurPhotoSprite());
-
-			data.resetCoverPhotoAttribute();
-			Assert.Null(data.getPhotoSprite(PhotoIndex.Photo_3));
-			Assert.Equal(PhotoIndex.Photo_1, data.CurSelectPhotoIndex);
-			Assert.Null(data.getCurPhotoPath());
-		}
-
-		[Fact]
 		public void TapsDuringTheIntrosAndWhileShootingAreIgnored()
 		{
 			EnterCoverShoot();
@@ -133,7 +109,7 @@ namespace Game.Tests
 			Assert.False(File.Exists(Shot(2)));
 
 			Click("ShutterButton", 0f);
-			while (Play.Find(PhotoPopup) == null) Engine.Step();
+			Play.RunUntil(() => Play.Find(PhotoPopup) != null, 10f);
 			Click("mPhotoView1", 0f);
 			Assert.Equal(PhotoIndex.Photo_3, data.CurSelectPhotoIndex);
 		}

@@ -14,9 +14,7 @@ namespace Game.Tests
 
 		static GameCharacterController EnterDressup()
 		{
-			Play.Start();
-			Play.Get<GameLoadLevelSignal>().Dispatch(GameSceneId.Dress);
-			Engine.Run(5f);
+			Play.Enter(GameSceneId.Dress, 5f);
 			return Play.Get<GamePlayerDressController>().mCharacterController;
 		}
 
@@ -38,7 +36,7 @@ namespace Game.Tests
 		public void TabsFillTheGridATapWearsASecondTakesOffAndLeavingSavesTheOutfit()
 		{
 			var doll = EnterDressup();
-			Assert.Equal("Dressup", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+			Assert.Equal("Dressup", Play.Scene());
 			Assert.Equal("MainCharacter", doll.name);
 			Assert.Equal("dressup_leotards_item_001_1", Worn(doll, AssetCategoryType.Dressup_Leotards));
 			Assert.True(Selected("dressup_leotards_item_001_1"));
@@ -57,7 +55,7 @@ namespace Game.Tests
 			Click(Grid(Tutu1));
 			Click("MapButton");
 			Engine.Run(6f);
-			Assert.Equal("Map", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+			Assert.Equal("Map", Play.Scene());
 			var record = Play.Get<GameRecordStateModel>();
 			Assert.Contains(Tutu1, record.GetCharacterRecordData.clothContent);
 			Assert.True(record.HasStringKey(Play.Get<GameData>().characterNameKey));
@@ -73,8 +71,7 @@ namespace Game.Tests
 			Assert.Null(Worn(doll, AssetCategoryType.Dressup_Tutus));
 			Assert.True(Item(LockedTutu).transform.Find("mGetFreeObj").gameObject.activeSelf);
 
-			var gameData = Play.Get<GameData>();
-			Play.Get<InventoryStateModel>().SetQuantity(gameData.GetProductBundleIdentifier(GameProductId.AllItems), 1);
+			Play.Own(GameProductId.AllItems);
 			Play.Get<RequestRefreshButtonRvSignal>().Dispatch();
 			Click(Grid(LockedTutu));
 			Assert.Equal(LockedTutu, Worn(doll, AssetCategoryType.Dressup_Tutus));

@@ -11,14 +11,6 @@ namespace Game.Tests
 {
 	public class HomeTests
 	{
-		static void EnterHome()
-		{
-			Play.Start();
-			Play.Get<GameLoadLevelSignal>().Dispatch(GameSceneId.Home);
-			Engine.Run(5f);
-		}
-
-		static string SceneName() { return UnityEngine.SceneManagement.SceneManager.GetActiveScene().name; }
 
 		static GameCharacterController MainDoll() { return Play.Get<GamePlayerDressController>().mCharacterController; }
 
@@ -37,7 +29,7 @@ namespace Game.Tests
 		[Fact]
 		public void FaceItemsMorphTheHeadAndSkinItemsTintHeadAndBody()
 		{
-			EnterHome();
+			Play.Enter(GameSceneId.Home, 5f);
 			OpenTab("Tab_Nose");
 			GameHost.Click("Nose_2");
 
@@ -55,7 +47,7 @@ namespace Game.Tests
 		[Fact]
 		public void APickMovesTheHighlightAndTheListAndTabsAreExclusive()
 		{
-			EnterHome();
+			Play.Enter(GameSceneId.Home, 5f);
 			Assert.Equal("tab_selected", Play.Find("Tab_Skin").GetComponent<Image>().sprite.name);
 			OpenTab("Tab_Nose");
 			Assert.Equal("tab_selected", Play.Find("Tab_Nose").GetComponent<Image>().sprite.name);
@@ -72,7 +64,7 @@ namespace Game.Tests
 		[Fact]
 		public void ALockedItemStaysLockedWithoutAnAdUntilAllItemsIsOwned()
 		{
-			EnterHome();
+			Play.Enter(GameSceneId.Home, 5f);
 			OpenTab("Tab_Nose");
 			GameHost.Click("Nose_5");
 
@@ -80,8 +72,7 @@ namespace Game.Tests
 			Assert.False(Play.Get<GameData>().DesignFaceDataDic.ContainsKey(DesignFaceStep.Nose));
 			Assert.True(Play.Find("Nose_5").transform.Find("getFreeObj").gameObject.activeSelf);
 
-			var tData = Play.Get<GameData>();
-			Play.Get<InventoryStateModel>().SetQuantity(tData.GetProductBundleIdentifier(GameProductId.AllItems), 1);
+			Play.Own(GameProductId.AllItems);
 			Play.Get<RequestRefreshButtonRvSignal>().Dispatch();
 			GameHost.Click("Nose_5");
 
@@ -91,7 +82,7 @@ namespace Game.Tests
 		[Fact]
 		public void NextANameOkAndNextSavePictureAndNameAndLoadTheMap()
 		{
-			EnterHome();
+			Play.Enter(GameSceneId.Home, 5f);
 			GameHost.Click("NextButton");
 			GameHost.Click("NameInput");
 			foreach (var tKey in new[] { "M", "I", "A" })
@@ -99,12 +90,12 @@ namespace Game.Tests
 			GameHost.Click("HomeEditNameOk");
 
 			Assert.Null(Play.Find("NameInput"));
-			Assert.Equal("mia", Play.Find("characterNameText").GetComponent<Text>().text);
+			Assert.Equal("mia", Play.Text("characterNameText"));
 
 			GameHost.Click("NextButton");
 			Engine.Run(3f);
 
-			Assert.Equal("Map", SceneName());
+			Assert.Equal("Map", Play.Scene());
 			var tPlugins = Play.Get<GamePluginManager>();
 			Assert.True(File.Exists(tPlugins.GetTexturePersistentDataPath(tPlugins.characterAvatarImagePath)));
 			Assert.Equal("mia", Play.Get<GameRecordStateModel>().GetString(Play.Get<GameData>().characterNameKey));
@@ -122,7 +113,7 @@ namespace Game.Tests
 			Engine.Run(1f);
 
 			Assert.Single(Engine.AllObjects(), g => g.name == "NameInput");
-			Assert.Equal("Home", SceneName());
+			Assert.Equal("Home", Play.Scene());
 
 			Play.Find("NameInput").GetComponent<InputField>().text = string.Empty;
 			GameHost.Click("HomeEditNameOk");
@@ -130,13 +121,13 @@ namespace Game.Tests
 
 			GameHost.Click("NextButton");
 			Engine.Run(3f);
-			Assert.Equal("Map", SceneName());
+			Assert.Equal("Map", Play.Scene());
 		}
 
 		[Fact]
 		public void CloseThenNextCaptureAndLoadTheMapOnce()
 		{
-			EnterHome();
+			Play.Enter(GameSceneId.Home, 5f);
 			int tMapLoads = 0;
 			Play.Get<GameLoadLevelSignal>().AddListener(id => tMapLoads += id == GameSceneId.Map ? 1 : 0);
 			GameHost.Click("NextButton");
@@ -145,13 +136,13 @@ namespace Game.Tests
 			Engine.Run(3f);
 
 			Assert.Equal(1, tMapLoads);
-			Assert.Equal("Map", SceneName());
+			Assert.Equal("Map", Play.Scene());
 		}
 
 		[Fact]
 		public void ATapOnBellaSavesHerRecordDressesTheMainDollAndLoadsTheMap()
 		{
-			EnterHome();
+			Play.Enter(GameSceneId.Home, 5f);
 			var tData = Play.Get<GameData>();
 			tData.curCharacterName = "mia";
 			OpenTab("Tab_Nose");
@@ -159,7 +150,7 @@ namespace Game.Tests
 			GameHost.Click("Ada");
 			Engine.Run(3f);
 
-			Assert.Equal("Home", SceneName());
+			Assert.Equal("Home", Play.Scene());
 			Assert.Equal(string.Empty, Play.Get<GameRecordStateModel>().GetCharacterRecordData.characterType);
 
 			GameHost.Click("Bella");
@@ -171,7 +162,7 @@ namespace Game.Tests
 			Assert.Equal("Nose,2;", tRecord.faceData);
 			Assert.Equal(tData.GameDesignDressInfos(GameCharacterTypes.Bella), tRecord.clothContent);
 			Assert.Equal(tRecord.clothContent.OrderBy(id => id), MainDoll().GetDressupStatusDic.Values.Select(item => item.targetAssetId).OrderBy(id => id));
-			Assert.Equal("Map", SceneName());
+			Assert.Equal("Map", Play.Scene());
 
 			GameHost.Start();
 			Assert.Equal(GameCharacterTypes.Bella, Play.Get<GameData>().curRole);

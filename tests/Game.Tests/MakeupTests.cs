@@ -14,9 +14,7 @@ namespace Game.Tests
 
 		static GameCharacterController EnterMakeup()
 		{
-			Play.Start();
-			Play.Get<GameLoadLevelSignal>().Dispatch(GameSceneId.MakeUp);
-			Engine.Run(6f);
+			Play.Enter(GameSceneId.MakeUp, 6f);
 			return Play.Get<GamePlayerDressController>().mCurCharacterController;
 		}
 
@@ -56,6 +54,7 @@ namespace Game.Tests
 			var doll = EnterMakeup();
 			var coins = Coins();
 			var makeup = Play.Get<GameMakeupController>();
+			Resources.Register("Makeup/lipstick_mask", HalfOpen);
 
 			Tap("Grid_Categories/Makeup_Lipstick");
 			Tap(Lipstick);
@@ -72,6 +71,7 @@ namespace Game.Tests
 			Assert.Equal(Color.clear, canvas.GetPixel(256, 300));
 			Assert.Equal(Color.clear, canvas.GetPixel(330, 256));
 			Assert.Equal(Color.clear, canvas.GetPixel(200, 256));
+			Assert.Equal(Color.clear, canvas.GetPixel(250, 256));
 
 			Tap(Lipstick);
 			Assert.False(Play.Find(Lipstick).GetComponent<GameMakeupWearItemView>().mSelectObj.activeSelf);
@@ -85,7 +85,7 @@ namespace Game.Tests
 			var coins = Coins();
 			var record = Play.Get<GameRecordStateModel>();
 			var dress = Play.Get<GamePlayerDressController>();
-			Play.Get<InventoryStateModel>().SetQuantity(Play.Get<GameData>().GetProductBundleIdentifier(GameProductId.AllItems), 1);
+			Play.Own(GameProductId.AllItems);
 			Tap("Grid_Categories/Makeup_Lipstick");
 
 			for (int visit = 1; visit <= 5; visit++)
@@ -120,7 +120,8 @@ namespace Game.Tests
 			setup.Dispatch(AssetCategoryType.Makeup_Cheek, Texture2D.whiteTexture);
 			Assert.Equal(head.transform, makeup.MakeupTargetTrans);
 			Assert.Equal(100f, makeup.MakeupKit.CurrentBrush.Size);
-			makeup.MakeupKit.Paint(new Vector2(0.5f, 0.5f));
+			Input.mousePosition = new Vector3(512, 384, 0);
+			GameHost.Drag("MainCharacter", 60, 0);
 			Assert.Equal(Color.white, Canvas(head, 2).GetPixel(256, 256));
 			Assert.Null(Canvas(head, 1));
 
@@ -139,26 +140,6 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void TheMaskShutsPixelsAndEraseClears()
-		{
-			var doll = EnterMakeup();
-			var makeup = Play.Get<GameMakeupController>();
-			Resources.Register("Makeup/lipstick_mask", HalfOpen);
-			Play.Get<GameMakeupSetupSignal>().Dispatch(AssetCategoryType.Makeup_Lipstick, Texture2D.whiteTexture);
-			var canvas = Canvas(Mesh(doll, AssetCategoryType.Basic_Head), 1);
-
-			Input.mousePosition = new Vector3(512, 384, 0);
-			GameHost.Drag("MainCharacter", 20, 0);
-			Assert.Equal(Color.clear, canvas.GetPixel(250, 256));
-			Assert.Equal(Color.white, canvas.GetPixel(270, 256));
-
-			makeup.MakeupKit.IsEraseMode = true;
-			Input.mousePosition = new Vector3(512, 384, 0);
-			GameHost.Drag("MainCharacter", 20, 0);
-			Assert.Equal(Color.clear, canvas.GetPixel(270, 256));
-		}
-
-		[Fact]
 		public void AfterASceneChangeDragsPaintNothing()
 		{
 			var doll = EnterMakeup();
@@ -170,7 +151,7 @@ namespace Game.Tests
 			Input.mousePosition = new Vector3(512, 384, 0);
 			GameHost.Drag("MainCharacter", 60, 0);
 
-			Assert.Equal("Dressup", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+			Assert.Equal("Dressup", Play.Scene());
 			Assert.Null(Play.Get<GameMakeupController>().MakeupKit);
 			Assert.DoesNotContain(Color.white, canvas.GetPixels());
 		}

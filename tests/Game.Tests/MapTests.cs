@@ -18,10 +18,7 @@ namespace Game.Tests
 		/// <summary>Starts from a saved record (JSON members), presses Play and waits out the map's intro.</summary>
 		static GameData EnterMap(string record = Returning, Action<GameData> before = null)
 		{
-			var folder = Play.NewDataFolder();
-			Directory.CreateDirectory(Path.Combine(folder, "data", "DB"));
-			File.WriteAllText(Path.Combine(folder, "data", "DB", "game.db"), "{\"GameRecordStateModel\":{" + record + "}}");
-			GameHost.Start();
+			Play.StartWithRecord(record);
 			var gameData = Play.Get<GameData>();
 			if (before != null) before(gameData);
 			GameHost.Click("PlayButton");
@@ -29,11 +26,9 @@ namespace Game.Tests
 			return gameData;
 		}
 
-		static string Text(string name) { return Play.Find(name).GetComponent<Text>().text; }
 
 		static PhoneMsgType Popup() { return (PhoneMsgType)typeof(GamePhoneMessageAutoCountoller).GetField("_CurPopupMsgType", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(Play.Find("MobileMessagePopup(Clone)").GetComponent<GamePhoneMessageAutoCountoller>()); }
 
-		static string Scene() { return UnityEngine.SceneManagement.SceneManager.GetActiveScene().name; }
 
 		[Fact]
 		public void FirstVisitShowsLabelsStarsAndTheFirstMessagesWhileDragStaysLocked()
@@ -41,11 +36,11 @@ namespace Game.Tests
 			var gameData = EnterMap("", g => g.sceneIdList.Add(GameSceneId.Dress));
 			var main = Play.Get<GameMainController>();
 
-			Assert.Equal("0", Text("fansText"));
-			Assert.Equal("20", Text("rankText"));
+			Assert.Equal("0", Play.Text("fansText"));
+			Assert.Equal("20", Play.Text("rankText"));
 			Assert.True(Play.Find("MapScene").transform.Find("mapStar5").gameObject.activeSelf);
 			Assert.Equal(1, gameData.lastStarCount);
-			Assert.Equal("1 / 3", Text("starText"));
+			Assert.Equal("1 / 3", Play.Text("starText"));
 			Assert.Empty(gameData.sceneIdList);
 			Assert.Equal(PhoneMsgType.FirstPlay, Popup());
 			Assert.False(gameData.hasMsg);
@@ -55,7 +50,7 @@ namespace Game.Tests
 			Engine.Run(1f);
 			Assert.False(main.isCanDrag);
 			Assert.Equal(PhoneMsgType.FirstPlayNext, Popup());
-			Assert.Equal("Map", Scene());
+			Assert.Equal("Map", Play.Scene());
 
 			GameHost.Click("Close");
 			Engine.Run(1f);
@@ -83,15 +78,15 @@ namespace Game.Tests
 			EnterMap();
 			GameHost.Click("Dress");
 			Engine.Run(1f);
-			Assert.Equal("Map", Scene());
+			Assert.Equal("Map", Play.Scene());
 			Engine.Run(5f);
-			Assert.Equal("Dressup", Scene());
+			Assert.Equal("Dressup", Play.Scene());
 			Assert.Equal(EnteySceneClickType.From_Map_Click, Play.Get<GameData>().ClickEnteySceneType);
 
 			EnterMap();
 			GameHost.Click("MapBackButtonEvent");
 			Engine.Run(3f);
-			Assert.Equal("CoverPage", Scene());
+			Assert.Equal("CoverPage", Play.Scene());
 		}
 
 		[Fact]
@@ -108,7 +103,7 @@ namespace Game.Tests
 			Assert.Equal(PhoneMsgType.DailyInviation, Popup());
 			GameHost.Click("Close");
 			Engine.Run(3f);
-			Assert.Equal("Map", Scene());
+			Assert.Equal("Map", Play.Scene());
 			Assert.True(Play.Get<GameMainController>().isCanDrag);
 
 			gameData.curMsg = PhoneMsgType.DailyInviation;
@@ -123,7 +118,7 @@ namespace Game.Tests
 			Engine.Run(1f);
 			GameHost.Click("Go");
 			Engine.Run(6f);
-			Assert.Equal("MakeUp", Scene());
+			Assert.Equal("MakeUp", Play.Scene());
 			Assert.Equal(EnteySceneClickType.From_Phone_Click, gameData.ClickEnteySceneType);
 		}
 
@@ -131,8 +126,10 @@ namespace Game.Tests
 		public void RankPopupListsTheRowsRenamesAndTheIconGoesHome()
 		{
 			var gameData = EnterMap(Returning + ",\"fansValue\":600,\"stringKeyValueDic\":{\"characterName\":\"Lina\"}");
+			Assert.Equal(16, Play.Get<GameRecordStateModel>().lastRank);
+			Assert.False(gameData.isRankDrop);
 			Assert.Equal(PhoneMsgType.ShowRank, Popup());
-			Assert.Equal("16", Text("PhoneRankText"));
+			Assert.Equal("16", Play.Text("PhoneRankText"));
 			GameHost.Click("Go");
 			Engine.Run(2f);
 
@@ -151,7 +148,7 @@ namespace Game.Tests
 
 			GameHost.Click("Row15/mPlayerIcon");
 			Engine.Run(5f);
-			Assert.Equal("Home", Scene());
+			Assert.Equal("Home", Play.Scene());
 			Assert.True(gameData.isRankPopPlayerIconClick);
 		}
 
@@ -195,7 +192,7 @@ namespace Game.Tests
 			Play.Get<PurchasedIAPSignal>().Dispatch(new PurchaseIAPResult { result = PurchaseResult.Ok });
 			Engine.Run(0.2f);
 			Assert.False(spaOpen.activeSelf);
-			Play.Get<InventoryStateModel>().SetQuantity(gameData.GetProductBundleIdentifier(GameProductId.Spa), 1);
+			Play.Own(GameProductId.Spa);
 			Play.Get<PurchasedIAPSignal>().Dispatch(new PurchaseIAPResult { result = PurchaseResult.Ok });
 			Engine.Run(0.2f);
 			Assert.True(spaOpen.activeSelf);
@@ -203,8 +200,8 @@ namespace Game.Tests
 			gameData.curMsg = PhoneMsgType.DailyInviation;
 			Play.Get<GamePhoneMessageSignal>().Dispatch();
 			Engine.Run(1.5f);
-			Assert.StartsWith("01:5", Text("Timer"));
-			Assert.Equal(gameData.CurMasterProperty, Text("Master"));
+			Assert.StartsWith("01:5", Play.Text("Timer"));
+			Assert.Equal(gameData.CurMasterProperty, Play.Text("Master"));
 		}
 
 		[Fact]
@@ -234,21 +231,13 @@ namespace Game.Tests
 		[Fact]
 		public void RankChangesQueueTheirMessageOnlyAboveOneStar()
 		{
-			var gameData = EnterMap(Returning + ",\"fansValue\":600");
-			Assert.Equal(16, Play.Get<GameRecordStateModel>().lastRank);
-			Assert.False(gameData.isRankDrop);
-
-			gameData = EnterMap("\"firstEnterScenes\":\";Dress;Home\",\"showTimes\":2,\"fansValue\":600");
-			Assert.Equal(PhoneMsgType.ShowRankFirst, Popup());
-			Assert.Equal("16", Text("PhoneRankTextOne"));
-
-			gameData = EnterMap(Returning + ",\"fansValue\":0,\"lastRank\":10,\"rankValue\":10");
+			var gameData = EnterMap(Returning + ",\"fansValue\":0,\"lastRank\":10,\"rankValue\":10");
 			Assert.Equal(PhoneMsgType.ShowRankDrop, gameData.curMsg);
 			Assert.True(gameData.isRankDrop);
 			Assert.Null(Play.Find("MobileMessagePopup(Clone)"));
 			Assert.Equal(20, Play.Get<GameRecordStateModel>().rankValue);
 
-			gameData = EnterMap("\"firstEnterScenes\":\";Dress;Home\",\"showTimes\":1,\"isFirstFlow\":false,\"fansValue\":600");
+			EnterMap("\"firstEnterScenes\":\";Dress;Home\",\"showTimes\":1,\"isFirstFlow\":false,\"fansValue\":600");
 			Assert.Equal(1, Play.Get<GameRecordStateModel>().maxStar);
 			Assert.Equal(20, Play.Get<GameRecordStateModel>().lastRank);
 			Assert.Null(Play.Find("MobileMessagePopup(Clone)"));
@@ -259,10 +248,10 @@ namespace Game.Tests
 		{
 			EnterMap(Returning + ",\"currentStar\":5");
 			Assert.Equal(3, Play.Get<GameRecordStateModel>().maxStar);
-			Assert.Equal("3 / 3", Text("starText"));
+			Assert.Equal("3 / 3", Play.Text("starText"));
 			Assert.Equal(PhoneMsgType.StarEnough, Play.Get<GameData>().curMsg);
 
-			var gameData = EnterMap(Returning, g => Play.Get<InventoryStateModel>().SetQuantity(g.GetProductBundleIdentifier(GameProductId.UltimateDance), 1));
+			var gameData = EnterMap(Returning, g => Play.Own(GameProductId.UltimateDance));
 			Assert.Equal(3, gameData.lastStarCount);
 			Assert.Equal(1f, Play.Find("starProcessImage").GetComponent<Image>().fillAmount);
 			Assert.NotEqual(PhoneMsgType.StarEnough, gameData.curMsg);
@@ -271,7 +260,9 @@ namespace Game.Tests
 		[Fact]
 		public void ClosingTheFirstRankMessageOnTheMapQueuesTheFirstFinishMessage()
 		{
-			var gameData = EnterMap("\"firstEnterScenes\":\";Dress;Home\",\"showTimes\":2,\"fansValue\":600");
+			EnterMap("\"firstEnterScenes\":\";Dress;Home\",\"showTimes\":2,\"fansValue\":600");
+			Assert.Equal(PhoneMsgType.ShowRankFirst, Popup());
+			Assert.Equal("16", Play.Text("PhoneRankTextOne"));
 			GameHost.Click("Close");
 			Engine.Run(1f);
 			Assert.Equal(PhoneMsgType.FirstMainFinish, Popup());

@@ -37,7 +37,6 @@ namespace Game.Tests
 
 		static string[] Shown() { return Slots().Select(s => s.texture == null ? "null" : s.texture.name).ToArray(); }
 
-		static string Scene() { return UnityEngine.SceneManagement.SceneManager.GetActiveScene().name; }
 
 		[Fact]
 		public void StudioShootsSavesToTheAlbumAndNextGoesToTrainingTheFirstTime()
@@ -56,7 +55,7 @@ namespace Game.Tests
 
 			Click("NextButton");
 			Engine.Run(3f);
-			Assert.Equal("TrainingRoom", Scene());
+			Assert.Equal("TrainingRoom", Play.Scene());
 			Assert.False(Play.Get<GameRecordStateModel>().FirstPhotoNextButton);
 		}
 
@@ -70,7 +69,7 @@ namespace Game.Tests
 			Assert.Equal(2, Play.Get<GameRecordStateModel>().PermissionRequestFlag);
 
 			Click("Button_PickImageFromAlbum");
-			Assert.Equal("Open settings", Play.Find("ShowAlertViewOne/Text").GetComponent<Text>().text);
+			Assert.Equal("Open settings", Play.Text("ShowAlertViewOne/Text"));
 			Click("ShowAlertViewTwo");
 			Assert.Null(Play.Find("ShowAlertViewUIPrefab(Clone)"));
 			Assert.Equal(4, list.Count);
@@ -140,7 +139,7 @@ namespace Game.Tests
 			Assert.Equal(180f, Play.Find("TwoFingerDragTip").transform.localPosition.x);
 			Click("NextButton");
 			Engine.Run(3f);
-			Assert.Equal("Restaurant", Scene());
+			Assert.Equal("Restaurant", Play.Scene());
 		}
 
 		[Fact]

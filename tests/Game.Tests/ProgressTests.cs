@@ -12,28 +12,18 @@ namespace Game.Tests
 {
 	public class ProgressTests : IDisposable
 	{
-		readonly List<string> mLog = new List<string>();
-		readonly Action<string> mOldLog = Engine.Log;
+		readonly Play.LogCapture mLog = Play.CaptureLog();
 
-		public ProgressTests() { Engine.Log = mLog.Add; }
+		public void Dispose() { mLog.Dispose(); }
 
-		public void Dispose() { Engine.Log = mOldLog; }
-
-		static void EnterDressup()
-		{
-			Play.Start();
-			Play.Get<GameLoadLevelSignal>().Dispatch(GameSceneId.Dress);
-			Engine.Run(5f);
-		}
-
-		static string Score() { return Play.Find("scoreText").GetComponent<Text>().text; }
+		static string Score() { return Play.Text("scoreText"); }
 
 		int Logged(string part) { return mLog.Count(l => l.Contains("{" + part)); }
 
 		[Fact]
 		public void CoinsFillTheBarThenTheGiftRecordsAStarAndBringsTheNextButton()
 		{
-			EnterDressup();
+			Play.Enter(GameSceneId.Dress, 5f);
 			var record = Play.Get<GameRecordStateModel>();
 			int stars = record.currentStar, times = record.dressSceneTimes;
 			Assert.Equal("0/100", Score());
@@ -64,7 +54,7 @@ namespace Game.Tests
 		[Fact]
 		public void TheBarCountsQueuedValuesInOrderCapsAtOneHundredAndAsksForTheGiftOnce()
 		{
-			EnterDressup();
+			Play.Enter(GameSceneId.Dress, 5f);
 			var gameData = Play.Get<GameData>();
 			var gifts = new List<GameSceneId>();
 			Play.Get<GameRequestGiftSignal>().AddListener(gifts.Add);
@@ -95,7 +85,7 @@ namespace Game.Tests
 		[Fact]
 		public void AfterTheShowWasEnteredTheBubbleLogsShowsHidesReturnsAndLeadsToItsScene()
 		{
-			EnterDressup();
+			Play.Enter(GameSceneId.Dress, 5f);
 			Play.Get<GameRecordStateModel>().SetFirstEnteredScene(GameSceneId.Show, false);
 			Play.Get<GameLoadLevelSignal>().Dispatch(GameSceneId.Map);
 			Engine.Run(5f);
@@ -123,7 +113,7 @@ namespace Game.Tests
 		[Fact]
 		public void TheButtonLogRecordsNothingForUnpairedNamesAndEndsTheCompletionFirstAtAFullBar()
 		{
-			EnterDressup();
+			Play.Enter(GameSceneId.Dress, 5f);
 			Play.Get<GiftGoldMoveFinishSignal>().Dispatch();
 			var button = Play.Find("NextButton").GetComponent<GameButtonFlurryView>();
 			button.parameterValues = new string[0];

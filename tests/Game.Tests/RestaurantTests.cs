@@ -16,10 +16,7 @@ namespace Game.Tests
 
 		static GameRestaurantSceneManager EnterRestaurant(int pTimes = 1)
 		{
-			Play.Start();
-			Play.Get<GameRecordStateModel>().restaurantSceneTimes = pTimes;
-			Play.Get<GameLoadLevelSignal>().Dispatch(GameSceneId.Restaurant);
-			Engine.Run(5f);
+			Play.Enter(GameSceneId.Restaurant, 5f, () => Play.Get<GameRecordStateModel>().restaurantSceneTimes = pTimes);
 			return Play.Find("Canvas").GetComponent<GameRestaurantSceneManager>();
 		}
 
@@ -74,7 +71,7 @@ namespace Game.Tests
 			Engine.Run(3f);
 			GameHost.Click("NextButton");
 			Engine.Run(6f);
-			Assert.Equal("PhotoStudio", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+			Assert.Equal("PhotoStudio", Play.Scene());
 			Assert.Contains("\"firstRestaurantClickNextButton\":false", SavedRecord());
 			Assert.Contains("\"restaurantSceneTimes\":2", SavedRecord());
 		}
@@ -165,7 +162,7 @@ namespace Game.Tests
 				Engine.Run(2.5f);
 			}
 			Engine.Run(15f);
-			Assert.Equal("90/100", Play.Find("scoreText").GetComponent<Text>().text);
+			Assert.Equal("90/100", Play.Text("scoreText"));
 			Assert.False(LooksWithin(20f));
 		}
 	}

@@ -15,12 +15,12 @@ namespace Game.Tests
 
 		GameCharacterController EnterSalon(string pHairRecord = null)
 		{
-			Play.Start();
-			if (pHairRecord != null)
-				Play.Get<GameRecordStateModel>().SetString(new GameDataManager().hairKey, pHairRecord);
-			Play.Get<GenerateStarSingal>().AddListener((count, value) => mPays.Add(count * 100 + value));
-			Play.Get<GameLoadLevelSignal>().Dispatch(GameSceneId.HairSalon);
-			Engine.Run(6f);
+			Play.Enter(GameSceneId.HairSalon, 6f, () =>
+			{
+				if (pHairRecord != null)
+					Play.Get<GameRecordStateModel>().SetString(new GameDataManager().hairKey, pHairRecord);
+				Play.Get<GenerateStarSingal>().AddListener((count, value) => mPays.Add(count * 100 + value));
+			});
 			return Play.Get<GamePlayerDressController>().mCharacterController;
 		}
 
@@ -64,7 +64,7 @@ namespace Game.Tests
 			Assert.Equal(new[] { 518, 518, 518, 518, 518 }, mPays);
 			Click("MapButton", 6f);
 
-			Assert.Equal("Map", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+			Assert.Equal("Map", Play.Scene());
 			Assert.Equal(CharacterFoodColorType.Purple, GameDataManager.GetHairColorTypeByHairId(HairRecord()));
 			Assert.Contains(Hair(HairType.Hair_03, AssetColorType.Color_Purple), Play.Get<GameRecordStateModel>().GetCharacterRecordData.clothContent);
 			Assert.True(File.Exists(AvatarPath()));

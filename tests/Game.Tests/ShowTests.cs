@@ -18,10 +18,7 @@ namespace Game.Tests
 		/// <summary>Starts from a saved record (JSON members) and loads the theatre.</summary>
 		static GameData EnterShow(string record)
 		{
-			var folder = Play.NewDataFolder();
-			Directory.CreateDirectory(Path.Combine(folder, "data", "DB"));
-			File.WriteAllText(Path.Combine(folder, "data", "DB", "game.db"), "{\"GameRecordStateModel\":{" + record + "}}");
-			GameHost.Start();
+			Play.StartWithRecord(record);
 			Play.Get<GameLoadLevelSignal>().Dispatch(GameSceneId.Show);
 			Engine.Run(10f);
 			return Play.Get<GameData>();
@@ -48,7 +45,7 @@ namespace Game.Tests
 		{
 			var gameData = EnterShow("\"maxStar\":3");
 			Assert.Equal(DanceStep.Start, gameData.curDanceStep);
-			Assert.Equal("0/3", Play.Find("needStarText").GetComponent<Text>().text);
+			Assert.Equal("0/3", Play.Text("needStarText"));
 
 			Tap("LimitGoStore");
 			Assert.True(gameData.isLimitShowScene);
@@ -56,7 +53,7 @@ namespace Game.Tests
 			Assert.NotNull(Play.Find("MiniStorePrefab(Clone)"));
 			Assert.Equal(DanceStep.Start, gameData.curDanceStep);
 
-			Play.Get<InventoryStateModel>().SetQuantity(gameData.GetProductBundleIdentifier(GameProductId.UltimateDance), 1);
+			Play.Own(GameProductId.UltimateDance);
 			Engine.Run(0.5f);
 			Assert.Null(Play.Find("ShowEnterLimitUIPrefab(Clone)"));
 			Assert.Equal(DanceStep.DesignStage, gameData.curDanceStep);
@@ -67,7 +64,7 @@ namespace Game.Tests
 		{
 			var gameData = EnterShow("\"maxStar\":3");
 			Tap("ShowLimitClose", 8f);
-			Assert.Equal("Map", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+			Assert.Equal("Map", Play.Scene());
 			Assert.Equal(DanceStep.None, gameData.curDanceStep);
 
 			Play.Get<GameRecordStateModel>().currentStar = 3;
@@ -155,7 +152,7 @@ namespace Game.Tests
 			Assert.Equal(DanceStep.ShowFinalScore, gameData.curDanceStep);
 			int total = 80 + 900 + 40 + gameData.DressUpScore + gameData.MakeUpScore + gameData.HairSalonScore;
 			Assert.Equal(total, record.fansValue);
-			Assert.Equal(total.ToString(), Play.Find("Total_Score").GetComponent<Text>().text);
+			Assert.Equal(total.ToString(), Play.Text("Total_Score"));
 
 			Tap("ShowFinalScoreReplay");
 			Assert.Equal(DanceStep.ShowFinalScore, gameData.curDanceStep);

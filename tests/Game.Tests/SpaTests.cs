@@ -16,13 +16,8 @@ namespace Game.Tests
 
 		static GameData EnterSpa(bool pOwned = true)
 		{
-			Play.Start();
-			var gameData = Play.Get<GameData>();
-			if (pOwned)
-				Play.Get<InventoryStateModel>().SetQuantity(gameData.GetProductBundleIdentifier(GameProductId.Spa), 1);
-			Play.Get<GameLoadLevelSignal>().Dispatch(GameSceneId.Spa);
-			Engine.Run(6f);
-			return gameData;
+			Play.Enter(GameSceneId.Spa, 6f, () => { if (pOwned) Play.Own(GameProductId.Spa); });
+			return Play.Get<GameData>();
 		}
 
 		static void Tab(string name)

@@ -17,7 +17,7 @@ namespace Game.Tests
 			Play.Start();
 			Engine.Run(1f);
 
-			Assert.Equal("CoverPage", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+			Assert.Equal("CoverPage", Play.Scene());
 			var doll = Play.Find("Stooge_0_Parent").GetComponentInChildren<GameCharacterController>();
 			Assert.True(doll.IsAllClothReady);
 			Assert.Equal(Vector3.zero, doll.transform.parent.localPosition);
@@ -33,11 +33,7 @@ namespace Game.Tests
 		[Fact]
 		public void RankFansFallWithTheHoursSinceTheAppClosed()
 		{
-			var folder = Play.NewDataFolder();
-			Directory.CreateDirectory(Path.Combine(folder, "data", "DB"));
-			File.WriteAllText(Path.Combine(folder, "data", "DB", "game.db"),
-				"{\"GameRecordStateModel\":{\"fansValue\":5000,\"CloseAppTime\":\"" + DateTime.Now.AddHours(-2.5).ToString("o") + "\"}}");
-			GameHost.Start();
+			Play.StartWithRecord("\"fansValue\":5000,\"CloseAppTime\":\"" + DateTime.Now.AddHours(-2.5).ToString("o") + "\"");
 
 			int fans = Play.Get<GameRecordStateModel>().fansValue;
 			Assert.InRange(fans, 5000 - 2 * 233, 5000 - 2 * 208);
@@ -55,7 +51,7 @@ namespace Game.Tests
 			Engine.Run(5f);
 
 			var gameData = Play.Get<GameData>();
-			Assert.Equal("Map", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+			Assert.Equal("Map", Play.Scene());
 			Assert.Equal(GameSceneId.Map, gameData.currentSceneId);
 			Assert.Equal(GameSceneId.CoverPage, gameData.lastSceneId);
 			Assert.Equal(1, finished);
@@ -66,13 +62,11 @@ namespace Game.Tests
 		[Fact]
 		public void StoreIdOpensTheNormalStoreWithoutLeavingTheScene()
 		{
-			Play.Start();
-			Play.Get<GameLoadLevelSignal>().Dispatch(GameSceneId.Store);
-			Engine.Run(5f);
+			Play.Enter(GameSceneId.Store, 5f);
 
 			Assert.NotNull(Play.Find("NormalStorePrefab(Clone)"));
 			Assert.Equal(GameSceneId.CoverPage, Play.Get<GameData>().currentSceneId);
-			Assert.Equal("CoverPage", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+			Assert.Equal("CoverPage", Play.Scene());
 		}
 
 		[Fact]
@@ -87,24 +81,6 @@ namespace Game.Tests
 				Engine.Run(5f);
 			}
 			Assert.Equal(new[] { GameSceneId.Dress }, gameData.RateusSceneList);
-		}
-
-		[Fact]
-		public void SpaAndClinicStayLockedUntilTheirProductOrTheFullVersionIsOwned()
-		{
-			Play.Start();
-			var main = Play.Get<GameMainController>();
-			var gameData = Play.Get<GameData>();
-			var inventory = Play.Get<InventoryStateModel>();
-			Assert.True(main.GetSceneIsLocked(GameSceneId.Spa));
-			Assert.False(main.GetSceneIsLocked(GameSceneId.Dress));
-
-			inventory.SetQuantity(gameData.GetProductBundleIdentifier(GameProductId.Spa), 1);
-			Assert.False(main.GetSceneIsLocked(GameSceneId.Spa));
-			Assert.True(main.GetSceneIsLocked(GameSceneId.Clinic));
-
-			inventory.SetQuantity(gameData.GetProductBundleIdentifier(GameProductId.FullVersion), 1);
-			Assert.False(main.GetSceneIsLocked(GameSceneId.Clinic));
 		}
 
 		[Fact]

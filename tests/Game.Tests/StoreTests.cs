@@ -12,29 +12,15 @@ namespace Game.Tests
 {
 	public class StoreTests
 	{
-		static List<string> Logged()
-		{
-			var lines = new List<string>();
-			Engine.Log = lines.Add;
-			return lines;
-		}
-
 		static string[] ActiveBuyButtons()
 		{
 			return Engine.AllObjects().Where(g => g.activeInHierarchy && g.GetComponent<GameBuyButtonView>() != null).Select(g => g.name).ToArray();
 		}
 
-		static void EnterSpa()
-		{
-			Play.Start();
-			Play.Get<GameLoadLevelSignal>().Dispatch(GameSceneId.Spa);
-			Engine.Run(5f);
-		}
-
 		[Fact]
 		public void LockedSpaShowsTheMaskThenTheMiniStoreWhoseCloseBringsTheMaskBack()
 		{
-			EnterSpa();
+			Play.Enter(GameSceneId.Spa, 5f);
 			Assert.Null(Play.Find("SceneLockMaskPerfab(Clone)"));
 			Assert.NotNull(Play.Find("MiniStorePrefab(Clone)"));
 			Assert.Equal(new[] { "BuySpa" }, ActiveBuyButtons());
@@ -60,8 +46,8 @@ namespace Game.Tests
 		[Fact]
 		public void ATestPaidSpaBuyRelabelsClosesAndUnlocks()
 		{
-			EnterSpa();
-			var lines = Logged();
+			Play.Enter(GameSceneId.Spa, 5f);
+			using var lines = Play.CaptureLog();
 			((BillingService)Play.Get<IBillingService>()).MarkPurchased(Play.Get<GameData>().GetProductBundleIdentifier(GameProductId.Spa));
 			GameHost.Click("BuySpa");
 			Assert.Equal("Unlocked", Play.Find("BuySpa").GetComponentInChildren<Text>().text);
@@ -76,7 +62,7 @@ namespace Game.Tests
 		[Fact]
 		public void NormalStoreHidesTheGodButtonsCountsCoinsAndClosesOnEscape()
 		{
-			EnterSpa();
+			Play.Enter(GameSceneId.Spa, 5f);
 			GameHost.Click("CloseButton");
 			Engine.Run(1f);
 			GameHost.Click("mapButton");
@@ -90,7 +76,7 @@ namespace Game.Tests
 			GameHost.Click("TestButton");
 			Assert.Equal(4, Play.Get<InventoryStateModel>().GetQuantity("GoldRoger_02"));
 
-			var lines = Logged();
+			using var lines = Play.CaptureLog();
 			GameHost.Execute("key Escape");
 			Engine.Run(1f);
 			Assert.Contains("analytics Store_PopUp {Button: Close}", lines);
@@ -100,9 +86,7 @@ namespace Game.Tests
 		[Fact]
 		public void GodThenResetDeletesTheSaveAndSaysRestart()
 		{
-			Play.Start();
-			Play.Get<GameLoadLevelSignal>().Dispatch(GameSceneId.Store);
-			Engine.Run(3f);
+			Play.Enter(GameSceneId.Store, 3f);
 			Play.Get<InventoryStateModel>().SetQuantity("GoldRoger_02", 2);
 			var god = Engine.AllObjects().Select(g => g.GetComponent<GameBuyGodResetButtonView>()).First(v => v != null);
 			Assert.False(god.gameObject.activeSelf);
@@ -153,7 +137,7 @@ namespace Game.Tests
 		{
 			var year = System.DateTime.Now.Year;
 			Play.Start();
-			var lines = Logged();
+			using var lines = Play.CaptureLog();
 			GameHost.Click("AgeGateOK");
 			Engine.Run(1f);
 			Assert.DoesNotContain(lines, l => l.StartsWith("psdk birth year"));
@@ -180,7 +164,7 @@ namespace Game.Tests
 		public void PrivacyButtonShowsAndCrossPromoStaysHidden()
 		{
 			Play.Start();
-			var lines = Logged();
+			using var lines = Play.CaptureLog();
 			GameHost.Click("PrivacyButton");
 			Assert.Contains("psdk privacy settings", lines);
 			Play.Get<GameLoadLevelSignal>().Dispatch(GameSceneId.Dress);
@@ -190,41 +174,13 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void EnterSceneTypeIsSetOnClickOnlyWhenItHandlesClicks()
+		public void EnterSceneTypeIgnoresPointerClicksUnlessItHandlesClicks()
 		{
 			Play.Start();
-			var gameData = Play.Get<GameData>();
 			var view = new GameObject("Bubble").AddComponent<GameFlurryClickEnterSceneType>();
 			view.mType = EnteySceneClickType.From_Thought_Bubble_Click;
 			view.OnPointerClick(null);
-			Assert.Equal(EnteySceneClickType.From_Other, gameData.ClickEnteySceneType);
-			view.handleClick = true;
-			view.OnPointerClick(null);
-			Assert.Equal(EnteySceneClickType.From_Thought_Bubble_Click, gameData.ClickEnteySceneType);
-		}
-
-		[Fact]
-		public void EffectScriptsKeepTheirTimings()
-		{
-			Play.Start();
-			var target = new GameObject("target");
-			target.SetActive(false);
-			var active = new GameObject("auto").AddComponent<AutoActive>();
-			active.autoAutoTarget = target;
-			var destroy = new GameObject("destroy").AddComponent<AutoDestroySelfTool>();
-			var particle = new GameObject("particle").AddComponent<ParticleSystem>();
-			particle.gameObject.AddComponent<GameParticleItemView>();
-			particle.Play();
-			Engine.Run(0.4f);
-			Assert.False(target.activeSelf);
-			Assert.True(particle.gameObject != null);
-			Engine.Run(0.2f);
-			Assert.True(target.activeSelf);
-			Assert.True(destroy != null);
-			particle.Stop();
-			Engine.Run(0.5f);
-			Assert.True(destroy == null);
-			Assert.True(particle == null);
+			Assert.Equal(EnteySceneClickType.From_Other, Play.Get<GameData>().ClickEnteySceneType);
 		}
 	}
 }

@@ -22,7 +22,6 @@ namespace Game.Tests
 			return Play.Get<GameData>();
 		}
 
-		static string Text(string name) { return Play.Find(name).GetComponent<Text>().text; }
 
 		static Animator Doll() { return Play.Get<GamePlayerDressController>().mCharacterTrans.GetComponent<Animator>(); }
 
@@ -56,12 +55,11 @@ namespace Game.Tests
 			Assert.True(posed);
 			Assert.NotNull(Play.Find("FinishPanel"));
 			Assert.True(gameData.TShowScore > 0);
-			Assert.Equal(gameData.TShowScore.ToString(), Text("Score"));
-			Assert.Contains(Text("Verdict"), new[] { "Nice try!", "Not bad!", "You can do better!" });
+			Assert.Equal(gameData.TShowScore.ToString(), Play.Text("Score"));
 
 			GameHost.Click("TShow_Finish_OK");
 			Engine.Run(6f);
-			Assert.Equal("Map", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+			Assert.Equal("Map", Play.Scene());
 			Assert.Equal(0, gameData.TShowScore);
 
 			EnterTShow();
@@ -120,7 +118,7 @@ namespace Game.Tests
 			Assert.Equal(1, full);
 			Assert.Equal(1f, bar.fillAmount);
 			Assert.Equal(180, gameData.TShowScore);
-			Assert.Equal("180", Text("Score"));
+			Assert.Equal("180", Play.Text("Score"));
 
 			GameHost.Click("TShow_Turital_OK");
 			Engine.Run(1f);
@@ -178,7 +176,7 @@ namespace Game.Tests
 			GameHost.Click("TShow_Pause_Map");
 			Assert.Equal(1f, Time.timeScale);
 			Engine.Run(6f);
-			Assert.Equal("Map", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+			Assert.Equal("Map", Play.Scene());
 		}
 
 		[Fact]

@@ -11,35 +11,20 @@ namespace Game.Tests
 {
 	public class TrainingTests : IDisposable
 	{
-		readonly List<string> mLog = new List<string>();
-		readonly Action<string> mOldLog = Engine.Log;
+		readonly Play.LogCapture mLog = Play.CaptureLog();
 
-		public TrainingTests() { Engine.Log = mLog.Add; }
-
-		public void Dispose() { Engine.Log = mOldLog; }
+		public void Dispose() { mLog.Dispose(); }
 
 		static GameRecordStateModel EnterTraining(bool pTipShowed)
 		{
-			Play.Start();
-			var record = Play.Get<GameRecordStateModel>();
-			record.firstTrainingJumpingTipShowed = pTipShowed;
-			Play.Get<GameLoadLevelSignal>().Dispatch(GameSceneId.TrainingRoom);
-			Engine.Run(5f);
-			return record;
+			Play.Enter(GameSceneId.TrainingRoom, 5f, () => Play.Get<GameRecordStateModel>().firstTrainingJumpingTipShowed = pTipShowed);
+			return Play.Get<GameRecordStateModel>();
 		}
 
 		static Animation Rope() { return Play.Find("JumpTraining").transform.Find("rope").GetComponent<Animation>(); }
 
 		static float Rope02() { return Rope()["rope02"].normalizedTime; }
 
-		static void RunUntil(Func<bool> pDone, float pMax = 12f)
-		{
-			for (float t = 0; t < pMax && !pDone(); t += Engine.FrameStep)
-				Engine.Step();
-			Assert.True(pDone());
-		}
-
-		static string Text(string name) { return Play.Find(name).GetComponent<Text>().text; }
 
 		static string DollState() { return Play.Find("MainCharacter").GetComponent<Animator>().CurrentState; }
 
@@ -47,9 +32,9 @@ namespace Game.Tests
 
 		static void TapBeforeTheWindow()
 		{
-			RunUntil(() => Rope().IsPlaying("rope02") && Rope02() > 0.2f && Rope02() < 0.3f);
+			Play.RunUntil(() => Rope().IsPlaying("rope02") && Rope02() > 0.2f && Rope02() < 0.3f, 12f);
 			GameHost.Click("MainCharacter");
-			RunUntil(() => !Rope().IsPlaying("rope02"));
+			Play.RunUntil(() => !Rope().IsPlaying("rope02"), 12f);
 		}
 
 		[Fact]
@@ -66,14 +51,14 @@ namespace Game.Tests
 			Assert.Null(Play.Find("TrainingSelectPrefab(Clone)"));
 			for (int i = 0; i < 3; i++)
 				TapBeforeTheWindow();
-			Assert.Equal("3", Text("JumpCountText"));
+			Assert.Equal("3", Play.Text("JumpCountText"));
 			Assert.Equal(3, Play.Find("scoreParentTrans").transform.Cast<Transform>().Count(t => t.name == "ScoreParent(Clone)"));
 			Engine.Run(8f);
 			Assert.Equal(new[] { 20, 20, 20 }, coins);
-			Assert.Equal("60/100", Text("scoreText"));
+			Assert.Equal("60/100", Play.Text("scoreText"));
 
-			RunUntil(() => Play.Find("TimeOut") != null, 30f);
-			Assert.Equal("0", Text("Timer"));
+			Play.RunUntil(() => Play.Find("TimeOut") != null, 30f);
+			Assert.Equal("0", Play.Text("Timer"));
 			Assert.Null(Play.Find("TrainingFinishedPrefab(Clone)"));
 			Engine.Run(2.1f);
 			Assert.Null(Play.Find("TimeOut"));
@@ -84,7 +69,7 @@ namespace Game.Tests
 
 			GameHost.Click("TrainingFinishedPrefab(Clone)/MapButton");
 			Engine.Run(6f);
-			Assert.Equal("Map", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+			Assert.Equal("Map", Play.Scene());
 			Assert.Null(Play.Find("TrainingFinishedPrefab(Clone)"));
 		}
 
@@ -93,12 +78,12 @@ namespace Game.Tests
 		{
 			EnterTraining(true);
 			GameHost.Click("Training_Jumping");
-			RunUntil(() => Rope().IsPlaying("rope03"));
+			Play.RunUntil(() => Rope().IsPlaying("rope03"), 12f);
 			Engine.Step();
 			Assert.Equal("Jump_Fall", DollState());
 			Assert.Equal(0f, Rope02());
-			RunUntil(() => Rope().IsPlaying("rope01"), 3f);
-			Assert.Equal("0", Text("JumpCountText"));
+			Play.RunUntil(() => Rope().IsPlaying("rope01"), 3f);
+			Assert.Equal("0", Play.Text("JumpCountText"));
 			Assert.Equal(1, mLog.Count(l => l.Contains("AudioSource.Play 2.13")));
 		}
 
@@ -110,18 +95,18 @@ namespace Game.Tests
 			GameHost.Click("Training_Jumping");
 			Engine.Run(1f);
 			GameHost.Click("MainCharacter");
-			RunUntil(() => Rope().IsPlaying("rope02") && Rope02() > 0.2f);
+			Play.RunUntil(() => Rope().IsPlaying("rope02") && Rope02() > 0.2f, 12f);
 			GameHost.Click("JumpCountText");
 			Assert.Equal(0, Jumps());
 
-			RunUntil(() => Rope().IsPlaying("rope03"));
+			Play.RunUntil(() => Rope().IsPlaying("rope03"), 12f);
 			GameHost.Click("MainCharacter");
 			Assert.Equal(0, Jumps());
 			Assert.Equal("Jump_Fall", DollState());
 
 			TapBeforeTheWindow();
 			Assert.Equal(1, Jumps());
-			Assert.Equal("1", Text("JumpCountText"));
+			Assert.Equal("1", Play.Text("JumpCountText"));
 		}
 
 		[Fact]
@@ -151,10 +136,10 @@ namespace Game.Tests
 			GameHost.Click("Training_Jumping");
 			TapBeforeTheWindow();
 			Play.Get<GoldMoveFinishSignal>().Dispatch(100);
-			RunUntil(() => Play.Get<GameData>().sceneIdList.Contains(GameSceneId.TrainingRoom), 5f);
-			string time = Text("Timer");
+			Play.RunUntil(() => Play.Get<GameData>().sceneIdList.Contains(GameSceneId.TrainingRoom), 5f);
+			string time = Play.Text("Timer");
 			Engine.Run(6f);
-			Assert.Equal(time, Text("Timer"));
+			Assert.Equal(time, Play.Text("Timer"));
 			Assert.Null(Play.Find("rope"));
 			GameHost.Click("MainCharacter");
 			Assert.Equal(1, Jumps());
@@ -165,21 +150,21 @@ namespace Game.Tests
 		{
 			var record = EnterTraining(false);
 			GameHost.Click("Training_Jumping");
-			RunUntil(() => Play.Find("Tip") != null);
+			Play.RunUntil(() => Play.Find("Tip") != null, 12f);
 			Assert.True(record.firstTrainingJumpingTipShowed);
 			float held = Rope02();
-			string time = Text("Timer");
+			string time = Play.Text("Timer");
 			Engine.Run(3f);
 			Assert.Equal(held, Rope02());
-			Assert.Equal(time, Text("Timer"));
+			Assert.Equal(time, Play.Text("Timer"));
 			Assert.True(Rope().IsPlaying("rope02"));
 
 			GameHost.Click("MainCharacter");
 			Assert.Null(Play.Find("Tip"));
 			Assert.Equal(1, Jumps());
 			Engine.Run(1.5f);
-			Assert.NotEqual(time, Text("Timer"));
-			Assert.Equal("1", Text("JumpCountText"));
+			Assert.NotEqual(time, Play.Text("Timer"));
+			Assert.Equal("1", Play.Text("JumpCountText"));
 		}
 	}
 }
