@@ -12,7 +12,6 @@ using strange.extensions.signal.impl;
 public class InjectAttribute : Attribute
 {
 	public InjectAttribute() { }
-	public InjectAttribute(object name) { }
 }
 
 [AttributeUsage(AttributeTargets.Method)]
@@ -36,7 +35,6 @@ namespace strange.extensions.injector.impl
 		public InjectionBinding To(Type t) { implementation = t; return this; }
 		public InjectionBinding ToValue(object o) { value = o; singleton = true; return this; }
 		public InjectionBinding ToSingleton() { singleton = true; return this; }
-		public InjectionBinding CrossContext() { return this; }
 	}
 
 	public class InjectionBinder
@@ -50,9 +48,6 @@ namespace strange.extensions.injector.impl
 			if (!bindings.TryGetValue(t, out b)) bindings[t] = b = new InjectionBinding { implementation = t };
 			return b;
 		}
-		public void Unbind<T>() { bindings.Remove(typeof(T)); }
-		public bool HasBinding(Type t) { return bindings.ContainsKey(t); }
-		public InjectionBinding GetBinding<T>() { InjectionBinding b; return bindings.TryGetValue(typeof(T), out b) ? b : null; }
 
 		public T GetInstance<T>() { return (T)GetInstance(typeof(T)); }
 		public object GetInstance(Type t)
@@ -97,22 +92,15 @@ namespace strange.extensions.command.impl
 	public class Command
 	{
 		[Inject] public InjectionBinder injectionBinder { get; set; }
-		public bool retain { get; private set; }
-		public bool cancelled { get; private set; }
 		public virtual void Execute() { }
-		public void Retain() { retain = true; }
-		public void Release() { retain = false; }
-		public void Fail() { cancelled = true; }
-		public void Cancel() { cancelled = true; }
+		public void Retain() { }
+		public void Release() { }
 	}
 
 	public class CommandBinding
 	{
 		internal readonly List<Type> commands = new List<Type>();
 		public CommandBinding To<T>() where T : Command { commands.Add(typeof(T)); return this; }
-		public CommandBinding Once() { return this; }
-		public CommandBinding InSequence() { return this; }
-		public CommandBinding Pooled() { return this; }
 	}
 
 	public class SignalCommandBinder
@@ -149,43 +137,27 @@ namespace strange.extensions.command.impl
 	}
 }
 
-namespace strange.extensions.context.api
-{
-	public interface IContext { }
-	public interface IContextView { }
-	public enum ContextKeys { CONTEXT, CONTEXT_VIEW, CONTEXT_DISPATCHER, CROSS_CONTEXT_DISPATCHER }
-	public enum ContextEvent { START, FAILED }
-}
-
-namespace strange.extensions.mediation.api
-{
-	public interface IView { bool registeredWithContext { get; set; } }
-}
-
 namespace strange.extensions.context.impl
 {
 	using strange.extensions.command.impl;
-	using strange.extensions.context.api;
 	using strange.extensions.injector.impl;
 	using strange.extensions.mediation.impl;
 	using UnityEngine;
 
-	public class ContextView : MonoBehaviour, IContextView
+	public class ContextView : MonoBehaviour
 	{
 		public Context context { get; set; }
 	}
 
-	public class Context : IContext
+	public class Context
 	{
 		public static Context firstContext;
 		public readonly InjectionBinder injectionBinder = new InjectionBinder();
 		public readonly SignalCommandBinder commandBinder;
-		public object contextView { get; private set; }
 
 		public Context(object view)
 		{
 			if (firstContext == null) firstContext = this;
-			contextView = view;
 			commandBinder = new SignalCommandBinder(injectionBinder);
 			injectionBinder.Bind<InjectionBinder>().ToValue(injectionBinder);
 			var cv = view as ContextView;
@@ -195,12 +167,10 @@ namespace strange.extensions.context.impl
 		public virtual Context Start()
 		{
 			mapBindings();
-			Launch();
 			return this;
 		}
 
 		protected virtual void mapBindings() { }
-		public virtual void Launch() { }
 
 		/// <summary>Registers the views below it first, then injects the view and tells it that it is registered.</summary>
 		public virtual void AddView(View view)
@@ -230,13 +200,11 @@ namespace strange.extensions.context.impl
 namespace strange.extensions.mediation.impl
 {
 	using strange.extensions.context.impl;
-	using strange.extensions.mediation.api;
 	using UnityEngine;
 
-	public class View : MonoBehaviour, IView
+	public class View : MonoBehaviour
 	{
 		public bool registeredWithContext { get; set; }
-		public bool requiresContext { get { return true; } }
 
 		protected virtual void Awake() { if (!registeredWithContext) bubbleToContext(true); }
 		protected virtual void Start() { if (!registeredWithContext) bubbleToContext(true); }
@@ -260,3 +228,4 @@ namespace strange.extensions.mediation.impl
 	}
 }
 namespace strange.extensions.command.api { internal static class Namespace { } }
+namespace strange.extensions.context.api { internal static class Namespace { } }
