@@ -113,7 +113,7 @@ namespace Host
 
 		static bool Serialized(FieldInfo f)
 		{
-			return (f.IsPublic && !f.IsDefined(typeof(NonSerializedAttribute), true) && !f.IsDefined(typeof(HideInInspector), true)) || f.IsDefined(typeof(SerializeField), true);
+			return (f.IsPublic && !f.IsDefined(typeof(NonSerializedAttribute), true)) || f.IsDefined(typeof(SerializeField), true);
 		}
 
 		/// <summary>Null serialized fields of engine types get the child of that name, else a blank placeholder named after the field.</summary>

@@ -33,10 +33,9 @@ namespace TabTale
 	public class AppModalHandle : IModalHandle
 	{
 		public string PrefabName { get; private set; }
-		public IModalMaskType MaskType { get; private set; }
 		public GameObject Parent { get; internal set; }
 		public AppModalHandle(string prefabName) : this(prefabName, IModalMaskType.Masked) { }
-		public AppModalHandle(string prefabName, IModalMaskType maskType) { PrefabName = prefabName; MaskType = maskType; }
+		public AppModalHandle(string prefabName, IModalMaskType maskType) { PrefabName = prefabName; }
 		public void Close() { if (Parent != null) Parent.GetComponentInChildren<AppModalView>().Close(); }
 	}
 
@@ -56,13 +55,11 @@ namespace TabTale
 		IModalHandle Add(AppModalHandle handle);
 		IModalHandle Add(AppModalHandle handle, bool closeOthers);
 		IModalHandle Add(AppModalHandle handle, bool closeOthers, bool queue);
-		IModalHandle Current { get; }
 	}
 
 	/// <summary>Loads the popup prefab through Resources and instantiates it into its own container, the handle's Parent.</summary>
 	public class ModalityManager : IModalityManager
 	{
-		public IModalHandle Current { get; private set; }
 		public IModalHandle Add(AppModalHandle handle) { return Add(handle, true, false); }
 		public IModalHandle Add(AppModalHandle handle, bool closeOthers) { return Add(handle, closeOthers, false); }
 		public IModalHandle Add(AppModalHandle handle, bool closeOthers, bool queue)
@@ -74,7 +71,6 @@ namespace TabTale
 			var go = (GameObject)UnityEngine.Object.Instantiate(prefab, handle.Parent.transform);
 			var view = go.GetComponent<AppModalView>() ?? go.AddComponent<AppModalView>();
 			view.handle = handle;
-			Current = handle;
 			return handle;
 		}
 	}

@@ -1,5 +1,5 @@
 // Stand-in for the publisher's PSDK: no ad or cross-promo location is ever ready, the consent
-// service wants the privacy option, the audience keeps the birth year given, analytics events are
+// service wants the privacy option, the audience logs the birth year given, analytics events are
 // log lines; no SDK event is ever raised.
 using System;
 using System.Collections.Generic;
@@ -37,8 +37,7 @@ namespace TabTale.Plugins.PSDK
 
 	class PsdkAudience : IPsdkAudience
 	{
-		public int birthYear;
-		public void SetBirthYear(int year) { birthYear = year; Debug.Log("psdk birth year " + year); }
+		public void SetBirthYear(int year) { Debug.Log("psdk birth year " + year); }
 	}
 
 	public interface IPsdkAnalytics { void LogEvent(long targets, string name, IDictionary<string, object> parameters, bool timed); }

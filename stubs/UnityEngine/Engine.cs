@@ -262,7 +262,6 @@ namespace UnityEngine
 			public bool done;
 			public Coroutine handle;
 			public Action invoke;
-			public float repeat;
 		}
 
 		internal static Coroutine Start(MonoBehaviour owner, IEnumerator e, string name)
@@ -275,19 +274,14 @@ namespace UnityEngine
 			return r.handle;
 		}
 
-		internal static void Schedule(MonoBehaviour owner, string name, Action a, float delay, float repeat)
+		internal static void Schedule(MonoBehaviour owner, string name, Action a, float delay)
 		{
-			routines.Add(new Routine { owner = owner, name = name, invoke = a, until = Time.time + delay, repeat = repeat, wait = new WaitForSeconds(delay) });
+			routines.Add(new Routine { owner = owner, name = name, invoke = a, until = Time.time + delay, wait = new WaitForSeconds(delay) });
 		}
 
 		internal static void Stop(MonoBehaviour owner, Func<Routine, bool> which)
 		{
 			foreach (var r in routines.Where(r => r.owner == owner && which(r))) r.done = true;
-		}
-
-		internal static bool IsScheduled(MonoBehaviour owner, string name)
-		{
-			return routines.Any(r => !r.done && r.owner == owner && r.invoke != null && (name == null || r.name == name));
 		}
 
 		static void StopAll(MonoBehaviour b) { Stop(b, r => true); }
@@ -337,7 +331,7 @@ namespace UnityEngine
 				if (!Ready(r, endOfFrame)) continue;
 				if (r.invoke != null)
 				{
-					if (r.repeat > 0) r.until = Time.time + r.repeat; else r.done = true;
+					r.done = true;
 					r.invoke();
 					continue;
 				}
