@@ -61,7 +61,7 @@ namespace TabTale
 
 	public class NetworkCheck
 	{
-		public bool HasInternetConnection() { return true; }
+		public bool HasInternetConnection() { return Application.internetReachability != NetworkReachability.NotReachable; }
 		public void ShowNoConnectionPopup() { Debug.Log("no internet connection"); }
 	}
 

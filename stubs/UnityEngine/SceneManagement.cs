@@ -9,8 +9,6 @@ namespace UnityEngine.SceneManagement
 	public struct Scene
 	{
 		public string name { get; internal set; }
-		public bool isLoaded { get { return name != null; } }
-		public int buildIndex { get { return 0; } }
 	}
 
 	public static class SceneManager
@@ -19,22 +17,10 @@ namespace UnityEngine.SceneManagement
 		public static event Action<Scene, LoadSceneMode> sceneLoaded;
 		public static Scene GetActiveScene() { return new Scene { name = active }; }
 		public static void LoadScene(string name) { Engine.RequestScene(name); }
-		public static void LoadScene(string name, LoadSceneMode mode) { Engine.RequestScene(name); }
-		public static AsyncOperation LoadSceneAsync(string name) { Engine.RequestScene(name); return new AsyncOperation(); }
 		internal static void RaiseLoaded(string name)
 		{
 			if (sceneLoaded != null) sceneLoaded(new Scene { name = name }, LoadSceneMode.Single);
 		}
 		internal static void Reset() { active = null; }
-	}
-}
-
-namespace UnityEngine
-{
-	public class AsyncOperation : YieldInstruction
-	{
-		public bool isDone { get { return true; } }
-		public float progress { get { return 1f; } }
-		public bool allowSceneActivation = true;
 	}
 }

@@ -15,34 +15,19 @@ namespace UnityEngine
 		public static float unscaledDeltaTime { get; private set; }
 		public static float unscaledTime { get; private set; }
 		public static float realtimeSinceStartup { get { return unscaledTime; } }
-		public static float timeSinceLevelLoad { get { return time; } }
-		public static float fixedDeltaTime = 0.02f;
 		public static float timeScale = 1f;
-		public static int frameCount { get; private set; }
-		internal static void Advance(float step) { unscaledDeltaTime = step; deltaTime = step * timeScale; time += deltaTime; unscaledTime += step; frameCount++; }
-		internal static void Reset() { time = 0; deltaTime = 0; unscaledTime = 0; unscaledDeltaTime = 0; frameCount = 0; timeScale = 1; }
+		internal static void Advance(float step) { unscaledDeltaTime = step; deltaTime = step * timeScale; time += deltaTime; unscaledTime += step; }
+		internal static void Reset() { time = 0; deltaTime = 0; unscaledTime = 0; unscaledDeltaTime = 0; timeScale = 1; }
 	}
 
 	public enum KeyCode { None, Escape, Space, Return, Backspace, Tab, A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
 		Alpha0, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9, UpArrow, DownArrow, LeftArrow, RightArrow, Mouse0, Mouse1 }
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-	public struct Touch
-	{
-		public int fingerId;
-		public Vector2 position, deltaPosition;
-		public TouchPhase phase;
-	}
 
 	public static class Input
 	{
 		static readonly HashSet<KeyCode> down = new HashSet<KeyCode>();
 		static readonly HashSet<KeyCode> held = new HashSet<KeyCode>();
 		public static Vector3 mousePosition;
-		public static bool multiTouchEnabled = true;
-		public static int touchCount { get { return 0; } }
-		public static Touch GetTouch(int i) { return new Touch(); }
-		public static Touch[] touches { get { return new Touch[0]; } }
-		public static bool anyKeyDown { get { return down.Count > 0; } }
 		/// <summary>The characters the keys down this frame type: letters in lower case, digits, space, backspace as '\b'.</summary>
 		public static string inputString
 		{
@@ -57,33 +42,22 @@ namespace UnityEngine
 		public static void Press(KeyCode k) { down.Add(k); held.Add(k); }
 		public static bool GetKey(KeyCode k) { return held.Contains(k); }
 		public static bool GetKeyDown(KeyCode k) { return down.Contains(k); }
-		public static bool GetKeyUp(KeyCode k) { return false; }
 		public static bool GetKey(string k) { KeyCode c; return Enum.TryParse(k, true, out c) && GetKey(c); }
 		public static bool GetKeyDown(string k) { KeyCode c; return Enum.TryParse(k, true, out c) && GetKeyDown(c); }
-		public static bool GetMouseButton(int b) { return held.Contains(KeyCode.Mouse0 + b); }
 		public static bool GetMouseButtonDown(int b) { return down.Contains(KeyCode.Mouse0 + b); }
-		public static bool GetMouseButtonUp(int b) { return false; }
-		public static float GetAxis(string axis) { return 0; }
 		internal static void EndFrame() { down.Clear(); held.Clear(); }
 		internal static void Reset() { EndFrame(); mousePosition = Vector3.zero; }
 	}
 
-	public enum LogType { Error, Assert, Warning, Log, Exception }
-
 	public static class Debug
 	{
-		public static bool isDebugBuild { get { return true; } }
 		public static void Log(object m) { Engine.Log("" + m); }
 		public static void Log(object m, Object context) { Log(m); }
-		public static void LogFormat(string f, params object[] a) { Log(string.Format(f, a)); }
 		public static void LogWarning(object m) { Engine.Log("warning: " + m); }
 		public static void LogWarning(object m, Object context) { LogWarning(m); }
-		public static void LogWarningFormat(string f, params object[] a) { LogWarning(string.Format(f, a)); }
 		public static void LogError(object m) { Engine.Log("error: " + m); }
 		public static void LogError(object m, Object context) { LogError(m); }
-		public static void LogErrorFormat(string f, params object[] a) { LogError(string.Format(f, a)); }
 		public static void LogException(Exception e) { Engine.Log("exception: " + e); }
-		public static void Assert(bool condition) { if (!condition) LogError("Assertion failed"); }
 		public static void DrawLine(Vector3 a, Vector3 b) { }
 		public static void DrawLine(Vector3 a, Vector3 b, Color c) { }
 		public static void DrawRay(Vector3 a, Vector3 b) { }
@@ -98,16 +72,11 @@ namespace UnityEngine
 	{
 		/// <summary>A desktop platform: the game's non-mobile branches run.</summary>
 		public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
-		public static bool isMobilePlatform { get { return false; } }
-		public static bool isEditor { get { return false; } }
 		public static bool isPlaying { get { return true; } }
 		public static SystemLanguage systemLanguage = SystemLanguage.English;
-		public static NetworkReachability internetReachability { get { return NetworkReachability.NotReachable; } }
+		public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
 		public static string version { get { return "1.0"; } }
 		public static string identifier { get { return "com.game.dressup"; } }
-		public static string bundleIdentifier { get { return identifier; } }
-		public static int targetFrameRate = 30;
-		public static bool runInBackground;
 		public static string dataPath { get { return AppContext.BaseDirectory; } }
 		public static string streamingAssetsPath { get { return Path.Combine(dataPath, "StreamingAssets"); } }
 		/// <summary>The folder GAME_DATA_PATH names, else a folder under the system's temporary folder.</summary>
@@ -116,7 +85,6 @@ namespace UnityEngine
 		public static string temporaryCachePath { get { return Folder("GAME_CACHE_PATH", "cache"); } }
 		public static bool quitRequested { get; private set; }
 		public static void Quit() { quitRequested = true; Debug.Log("Application.Quit"); }
-		public static void OpenURL(string url) { Debug.Log("OpenURL " + url); }
 		static string Folder(string variable, string fallback)
 		{
 			var path = Environment.GetEnvironmentVariable(variable);
@@ -131,19 +99,11 @@ namespace UnityEngine
 		public static int width = 1024;
 		public static int height = 768;
 		public static float dpi = 160f;
-		public static bool fullScreen = true;
-		public static int sleepTimeout;
-		public static bool autorotateToPortrait, autorotateToPortraitUpsideDown, autorotateToLandscapeLeft, autorotateToLandscapeRight;
 	}
-
-	public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
 
 	public static class SystemInfo
 	{
 		public static string deviceModel { get { return "Desktop"; } }
-		public static string deviceUniqueIdentifier { get { return "desktop"; } }
-		public static string operatingSystem { get { return Environment.OSVersion.ToString(); } }
-		public static int systemMemorySize { get { return 4096; } }
 	}
 
 	public static class PlayerPrefs
@@ -163,9 +123,6 @@ namespace UnityEngine
 		}
 		/// <summary>Forgets the values read, so the next read comes from the current data folder.</summary>
 		public static void Reload() { values = null; }
-		public static bool HasKey(string k) { return Values.ContainsKey(k); }
-		public static void DeleteKey(string k) { Values.Remove(k); Save(); }
-		public static void DeleteAll() { Values.Clear(); Save(); }
 		public static int GetInt(string k, int d = 0) { string v; int i; return Values.TryGetValue(k, out v) && int.TryParse(v, out i) ? i : d; }
 		public static float GetFloat(string k, float d = 0) { string v; float f; return Values.TryGetValue(k, out v) && float.TryParse(v, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out f) ? f : d; }
 		public static string GetString(string k, string d = "") { string v; return Values.TryGetValue(k, out v) ? v : d; }
@@ -212,10 +169,6 @@ namespace UnityEngine
 			var blank = (Object)Activator.CreateInstance(type == typeof(Texture) ? typeof(Texture2D) : type);
 			blank.name = Path.GetFileName(path);
 			return blank;
-		}
-		public static T[] LoadAll<T>(string path) where T : Object
-		{
-			return assets.Keys.Where(k => k.StartsWith(path + "/")).Select(k => Load<T>(k)).Where(o => o != null).ToArray();
 		}
 		public static void UnloadUnusedAssets() { }
 		public static void UnloadAsset(Object o) { }
