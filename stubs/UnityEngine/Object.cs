@@ -25,7 +25,6 @@ namespace UnityEngine
 		public override bool Equals(object o) { return ReferenceEquals(this, o); }
 		public override int GetHashCode() { return base.GetHashCode(); }
 		public override string ToString() { return name + " (" + GetType().Name + ")"; }
-		public int GetInstanceID() { return GetHashCode(); }
 
 		public static Object Instantiate(Object original) { return Engine.Clone(original, null); }
 		public static Object Instantiate(Object original, Transform parent) { return Engine.Clone(original, parent); }
@@ -88,7 +87,6 @@ namespace UnityEngine
 		{
 			get { return !destroyed && activeSelf_ && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }
 		}
-		public bool isStatic;
 
 		public void SetActive(bool value)
 		{
@@ -119,16 +117,11 @@ namespace UnityEngine
 		public T[] GetComponentsInChildren<T>() { return transform.GetComponentsInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return transform.GetComponentsInChildren<T>(includeInactive); }
 		public T GetComponentInParent<T>() { return transform.GetComponentInParent<T>(); }
-		public bool CompareTag(string t) { return tag == t; }
 
 		public void SendMessage(string method) { SendMessage(method, null); }
 		public void SendMessage(string method, object value)
 		{
 			foreach (var c in components.OfType<MonoBehaviour>().ToList()) Engine.Call(c, method, value);
-		}
-		public void BroadcastMessage(string method, object value = null)
-		{
-			foreach (var c in GetComponentsInChildren<MonoBehaviour>(true)) Engine.Call(c, method, value);
 		}
 
 		public static GameObject Find(string name)
@@ -146,10 +139,6 @@ namespace UnityEngine
 		public static GameObject FindGameObjectWithTag(string tag)
 		{
 			return Engine.AllObjects().FirstOrDefault(g => g.activeInHierarchy && g.tag == tag);
-		}
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			return Engine.AllObjects().Where(g => g.activeInHierarchy && g.tag == tag).ToArray();
 		}
 	}
 
@@ -169,10 +158,7 @@ namespace UnityEngine
 		public T[] GetComponentsInChildren<T>() { return transform.GetComponentsInChildren<T>(false); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return transform.GetComponentsInChildren<T>(includeInactive); }
 		public T GetComponentInParent<T>() { return transform.GetComponentInParent<T>(); }
-		public T[] GetComponentsInParent<T>() { return transform.GetComponentsInParent<T>(); }
-		public bool CompareTag(string t) { return gameObject_.tag == t; }
 		public void SendMessage(string method, object value = null) { gameObject_.SendMessage(method, value); }
-		public void BroadcastMessage(string method, object value = null) { gameObject_.BroadcastMessage(method, value); }
 	}
 
 	public class Behaviour : Component
@@ -210,9 +196,7 @@ namespace UnityEngine
 		public System.Collections.IEnumerator GetEnumerator() { return children.ToList().GetEnumerator(); }
 		public int GetSiblingIndex() { return parent_ == null ? 0 : parent_.children.IndexOf(this); }
 		public void SetSiblingIndex(int i) { if (parent_ != null) { parent_.children.Remove(this); parent_.children.Insert(Math.Min(Math.Max(i, 0), parent_.children.Count), this); } }
-		public void SetAsFirstSibling() { SetSiblingIndex(0); }
 		public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-		public void DetachChildren() { foreach (var c in children.ToList()) c.SetParent(null); }
 
 		public void SetParent(Transform p) { SetParent(p, true); }
 		public void SetParent(Transform p, bool worldPositionStays)
@@ -252,15 +236,8 @@ namespace UnityEngine
 			var v = Quaternion.Inverse(rotation) * (p - position);
 			return new Vector3(s.x == 0 ? 0 : v.x / s.x, s.y == 0 ? 0 : v.y / s.y, s.z == 0 ? 0 : v.z / s.z);
 		}
-		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
-		public void Translate(Vector3 d) { localPosition += localRotation * d; }
-		public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }
-		public void Translate(Vector3 d, Space space) { if (space == Space.World) position += d; else Translate(d); }
 		public void Rotate(Vector3 euler) { localRotation = localRotation * Quaternion.Euler(euler); }
 		public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
-		public void Rotate(Vector3 euler, Space space) { if (space == Space.World) rotation = Quaternion.Euler(euler) * rotation; else Rotate(euler); }
-		public void Rotate(Vector3 axis, float angle) { localRotation = localRotation * Quaternion.AngleAxis(angle, axis); }
 		public void LookAt(Transform t) { LookAt(t.position); }
 		public void LookAt(Vector3 p) { var d = p - position; if (d.sqrMagnitude > 0) rotation = Quaternion.LookRotation(d); }
 
@@ -288,7 +265,7 @@ namespace UnityEngine
 			return Walk(includeInactive).SelectMany(t => t.gameObject_.components.Where(c => !c.destroyed).OfType<T>()).ToArray();
 		}
 		public new T GetComponentInParent<T>() { return GetComponentsInParent<T>().FirstOrDefault(); }
-		public new T[] GetComponentsInParent<T>()
+		public T[] GetComponentsInParent<T>()
 		{
 			var l = new List<T>();
 			for (var t = this; t != null; t = t.parent_) l.AddRange(t.gameObject_.GetComponents<T>());
@@ -296,11 +273,8 @@ namespace UnityEngine
 		}
 	}
 
-	public enum Space { World, Self }
-
 	public class RectTransform : Transform
 	{
-		public Vector2 anchoredPosition { get { return new Vector2(localPosition.x, localPosition.y); } set { localPosition = new Vector3(value.x, value.y, localPosition.z); } }
 		public Vector3 anchoredPosition3D { get { return localPosition; } set { localPosition = value; } }
 		public Vector2 sizeDelta = new Vector2(100, 100);
 		public Vector2 anchorMin, anchorMax, pivot = new Vector2(0.5f, 0.5f), offsetMin, offsetMax;
