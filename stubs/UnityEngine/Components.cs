@@ -36,9 +36,7 @@ namespace UnityEngine
 		public Color GetPixelBilinear(float u, float v) { return GetPixel((int)(u * width), (int)(v * height)); }
 		public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < width && y < height) pixels[y * width + x] = c; }
 		public Color[] GetPixels() { return (Color[])pixels.Clone(); }
-		public Color32[] GetPixels32() { return pixels.Select(c => (Color32)c).ToArray(); }
 		public void SetPixels(Color[] c) { pixels = (Color[])c.Clone(); }
-		public void SetPixels32(Color32[] c) { pixels = c.Select(x => (Color)x).ToArray(); }
 		public void Resize(int w, int h) { width = w; height = h; pixels = new Color[w * h]; }
 		public void Apply() { }
 		public void Apply(bool mip) { }
@@ -51,7 +49,6 @@ namespace UnityEngine
 			foreach (Color32 c in pixels.Select(p => (Color32)p)) bytes.AddRange(new[] { c.r, c.g, c.b, c.a });
 			return bytes.ToArray();
 		}
-		public byte[] EncodeToJPG() { return EncodeToPNG(); }
 		public bool LoadImage(byte[] data)
 		{
 			if (data == null || data.Length < 8) return false;
@@ -94,11 +91,9 @@ namespace UnityEngine
 	{
 		public Texture2D texture;
 		public Rect rect;
-		public Vector2 pivot;
-		public Bounds bounds { get { return new Bounds(Vector3.zero, new Vector3(rect.width / 100f, rect.height / 100f, 0)); } }
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
 		{
-			return new Sprite { texture = texture, rect = rect, pivot = pivot, name = texture != null ? texture.name : "" };
+			return new Sprite { texture = texture, rect = rect, name = texture != null ? texture.name : "" };
 		}
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit) { return Create(texture, rect, pivot); }
 	}
@@ -118,7 +113,6 @@ namespace UnityEngine
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
 		public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
-		public Vector2 mainTextureScale { get { return GetTextureScale("_MainTex"); } set { SetTextureScale("_MainTex", value); } }
 		T Get<T>(string k, T d) { object v; return properties.TryGetValue(k, out v) && v is T ? (T)v : d; }
 		public bool HasProperty(string k) { return true; }
 		public Color GetColor(string k) { return Get(k, Color.white); }
@@ -131,8 +125,6 @@ namespace UnityEngine
 		public void SetInt(string k, int i) { properties[k] = i; }
 		public Vector2 GetTextureOffset(string k) { return Get(k + "_ST_offset", Vector2.zero); }
 		public void SetTextureOffset(string k, Vector2 v) { properties[k + "_ST_offset"] = v; }
-		public Vector2 GetTextureScale(string k) { return Get(k + "_ST_scale", Vector2.one); }
-		public void SetTextureScale(string k, Vector2 v) { properties[k + "_ST_scale"] = v; }
 	}
 
 	public class Mesh : Object
@@ -141,17 +133,9 @@ namespace UnityEngine
 		public Vector2[] uv = new Vector2[0];
 		public int[] triangles = new int[0];
 		public Bounds bounds;
-		public int vertexCount { get { return vertices.Length; } }
 	}
 
 	public class AudioClip : Object { public float length = 1f; }
-	public class TextAsset : Object
-	{
-		public string text = "";
-		public byte[] bytes { get { return System.Text.Encoding.UTF8.GetBytes(text); } }
-		public TextAsset() { }
-		public TextAsset(string text) { this.text = text; }
-	}
 
 	public class Renderer : Component
 	{
@@ -159,31 +143,17 @@ namespace UnityEngine
 		Material[] mMaterials;
 		public Material[] sharedMaterials { get { return materials; } set { materials = value; } }
 		public Material[] materials { get { return mMaterials ?? (mMaterials = new[] { new Material { name = name } }); } set { mMaterials = value; } }
-		public Material sharedMaterial { get { return material; } set { material = value; } }
 		public Material material { get { return materials.Length > 0 ? materials[0] : null; } set { materials = new[] { value }; } }
-		public int sortingOrder;
-		public string sortingLayerName = "Default";
-		public Bounds bounds { get { return new Bounds(transform.position, Vector3.one); } }
-		public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
 	}
 	public class MeshRenderer : Renderer { }
 	public class SkinnedMeshRenderer : Renderer
 	{
 		public Mesh sharedMesh;
-		public Transform[] bones = new Transform[0];
-		public Transform rootBone;
 		readonly Dictionary<int, float> weights = new Dictionary<int, float>();
 		public float GetBlendShapeWeight(int i) { float w; return weights.TryGetValue(i, out w) ? w : 0; }
 		public void SetBlendShapeWeight(int i, float w) { weights[i] = w; }
 		public void BakeMesh(Mesh m) { if (sharedMesh != null) { m.vertices = sharedMesh.vertices; m.uv = sharedMesh.uv; m.triangles = sharedMesh.triangles; m.bounds = sharedMesh.bounds; } }
 	}
-	public class SpriteRenderer : Renderer
-	{
-		public Sprite sprite;
-		public Color color = Color.white;
-		public bool flipX, flipY;
-	}
-	public class MeshFilter : Component { public Mesh mesh = new Mesh(); public Mesh sharedMesh { get { return mesh; } set { mesh = value; } } }
 	public class TextMesh : Component { public string text = ""; public Color color = Color.white; public int fontSize; }
 	/// <summary>A ray from the host's pointer (Physics.FromPointer) hits while the pointer (EventSystem.pointed) is on the collider's object or one above it, its textureCoord the pointer's place across the screen; any other ray hits where it passes through the collider's box.</summary>
 	public class Collider : Component
@@ -284,29 +254,18 @@ namespace UnityEngine
 	}
 	public class Light : Behaviour { public Color color = Color.white; public float intensity = 1; }
 
-	public enum CameraClearFlags { Skybox, SolidColor, Depth, Nothing }
 	public class Camera : Behaviour
 	{
 		public static Camera main { get { return Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.tag == "MainCamera"); } }
 		public static Camera current { get { return main; } }
 		public float fieldOfView = 60f;
-		public float orthographicSize = 5f;
-		public bool orthographic;
-		public float nearClipPlane = 0.3f, farClipPlane = 1000f;
 		public float depth;
 		public int cullingMask = -1;
-		public Color backgroundColor;
-		public CameraClearFlags clearFlags;
 		public RenderTexture targetTexture;
 		public Rect rect = new Rect(0, 0, 1, 1);
-		public int pixelWidth { get { return Screen.width; } }
-		public int pixelHeight { get { return Screen.height; } }
-		public float aspect { get { return (float)Screen.width / Screen.height; } }
 		public void Render() { }
 		public Vector3 WorldToScreenPoint(Vector3 p) { p -= transform.position; return new Vector3(p.x * 100 + Screen.width / 2f, p.y * 100 + Screen.height / 2f, p.z); }
 		public Vector3 ScreenToWorldPoint(Vector3 p) { return transform.position + new Vector3((p.x - Screen.width / 2f) / 100, (p.y - Screen.height / 2f) / 100, p.z); }
-		public Vector3 WorldToViewportPoint(Vector3 p) { var s = WorldToScreenPoint(p); return new Vector3(s.x / Screen.width, s.y / Screen.height, s.z); }
-		public Vector3 ViewportToWorldPoint(Vector3 p) { return ScreenToWorldPoint(new Vector3(p.x * Screen.width, p.y * Screen.height, p.z)); }
 		public Ray ScreenPointToRay(Vector3 p) { return new Ray(ScreenToWorldPoint(p), transform.forward); }
 	}
 	public struct Ray
@@ -331,7 +290,6 @@ namespace UnityEngine
 		public RuntimeAnimatorController Clip(string state, string clip) { clips[state] = clip; return this; }
 		internal string ClipOf(string state) { string c; return clips.TryGetValue(state, out c) ? c : state; }
 	}
-	public class Avatar : Object { }
 
 	public struct AnimatorStateInfo
 	{
@@ -342,11 +300,9 @@ namespace UnityEngine
 		public bool IsTag(string tag) { return tag == state; }
 		public float normalizedTime { get { return length <= 0 ? 1 : time / length; } }
 		public int fullPathHash { get { return ("Base Layer." + state).GetHashCode(); } }
-		public int shortNameHash { get { return state.GetHashCode(); } }
-		public bool loop { get { return false; } }
 	}
 
-	public struct AnimatorClipInfo { public AnimationClip clip; public float weight; }
+	public struct AnimatorClipInfo { public AnimationClip clip; }
 
 	/// <summary>Keeps the current state and the parameters; a state lasts its controller's length (else one second), then goes back to Idle; a true bool parameter takes its controller's transition from the frame after it was set, as after the engine's animation pass.</summary>
 	public class Animator : Behaviour
@@ -356,9 +312,7 @@ namespace UnityEngine
 		string state = "Idle";
 		float started;
 		public RuntimeAnimatorController runtimeAnimatorController;
-		public Avatar avatar;
 		public float speed = 1f;
-		public bool applyRootMotion;
 		public string CurrentState { get { return state; } }
 		public void Play(string stateName) { Play(stateName, 0, 0); }
 		public void Play(string stateName, int layer) { Play(stateName, layer, 0); }
@@ -367,8 +321,6 @@ namespace UnityEngine
 			state = stateName.StartsWith("Base Layer.") ? stateName.Substring(11) : stateName;
 			started = Time.time - normalizedTime;
 		}
-		public void CrossFade(string stateName, float duration) { Play(stateName); }
-		public void CrossFade(string stateName, float duration, int layer) { Play(stateName); }
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer)
 		{
 			var c = runtimeAnimatorController;
@@ -383,10 +335,8 @@ namespace UnityEngine
 		public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layer)
 		{
 			var state = GetCurrentAnimatorStateInfo(layer).state;
-			return new[] { new AnimatorClipInfo { clip = new AnimationClip { name = runtimeAnimatorController != null ? runtimeAnimatorController.ClipOf(state) : state }, weight = 1 } };
+			return new[] { new AnimatorClipInfo { clip = new AnimationClip { name = runtimeAnimatorController != null ? runtimeAnimatorController.ClipOf(state) : state } } };
 		}
-		public AnimatorStateInfo GetNextAnimatorStateInfo(int layer) { return GetCurrentAnimatorStateInfo(layer); }
-		public bool IsInTransition(int layer) { return false; }
 		T Get<T>(string k) { object v; return parameters.TryGetValue(k, out v) && v is T ? (T)v : default(T); }
 		public void SetFloat(string k, float v) { parameters[k] = v; }
 		public float GetFloat(string k) { return Get<float>(k); }
@@ -403,13 +353,10 @@ namespace UnityEngine
 		}
 		public int GetInteger(string k) { return Get<int>(k); }
 		public void SetTrigger(string k) { parameters[k] = true; Play(k); }
-		public void ResetTrigger(string k) { parameters.Remove(k); }
-		public void Rebind() { state = "Idle"; }
 		public void Update(float dt) { }
 	}
 
 	public enum WrapMode { Default = 0, Once = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
-	public enum PlayMode { StopSameLayer, StopAll }
 	public class AnimationClip : Object { public float length = 1f; public WrapMode wrapMode; }
 	public class AnimationState
 	{
@@ -429,7 +376,6 @@ namespace UnityEngine
 		string playing;
 		float tickedAt;
 		public AnimationClip clip;
-		public bool playAutomatically = true;
 		public WrapMode wrapMode;
 		public AnimationState this[string name] { get { Tick(); return State(name); } }
 		AnimationState State(string name)
@@ -459,16 +405,10 @@ namespace UnityEngine
 			State(name).enabled = true;
 			return true;
 		}
-		public bool Play(string name, PlayMode mode) { return Play(name); }
-		public bool Play(PlayMode mode) { return Play(); }
-		public void CrossFade(string name) { Play(name); }
-		public void CrossFade(string name, float fade) { Play(name); }
-		public AnimationState PlayQueued(string name) { Play(name); return this[name]; }
 		public void Stop() { Tick(); playing = null; Rewind(); }
 		public void Stop(string name) { Tick(); if (playing == name) playing = null; Rewind(name); }
 		public void Rewind() { foreach (var s in states.Values) s.time = 0; }
 		public void Rewind(string name) { State(name).time = 0; }
-		public void Sample() { }
 		public AnimationClip GetClip(string name) { return State(name).clip; }
 		public void AddClip(AnimationClip c, string name) { State(name).clip = c; }
 		public int GetClipCount() { return states.Count; }
@@ -479,17 +419,8 @@ namespace UnityEngine
 	{
 		bool playing;
 		public bool isPlaying { get { return playing; } }
-		public bool isStopped { get { return !playing; } }
-		public bool isEmitting { get { return playing; } }
 		public bool playOnAwake = true;
 		public bool loop = true;
-		public float duration = 1f;
-		public float startDelay, startLifetime = 1f, startSpeed = 1f, startSize = 1f;
-		public Color startColor = Color.white;
-		public float emissionRate = 10f;
-		public int particleCount { get { return playing ? 1 : 0; } }
-		public MainModule main { get { return new MainModule(this); } }
-		public EmissionModule emission { get { return new EmissionModule(this); } }
 		public void Play() { Play(true); }
 		public void Play(bool withChildren) { playing = true; if (withChildren) foreach (var p in GetComponentsInChildren<ParticleSystem>()) p.playing = true; }
 		public void Stop() { Stop(true); }
@@ -497,41 +428,8 @@ namespace UnityEngine
 		public void Pause() { playing = false; }
 		public void Clear() { }
 		public void Clear(bool withChildren) { }
-		public void Simulate(float t) { }
-		public void Emit(int count) { }
 		public bool IsAlive() { return playing; }
 		public bool IsAlive(bool withChildren) { return playing; }
-		public struct MinMaxCurve
-		{
-			public float constant;
-			public MinMaxCurve(float c) { constant = c; }
-			public static implicit operator MinMaxCurve(float c) { return new MinMaxCurve(c); }
-		}
-		public struct MinMaxGradient
-		{
-			public Color color;
-			public MinMaxGradient(Color c) { color = c; }
-			public static implicit operator MinMaxGradient(Color c) { return new MinMaxGradient(c); }
-		}
-		public struct MainModule
-		{
-			readonly ParticleSystem p;
-			internal MainModule(ParticleSystem p) { this.p = p; }
-			public bool loop { get { return p.loop; } set { p.loop = value; } }
-			public float duration { get { return p.duration; } }
-			public MinMaxGradient startColor { get { return p.startColor; } set { p.startColor = value.color; } }
-			public MinMaxCurve startSize { get { return p.startSize; } set { p.startSize = value.constant; } }
-			public MinMaxCurve startLifetime { get { return p.startLifetime; } set { p.startLifetime = value.constant; } }
-			public MinMaxCurve startDelay { get { return p.startDelay; } set { p.startDelay = value.constant; } }
-			public MinMaxCurve startSpeed { get { return p.startSpeed; } set { p.startSpeed = value.constant; } }
-		}
-		public struct EmissionModule
-		{
-			readonly ParticleSystem p;
-			internal EmissionModule(ParticleSystem p) { this.p = p; }
-			public bool enabled { get { return p.playing; } set { p.playing = value; } }
-			public MinMaxCurve rateOverTime { get { return p.emissionRate; } set { p.emissionRate = value.constant; } }
-		}
 	}
 
 	/// <summary>Keeps the clip and whether it plays; playing writes a log line.</summary>
@@ -539,13 +437,11 @@ namespace UnityEngine
 	{
 		bool playing;
 		public AudioClip clip;
-		public float volume = 1f, pitch = 1f, time, spread;
+		public float volume = 1f, time, spread;
 		public bool loop, mute, playOnAwake = true;
 		public bool isPlaying { get { return playing; } }
 		public void Play() { playing = true; Debug.Log("AudioSource.Play " + (clip != null ? clip.name : name)); }
 		public void Play(ulong delay) { Play(); }
-		public void PlayOneShot(AudioClip c) { Debug.Log("AudioSource.PlayOneShot " + (c != null ? c.name : "")); }
-		public void PlayOneShot(AudioClip c, float volume) { PlayOneShot(c); }
 		public void Stop() { playing = false; }
 		public void Pause() { playing = false; }
 		public void UnPause() { playing = true; }
@@ -564,7 +460,6 @@ namespace UnityEngine
 			try { bytes = System.IO.File.ReadAllBytes(path); } catch (Exception e) { error = e.Message; bytes = new byte[0]; }
 		}
 		public override bool keepWaiting { get { return false; } }
-		public bool isDone { get { return true; } }
 		public float progress { get { return 1f; } }
 		public string text { get { return System.Text.Encoding.UTF8.GetString(bytes); } }
 		public Texture2D texture { get { var t = new Texture2D(2, 2); t.LoadImage(bytes); return t; } }
@@ -604,9 +499,6 @@ namespace UnityEngine
 			}
 			assets = new[] { mainAsset };
 		}
-		public Object LoadAsset(string name) { return LoadAsset(name, typeof(Object)); }
-		public Object LoadAsset(string name, Type t) { return assets.FirstOrDefault(a => a.name == name && t.IsInstanceOfType(a)); }
-		public T LoadAsset<T>(string name) where T : Object { return (T)LoadAsset(name, typeof(T)); }
 		public T[] LoadAllAssets<T>() where T : Object { return assets.OfType<T>().ToArray(); }
 		public void Unload(bool all) { }
 	}
