@@ -104,8 +104,7 @@ namespace TabTale.Zenmenia
 			CocoAssetData tWorn = GetDressupStatusRef(pData.targetCategoryType);
 			if (tWorn != null && tWorn.targetAssetId == pData.targetAssetId && !mPaintedStatus.Remove(pData.targetCategoryType))
 			{
-				foreach (GameObject item in tWorn.targetGameObjs.Where(item => item != null))
-					Destroy(item);
+				DestroyCloth(tWorn);
 				mDressupStatus.Remove(pData.targetCategoryType);
 			}
 			if (pSelectButton)
@@ -285,10 +284,7 @@ namespace TabTale.Zenmenia
 			mPaintedStatus.Remove(pData.targetCategoryType);
 			CocoAssetData tOld = GetDressupStatusRef(pData.targetCategoryType);
 			if (tOld != null)
-			{
-				foreach (GameObject item in tOld.targetGameObjs.Where(item => item != null))
-					Destroy(item);
-			}
+				DestroyCloth(tOld);
 			Material[] tMats = pData.targetMats.Where(item => item != null).ToArray();
 			foreach (SkinnedMeshRenderer item in pData.targetSMRs.Where(item => item != null))
 			{
@@ -298,6 +294,12 @@ namespace TabTale.Zenmenia
 				item.gameObject.SetActive(true);
 			}
 			mDressupStatus[pData.targetCategoryType] = pData;
+		}
+
+		private void DestroyCloth(CocoAssetData pData)
+		{
+			foreach (GameObject item in pData.targetGameObjs.Where(item => item != null))
+				Destroy(item);
 		}
 
 		/// <summary>
