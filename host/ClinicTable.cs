@@ -79,7 +79,6 @@ namespace Host
 
 		static Node[] ClinicScene()
 		{
-			Resources.RegisterPrefab("ClinicStarPar", () => Build(N("ClinicStarPar", typeof(Image), typeof(ParticleSystem))));
 			var ids = System.Enum.GetValues(typeof(GameClinicItemId)).Cast<GameClinicItemId>().ToList();
 			var items = new object[] {
 				typeof(Canvas), typeof(GameClinicSceneManager),

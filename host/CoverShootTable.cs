@@ -58,7 +58,7 @@ namespace Host
 		static Node CoverShootPhotoPrefab()
 		{
 			Action<GameObject> popup = g => g.GetComponent<PhotoView>().mPopupView = g.GetComponentInParent<GameCoverShootPhotoPopupView>();
-			var click = Set<Button>(b => { var v = b.GetComponent<PhotoView>(); b.onClick.AddPersistentListener(() => v.PhotoClicked()); });
+			var click = ClickTo<PhotoView>(v => v.PhotoClicked());
 			return N("CoverShoot_SelectPhoto_Prefab", typeof(Image), typeof(GameCoverShootPhotoPopupView),
 				CoverShootPhoto("mPhotoView1", 0, typeof(Button), popup, click), CoverShootPhoto("mPhotoView2", 1, typeof(Button), popup, click), CoverShootPhoto("mPhotoView3", 2, typeof(Button), popup, click),
 				N("ShowPhotoView", typeof(Image), typeof(ShowPhotoView)),

@@ -82,10 +82,10 @@ namespace Host
 		static void BuildScene(string name)
 		{
 			Func<Node[]> make;
-			var nodes = new List<Node> { N("Main Camera", typeof(Camera), "tag:MainCamera"), N("EventSystem", typeof(EventSystem)) };
+			var nodes = new List<Node> { N("EventSystem", typeof(EventSystem)) };
 			if (scenes.TryGetValue(name, out make)) nodes.AddRange(make());
 			else Debug.LogWarning("scene " + name + " has no table entry: empty scene");
-			if (nodes.Count(n => n.tag == "MainCamera") > 1) nodes.RemoveAt(0);
+			if (!nodes.Any(n => n.tag == "MainCamera")) nodes.Insert(0, N("Main Camera", typeof(Camera), "tag:MainCamera"));
 			var roots = nodes.Select(n => Build(n)).ToList();
 			for (int i = 0; i < roots.Count; i++) roots[i].SetActive(!nodes[i].inactive);
 		}

@@ -32,7 +32,6 @@ namespace Host
 		/// <summary>The age wheel: an item per age from 1, "--" centred first.</summary>
 		static Node AgeGate()
 		{
-			Resources.RegisterPrefab("AgeGateItem", () => Build(N("AgeGateItem", typeof(Image), typeof(GameAgeGateDragView), N("Text", typeof(Text)))));
 			return N("AgeGate", typeof(TabTale.AppModalView), typeof(GameAgeGateManagerView),
 				Set<GameAgeGateManagerView>(v => { v.minAge = 1; v.itemPrefab = Resources.Load<GameObject>("AgeGateItem"); }),
 				N("scaleParent",

@@ -147,6 +147,21 @@ namespace Host
 			{ "TShow/DanceButton", () => DanceButtonPrefab<DanceSceneButton>("DanceButton", "Button_Dance", (v, b) => v.mButtonObj = b) },
 			{ "TShow/DanceCameraButton", () => DanceButtonPrefab<DanceSceneCameraButton>("DanceCameraButton", "Button_Camera", (v, b) => v.mButtonObj = b) },
 			{ "TShow/DanceDoubleButton", DanceDoubleButtonPrefab },
+			{ "UIPrefabs/ShowEnterLimitUIPrefab", ShowLimitPopup },
+			{ "UIPrefabs/ShowPauseUIPrefab", () => N("ShowPauseUIPrefab", typeof(Image), NameButton("ShowPauseClose", ClosesPopup), NameButton("ShowPauseHome")) },
+			{ "UIPrefabs/ShowViewVideoUIPrefab", ShowViewVideoPopup },
+			{ "UIPrefabs/ShowFinalScoreUIPrefab", ShowFinalScorePopup },
+			{ "UIPrefabs/Show_Items_Bgs", () => Menu("Show_Items_Bgs", DanceStep.DesignStage, stageCategories.SelectMany(c => new[] { c + 2, c + 3 }), false) },
+			{ "UIPrefabs/Show_Items_Particles", () => Menu("Show_Items_Particles", DanceStep.PlayDance, particleEffects, true) },
+			{ "UIPrefabs/Show_Items_Characters", () => Menu("Show_Items_Characters", DanceStep.PlayDance, characterEffects, true) },
+			{ "UIPrefabs/Show_Items_Lights", () => Menu("Show_Items_Lights", DanceStep.PlayDance, lightEffects, true) },
+			{ "UIPrefabs/Show_Items_Viewers", () => Menu("Show_Items_Viewers", DanceStep.PlayDance, viewerEffects, true) },
+			{ "Show/ShowRecordCamera", () => N("ShowRecordCamera", N("Camera", typeof(Camera))) },
+			{ "Show/ShowCameraAnimParent", () => N("ShowCameraAnimParent", N("CameraAnim", typeof(Animator), N("camera"), N("cameratarget"))) },
+			{ "Show/ShowPlayDanceEffects", () => N("ShowPlayDanceEffects", new object[] { N("RosePartile") }.Concat(Effects()).ToArray()) },
+			{ "ModelPrefabs/doll_yinying", () => N("doll_yinying", typeof(MeshRenderer)) },
+			{ "ClinicStarPar", () => N("ClinicStarPar", typeof(Image), typeof(ParticleSystem)) },
+			{ "AgeGateItem", () => N("AgeGateItem", typeof(Image), typeof(GameAgeGateDragView), N("Text", typeof(Text))) },
 		};
 
 		/// <summary>A venue's scene bar with its gift.</summary>

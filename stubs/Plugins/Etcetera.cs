@@ -20,16 +20,7 @@ public static class EtceteraAndroidManager
 
 public static class EtceteraAndroid
 {
-	static string Album
-	{
-		get
-		{
-			var path = Environment.GetEnvironmentVariable("GAME_ALBUM_PATH");
-			if (string.IsNullOrEmpty(path)) path = Path.Combine(Path.GetTempPath(), "dressup-game", "album");
-			Directory.CreateDirectory(path);
-			return path;
-		}
-	}
+	static string Album { get { return UnityEngine.Application.Folder("GAME_ALBUM_PATH", "album"); } }
 
 	public static void promptForPictureFromAlbum(string name)
 	{

@@ -61,7 +61,6 @@ namespace UnityEngine
 	{
 		internal readonly List<Component> components = new List<Component>();
 		internal bool activeSelf_ = true;
-		internal bool awoken;
 		/// <summary>Builds a fresh copy of a prefab asset; set by the host's prefab table.</summary>
 		public Func<GameObject> builder;
 		public string tag = "Untagged";

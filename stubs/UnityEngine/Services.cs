@@ -85,7 +85,7 @@ namespace UnityEngine
 		public static string temporaryCachePath { get { return Folder("GAME_CACHE_PATH", "cache"); } }
 		public static bool quitRequested { get; private set; }
 		public static void Quit() { quitRequested = true; Debug.Log("Application.Quit"); }
-		static string Folder(string variable, string fallback)
+		internal static string Folder(string variable, string fallback)
 		{
 			var path = Environment.GetEnvironmentVariable(variable);
 			if (string.IsNullOrEmpty(path)) path = Path.Combine(Path.GetTempPath(), "dressup-game", fallback);
