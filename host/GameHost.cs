@@ -73,7 +73,7 @@ namespace Host
 		/// <summary>The active object of that name; a name may be a path of parents, as "Parent/Child".</summary>
 		public static GameObject Find(string name)
 		{
-			return Engine.AllObjects().LastOrDefault(g => g.activeInHierarchy && Named(g.transform, name));
+			return Engine.ActiveObjects().LastOrDefault(g => Named(g.transform, name));
 		}
 
 		static bool Named(Transform t, string path)
@@ -128,7 +128,7 @@ namespace Host
 		/// <summary>Hands a finger gesture to every active behaviour with a method of that name taking it, as the gesture recognizers do.</summary>
 		public static void Gesture(string message, global::Gesture gesture)
 		{
-			foreach (var b in Engine.AllObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<MonoBehaviour>()).ToList())
+			foreach (var b in Engine.ActiveObjects().SelectMany(g => g.GetComponents<MonoBehaviour>()).ToList())
 			{
 				var m = b.GetType().GetMethod(message, new[] { gesture.GetType() });
 				if (m != null && b.isActiveAndEnabled) m.Invoke(b, new object[] { gesture });

@@ -39,6 +39,12 @@ namespace UnityEngine
 			return roots.ToList().SelectMany(r => r.transform.Walk(true)).Select(t => t.gameObject);
 		}
 
+		/// <summary>The objects active in the hierarchy, in the same order, without entering inactive subtrees.</summary>
+		public static IEnumerable<GameObject> ActiveObjects()
+		{
+			return roots.ToList().SelectMany(r => r.transform.Walk(false)).Select(t => t.gameObject);
+		}
+
 		internal static Transform TransformOf(Object o)
 		{
 			var g = o as GameObject;
@@ -378,7 +384,7 @@ namespace UnityEngine
 
 		static List<MonoBehaviour> Behaviours()
 		{
-			return AllObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<MonoBehaviour>())
+			return ActiveObjects().SelectMany(g => g.components.OfType<MonoBehaviour>())
 				.Where(b => b.enabled && !b.destroyed && b.awoken).ToList();
 		}
 

@@ -53,7 +53,7 @@ namespace UnityEngine
 		public static T FindObjectOfType<T>() where T : Object { return FindObjectsOfType<T>().FirstOrDefault(); }
 		public static T[] FindObjectsOfType<T>() where T : Object
 		{
-			return Engine.AllObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<T>().ToArray();
+			return Engine.ActiveObjects().SelectMany(g => g.components).OfType<T>().ToArray();
 		}
 	}
 
@@ -132,12 +132,12 @@ namespace UnityEngine
 				var t = r == null ? null : r.transform.Find(parts[1]);
 				return t == null || !t.gameObject.activeInHierarchy ? null : t.gameObject;
 			}
-			return Engine.AllObjects().FirstOrDefault(g => g.activeInHierarchy && g.name == name);
+			return Engine.ActiveObjects().FirstOrDefault(g => g.name == name);
 		}
 		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
 		public static GameObject FindGameObjectWithTag(string tag)
 		{
-			return Engine.AllObjects().FirstOrDefault(g => g.activeInHierarchy && g.tag == tag);
+			return Engine.ActiveObjects().FirstOrDefault(g => g.tag == tag);
 		}
 	}
 
