@@ -15,14 +15,14 @@ namespace TabTale
 	public class SoundManager
 	{
 		readonly HashSet<SoundLayer> muted = new HashSet<SoundLayer>();
-		readonly Dictionary<SoundLayer, List<string>> playing = new Dictionary<SoundLayer, List<string>>();
+		readonly Dictionary<SoundLayer, string> playing = new Dictionary<SoundLayer, string>();
 
 		public void PlaySound(List<string> sounds, SoundLayer layer) { PlaySound(sounds, layer, false); }
 		public void PlaySound(List<string> sounds, SoundLayer layer, bool loop)
 		{
 			if (sounds == null || sounds.Count == 0) return;
 			var name = sounds[UnityEngine.Random.Range(0, sounds.Count)];
-			if (loop) playing[layer] = new List<string> { name };
+			if (loop) playing[layer] = name;
 			Debug.Log("sound " + layer + " " + name + (loop ? " loop" : "") + (IsLayerMuted(layer) ? " (muted)" : ""));
 		}
 		public void StopSoundLayer(SoundLayer layer) { playing.Remove(layer); Debug.Log("sound " + layer + " stop"); }
@@ -35,10 +35,10 @@ namespace TabTale
 		public void UnMuteAllLayers(bool resume)
 		{
 			foreach (SoundLayer l in Enum.GetValues(typeof(SoundLayer))) UnMuteLayer(l);
-			if (resume) foreach (var p in playing) Debug.Log("sound " + p.Key + " " + p.Value[0] + " resume");
+			if (resume) foreach (var p in playing) Debug.Log("sound " + p.Key + " " + p.Value + " resume");
 		}
 		/// <summary>The looping sound of the layer, if any.</summary>
-		public string Playing(SoundLayer layer) { List<string> l; return playing.TryGetValue(layer, out l) ? l[0] : null; }
+		public string Playing(SoundLayer layer) { string l; return playing.TryGetValue(layer, out l) ? l : null; }
 	}
 
 	public class InventoryData
