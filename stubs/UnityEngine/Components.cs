@@ -160,11 +160,12 @@ namespace UnityEngine
 	{
 		public bool enabled = true;
 		public virtual Bounds bounds { get { return new Bounds(transform.position, transform.lossyScale); } }
-		public bool Raycast(Ray ray, out RaycastHit hit, float maxDistance)
+		public bool Raycast(Ray ray, out RaycastHit hit, float maxDistance) { return Raycast(ray, out hit, maxDistance, Physics.FromPointer(ray)); }
+		internal bool Raycast(Ray ray, out RaycastHit hit, float maxDistance, bool fromPointer)
 		{
 			hit = new RaycastHit();
 			if (!enabled || !gameObject.activeInHierarchy) return false;
-			if (Physics.FromPointer(ray))
+			if (fromPointer)
 			{
 				var g = EventSystems.EventSystem.pointed;
 				if (g == null || !g.activeInHierarchy || !transform.IsChildOf(g.transform)) return false;
@@ -199,7 +200,7 @@ namespace UnityEngine
 		public Mesh sharedMesh;
 		public new bool Raycast(Ray ray, out RaycastHit hit, float maxDistance)
 		{
-			if (Physics.FromPointer(ray)) return base.Raycast(ray, out hit, maxDistance);
+			if (Physics.FromPointer(ray)) return base.Raycast(ray, out hit, maxDistance, true);
 			hit = new RaycastHit();
 			var p = Camera.main.WorldToScreenPoint(ray.origin);
 			var uv = new Vector2(p.x / Screen.width, p.y / Screen.height);
@@ -237,12 +238,13 @@ namespace UnityEngine
 		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance, int layerMask)
 		{
 			var g = EventSystems.EventSystem.pointed;
-			var colliders = FromPointer(ray) ? (g != null && g.activeInHierarchy ? g.GetComponents<Collider>().Where(x => x.enabled).Take(1) : new Collider[0]) : Object.FindObjectsOfType<Collider>();
+			bool fromPointer = FromPointer(ray);
+			var colliders = fromPointer ? (g != null && g.activeInHierarchy ? g.GetComponents<Collider>().Where(x => x.enabled).Take(1) : new Collider[0]) : Object.FindObjectsOfType<Collider>();
 			var hits = new List<RaycastHit>();
 			foreach (var c in colliders.Where(x => (layerMask & (1 << x.gameObject.layer)) != 0))
 			{
 				RaycastHit h;
-				if (c.Raycast(ray, out h, maxDistance)) hits.Add(h);
+				if (c.Raycast(ray, out h, maxDistance, fromPointer)) hits.Add(h);
 			}
 			return hits.OrderBy(h => h.distance).ToArray();
 		}
