@@ -39,7 +39,14 @@ namespace Host
 					Click(string.Join(" ", words.Skip(1)));
 					break;
 				case "drag":
-					Drag(string.Join(" ", words.Skip(1).Take(words.Length - 3)), Number(words[words.Length - 2]), Number(words[words.Length - 1]));
+				case "drag2":
+					Drag(string.Join(" ", words.Skip(1).Take(words.Length - 3)), Number(words[words.Length - 2]), Number(words[words.Length - 1]), words[0] == "drag" ? "OnDrag" : "OnTwoFingerDrag");
+					break;
+				case "pinch":
+					Pinch(string.Join(" ", words.Skip(1).Take(words.Length - 2)), Number(words[words.Length - 1]));
+					break;
+				case "swipe":
+					Swipe(string.Join(" ", words.Skip(1).Take(words.Length - 3)), Number(words[words.Length - 2]), Number(words[words.Length - 1]));
 					break;
 				case "key":
 					KeyCode key;
@@ -56,7 +63,7 @@ namespace Host
 					Quit();
 					return false;
 				default:
-					Console.WriteLine("commands: click NAME | drag NAME DX DY | key KEY | wait SECONDS | screen | quit");
+					Console.WriteLine("commands: click NAME | drag NAME DX DY | drag2 NAME DX DY | pinch NAME D | swipe NAME DX DY | key KEY | wait SECONDS | screen | quit");
 					break;
 			}
 			return !Application.quitRequested;
@@ -135,32 +142,74 @@ namespace Host
 			}
 		}
 
-		/// <summary>Begin, drag and end on the active object of that name, in steps of at most 20 pixels.</summary>
-		public static void Drag(string name, float dx, float dy)
+		/// <summary>The active object of that name if the pointer can reach it, else null with the reason printed.</summary>
+		static GameObject Reach(string name)
 		{
 			var target = Find(name);
-			if (target == null) { Console.WriteLine("no active object " + name); return; }
-			if (Covered(target)) { Console.WriteLine(name + " is under the open popup's mask"); return; }
+			if (target == null) Console.WriteLine("no active object " + name);
+			else if (Covered(target)) Console.WriteLine(name + " is under the open popup's mask");
+			else return target;
+			return null;
+		}
+
+		/// <summary>How many steps of at most 20 pixels a move by DX,DY takes.</summary>
+		static int Steps(float dx, float dy) { return Math.Max(1, (int)Math.Ceiling(Math.Max(Math.Abs(dx), Math.Abs(dy)) / 20f)); }
+
+		/// <summary>Begin, drag and end on the active object of that name, in steps of at most 20 pixels, with that drag gesture (one finger's, or two fingers' moving together).</summary>
+		public static void Drag(string name, float dx, float dy, string gesture = "OnDrag")
+		{
+			var target = Reach(name);
+			if (target == null) return;
 			var e = new PointerEventData(EventSystem.current) { position = Input.mousePosition, pointerDrag = target, pointerPress = target, dragging = true };
 			e.pointerCurrentRaycast = new RaycastResult { gameObject = target };
 			EventSystem.pointed = target;
 			Send<IPointerDownHandler>(target, h => h.OnPointerDown(e));
 			Send<IBeginDragHandler>(target, h => h.OnBeginDrag(e));
-			int steps = Math.Max(1, (int)Math.Ceiling(Math.Max(Math.Abs(dx), Math.Abs(dy)) / 20f));
+			int steps = Steps(dx, dy);
 			var step = new Vector2(dx / steps, dy / steps);
-			Gesture("OnDrag", new DragGesture { Phase = ContinuousGesturePhase.Started, Position = e.position, DeltaMove = step });
+			Gesture(gesture, new DragGesture { Phase = ContinuousGesturePhase.Started, Position = e.position, DeltaMove = step });
 			for (int i = 0; i < steps; i++)
 			{
 				e.delta = step;
 				e.position += e.delta;
 				Input.mousePosition = e.position;
 				Send<IDragHandler>(target, h => h.OnDrag(e));
-				Gesture("OnDrag", new DragGesture { Phase = ContinuousGesturePhase.Updated, Position = e.position, DeltaMove = step, TotalMove = step * (i + 1) });
+				Gesture(gesture, new DragGesture { Phase = ContinuousGesturePhase.Updated, Position = e.position, DeltaMove = step, TotalMove = step * (i + 1) });
 				Engine.Step();
 			}
 			Send<IEndDragHandler>(target, h => h.OnEndDrag(e));
-			Gesture("OnDrag", new DragGesture { Phase = ContinuousGesturePhase.Ended, Position = e.position, TotalMove = new Vector2(dx, dy) });
+			Gesture(gesture, new DragGesture { Phase = ContinuousGesturePhase.Ended, Position = e.position, TotalMove = new Vector2(dx, dy) });
 			Send<IPointerUpHandler>(target, h => h.OnPointerUp(e));
+			EventSystem.pointed = null;
+			Engine.Step();
+		}
+
+		/// <summary>A pinch on the active object of that name: the fingers' gap changes by D pixels, in steps of at most 20 pixels.</summary>
+		public static void Pinch(string name, float d)
+		{
+			var target = Reach(name);
+			if (target == null) return;
+			EventSystem.pointed = target;
+			int steps = Steps(d, 0);
+			Gesture("OnPinch", new PinchGesture { Phase = ContinuousGesturePhase.Started, Position = Input.mousePosition });
+			for (int i = 0; i < steps; i++)
+			{
+				Gesture("OnPinch", new PinchGesture { Phase = ContinuousGesturePhase.Updated, Position = Input.mousePosition, Delta = d / steps });
+				Engine.Step();
+			}
+			Gesture("OnPinch", new PinchGesture { Phase = ContinuousGesturePhase.Ended, Position = Input.mousePosition });
+			EventSystem.pointed = null;
+			Engine.Step();
+		}
+
+		/// <summary>A swipe on the active object of that name by DX,DY pixels, in the direction of the larger of the two.</summary>
+		public static void Swipe(string name, float dx, float dy)
+		{
+			var target = Reach(name);
+			if (target == null) return;
+			EventSystem.pointed = target;
+			var direction = Math.Abs(dx) >= Math.Abs(dy) ? (dx < 0 ? FingerGestures.SwipeDirection.Left : FingerGestures.SwipeDirection.Right) : (dy < 0 ? FingerGestures.SwipeDirection.Down : FingerGestures.SwipeDirection.Up);
+			Gesture("OnSwipe", new SwipeGesture { Position = Input.mousePosition, Direction = direction });
 			EventSystem.pointed = null;
 			Engine.Step();
 		}

@@ -81,11 +81,14 @@ public class RequestPickImageByAlbumCommand : Command
             }
             else
             {
-                // Off Android no chooser answers, so a bundled texture path is reported as picked
-                // after one second.
+                // Off Android the chooser may not answer; if no pick or cancel has come after one
+                // second, a bundled texture path is reported as picked.
                 yield return new WaitForSeconds(1f);
-                string testImagePath = Application.dataPath + @"/TallenorCommon/CommonTools/Textures/texture_loading_indicator.png";
-                PhotoAlbumImagePicked(testImagePath);
+                if (mProcessResult == ProcessResult.None)
+                {
+                    string testImagePath = Application.dataPath + @"/TallenorCommon/CommonTools/Textures/texture_loading_indicator.png";
+                    PhotoAlbumImagePicked(testImagePath);
+                }
             }
 
             EtceteraAndroidManager.albumChooserSucceededEvent -= PhotoAlbumImagePicked;

@@ -449,7 +449,7 @@ namespace UnityEngine
 		public void UnPause() { playing = true; }
 	}
 
-	/// <summary>Reads local files only; the host has no network.</summary>
+	/// <summary>Reads local files only; the host has no network. Its texture is named after the file.</summary>
 	public class WWW : CustomYieldInstruction, IDisposable
 	{
 		public readonly string url;
@@ -464,7 +464,7 @@ namespace UnityEngine
 		public override bool keepWaiting { get { return false; } }
 		public float progress { get { return 1f; } }
 		public string text { get { return System.Text.Encoding.UTF8.GetString(bytes); } }
-		public Texture2D texture { get { var t = new Texture2D(2, 2); t.LoadImage(bytes); return t; } }
+		public Texture2D texture { get { var t = new Texture2D(2, 2) { name = System.IO.Path.GetFileNameWithoutExtension(url) }; t.LoadImage(bytes); return t; } }
 		public void LoadImageIntoTexture(Texture2D t) { t.LoadImage(bytes); }
 		public AssetBundle assetBundle { get; private set; }
 		WWW(string url, AssetBundle bundle) { this.url = url; bytes = new byte[0]; assetBundle = bundle; }

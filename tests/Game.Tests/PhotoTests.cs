@@ -39,11 +39,21 @@ namespace Game.Tests
 
 
 		[Fact]
-		public void StudioShootsSavesToTheAlbumAndNextGoesToTrainingTheFirstTime()
+		public void StudioZoomsAndTurnsTheDollShootsSavesToTheAlbumPicksThatPictureAndNextGoesToTrainingTheFirstTime()
 		{
 			var album = EnterStudio();
 			Assert.True(Play.Get<GameMainController>().SceneTranstionFinished);
 			Assert.Equal(new[] { "photo_bg_004", "photo_bg_001", "photo_bg_002" }, Shown());
+
+			GameHost.Pinch("MainCharacter", 120);
+			Assert.Equal(25f - 120f / 30f * 0.8f, Camera.main.transform.localPosition.z, 3);
+			var doll = Play.Find("MainCharacter").transform;
+			float turned = doll.eulerAngles.y;
+			GameHost.Drag("MainCharacter", 150, 0, "OnTwoFingerDrag");
+			Assert.Equal(285f, (doll.eulerAngles.y - turned + 360f) % 360f, 1);
+			Assert.Null(Play.Find("pinchTip"));
+			Assert.Null(Play.Find("TwoFingerDragTip"));
+			Assert.Equal(";pinchTip;TwoFingerDragTip", Play.Get<GameRecordStateModel>().GetFinishedPhotoGestureTips());
 
 			Click("Button_ScreenShot");
 			var shot = Play.Get<GamePluginManager>().ScreenshotPath("ZenmeNia_SuperModel_PhotoStudio_ZenmeNia.png");
@@ -52,6 +62,8 @@ namespace Game.Tests
 			Assert.Equal(File.ReadAllBytes(shot), File.ReadAllBytes(Directory.GetFiles(album).Single()));
 			Click("CloseButton");
 			Assert.Null(Play.Find("PhotoStudio_Photo_Prefab(Clone)"));
+			Click("Button_PickImageFromAlbum", Grant);
+			Assert.Equal(Path.GetFileNameWithoutExtension(Directory.GetFiles(album).Single()), Slots()[1].texture.name);
 
 			Click("NextButton");
 			Engine.Run(3f);
@@ -60,7 +72,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void AlbumPickAsksOnceThenTheAlertRefusesOrOpensSettingsAndAsksAgain()
+		public void AlbumPickAsksOnceThenTheAlertRefusesOrOpensSettingsAndAsksAgainAndAnEmptyAlbumCancels()
 		{
 			EnterStudio();
 			var list = Play.Get<GameData>().listPhotoImageData;
@@ -76,11 +88,8 @@ namespace Game.Tests
 
 			Click("Button_PickImageFromAlbum");
 			Click("ShowAlertViewOne", Grant);
-			Assert.Equal(5, list.Count);
-			var picked = list[Play.Get<GameData>().PhotoStudioCenterImageIndex];
-			Assert.Equal(AssetCategoryType.Photo_AlbumImage, picked.targetCategoryType);
-			Assert.EndsWith("texture_loading_indicator.png", picked.targetIconPaths[0]);
-			Assert.Same(picked.targetIcons[0], Slots()[1].texture);
+			Assert.Equal(4, list.Count);
+			Assert.Equal(new[] { "photo_bg_004", "photo_bg_001", "photo_bg_002" }, Shown());
 		}
 
 		[Fact]
