@@ -87,9 +87,8 @@ namespace Host
 		/// <summary>A popup whose grey background catches rays keeps the pointer from what lies outside it.</summary>
 		static bool Covered(GameObject target)
 		{
-			var modal = Engine.AllObjects().LastOrDefault(g => g.transform.parent == null && g.activeInHierarchy && g.name.StartsWith("Modal ")
-				&& g.GetComponentsInChildren<Image>().Any(i => i.name == "grayBg" && i.raycastTarget));
-			return modal != null && !target.transform.IsChildOf(modal.transform);
+			var bg = Engine.ActiveObjects().LastOrDefault(g => g.name == "grayBg" && g.GetComponent<Image>() != null && g.GetComponent<Image>().raycastTarget);
+			return bg != null && !target.transform.IsChildOf(bg.transform.parent);
 		}
 
 		/// <summary>Sends the event to every enabled handler on the nearest of the target and its parents that has one.</summary>

@@ -87,7 +87,7 @@ namespace Host
 		static Node PhoneMessagePopup()
 		{
 			return N("MobileMessagePopup", typeof(Image), typeof(GamePhoneMessageAutoCountoller), "m_head=1",
-				N("messageParent", N("designername", typeof(Text)),
+				N("grayBg", typeof(Image)), N("messageParent", N("designername", typeof(Text)),
 					PhoneLayout("Note", new[] { PhoneMessageCloseStatus.Close }),
 					PhoneLayout("Invite", new[] { PhoneMessageCloseStatus.Go, PhoneMessageCloseStatus.Close, PhoneMessageCloseStatus.Later }, N("Timer", typeof(Text), typeof(GamePhoneMessageTimerView), Set<GamePhoneMessageTimerView>(v => v.text = v.GetComponent<Text>())),
 						N("Master", typeof(Text), typeof(GamePhonePropertyTextView)),

@@ -135,7 +135,7 @@ namespace Host
 		static Node ShowLimitPopup()
 		{
 			return N("ShowEnterLimitUIPrefab", typeof(Image), typeof(ShowFinalUIPopupViw), Set<ShowFinalUIPopupViw>(v => v.targetDanceStep = DanceStep.Start),
-				N("needStarText", typeof(Text)), N("percentFillImage", typeof(Image)),
+				N("grayBg", typeof(Image)), N("needStarText", typeof(Text)), N("percentFillImage", typeof(Image)),
 				NameButton("LimitGoScene"), NameButton("LimitGoStore"), NameButton("ShowLimitClose"));
 		}
 

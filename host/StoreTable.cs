@@ -34,6 +34,7 @@ namespace Host
 		{
 			return N("AgeGate", typeof(TabTale.AppModalView), typeof(GameAgeGateManagerView),
 				Set<GameAgeGateManagerView>(v => { v.minAge = 1; v.itemPrefab = Resources.Load<GameObject>("AgeGateItem"); }),
+				N("grayBg", typeof(Image)),
 				N("scaleParent",
 					N("imageBgUI", typeof(Image), typeof(GameAgeGateDragView)),
 					N("scrollRect"),

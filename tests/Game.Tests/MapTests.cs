@@ -21,6 +21,8 @@ namespace Game.Tests
 			Play.StartWithRecord(record);
 			var gameData = Play.Get<GameData>();
 			if (before != null) before(gameData);
+			GameHost.Click("age_skip");
+			Engine.Run(0.5f);
 			GameHost.Click("PlayButton");
 			Engine.Run(8f);
 			return gameData;

@@ -46,6 +46,8 @@ namespace Game.Tests
 			var gameData = EnterShow("\"maxStar\":3");
 			Assert.Equal(DanceStep.Start, gameData.curDanceStep);
 			Assert.Equal("0/3", Play.Text("needStarText"));
+			Tap("SwitchToDesignDance");
+			Assert.Equal(DanceStep.Start, gameData.curDanceStep);
 
 			Tap("LimitGoStore");
 			Assert.True(gameData.isLimitShowScene);
@@ -183,6 +185,8 @@ namespace Game.Tests
 				+ "\"sceneModels\":\"theater_base;opera_stage_curtain_01;opera_stage_music_01;\",\"animOrderIndex\":\"1;2;\",\"danceEffectData\":\"110,Viewer_Effect_1;\",\"morphData\":\"\"}";
 			Play.NewDataFolder();
 			GameHost.Start();
+			GameHost.Click("age_skip");
+			Engine.Run(0.5f);
 			Play.Get<GameRecordStateModel>().AddShowRecordData(show);
 			var gameData = Play.Get<GameData>();
 			Play.Get<GameLoadMyStatusSignal>().Dispatch(MyStatusType.Video);

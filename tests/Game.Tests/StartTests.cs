@@ -46,6 +46,8 @@ namespace Game.Tests
 			int finished = 0;
 			Play.Get<GameLoadLevelFinishedSignal>().AddListener(() => finished++);
 
+			GameHost.Click("age_skip");
+			Engine.Run(0.5f);
 			GameHost.Click("PlayButton");
 			Play.Get<GameLoadLevelSignal>().Dispatch(GameSceneId.Dress);
 			Engine.Run(5f);
@@ -89,6 +91,8 @@ namespace Game.Tests
 			Play.Start();
 			var sound = Play.Get<SoundManager>();
 
+			GameHost.Click("age_skip");
+			Engine.Run(0.5f);
 			GameHost.Click("MusicButton");
 			Assert.True(sound.IsLayerMuted(SoundLayer.Music));
 			Assert.False(Play.Get<GamePluginManager>().MusicIsOn);

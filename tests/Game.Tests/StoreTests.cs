@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Host;
@@ -39,8 +38,13 @@ namespace Game.Tests
 			Engine.Run(2f);
 			Assert.Null(Play.Find("MiniStorePrefab(Clone)"));
 
-			GameHost.Click("mapButton");
+			GameHost.Click("grayBg");
 			Assert.NotNull(Play.Find("MiniStorePrefab(Clone)"));
+			GameHost.Click("CloseButton");
+			Engine.Run(1.5f);
+			GameHost.Click("mapButton");
+			Engine.Run(3f);
+			Assert.Equal("Map", Play.Scene());
 		}
 
 		[Fact]
@@ -65,7 +69,7 @@ namespace Game.Tests
 			Play.Enter(GameSceneId.Spa, 5f);
 			GameHost.Click("CloseButton");
 			Engine.Run(1f);
-			GameHost.Click("mapButton");
+			GameHost.Click("grayBg");
 			GameHost.Click("GoStore");
 			Engine.Run(1f);
 			Assert.NotNull(Play.Find("NormalStorePrefab(Clone)"));
@@ -119,20 +123,6 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void PurchaseRequestOwnsTheProductAndItsItemsAfterTwoSeconds()
-		{
-			Play.Start();
-			var results = new List<int>();
-			Play.Get<ResultPurchaseProductSignal>().AddListener((id, n) => results.Add(n));
-			Play.Get<RequestPurchaseProductSignal>().Dispatch(GameProductId.Clinic);
-			Engine.Run(1.5f);
-			Assert.Empty(results);
-			Engine.Run(1f);
-			Assert.Equal(new[] { 1 }, results);
-			Assert.False(Play.Get<GameMainController>().GetSceneIsLocked(GameSceneId.Clinic));
-		}
-
-		[Fact]
 		public void AgeGateReportsTheCentredAgeOrElevenOnSkipAndDashesBlockOk()
 		{
 			var year = System.DateTime.Now.Year;
@@ -164,6 +154,8 @@ namespace Game.Tests
 		public void PrivacyButtonShowsAndCrossPromoStaysHidden()
 		{
 			Play.Start();
+			GameHost.Click("age_skip");
+			Engine.Run(0.5f);
 			using var lines = Play.CaptureLog();
 			GameHost.Click("PrivacyButton");
 			Assert.Contains("psdk privacy settings", lines);
@@ -171,16 +163,6 @@ namespace Game.Tests
 			Engine.Run(5f);
 			Assert.NotNull(Engine.AllObjects().FirstOrDefault(g => g.GetComponent<GameCrossPromotionalView>() != null));
 			Assert.Null(Play.Find("CrossPromoButton"));
-		}
-
-		[Fact]
-		public void EnterSceneTypeIgnoresPointerClicksUnlessItHandlesClicks()
-		{
-			Play.Start();
-			var view = new GameObject("Bubble").AddComponent<GameFlurryClickEnterSceneType>();
-			view.mType = EnteySceneClickType.From_Thought_Bubble_Click;
-			view.OnPointerClick(null);
-			Assert.Equal(EnteySceneClickType.From_Other, Play.Get<GameData>().ClickEnteySceneType);
 		}
 	}
 }

@@ -71,7 +71,6 @@ namespace TabTale.Zenmenia
 			commandBinder.Bind<GameShowMiniStoreSignal>().To<GameShowMiniStoreCommand>();
 			commandBinder.Bind<GameShowNormalStoreSignal>().To<GameShowNormalStoreCommand>();
 			commandBinder.Bind<GameSceneLockMaskSignal>().To<GameSceneLockMaskCommand>();
-			commandBinder.Bind<RequestPurchaseProductSignal>().To<RequestPurchaseProductCommand>();
 			commandBinder.Bind<GamePhoneMessageSignal>().To<GamePhoneMessageCommand>();
 			commandBinder.Bind<CreateUICategorySignal>().To<CreateUICategoryCommand>();
 			commandBinder.Bind<CreateUICategoryItemsSignal>().To<CreateUICategoryItemsCommand>();
