@@ -51,7 +51,7 @@ namespace Host
 				N("audio", typeof(AudioSource), Set<AudioSource>(a => a.clip = new AudioClip { name = n, length = 3 }))));
 			return new[] {
 				N("Particles", particles.ToArray()), N("Characters", characters.ToArray()), N("Lights", lights.ToArray()), N("Viewers", viewers.ToArray()),
-				N("Roses", typeof(ShowDropRoseView), N("rosePrefab", typeof(BoxCollider), "inactive")),
+				N("Roses", typeof(ShowDropRoseView), Set<ShowDropRoseView>(v => v.rosePrefab = Resources.Load<GameObject>("Show/Rose"))),
 			};
 		}
 
@@ -83,7 +83,8 @@ namespace Host
 
 		static Node[] ShowScene()
 		{
-			var slots = Enumerable.Range(0, 8).Select(i => (object)N("DanceSlot" + i, typeof(Image), typeof(DesignDanceListItemView), Set<DesignDanceListItemView>(v => v.targetIndex = i)));
+			var slots = Enumerable.Range(0, 8).Select(i => (object)N("DanceSlot" + i, typeof(Image), typeof(DesignDanceListItemView), Set<DesignDanceListItemView>(v => v.targetIndex = i),
+				Set<Transform>(t => t.localPosition = Vector3.right * (i * 120 - 420))));
 			return new[] {
 				N("ShowScene", typeof(GameShowSceneManager),
 					N("environmentParent",
@@ -108,7 +109,7 @@ namespace Host
 						v.votingStars = Enumerable.Range(0, 5).Select(i => v.votingStarsParent.transform.GetChild(i).gameObject).ToArray();
 						v.votingFinishedButton = v.votingStarsParent.transform.Find("VotingStarFinished").gameObject;
 					})),
-				N("Canvas", typeof(Canvas), typeof(CanvasScaler), typeof(Image), Set<RectTransform>(r => r.sizeDelta = new Vector2(1366, 768)),
+				N("Camera_UI", typeof(Camera), N("Canvas", typeof(Canvas), typeof(CanvasScaler), typeof(Image), Set<RectTransform>(r => { r.sizeDelta = new Vector2(1366, 768); r.localScale = Vector3.one * 0.01f; }),
 					N("DesignStagePanel", typeof(DesignStageManagerView),
 						NameButton("ShowBackToMap"), NameButton("SwitchToDesignDance"),
 						Set<DesignStageManagerView>(v => { v.targetHomeButton = v.transform.Find("ShowBackToMap").gameObject; v.targetNextButton = v.transform.Find("SwitchToDesignDance").gameObject; })),
@@ -122,7 +123,7 @@ namespace Host
 						Tab("ParticlesTab", "UIPrefabs/Show_Items_Particles"), Tab("CharactersTab", "UIPrefabs/Show_Items_Characters"),
 						Tab("LightsTab", "UIPrefabs/Show_Items_Lights"), Tab("ViewersTab", "UIPrefabs/Show_Items_Viewers"),
 						NameButton("DancePause"),
-						Set<PlayDanceManagerView>(v => v.pauseButtonObj = v.transform.Find("DancePause").gameObject))),
+						Set<PlayDanceManagerView>(v => v.pauseButtonObj = v.transform.Find("DancePause").gameObject)))),
 				N("VotingPlayer", typeof(ShowRecordVideoManagerView), Set<ShowRecordVideoManagerView>(v => v.isTheraterVideo = false)),
 				N("TheatreStage", typeof(GameTheatreSceneManager),
 					N("charaterAnimation", typeof(Animation), Set<Animation>(a =>

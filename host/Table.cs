@@ -158,6 +158,7 @@ namespace Host
 			{ "UIPrefabs/Show_Items_Viewers", () => Menu("Show_Items_Viewers", DanceStep.PlayDance, viewerEffects, true) },
 			{ "Show/ShowRecordCamera", () => N("ShowRecordCamera", N("Camera", typeof(Camera))) },
 			{ "Show/ShowCameraAnimParent", () => N("ShowCameraAnimParent", N("CameraAnim", typeof(Animator), N("camera"), N("cameratarget"))) },
+			{ "Show/Rose", () => N("Rose", typeof(BoxCollider)) },
 			{ "Show/ShowPlayDanceEffects", () => N("ShowPlayDanceEffects", new object[] { N("RosePartile") }.Concat(Effects()).ToArray()) },
 			{ "ModelPrefabs/doll_yinying", () => N("doll_yinying", typeof(MeshRenderer)) },
 			{ "ClinicStarPar", () => N("ClinicStarPar", typeof(Image), typeof(ParticleSystem)) },

@@ -108,9 +108,15 @@ namespace Game.Tests
 			Assert.All(gameData.designDanceDataArray, i => Assert.Equal(-1, i));
 			Tap("CloseButton");
 
-			FillSlots(7);
-			Assert.Equal(new[] { 0, 1, 2, 3, 4, 5, 0, -1 }, gameData.designDanceDataArray);
-			Assert.Equal("move_03", Play.Find("DanceSlot3").GetComponent<Image>().sprite.name);
+			var slot = Play.Find("Camera_UI").GetComponent<Camera>().WorldToScreenPoint(Play.Find("DanceSlot0").transform.position) - Input.mousePosition;
+			GameHost.Drag("Move_04", slot.x, slot.y);
+			Engine.Run(0.5f);
+			GameHost.Drag("Move_01", 0, -300);
+			Engine.Run(0.5f);
+			Assert.NotNull(Play.Find("Move_01/targetMoveObj"));
+			FillSlots(6);
+			Assert.Equal(new[] { 4, 0, 1, 2, 3, 4, 5, -1 }, gameData.designDanceDataArray);
+			Assert.Equal("move_04", Play.Find("DanceSlot0").GetComponent<Image>().sprite.name);
 			Assert.False(OkOpen());
 			Tap("SwitchToPlayDance");
 			Assert.Equal(DanceStep.DesignDance, gameData.curDanceStep);
