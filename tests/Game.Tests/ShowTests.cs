@@ -46,6 +46,8 @@ namespace Game.Tests
 			var gameData = EnterShow("\"maxStar\":3");
 			Assert.Equal(DanceStep.Start, gameData.curDanceStep);
 			Assert.Equal("0/3", Play.Text("needStarText"));
+			Tap("SwitchToDesignDance");
+			Assert.Equal(DanceStep.Start, gameData.curDanceStep);
 
 			Tap("LimitGoStore");
 			Assert.True(gameData.isLimitShowScene);
@@ -106,9 +108,15 @@ namespace Game.Tests
 			Assert.All(gameData.designDanceDataArray, i => Assert.Equal(-1, i));
 			Tap("CloseButton");
 
-			FillSlots(7);
-			Assert.Equal(new[] { 0, 1, 2, 3, 4, 5, 0, -1 }, gameData.designDanceDataArray);
-			Assert.Equal("move_03", Play.Find("DanceSlot3").GetComponent<Image>().sprite.name);
+			var slot = Play.Find("Camera_UI").GetComponent<Camera>().WorldToScreenPoint(Play.Find("DanceSlot0").transform.position) - Input.mousePosition;
+			GameHost.Drag("Move_04", slot.x, slot.y);
+			Engine.Run(0.5f);
+			GameHost.Drag("Move_01", 0, -300);
+			Engine.Run(0.5f);
+			Assert.NotNull(Play.Find("Move_01/targetMoveObj"));
+			FillSlots(6);
+			Assert.Equal(new[] { 4, 0, 1, 2, 3, 4, 5, -1 }, gameData.designDanceDataArray);
+			Assert.Equal("move_04", Play.Find("DanceSlot0").GetComponent<Image>().sprite.name);
 			Assert.False(OkOpen());
 			Tap("SwitchToPlayDance");
 			Assert.Equal(DanceStep.DesignDance, gameData.curDanceStep);
@@ -183,6 +191,8 @@ namespace Game.Tests
 				+ "\"sceneModels\":\"theater_base;opera_stage_curtain_01;opera_stage_music_01;\",\"animOrderIndex\":\"1;2;\",\"danceEffectData\":\"110,Viewer_Effect_1;\",\"morphData\":\"\"}";
 			Play.NewDataFolder();
 			GameHost.Start();
+			GameHost.Click("age_skip");
+			Engine.Run(0.5f);
 			Play.Get<GameRecordStateModel>().AddShowRecordData(show);
 			var gameData = Play.Get<GameData>();
 			Play.Get<GameLoadMyStatusSignal>().Dispatch(MyStatusType.Video);
