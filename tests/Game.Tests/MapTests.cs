@@ -40,7 +40,7 @@ namespace Game.Tests
 			Assert.Equal("20", Play.Text("rankText"));
 			Assert.True(Play.Find("MapScene").transform.Find("mapStar5").gameObject.activeSelf);
 			Assert.Equal(1, gameData.lastStarCount);
-			Assert.Equal("1 / 3", Play.Text("starText"));
+			Assert.Equal("1 / 1", Play.Text("starText"));
 			Assert.Empty(gameData.sceneIdList);
 			Assert.Equal(PhoneMsgType.FirstPlay, Popup());
 			Assert.False(gameData.hasMsg);

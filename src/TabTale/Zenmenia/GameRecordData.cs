@@ -14,7 +14,7 @@ namespace TabTale.Zenmenia
 		public int totalSessionNum;
 		public int totalPurchaseNum;
 		public int dressSceneTimes = 1;
-		public int showTimes;
+		public int showTimes = 1;
 		public int currentStar;
 		public int maxStar;
 		public int fansValue;
