@@ -169,15 +169,16 @@ namespace Game.Tests
 			Assert.True(items[0].newTagObj.activeSelf);
 			Assert.Equal(4, Play.Find("targetGride").transform.childCount);
 
-			items[0].PlayTargetVideo();
-			Assert.Equal("ShowB", played);
-
-			items[0].DeleteTargetVideo();
+			items[1].DeleteTargetVideo();
 			Engine.Run(0.5f);
 			Assert.Equal(3, Play.Find("targetGride").transform.childCount);
 			var saved = JsonMapper.ToObject(File.ReadAllText(GameRecordStateModel.DbPath))["GameRecordStateModel"]["showRecordList"];
 			Assert.Equal(1, saved.Count);
-			Assert.Contains("ShowA", (string)saved[0]);
+			Assert.Contains("ShowB", (string)saved[0]);
+
+			items[0].PlayTargetVideo();
+			Assert.Equal("ShowB", played);
+			Assert.False(items[0].newTagObj.activeSelf);
 		}
 
 		[Fact]

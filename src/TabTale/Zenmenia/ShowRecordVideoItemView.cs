@@ -123,12 +123,19 @@ namespace TabTale.Zenmenia
 			gameData.playRecordVideoSignal.Dispatch(targetShowName, false);
 
 			// Re-reads the record after dispatching playback, so the badge shows whatever isNew
-			// the play handler left in the list.
-			string tempStr = recordStateModel.ShowRecordList[targetIndex];
-			JsonData videoRecordInfo = JsonMapper.ToObject(tempStr);
+			// the play handler left in the list. The record is found by name, as targetIndex is
+			// stale once an item above it was deleted.
+			foreach (string tempStr in recordStateModel.ShowRecordList)
+			{
+				JsonData videoRecordInfo = JsonMapper.ToObject(tempStr);
 
-			bool isNewRecord = videoRecordInfo.Contains("isNew") && (bool)videoRecordInfo["isNew"];
-			newTagObj.SetActive(isNewRecord);
+				if (videoRecordInfo.Contains("showName") && videoRecordInfo["showName"].ToString() == targetShowName)
+				{
+					bool isNewRecord = videoRecordInfo.Contains("isNew") && (bool)videoRecordInfo["isNew"];
+					newTagObj.SetActive(isNewRecord);
+					break;
+				}
+			}
 		}
 
 		public void DeleteTargetVideo()
