@@ -182,6 +182,7 @@ namespace Host
 			foreach (var c in t.gameObject.GetComponents<Component>())
 			{
 				if (c is Text) parts.Add("text \"" + ((Text)c).text + "\"");
+				else if (c is TextMesh) parts.Add("text \"" + ((TextMesh)c).text + "\"");
 				else if (c is Image && ((Image)c).sprite != null) parts.Add("image " + ((Image)c).sprite.name + (((Image)c).fillAmount < 1 ? " fill " + ((Image)c).fillAmount.ToString("0.00", CultureInfo.InvariantCulture) : ""));
 				else if (c is RawImage && ((RawImage)c).texture != null) parts.Add("texture " + ((RawImage)c).texture.name);
 				else if (c is Animator) parts.Add("animator " + ((Animator)c).CurrentState);

@@ -40,7 +40,7 @@ namespace Host
 						N("Haute", typeof(MapHauteUVAnimation), N("MeshFirst", typeof(MeshRenderer)), N("MeshSecond", typeof(MeshRenderer))),
 						N("SpaWater", typeof(MapSpaUVAnimation), N("spaMeshRenderer", typeof(MeshRenderer))),
 						N("DressCode", typeof(TextMesh), typeof(MapDressCodeView)),
-						N("DailyTimer", typeof(MapDailyTimer), "trans=1", N("text", typeof(TextMesh)))),
+						N("DailyTimer", typeof(MapDailyTimer), Set<MapDailyTimer>(v => v.trans = new[] { v.text.transform }), N("text", typeof(TextMesh)))),
 					N("archor", typeof(Image), "tag:PhoneMessageParent"),
 					N("uiCamera", typeof(Camera),
 						N("Canvas - UI", typeof(Image),

@@ -203,6 +203,19 @@ namespace Game.Tests
 			Engine.Run(1.5f);
 			Assert.StartsWith("01:5", Play.Text("Timer"));
 			Assert.Equal(gameData.CurMasterProperty, Play.Text("Master"));
+
+			// The map's daily timer counts down while the theatre is short of stars, and hides once it has them.
+			var record = Play.Get<GameRecordStateModel>();
+			var label = Play.Find("DailyTimer/text").GetComponent<TextMesh>();
+			record.nextDailyTime = DateTime.Now.AddSeconds(7200.5);
+			Engine.Run(1f);
+			Assert.Equal("02:00:00", label.text);
+			record.nextDailyTime = DateTime.Now.AddSeconds(7199.5);
+			Engine.Run(1f);
+			Assert.Equal("01:59:59", label.text);
+			record.currentStar = record.maxStar;
+			Engine.Run(1f);
+			Assert.False(label.gameObject.activeSelf);
 		}
 
 		[Fact]

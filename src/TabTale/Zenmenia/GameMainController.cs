@@ -52,7 +52,9 @@ namespace TabTale.Zenmenia
 		}
 
 		/// <summary>
-		/// The Spa and the Clinic are locked until their product is owned; other scenes are open.
+		/// The Spa and the Clinic are locked until their product is owned; the theatre while its
+		/// entry check fails (stars short of maxStar and UltimateDance not owned); other scenes
+		/// are open.
 		/// </summary>
 		public bool GetSceneIsLocked(GameSceneId pSceneId)
 		{
@@ -62,6 +64,9 @@ namespace TabTale.Zenmenia
 					return GetProdectIsLocked(GameProductId.Spa);
 				case GameSceneId.Clinic:
 					return GetProdectIsLocked(GameProductId.Clinic);
+				case GameSceneId.Show:
+					return recordStateModel.currentStar + gameData.sceneStarCount < recordStateModel.maxStar
+						&& !inventoryStateModel.HasItem(gameData.GetProductBundleIdentifier(GameProductId.UltimateDance));
 				default:
 					return false;
 			}

@@ -35,7 +35,8 @@ namespace TabTale.Zenmenia
 			// Waits until the end of the frame so the lock state read below is up to date for this
 			// frame.
 			yield return new WaitForEndOfFrame();
-			if(mainCtrl.getCurSceneLock)
+			// The theatre shows its own limit popup while it is locked.
+			if(mainCtrl.getCurSceneLock && mainCtrl.gameData.currentSceneId != GameSceneId.Show)
 			{
 				modalityManager.Add(new AppModalHandle(perfabPath,IModalMaskType.NonMasked),true,false);
 				if(autoToStore)
