@@ -42,7 +42,7 @@ namespace Game.Tests
 			Assert.Equal("20", Play.Text("rankText"));
 			Assert.True(Play.Find("MapScene").transform.Find("mapStar5").gameObject.activeSelf);
 			Assert.Equal(1, gameData.lastStarCount);
-			Assert.Equal("1 / 3", Play.Text("starText"));
+			Assert.Equal("1 / 1", Play.Text("starText"));
 			Assert.Empty(gameData.sceneIdList);
 			Assert.Equal(PhoneMsgType.FirstPlay, Popup());
 			Assert.False(gameData.hasMsg);
@@ -171,15 +171,16 @@ namespace Game.Tests
 			Assert.True(items[0].newTagObj.activeSelf);
 			Assert.Equal(4, Play.Find("targetGride").transform.childCount);
 
-			items[0].PlayTargetVideo();
-			Assert.Equal("ShowB", played);
-
-			items[0].DeleteTargetVideo();
+			items[1].DeleteTargetVideo();
 			Engine.Run(0.5f);
 			Assert.Equal(3, Play.Find("targetGride").transform.childCount);
 			var saved = JsonMapper.ToObject(File.ReadAllText(GameRecordStateModel.DbPath))["GameRecordStateModel"]["showRecordList"];
 			Assert.Equal(1, saved.Count);
-			Assert.Contains("ShowA", (string)saved[0]);
+			Assert.Contains("ShowB", (string)saved[0]);
+
+			items[0].PlayTargetVideo();
+			Assert.Equal("ShowB", played);
+			Assert.False(items[0].newTagObj.activeSelf);
 		}
 
 		[Fact]
@@ -204,6 +205,19 @@ namespace Game.Tests
 			Engine.Run(1.5f);
 			Assert.StartsWith("01:5", Play.Text("Timer"));
 			Assert.Equal(gameData.CurMasterProperty, Play.Text("Master"));
+
+			// The map's daily timer counts down while the theatre is short of stars, and hides once it has them.
+			var record = Play.Get<GameRecordStateModel>();
+			var label = Play.Find("DailyTimer/text").GetComponent<TextMesh>();
+			record.nextDailyTime = DateTime.Now.AddSeconds(7200.5);
+			Engine.Run(1f);
+			Assert.Equal("02:00:00", label.text);
+			record.nextDailyTime = DateTime.Now.AddSeconds(7199.5);
+			Engine.Run(1f);
+			Assert.Equal("01:59:59", label.text);
+			record.currentStar = record.maxStar;
+			Engine.Run(1f);
+			Assert.False(label.gameObject.activeSelf);
 		}
 
 		[Fact]
