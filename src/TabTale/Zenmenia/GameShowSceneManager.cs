@@ -853,7 +853,7 @@ namespace TabTale.Zenmenia
 			
 			// Entry is allowed when the stored stars plus this scene's stars reach maxStar, or
 			// when the UltimateDance product is owned.
-			bool hasStar = recordStateModel.currentStar + gameData.sceneStarCount >= recordStateModel.maxStar || inventoryStateModel.HasItem(gameData.GetProductBundleIdentifier(GameProductId.UltimateDance));
+			bool hasStar = !mainController.GetSceneIsLocked(GameSceneId.Show);
 			
 			pluginManager.StartSceneEntryFlurry(!hasStar, GameSceneId.Show);
 			pluginManager.ShowSceneStartDurationFlurry("Theater", !hasStar);
