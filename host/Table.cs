@@ -57,7 +57,7 @@ namespace Host
 					N("ToolTips", typeof(GameToolTipView),
 						N("Makeup_Lipstick", typeof(Image)), N("Makeup_Lipgloss", typeof(Image)), N("Makeup_Cheek", typeof(Image)), N("Makeup_Eyeline", typeof(Image)), N("Makeup_EyeShadow", typeof(Image))),
 					N("AnchorBottom"),
-					N("statesIcon", typeof(Image)),
+					StatesBar(GameSceneId.MakeUp),
 					LoadButton("Button_Next_Spa", GameSceneId.Spa),
 					LoadButton("Button_Next_TShow", GameSceneId.TShow),
 					LoadButton("MapButton", GameSceneId.Map),

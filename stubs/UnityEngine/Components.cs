@@ -155,22 +155,22 @@ namespace UnityEngine
 		public void BakeMesh(Mesh m) { if (sharedMesh != null) { m.vertices = sharedMesh.vertices; m.uv = sharedMesh.uv; m.triangles = sharedMesh.triangles; m.bounds = sharedMesh.bounds; } }
 	}
 	public class TextMesh : Component { public string text = ""; public Color color = Color.white; public int fontSize; }
-	/// <summary>A ray from the host's pointer (Physics.FromPointer) hits while the pointer (EventSystem.pointed) is on the collider's object or one above it, its textureCoord the pointer's place across the screen; any other ray hits where it passes through the collider's box.</summary>
+	/// <summary>A ray from the host's pointer (Physics.PointerCameras) hits while the pointer (EventSystem.pointed) is on the collider's object or one above it and that camera sees it, at its depth along the ray, its textureCoord the pointer's place across the screen; any other ray hits where it passes through the collider's box.</summary>
 	public class Collider : Component
 	{
 		public bool enabled = true;
 		public virtual Bounds bounds { get { return new Bounds(transform.position, transform.lossyScale); } }
-		public bool Raycast(Ray ray, out RaycastHit hit, float maxDistance) { return Raycast(ray, out hit, maxDistance, Physics.FromPointer(ray)); }
-		internal bool Raycast(Ray ray, out RaycastHit hit, float maxDistance, bool fromPointer)
+		public bool Raycast(Ray ray, out RaycastHit hit, float maxDistance) { return Raycast(ray, out hit, maxDistance, Physics.PointerCameras(ray)); }
+		internal bool Raycast(Ray ray, out RaycastHit hit, float maxDistance, Camera[] pointerCameras)
 		{
 			hit = new RaycastHit();
 			if (!enabled || !gameObject.activeInHierarchy) return false;
-			if (fromPointer)
+			if (pointerCameras.Length > 0)
 			{
 				var g = EventSystems.EventSystem.pointed;
-				if (g == null || !g.activeInHierarchy || !transform.IsChildOf(g.transform)) return false;
+				if (g == null || !g.activeInHierarchy || !transform.IsChildOf(g.transform) || !pointerCameras.Any(c => c.Sees(transform.position))) return false;
 				var tUV = new Vector2(Input.mousePosition.x / Screen.width, Input.mousePosition.y / Screen.height);
-				hit = new RaycastHit { collider = this, point = transform.position, distance = Vector3.Distance(ray.origin, transform.position), textureCoord = tUV };
+				hit = new RaycastHit { collider = this, point = transform.position, distance = Vector3.Dot(transform.position - ray.origin, ray.direction), textureCoord = tUV };
 				return hit.distance <= maxDistance;
 			}
 			var b = bounds;
@@ -200,7 +200,8 @@ namespace UnityEngine
 		public Mesh sharedMesh;
 		public new bool Raycast(Ray ray, out RaycastHit hit, float maxDistance)
 		{
-			if (Physics.FromPointer(ray)) return base.Raycast(ray, out hit, maxDistance, true);
+			var cameras = Physics.PointerCameras(ray);
+			if (cameras.Length > 0) return base.Raycast(ray, out hit, maxDistance, cameras);
 			hit = new RaycastHit();
 			var p = Camera.main.WorldToScreenPoint(ray.origin);
 			var uv = new Vector2(p.x / Screen.width, p.y / Screen.height);
@@ -219,10 +220,10 @@ namespace UnityEngine
 	}
 	public static class Physics
 	{
-		/// <summary>Whether the ray starts at the host's pointer as a camera places it (ScreenPointToRay or ScreenToWorldPoint of Input.mousePosition).</summary>
-		public static bool FromPointer(Ray ray)
+		/// <summary>The cameras that place the host's pointer where the ray starts (ScreenPointToRay or ScreenToWorldPoint of Input.mousePosition); none for any other ray.</summary>
+		public static Camera[] PointerCameras(Ray ray)
 		{
-			return Object.FindObjectsOfType<Camera>().Any(c => Vector3.Distance(c.ScreenToWorldPoint(Input.mousePosition), ray.origin) < 1e-3f);
+			return Object.FindObjectsOfType<Camera>().Where(c => Vector3.Distance(c.ScreenToWorldPoint(Input.mousePosition), ray.origin) < 1e-3f).ToArray();
 		}
 		/// <summary>A ray from the host's pointer hits the object the pointer names (EventSystem.pointed), if it holds an enabled collider on a layer of the mask; any other ray hits the boxes it passes through, nearest first.</summary>
 		public static bool Raycast(Ray ray, out RaycastHit hit) { return Raycast(ray, out hit, float.PositiveInfinity, -1); }
@@ -238,13 +239,13 @@ namespace UnityEngine
 		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance, int layerMask)
 		{
 			var g = EventSystems.EventSystem.pointed;
-			bool fromPointer = FromPointer(ray);
-			var colliders = fromPointer ? (g != null && g.activeInHierarchy ? g.GetComponents<Collider>().Where(x => x.enabled).Take(1) : new Collider[0]) : Object.FindObjectsOfType<Collider>();
+			var cameras = PointerCameras(ray);
+			var colliders = cameras.Length > 0 ? (g != null && g.activeInHierarchy ? g.GetComponents<Collider>().Where(x => x.enabled).Take(1) : new Collider[0]) : Object.FindObjectsOfType<Collider>();
 			var hits = new List<RaycastHit>();
 			foreach (var c in colliders.Where(x => (layerMask & (1 << x.gameObject.layer)) != 0))
 			{
 				RaycastHit h;
-				if (c.Raycast(ray, out h, maxDistance, fromPointer)) hits.Add(h);
+				if (c.Raycast(ray, out h, maxDistance, cameras)) hits.Add(h);
 			}
 			return hits.OrderBy(h => h.distance).ToArray();
 		}
@@ -269,6 +270,13 @@ namespace UnityEngine
 		public Vector3 WorldToScreenPoint(Vector3 p) { p -= transform.position; return new Vector3(p.x * 100 + Screen.width / 2f, p.y * 100 + Screen.height / 2f, p.z); }
 		public Vector3 ScreenToWorldPoint(Vector3 p) { return transform.position + new Vector3((p.x - Screen.width / 2f) / 100, (p.y - Screen.height / 2f) / 100, p.z); }
 		public Ray ScreenPointToRay(Vector3 p) { return new Ray(ScreenToWorldPoint(p), transform.forward); }
+		/// <summary>Whether the point lies in front of the camera and within its view: the screen as placed at the camera (a pixel a hundredth of a unit), widening with the field of view in depth.</summary>
+		internal bool Sees(Vector3 p)
+		{
+			var d = p - transform.position;
+			float depth = Vector3.Dot(d, transform.forward), spread = depth * (float)Math.Tan(fieldOfView * Mathf.Deg2Rad / 2);
+			return depth > 0 && Math.Abs(d.y) <= Screen.height / 200f + spread && Math.Abs(d.x) <= Screen.width / 200f + spread * Screen.width / Screen.height;
+		}
 	}
 	public struct Ray
 	{

@@ -143,10 +143,14 @@ namespace Game.Tests
 		public void ATapOnBellaSavesHerRecordDressesTheMainDollAndLoadsTheMap()
 		{
 			Play.Enter(GameSceneId.Home, 5f);
+			foreach (var tRole in new[] { "Ada", "Bella", "Kelly", "Regina" })
+				foreach (var tPiece in new[] { AssetCategoryType.Basic_Body, AssetCategoryType.Basic_Head })
+					Assert.NotNull(Play.Find(tRole).GetComponent<GameCharacterController>().GetDressupStatusRef(tPiece).targetSMRs[0]);
 			var tData = Play.Get<GameData>();
 			tData.curCharacterName = "mia";
 			OpenTab("Tab_Nose");
 			GameHost.Click("Nose_2");
+			GameHost.Click("MainCharacter");
 			GameHost.Click("Ada");
 			Engine.Run(3f);
 

@@ -60,6 +60,8 @@ namespace Game.Tests
 			Tap(Lipstick);
 
 			Assert.Equal(new[] { 5, 35 }, coins.Single());
+			Engine.Run(12f);
+			Assert.Equal("35/100", Play.Text("scoreText"));
 			var head = Mesh(doll, AssetCategoryType.Basic_Head);
 			Assert.Equal(head.transform, makeup.MakeupTargetTrans);
 			Assert.Equal(50f, makeup.MakeupKit.CurrentBrush.Size);
@@ -120,9 +122,8 @@ namespace Game.Tests
 			setup.Dispatch(AssetCategoryType.Makeup_Cheek, Texture2D.whiteTexture);
 			Assert.Equal(head.transform, makeup.MakeupTargetTrans);
 			Assert.Equal(100f, makeup.MakeupKit.CurrentBrush.Size);
-			Input.mousePosition = new Vector3(512, 384, 0);
 			GameHost.Drag("MainCharacter", 60, 0);
-			Assert.Equal(Color.white, Canvas(head, 2).GetPixel(256, 256));
+			Assert.Equal(Color.white, Canvas(head, 2).GetPixel(10, 0));
 			Assert.Null(Canvas(head, 1));
 
 			Tap("Grid_Categories/Makeup_EyeShadow");

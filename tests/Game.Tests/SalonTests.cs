@@ -71,6 +71,20 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void LeavingAfterTwoColoursPutsTheHairRecordInTheClothRecord()
+		{
+			EnterSalon();
+			for (int i = 0; i < 4; i++)
+				Click("Next", 2.5f);
+			Click("Pink", 2f);
+			Click("Purple", 2f);
+			Click("MapButton", 6f);
+
+			Assert.Equal(Hair(HairType.Default, AssetColorType.Color_Purple), HairRecord());
+			Assert.Contains(HairRecord(), Play.Get<GameRecordStateModel>().GetCharacterRecordData.clothContent);
+		}
+
+		[Fact]
 		public void StepsPayOnceNotWhileMovingStayInRangeAndPreviousRestoresTheDefaultStyle()
 		{
 			var doll = EnterSalon();

@@ -208,13 +208,13 @@ namespace TabTale.Zenmenia
 		}
 
 		/// <summary>
-		/// The hair goes under the hair key and in place of the previous hair in the cloth record.
+		/// The hair goes under the hair key and in place of the salon hair in the cloth record.
 		/// </summary>
-		public void SaveHairRecord(string pHairId, string pPreviousHairId)
+		public void SaveHairRecord(string pHairId)
 		{
 			recordStateModel.SetString(gameDataManager.hairKey, pHairId);
 			CocoCharacterRecordData tRecord = recordStateModel.GetCharacterRecordData;
-			int tIndex = tRecord.clothContent.IndexOf(pPreviousHairId);
+			int tIndex = tRecord.clothContent.FindIndex(id => gameData.HairTypeID.Values.Any(tColors => tColors.ContainsValue(id)));
 			if (tIndex < 0)
 				return;
 			tRecord.clothContent[tIndex] = pHairId;

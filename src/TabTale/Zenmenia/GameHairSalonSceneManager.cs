@@ -629,7 +629,7 @@ namespace TabTale.Zenmenia
             // before that only hairColor changes.
             if (ItemCompleteState[GameSalonItemId.Comb])
             {
-                characterController.SaveHairRecord(gamedata.HairTypeID[hairType][hairColor], hairId);
+                characterController.SaveHairRecord(gamedata.HairTypeID[hairType][hairColor]);
 
                 hairId = gamedata.HairTypeID[hairType][hairColor];
             }
@@ -654,7 +654,7 @@ namespace TabTale.Zenmenia
             {
                 yield return new WaitForEndOfFrame();
             }
-            characterController.SaveHairRecord(id, hairId);
+            characterController.SaveHairRecord(id);
         }
 
         void ChangeHairType(HairType type)

@@ -438,7 +438,6 @@ namespace TabTale.Zenmenia
 
                 if (listDownloadId.Contains(pId) == false)
                     listDownloadId.Add(pId);
-                yield return null;
             }
 
             // Reached only when the bundle was stored or already cached; the task list is keyed by
