@@ -71,7 +71,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void LeavingAfterTwoColoursPutsTheHairRecordInTheClothRecord()
+		public void LeavingAfterTwoColoursPutsTheHairRecordInTheClothRecordAndOnTheDoll()
 		{
 			EnterSalon();
 			for (int i = 0; i < 4; i++)
@@ -82,6 +82,7 @@ namespace Game.Tests
 
 			Assert.Equal(Hair(HairType.Default, AssetColorType.Color_Purple), HairRecord());
 			Assert.Contains(HairRecord(), Play.Get<GameRecordStateModel>().GetCharacterRecordData.clothContent);
+			Assert.Equal(HairRecord(), Play.Find("MainCharacter").GetComponent<GameCharacterController>().GetDressupStatusRef(AssetCategoryType.HairSalon_Hair).targetAssetId);
 		}
 
 		[Fact]
