@@ -71,6 +71,21 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void LeavingAfterTwoColoursPutsTheHairRecordInTheClothRecordAndOnTheDoll()
+		{
+			EnterSalon();
+			for (int i = 0; i < 4; i++)
+				Click("Next", 2.5f);
+			Click("Pink", 2f);
+			Click("Purple", 2f);
+			Click("MapButton", 6f);
+
+			Assert.Equal(Hair(HairType.Default, AssetColorType.Color_Purple), HairRecord());
+			Assert.Contains(HairRecord(), Play.Get<GameRecordStateModel>().GetCharacterRecordData.clothContent);
+			Assert.Equal(HairRecord(), Play.Find("MainCharacter").GetComponent<GameCharacterController>().GetDressupStatusRef(AssetCategoryType.HairSalon_Hair).targetAssetId);
+		}
+
+		[Fact]
 		public void StepsPayOnceNotWhileMovingStayInRangeAndPreviousRestoresTheDefaultStyle()
 		{
 			var doll = EnterSalon();

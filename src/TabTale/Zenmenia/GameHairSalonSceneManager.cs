@@ -429,9 +429,9 @@ namespace TabTale.Zenmenia
                 hairDecoTrans.gameObject.SetActive(true);
             }
 
-            // Requests the current style and colour again on leaving, so the character carries the
-            // final salon look out of the scene.
-            characterController.RequestNewClothByDesign(gamedata.HairTypeID[hairType][hairColor],false);
+            // Requests the recorded hair again on leaving, so the character carries the saved salon
+            // look out of the scene.
+            characterController.RequestNewClothByDesign(recordStateModel.GetString(characterController.gameDataManager.hairKey),false);
 
             mChangeColorToNextSignal.RemoveListener(ChangeHairColorToNext);
             
@@ -629,7 +629,7 @@ namespace TabTale.Zenmenia
             // before that only hairColor changes.
             if (ItemCompleteState[GameSalonItemId.Comb])
             {
-                characterController.SaveHairRecord(gamedata.HairTypeID[hairType][hairColor], hairId);
+                characterController.SaveHairRecord(gamedata.HairTypeID[hairType][hairColor]);
 
                 hairId = gamedata.HairTypeID[hairType][hairColor];
             }
@@ -654,7 +654,7 @@ namespace TabTale.Zenmenia
             {
                 yield return new WaitForEndOfFrame();
             }
-            characterController.SaveHairRecord(id, hairId);
+            characterController.SaveHairRecord(id);
         }
 
         void ChangeHairType(HairType type)
