@@ -155,7 +155,7 @@ namespace UnityEngine
 		public void BakeMesh(Mesh m) { if (sharedMesh != null) { m.vertices = sharedMesh.vertices; m.uv = sharedMesh.uv; m.triangles = sharedMesh.triangles; m.bounds = sharedMesh.bounds; } }
 	}
 	public class TextMesh : Component { public string text = ""; public Color color = Color.white; public int fontSize; }
-	/// <summary>A ray from the host's pointer (Physics.PointerCameras) hits while the pointer (EventSystem.pointed) is on the collider's object or one above it and that camera sees it, at its depth along the ray, its textureCoord the pointer's place across the screen; any other ray hits where it passes through the collider's box.</summary>
+	/// <summary>A ray from the host's pointer (Physics.PointerCameras) hits while the pointer (EventSystem.pointed) is on the collider's object or one above it and that camera sees it (an object on a canvas is always in view, as a canvas is drawn over the camera's whole view), at its depth along the ray, its textureCoord the pointer's place across the screen; any other ray hits where it passes through the collider's box.</summary>
 	public class Collider : Component
 	{
 		public bool enabled = true;
@@ -168,7 +168,7 @@ namespace UnityEngine
 			if (pointerCameras.Length > 0)
 			{
 				var g = EventSystems.EventSystem.pointed;
-				if (g == null || !g.activeInHierarchy || !transform.IsChildOf(g.transform) || !pointerCameras.Any(c => c.Sees(transform.position))) return false;
+				if (g == null || !g.activeInHierarchy || !transform.IsChildOf(g.transform) || (GetComponentInParent<Canvas>() == null && !pointerCameras.Any(c => c.Sees(transform.position)))) return false;
 				var tUV = new Vector2(Input.mousePosition.x / Screen.width, Input.mousePosition.y / Screen.height);
 				hit = new RaycastHit { collider = this, point = transform.position, distance = Vector3.Dot(transform.position - ray.origin, ray.direction), textureCoord = tUV };
 				return hit.distance <= maxDistance;

@@ -91,6 +91,10 @@ namespace Game.Tests
 			Click(Grid(Tutu2));
 			Engine.Run(3.5f);
 			Assert.Equal(new[] { 7, 7, 7, 7, 7 }, coins());
+			GameHost.Drag("Gold", 0, -40);
+			Engine.Run(1.5f);
+			Assert.Equal(7, collected);
+			Assert.Equal(new[] { 7, 7, 7, 7 }, coins());
 			Engine.Run(10f);
 			Assert.Empty(coins());
 			Assert.Equal(35, collected);

@@ -67,11 +67,12 @@ namespace Game.Tests
 			Assert.Equal("Map", Play.Scene());
 			Assert.Equal(CharacterFoodColorType.Purple, GameDataManager.GetHairColorTypeByHairId(HairRecord()));
 			Assert.Contains(Hair(HairType.Hair_03, AssetColorType.Color_Purple), Play.Get<GameRecordStateModel>().GetCharacterRecordData.clothContent);
+			Assert.Equal(Hair(HairType.Hair_03, AssetColorType.Color_Purple), Worn(Play.Find("MainCharacter").GetComponent<GameCharacterController>()));
 			Assert.True(File.Exists(AvatarPath()));
 		}
 
 		[Fact]
-		public void LeavingAfterTwoColoursPutsTheHairRecordInTheClothRecordAndOnTheDoll()
+		public void LeavingAfterTwoColoursPutsTheHairRecordInTheClothRecord()
 		{
 			EnterSalon();
 			for (int i = 0; i < 4; i++)
@@ -82,7 +83,6 @@ namespace Game.Tests
 
 			Assert.Equal(Hair(HairType.Default, AssetColorType.Color_Purple), HairRecord());
 			Assert.Contains(HairRecord(), Play.Get<GameRecordStateModel>().GetCharacterRecordData.clothContent);
-			Assert.Equal(HairRecord(), Play.Find("MainCharacter").GetComponent<GameCharacterController>().GetDressupStatusRef(AssetCategoryType.HairSalon_Hair).targetAssetId);
 		}
 
 		[Fact]

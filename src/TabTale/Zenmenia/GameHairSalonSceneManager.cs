@@ -429,9 +429,9 @@ namespace TabTale.Zenmenia
                 hairDecoTrans.gameObject.SetActive(true);
             }
 
-            // Requests the recorded hair again on leaving, so the character carries the saved salon
-            // look out of the scene.
-            characterController.RequestNewClothByDesign(recordStateModel.GetString(characterController.gameDataManager.hairKey),false);
+            // Requests the current style and colour again on leaving, so the character carries the
+            // final salon look out of the scene.
+            characterController.RequestNewClothByDesign(gamedata.HairTypeID[hairType][hairColor],false);
 
             mChangeColorToNextSignal.RemoveListener(ChangeHairColorToNext);
             
