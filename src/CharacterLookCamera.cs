@@ -12,8 +12,6 @@ public class CharacterLookCamera : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        // LookAt takes a world point, so this only faces the camera when its local position
-        // matches its world position.
-        transform.LookAt(Camera.main.transform.localPosition);            
+        transform.LookAt(Camera.main.transform.position);            
     }
 }

@@ -30,8 +30,7 @@ public class CoverShootCameraAni : GameView
 
 	
 	/// <summary>
-	/// Setting true starts the sway coroutine and false stops it; setting true twice starts a
-	/// second copy running alongside the first.
+	/// Setting true restarts the sway coroutine and false stops it, so only one copy runs.
 	/// </summary>
 	public bool CanShowCameraAni
 	{
@@ -41,6 +40,7 @@ public class CoverShootCameraAni : GameView
 			if(mCanShowCameraAni)
 			{
 				// The string form is used so the matching StopCoroutine by name can stop it.
+				StopCoroutine("showCameraAni");
 				StartCoroutine("showCameraAni");
 			}
 			else
@@ -112,6 +112,7 @@ public class CoverShootCameraAni : GameView
 	/// </summary>
 	void cameraReset(int pTimer)
 	{
+		LeanTween.cancel(gameObject);
 		transform.localPosition = mCameraPos [pTimer];
 		transform.localEulerAngles = mCameraAngel [pTimer];
 		CanShowCameraAni = true;

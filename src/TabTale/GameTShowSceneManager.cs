@@ -506,6 +506,10 @@ namespace TabTale
                         // clears TPose so the animator returns to normal.
                         yield return new WaitForSeconds(animatorInfo.length);
                         StopCoroutine("setTPosCamera");
+                        // A move stopped mid-way leaves the camera under its temporary parent.
+                        Transform lTempParent = mMainCamera.transform.parent;
+                        mMainCamera.transform.parent = null;
+                        if (lTempParent != null) Destroy(lTempParent.gameObject);
                         mAnimator.SetInteger("TPose", 0);
                         break;
                     }

@@ -41,7 +41,8 @@ namespace TabTale.Zenmenia
 	  {
 		  // Fades to transparent over 0.2 s, starting 0.67 s after Start.
 		  yield return new WaitForSeconds(0.67f);
-		  LeanTween.color(mAnimation.GetComponent<RectTransform>(), new Color(1, 1, 1, 0), 0.2f);
+		  if (mAnimation != null)
+			  LeanTween.color(mAnimation.GetComponent<RectTransform>(), new Color(1, 1, 1, 0), 0.2f);
 	  }
   }
 }

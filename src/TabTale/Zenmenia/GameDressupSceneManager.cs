@@ -478,6 +478,7 @@ namespace TabTale.Zenmenia
 
             foreach(var mc in tempMCList)
             {
+                UnityEngine.Object.Destroy(mc.sharedMesh);
                 UnityEngine.Object.Destroy(mc);
             }
             if (obj != null)

@@ -584,6 +584,8 @@ namespace TabTale.Zenmenia
 			// The picture, the name and the outfit are all saved before the map is loaded, so they
 			// are written even though this scene is torn down right after.
 			pluginManager.SaveTextureToPersistentDataPath(curPlayerImg, pluginManager.characterAvatarImagePath);
+			Destroy(avatarCameraImg);
+			Destroy(curPlayerImg);
 			recordStateModel.SetString(gameData.characterNameKey, gameData.curCharacterName);
 			dressController.SaveMainCharacterClothRecord();
 

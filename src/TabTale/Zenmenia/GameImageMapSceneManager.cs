@@ -520,6 +520,7 @@ namespace TabTale.Zenmenia
         /// the map.
         /// </summary>
         void PhoneControl(GameSceneId gameSceneID, PhoneMsgType msgType) {
+            HasMsg = false;
             if (gameSceneID == GameSceneId.None) {
                 gameSceneID = GameSceneId.Map;
             }
@@ -628,8 +629,8 @@ namespace TabTale.Zenmenia
         }
 
         /// <summary>
-        /// Set when a message popup is created and never cleared in the shown code, so after the
-        /// first message Update no longer shows rate-us.
+        /// Set when a message popup is created and cleared when it closes, so Update holds rate-us
+        /// back only while a message is open.
         /// </summary>
         bool HasMsg = false;
         void CreatePhoneMessage() {

@@ -83,8 +83,10 @@ namespace TabTale.Zenmenia
 		// The first sprite is kept once only, so re-enabling does not overwrite it with a loaded
 		// frame.
 		if (mSprite == null) mSprite = GetComponent<Image>().sprite;
+		else if (!mList.Contains(GetComponent<Image>().sprite)) Destroy(GetComponent<Image>().sprite);
 
 		mIndex = 0;
+		foreach (Sprite lSprite in mList) Destroy(lSprite);
 		mList.Clear ();
 		((Image)GetComponent<Image> ()).sprite = Instantiate (Resources.Load (mPrefix + (mIndex + 1), typeof(Sprite))) as Sprite;
         

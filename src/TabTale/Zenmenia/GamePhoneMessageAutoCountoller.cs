@@ -332,7 +332,7 @@ namespace TabTale.Zenmenia
 
         private void SetStyle()
         {
-            Text[] txts = transform.GetComponentsInChildren<Text>();
+            Text[] txts = transform.GetComponentsInChildren<Text>(true);
             for (int i = 0; i < txts.Length; i++)
             {
                 // Names are lower-cased before matching, so the cases below must stay lower case.

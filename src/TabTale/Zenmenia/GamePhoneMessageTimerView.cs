@@ -8,6 +8,7 @@ namespace TabTale.Zenmenia
 	public class GamePhoneMessageTimerView : GameView
 	{
 		public Text text;
+		private Coroutine mTimerRoutine;
 
 		[Inject]
 		public GameMainController mainControlle { get; set; }
@@ -15,9 +16,15 @@ namespace TabTale.Zenmenia
 		protected override void Start()
 		{
 			base.Start();
-			// Runs on the main controller, so the countdown is not tied to this view's lifetime.
-			// The null check below covers a destroyed text.
-			mainControlle.StartCoroutine(UpdateRemainingTimeLabel());
+			// Runs on the main controller, so the countdown is not tied to this view's active
+			// state; it is stopped when the view unregisters.
+			mTimerRoutine = mainControlle.StartCoroutine(UpdateRemainingTimeLabel());
+		}
+
+		protected override void OnUnRegister()
+		{
+			if (mTimerRoutine != null) mainControlle.StopCoroutine(mTimerRoutine);
+			base.OnUnRegister();
 		}
 
 		private IEnumerator UpdateRemainingTimeLabel()

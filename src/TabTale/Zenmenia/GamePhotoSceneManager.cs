@@ -229,7 +229,7 @@ namespace TabTale.Zenmenia
                         continue;
                     photoParticleEffects[i].Stop();
                     photoParticleEffects[i].transform.SetParent(null);
-                    Destroy(photoParticleEffects[i]);
+                    Destroy(photoParticleEffects[i].gameObject);
                     photoParticleEffects[i] = null;
                 }
             }

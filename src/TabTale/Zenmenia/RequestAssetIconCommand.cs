@@ -46,11 +46,13 @@ namespace TabTale.Zenmenia
 						yield return www;
 						if (www.error != null) {
 							Debug.LogWarning("www error : " + www.error);
+							www.Dispose();
 							// On a load error the slot stays null and the loop moves to the next
 							// path.
 							continue;
 						}
 						cocoAssetData.targetIcons[i] = www.texture;
+						www.Dispose();
 						break;
 					default:
 						var dressUrl0 = dressController.assetBundlePath + cocoAssetData.targetIconPaths [i];

@@ -14,6 +14,7 @@ namespace TabTale.Zenmenia {
 
 			gameData.RandromPropertys ();
 			dressCodesChangeSignal.Dispatch ();
+			Release ();
 		}
 	}
 }

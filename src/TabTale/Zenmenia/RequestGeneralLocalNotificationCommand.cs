@@ -16,6 +16,7 @@ namespace TabTale.Zenmenia {
 			RegisterNotification ();
 
 			InitLocalNotifications (true);
+			Release ();
 		}
 
 		public void RegisterNotification(){
