@@ -221,5 +221,21 @@ namespace Game.Tests
 			Engine.Run(2.5f);
 			Assert.Equal("dance_007", clips.clip.name);
 		}
+
+		[Fact]
+		public void HoldingADownForSeveralFramesPlaysTheSequenceOnce()
+		{
+			EnterShow("\"maxStar\":3");
+			var clips = Play.Find("charaterAnimation").GetComponent<Animation>();
+			for (int i = 0; i < 5; i++) GameHost.Execute("key A");
+			var played = new System.Collections.Generic.List<string> { clips.clip.name };
+			for (float t = 0; t < 20f; t += Engine.FrameStep)
+			{
+				Engine.Step();
+				if (clips.isPlaying && clips.clip.name != played[played.Count - 1]) played.Add(clips.clip.name);
+			}
+			Assert.Equal(new[] { "dance_002", "dance_007", "dance_010", "dance_011", "dance_012" }, played);
+			Assert.False(clips.isPlaying);
+		}
 	}
 }

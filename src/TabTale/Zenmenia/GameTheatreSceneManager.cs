@@ -8,11 +8,13 @@ namespace TabTale.Zenmenia
 
 		public Animation charaterAnimation;
 		public string[] sequence = { "02", "07", "10", "11", "12"};//人物动作（生硬的动画组接效果）
+		private bool mIsPlaying = false;
 
 		void Update () 
 		{
-			if (Input.GetKey(KeyCode.A) == true) 
+			if (Input.GetKey(KeyCode.A) == true && mIsPlaying == false) 
 			{
+				mIsPlaying = true;
 				StartCoroutine(PlayCharaterAnimation());
 			}
 		}
@@ -32,6 +34,7 @@ namespace TabTale.Zenmenia
 				while (charaterAnimation.isPlaying)
 					yield return new WaitForEndOfFrame ();
 			}
+			mIsPlaying = false;
 		}
 	}
 }
