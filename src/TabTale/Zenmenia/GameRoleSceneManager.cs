@@ -146,10 +146,12 @@ namespace TabTale.Zenmenia
 			RaycastHit hit;
 			if (Physics.Raycast (tRay, out hit)) {
 				Transform clickTrans = hit.collider.transform;
-				// Assumes every collider hit belongs to a character with
-				// GameRoleAnimControllerView; tapping any other collider ends in a null
-				// dereference.
-				GameCharacterTypes roleType = clickTrans.gameObject.GetComponent<GameRoleAnimControllerView> ().gameCharacterTypes;
+				// A collider without GameRoleAnimControllerView, such as a role still dressing,
+				// is not a choice.
+				GameRoleAnimControllerView roleView = clickTrans.gameObject.GetComponent<GameRoleAnimControllerView> ();
+				if (null == roleView)
+					return;
+				GameCharacterTypes roleType = roleView.gameCharacterTypes;
 				// Tapping the role already current does nothing and leaves the selection open.
 				if (roleType != this.gameData.curRole) {
 					this.gameData.curRole = roleType;
