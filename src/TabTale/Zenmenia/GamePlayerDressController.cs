@@ -24,8 +24,8 @@ namespace TabTale.Zenmenia
         private AssetCategoryType mCurDressupCategoryType;
 
         /// <summary>
-        /// Static, yet OnRegister replaces it with a new empty dictionary, so bundles loaded by an
-        /// earlier instance drop out of the cache without being unloaded.
+        /// Static, and OnRegister makes it only once, so bundles loaded by an earlier instance stay
+        /// in the cache and can still be unloaded.
         /// </summary>
         private static Dictionary<string, AssetBundleRef> dicAssetBundleRefs;
 
@@ -75,7 +75,8 @@ namespace TabTale.Zenmenia
             changedCategory = new List<string>();
             changedDress = new List<string>();
             Debug.Log("shuliangshuliang" + changedDress.Count);
-            dicAssetBundleRefs = new Dictionary<string, AssetBundleRef>();
+            if (dicAssetBundleRefs == null)
+                dicAssetBundleRefs = new Dictionary<string, AssetBundleRef>();
 
             listDownloadTask = new List<string>();
             listDownloadId = new List<string>();
@@ -214,7 +215,7 @@ namespace TabTale.Zenmenia
                 tController.ClearDressupStatusRef();
                 if (tController != null)
                 {
-                    Destroy(tController.gameObject);
+                    Destroy(tController.mCharacterRootTrans.gameObject);
                 }
                 dicCharacters.Remove(pName);
             }
@@ -413,10 +414,12 @@ namespace TabTale.Zenmenia
                     // false for this URL.
                     if (listDownloadTask.Contains(pUrl) == false)
                         listDownloadTask.Add(pUrl);
+                    www.Dispose();
                     throw new bException("Load Asset Bundle Error with Load From Cache Or Download!");
                 }
 
                 var pBundle = www.assetBundle;
+                www.Dispose();
                 if (pBundle == null)
                 {
                     throw new bException("Error occur when DownloadAssetBundle!");
