@@ -20,6 +20,7 @@ namespace TabTale.Zenmenia
         public RawImage previewVideoImage;
         private int totalScore;
         private int fansScore;
+        private Sprite mCaptureSprite;
 
         [Inject]
         public GameRecordStateModel recordStateModel { get; set; }
@@ -64,6 +65,11 @@ namespace TabTale.Zenmenia
             }
             yellowStars = null;
             scoreTextParent = null;
+            if (mCaptureSprite != null)
+            {
+                Destroy(mCaptureSprite.texture);
+                Destroy(mCaptureSprite);
+            }
             gameData.curRandomVideoData = null;
             nameButtonSingal.RemoveListener(ProcessNameButtonClicks);
             base.OnUnRegister();
@@ -164,12 +170,20 @@ namespace TabTale.Zenmenia
                 yield return new WaitForEndOfFrame();
             }
 
-            tempTexture2D = new Texture2D(www.texture.width, www.texture.height);
+            if (!string.IsNullOrEmpty(www.error))
+            {
+                www.Dispose();
+                yield break;
+            }
+
+            Texture2D tempWWWTexture = www.texture;
+            tempTexture2D = new Texture2D(tempWWWTexture.width, tempWWWTexture.height);
             tempTexture2D.filterMode = FilterMode.Trilinear;
             tempTexture2D.wrapMode = TextureWrapMode.Clamp;
             // The pixels are copied into a texture we own, so www can be disposed and trilinear
             // and clamp settings applied.
-            tempTexture2D.SetPixels(www.texture.GetPixels());
+            tempTexture2D.SetPixels(tempWWWTexture.GetPixels());
+            Destroy(tempWWWTexture);
             www.Dispose();
             www = null;
 
@@ -184,7 +198,7 @@ namespace TabTale.Zenmenia
 
             RectTransform transCapImage = videoCaptureFlyImage.GetComponent<RectTransform>();
             Image realCapImage = videoCaptureFlyImage.GetComponent<Image>();
-            realCapImage.sprite = Sprite.Create(tempTexture2D, new Rect(0, 0, tempTexture2D.width, tempTexture2D.height), Vector2.zero);
+            realCapImage.sprite = mCaptureSprite = Sprite.Create(tempTexture2D, new Rect(0, 0, tempTexture2D.width, tempTexture2D.height), Vector2.zero);
 
             transCapImage.position = capImage.position;
             // Starts at 96x57.6 and grows to 200x120 at the same 5:3 ratio while moving to the
