@@ -223,6 +223,7 @@ namespace TabTale.Zenmenia
 			// path.
 			this.designDanceOkButton.transform.GetChild (0).localScale = Vector3.zero;
 			
+			LeanTween.cancel (this.designDanceOkButton);
 			this.designDanceOkButton.transform.localScale = Vector3.zero;
 			
 			GameObject tempParticleEffect = Instantiate(this.particleEffect) as GameObject;

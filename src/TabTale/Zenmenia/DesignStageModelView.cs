@@ -85,9 +85,10 @@ namespace TabTale.Zenmenia
                     AudioSource tAudioSource = targetModelObj.GetComponent<AudioSource>();
                     if (soundManager.IsLayerMuted(SoundLayer.Music))
                     {
-                        // Cleared after Instantiate, so if the clip is set to play on awake it has
-                        // already started despite the mute.
+                        // Cleared after Instantiate, when a clip set to play on awake has already
+                        // started, so it is stopped too.
                         tAudioSource.playOnAwake = false;
+                        tAudioSource.Stop();
                     }
                 }
                 Resources.UnloadUnusedAssets();

@@ -72,6 +72,7 @@ namespace TabTale.Zenmenia
 			return;
 		}
 		_HadClicked =  true;
+		gameDesignSkinColorFinishedSignal.RemoveListener (RoleSignalCallBack);
 							soundManager.PlaySound (CustomSoundMapping.Map.CommonButtonClick, SoundLayer.Main, false);
 							loadLevelSignal.Dispatch (targetSceneId);
 				}
@@ -107,6 +108,7 @@ namespace TabTale.Zenmenia
 				/// </summary>
 				private void RoleSignalCallBack(){
 		if (_HadClicked) {
+					gameDesignSkinColorFinishedSignal.RemoveListener (RoleSignalCallBack);
 					loadLevelSignal.Dispatch (targetSceneId);
 				}
 		}
