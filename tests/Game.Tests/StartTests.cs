@@ -23,6 +23,7 @@ namespace Game.Tests
 			Assert.Equal(Vector3.zero, doll.transform.parent.localPosition);
 			Assert.Equal("dressup_tutus_item_001_1", doll.GetDressupStatusRef(AssetCategoryType.Dressup_Tutus).targetAssetId);
 			Assert.Equal(9, doll.GetComponentsInChildren<SkinnedMeshRenderer>().Length);
+			Assert.True(doll.transform.Find("doll_yinying(Clone)").localPosition.y > 0);
 			Assert.Equal("BGM_Cover", Play.Get<SoundManager>().Playing(SoundLayer.Music));
 			Assert.Equal(1, Play.Get<GameRecordStateModel>().totalSessionNum);
 			var gameData = Play.Get<GameData>();
@@ -34,6 +35,8 @@ namespace Game.Tests
 		public void RankFansFallWithTheHoursSinceTheAppClosed()
 		{
 			Play.StartWithRecord("\"fansValue\":5000,\"CloseAppTime\":\"" + DateTime.Now.AddHours(-2.5).ToString("o") + "\"");
+			// The engine gives the app focus once it has started.
+			Engine.Broadcast("OnApplicationFocus", true);
 
 			int fans = Play.Get<GameRecordStateModel>().fansValue;
 			Assert.InRange(fans, 5000 - 2 * 233, 5000 - 2 * 208);

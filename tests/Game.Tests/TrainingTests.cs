@@ -146,6 +146,21 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AnotherExerciseDuringTheCountdownCallsTheRopeGameOff()
+		{
+			EnterTraining(true);
+			int timings = 0;
+			Play.Get<StartTimingSignal>().AddListener(() => timings++);
+			GameHost.Click("Training_Jumping");
+			Engine.Run(1f);
+			Play.Get<GameCommonNameButtonSignal>().Dispatch("Training_Other");
+			Engine.Run(6f);
+			Assert.Equal(0, timings);
+			Assert.Equal("30", Play.Text("Timer"));
+			Assert.Null(Play.Find("rope"));
+		}
+
+		[Fact]
 		public void TheFirstTimeTipHoldsTheRopeAndTheTimerUntilATap()
 		{
 			var record = EnterTraining(false);

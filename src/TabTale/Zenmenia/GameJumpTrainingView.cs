@@ -317,6 +317,10 @@ namespace TabTale.Zenmenia
 					pluginManager.CommonButtonClickRecord ("Gym_Choose_Exercise", new string[]{ "Exercise" }, new string[]{ "Jump" }, false);
 				}
 
+			} else {
+				isTimeUp = true;
+				StopCoroutine ("StartNewGame");
+				StopCoroutine ("StartGame");
 			}
 
 		}

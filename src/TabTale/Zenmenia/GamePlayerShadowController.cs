@@ -7,10 +7,10 @@ namespace TabTale.Zenmenia
 		private string selfCharacterName;
 		private string shadowPrefab = "ModelPrefabs/doll_yinying";
 		/// <summary>
-		/// Lifts the shadow 0.003 units below the feet height to keep it from sitting exactly on
+		/// Lifts the shadow 0.003 units above the feet height to keep it from sitting exactly on
 		/// the floor.
 		/// </summary>
-		public Vector3 offsetPos = -Vector3.up * 0.003f;
+		public Vector3 offsetPos = Vector3.up * 0.003f;
 		public Vector3 scale = Vector3.one * 6f;
 		private float toScaleFactor = 6f;
 		public Color tarfgetColor = Color.clear;

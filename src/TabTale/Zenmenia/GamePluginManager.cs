@@ -149,7 +149,10 @@ public class GamePluginManager : GameView
             // Clearing the flag lets a later quit without a focus loss save its own close time.
             IsRegisterLevelDropNotifications = false;
             requestGeneralLocalNotificationSignal.Dispatch();
-            RankAttenuation();
+            // The focus the app gets at launch follows no focus loss; registration already
+            // applied the loss for that absence.
+            if (m_LoseFocusTime != default(DateTime))
+                RankAttenuation();
 
             //返回时间过长就刷新rv视频状态
             var timeSpan = DateTime.Now - m_LoseFocusTime;
@@ -267,12 +270,12 @@ public class GamePluginManager : GameView
         {
             yield return www;
 
-            // The check is on the path, not on the download result, so a failed load still calls
-            // back with a 512x512 texture.
+            // A failed load calls back with no texture.
             if (string.IsNullOrEmpty( pImagePath) == false)
             {
-                Texture2D texture = new Texture2D (512, 512, TextureFormat.RGB24, false);
-                www.LoadImageIntoTexture(texture);
+                Texture2D texture = string.IsNullOrEmpty(www.error) ? new Texture2D (512, 512, TextureFormat.RGB24, false) : null;
+                if (texture != null)
+                    www.LoadImageIntoTexture(texture);
 
                 pImageCallBack(texture);
             }
@@ -646,7 +649,7 @@ public class GamePluginManager : GameView
 
     public void SceneCompleteRecord(GameSceneId pSceneID)
     {
-        LogEvent("Scene_Completed_" + GetFlurryStringBySceneId(pSceneID), "Number", recordStateModel.GetSceneComplteCount(gameData.currentSceneId).ToString());
+        LogEvent("Scene_Completed_" + GetFlurryStringBySceneId(pSceneID), "Number", recordStateModel.GetSceneComplteCount(pSceneID).ToString());
     }
 
     /// <summary>

@@ -137,9 +137,6 @@ namespace TabTale.Zenmenia
 		{	
 			if(shadowController != null)
 			{	
-				// The offset is read and written back unchanged. The offset set during
-				// InitCharacter (0.01 up) stays on the shadow.
-				shadowPosRecord = shadowController.offsetPos;
 				shadowController.offsetPos = shadowPosRecord;
 			}
 			if(characterAnimator != null)
