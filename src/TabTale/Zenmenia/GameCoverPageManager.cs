@@ -182,9 +182,9 @@ namespace TabTale.Zenmenia {
 			}
 			
 			dressController.mCurCharacterController = dressController.mCharacterController;
-            // Relies on InitCharacter having run; characterController is still null if the page
-            // goes away before Start.
-            dressController.RemoveCharacterController(characterController.selfCharacterName);
+            // characterController is still null if the page goes away before Start.
+            if (characterController != null)
+                dressController.RemoveCharacterController(characterController.selfCharacterName);
 
 			targetAnimatorController = null;
 			mCharacterTrans = null;

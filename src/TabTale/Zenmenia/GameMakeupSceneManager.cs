@@ -250,9 +250,8 @@ namespace TabTale.Zenmenia
 					{
 						showToolTipSignal.Dispatch(curCategoryType, true);
 						gameData.isTipShow = true;
-						// Unlike the null check above, this line assumes characterController
-						// exists.
-						requestAnimSignal.Dispatch(characterController.selfCharacterName, (int) CharacterLogicAnimaitonId.WhatCanHelpYou);
+						if (characterController != null)
+							requestAnimSignal.Dispatch(characterController.selfCharacterName, (int) CharacterLogicAnimaitonId.WhatCanHelpYou);
 					}
 					break;
 				default:

@@ -37,9 +37,9 @@ namespace TabTale.Zenmenia
         {
             get
             {
-                // Ordinal string comparison, not numeric: "1.10" sorts before "1.9", so such a
-                // version step would read as not newly installed.
-                bool _res = string.Compare(_data.appVersion, CocoCurrentBundleVersion.version) < 0;
+                // Compared part by part as numbers, so "1.10" is newer than "1.9"; nothing stored
+                // yet counts as older.
+                bool _res = string.IsNullOrEmpty(_data.appVersion) || new System.Version(_data.appVersion) < new System.Version(CocoCurrentBundleVersion.version);
 
                 // Reading this property has a side effect: the first read after an upgrade returns
                 // true and stores the new version, so every later read returns false until the

@@ -72,8 +72,7 @@ namespace TabTale.Zenmenia
         //在View从Signal上取消注册的时候调用这个方法。
         protected override void OnUnRegister()
         {
-            // The init listener is not removed here; InitCategoryButton removes itself after its
-            // first call.
+            initUICategoryButtonSignal.RemoveListener(InitCategoryButton);
             buttonSelectSignal.RemoveListener(CategoryButtonSelectEvent);
             buttonSelectByNameSignal.RemoveListener(CategoryButtonSelectByNameEvent);
           

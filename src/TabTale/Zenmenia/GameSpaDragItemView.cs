@@ -127,7 +127,8 @@ namespace TabTale.Zenmenia
 			{
 				// The tool tip's screen point is pushed targetWorldPosZ deep so the particle
 				// camera turns it into a world point at that distance.
-				Vector3 temp = uiCamera.WorldToScreenPoint(transform.TransformPoint(toolRayPos)) + Vector3.forward * targetWorldPosZ;
+				Vector3 temp = uiCamera.WorldToScreenPoint(transform.TransformPoint(toolRayPos));
+				temp.z = targetWorldPosZ;
 				Vector3 ppTemp = particleCamera.ScreenToWorldPoint(temp);
 
 				targetParticleEffect.transform.position = ppTemp;

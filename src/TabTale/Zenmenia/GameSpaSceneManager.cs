@@ -422,12 +422,13 @@ namespace TabTale.Zenmenia
                     if(capsuleCollider != null)
                     {
                         capsuleCollider.radius = 0.11f;
+                        capsuleCollider.enabled = false;
                     }
-                    capsuleCollider.enabled = false;
                     spaSetupSignal.Dispatch(mCharacterTrans);
                     recordAnimIndex = characterAnimator.GetCurrentAnimatorStateInfo(0).fullPathHash;
                     yield return new WaitForSeconds(0.5f);
-                    capsuleCollider.enabled = true;
+                    if(capsuleCollider != null)
+                        capsuleCollider.enabled = true;
                     delayLoadLevelSignal.Dispatch(false);
                     break;
                 }
