@@ -101,6 +101,7 @@ public class HomeUIItemView : GameView,
 		getFreeEffect = null;
 
 		refreshRvSignal.RemoveListener(InitLoackStatus);
+		rewardAdResultSignal.RemoveListener(RewardResultEvent);
 		gameData.curDesignFaceItemSelectSignal.RemoveListener(OnButtonSelectedEvent);
 		
 		base.OnUnRegister();
@@ -241,7 +242,6 @@ public class HomeUIItemView : GameView,
 			{
 				mIsRvReady = rewardedAds.IsAdReady();
 			}
-			mIsRvReady = true;
 
 			if (mIsRvReady)
 			{

@@ -69,8 +69,11 @@ namespace Game.Tests
 			Click("Dressup_Tutus");
 			Click(Grid(LockedTutu));
 			Assert.Null(Worn(doll, AssetCategoryType.Dressup_Tutus));
-			Assert.True(Item(LockedTutu).transform.Find("mGetFreeObj").gameObject.activeSelf);
+			Assert.False(Item(LockedTutu).transform.Find("mGetFreeObj").gameObject.activeSelf);
+			Assert.True(Item(LockedTutu).transform.Find("mLockekObj").gameObject.activeSelf);
+			Assert.NotNull(Play.Find("MiniStorePrefab(Clone)"));
 
+			Click("CloseButton");
 			Play.Own(GameProductId.AllItems);
 			Play.Get<RequestRefreshButtonRvSignal>().Dispatch();
 			Click(Grid(LockedTutu));

@@ -70,8 +70,12 @@ namespace Game.Tests
 
 			Assert.Equal(0, HeadChannels(12)[5]);
 			Assert.False(Play.Get<GameData>().DesignFaceDataDic.ContainsKey(DesignFaceStep.Nose));
-			Assert.True(Play.Find("Nose_5").transform.Find("getFreeObj").gameObject.activeSelf);
+			Assert.False(Play.Find("Nose_5").transform.Find("getFreeObj").gameObject.activeSelf);
+			Assert.True(Play.Find("Nose_5").transform.Find("lockEffectObj").gameObject.activeSelf);
+			Assert.NotNull(Play.Find("MiniStorePrefab(Clone)"));
 
+			GameHost.Click("CloseButton");
+			Engine.Run(1f);
 			Play.Own(GameProductId.AllItems);
 			Play.Get<RequestRefreshButtonRvSignal>().Dispatch();
 			GameHost.Click("Nose_5");
@@ -99,6 +103,24 @@ namespace Game.Tests
 			var tPlugins = Play.Get<GamePluginManager>();
 			Assert.True(File.Exists(tPlugins.GetTexturePersistentDataPath(tPlugins.characterAvatarImagePath)));
 			Assert.Equal("mia", Play.Get<GameRecordStateModel>().GetString(Play.Get<GameData>().characterNameKey));
+		}
+
+		[Fact]
+		public void ANameFieldWithoutAPlaceholderTakesTheStoredName()
+		{
+			Play.Start();
+			Play.Get<GameData>().curCharacterName = "Zoe";
+			var tField = new GameObject("NameInput");
+			tField.SetActive(false);
+			var tText = tField.AddComponent<Text>();
+			tField.AddComponent<InputField>();
+			tField.AddComponent<TextEditView>().targetEditText = tText;
+			using (var tLines = Play.CaptureLog())
+			{
+				tField.SetActive(true);
+				Assert.DoesNotContain(tLines, l => l.StartsWith("exception"));
+			}
+			Assert.Equal("Zoe", tField.GetComponent<InputField>().text);
 		}
 
 		[Fact]

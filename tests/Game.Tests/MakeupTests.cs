@@ -81,6 +81,21 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ALockedItemWithoutAReadyVideoShowsItsLockAndOpensTheMiniStore()
+		{
+			var doll = EnterMakeup();
+			const string Locked = "Gride_CategoryItems/makeup_lipstick_item_003_1";
+			Tap("Grid_Categories/Makeup_Lipstick");
+			Tap(Locked);
+
+			var item = Play.Find(Locked).GetComponent<GameMakeupWearItemView>();
+			Assert.True(item.mLockekObj.activeSelf);
+			Assert.False(item.mGetFreeObj.activeSelf);
+			Assert.NotNull(Play.Find("MiniStorePrefab(Clone)"));
+			Assert.Null(doll.GetDressupStatusRef(AssetCategoryType.Makeup_Lipstick));
+		}
+
+		[Fact]
 		public void CoinsFollowTheVisitAndTheDefaultLockOnceAnItem()
 		{
 			EnterMakeup();

@@ -164,6 +164,7 @@ namespace Game.Tests
 
 			Tap("ShowFinalScoreReplay");
 			Assert.Equal(DanceStep.ShowFinalScore, gameData.curDanceStep);
+			Assert.NotNull(Play.Find("MiniStorePrefab(Clone)"));
 		}
 
 		[Fact]

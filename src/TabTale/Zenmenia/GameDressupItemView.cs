@@ -128,6 +128,7 @@ namespace TabTale.Zenmenia
             resultIconSignal.RemoveListener(InitIcon);
             buttonSelectSignal.RemoveListener(ItemButtonSelectEvent);
             refreshRvSignal.RemoveListener(InitLoackStatus);
+            rewardAdResultSignal.RemoveListener(RewardResultEvent);
             base.OnUnRegister();
         }
 
@@ -336,14 +337,13 @@ namespace TabTale.Zenmenia
                     }
                 }//rv时间判断END
 
-				mIsRvReady = true;
-
 				if (mIsRvReady)
 				{
 					pluginManager.ButtonRvAvailableRecord(clothAssetData.targetCategoryType, clothAssetData.targetIndex);
 				}
 
-                mGetFreeObj.SetActive(true);
+                mLockekObj.SetActive(!mIsRvReady);
+                mGetFreeObj.SetActive(mIsRvReady);
             }
             else
             {

@@ -95,6 +95,7 @@ namespace TabTale.Zenmenia
             resultIconSignal.RemoveListener(InitIcon);
             itemSelectSignal.RemoveListener(ItemButtonSelectedEvent);
             refreshRvSignal.RemoveListener(InitLoackStatus);
+            rewardAdResultSignal.RemoveListener(RewardResultEvent);
 
             base.OnUnRegister();
         }
@@ -261,13 +262,10 @@ namespace TabTale.Zenmenia
                         mIsRvReady = false;
                 }
 
-                // This overrides the ad-readiness and no-ads checks above, so a locked item always
-                // shows the free-via-ad button.
-                mIsRvReady = true;
-                
                 if (mIsRvReady == true)
                     pluginManager.ButtonRvAvailableRecord(makeupAssetData.targetCategoryType, makeupAssetData.targetIndex);
 
+                mLockekObj.SetActive(!mIsRvReady);
                 mGetFreeObj.SetActive(mIsRvReady);
             }
             else

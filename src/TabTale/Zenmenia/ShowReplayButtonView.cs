@@ -54,6 +54,7 @@ namespace TabTale.Zenmenia {
 		protected override void OnUnRegister()
 		{
 			refreshRvSignal.RemoveListener(InitLoackStatus);
+			rewardAdResultSignal.RemoveListener(RewardResultEvent);
 			base.OnUnRegister();
 		}
 
@@ -109,7 +110,6 @@ namespace TabTale.Zenmenia {
 			if(mIsUnlocked == false){
 				mIsRvReady = (recordStateModel.CanShowAds) &&
 					rewardedAds.IsAdReady();
-				mIsRvReady = true;
 
 				if(mIsRvReady){
 					pluginManager.LogEvent("Rewarded_Videos", "Video_Available_Impression", "Theatre_Show_Replay");
