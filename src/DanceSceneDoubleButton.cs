@@ -140,7 +140,7 @@ public class DanceSceneDoubleButton : TabTale.GameView
         }
         // When both are missed, a zero is sent once for each button, so listeners receive one
         // score event per button.
-        if (!isButton1Clicked && !isButton2Clicked)
+        if (!(isButton1Clicked || button1Clicked) && !(isButton2Clicked || button2Clicked))
         {
             isButton1Clicked = true;
             isButton2Clicked = true;
@@ -163,7 +163,7 @@ public class DanceSceneDoubleButton : TabTale.GameView
             }        
             StartCoroutine(showMissEffect());
         }
-        else if (isButton1Clicked && !isButton2Clicked)
+        else if ((isButton1Clicked || button1Clicked) && !(isButton2Clicked || button2Clicked))
         {
             isButton2Clicked = true;
             mOnceScore = 0;
@@ -180,7 +180,7 @@ public class DanceSceneDoubleButton : TabTale.GameView
             mScoreMiss[1].GetComponent<Animation>().Play("Dance_UI_Cool_Effect");
             StartCoroutine(showMissEffect());
         }
-        else if (!isButton1Clicked && isButton2Clicked)
+        else if (!(isButton1Clicked || button1Clicked) && (isButton2Clicked || button2Clicked))
         {
             isButton1Clicked = true;
             mOnceScore = 0;

@@ -35,6 +35,7 @@ public class GameAdsBannerPopupView : TabTale.GameView {
         base.OnRegister();
         AdsData = RoleBannerData;
         // Runs at register, so the popup scales out and closes without any input.
+        isClick = true;
         popupViewDisAppear();
     }
 

@@ -64,10 +64,6 @@ public class GameAgeGateManagerView : MonoBehaviour
         // Static event, so the handler is subscribed for every age gate that registers.
         ButtonClick.OnButtonClicked += OnButtonClickWithButtonName;
 
-        if (scaleParent == null)
-        {
-            scaleParent = this.gameObject;
-        }
         itemUIParent = scrollRect.transform;
 
         InitAgeItems();
@@ -104,6 +100,10 @@ public class GameAgeGateManagerView : MonoBehaviour
     /// </summary>
     protected void Start()
     {
+        if (scaleParent == null)
+        {
+            scaleParent = this.gameObject;
+        }
         scaleParent.transform.localScale = Vector3.zero;
 
         imageBgUI.GetComponent<GameAgeGateDragView>().onBeginDragSignal.AddListener(onBeginDragEvent);
@@ -376,8 +376,8 @@ public class GameAgeGateManagerView : MonoBehaviour
         Vector3 blendScale = fromScale - (fromScale - toScale) * blemdValue;
         pItem.GetComponentInChildren<Text>().transform.localScale = blendScale;
 
-        // At the center the text takes toColor; one item away or more, it takes fromColor.
-        Color blendColor = toColor - (toColor - fromColor) * blemdValue;
+        // At the center the text takes fromColor; one item away or more, it takes toColor.
+        Color blendColor = fromColor - (fromColor - toColor) * blemdValue;
         pItem.GetComponentInChildren<Text>().color = blendColor;
     }
 

@@ -72,9 +72,8 @@ public class GameCoverShootTurorialPopupView : GameView
     {
         // Unscaled so it also animates while paused. Close is called only after the 0.5 s shrink
         // completes.
-        LeanTween.scale(gameObject, Vector3.zero, 0.5f).setIgnoreTimeScale(true);
-        yield return new WaitForSeconds(0.5f);
-        gameObject.GetComponent<AppModalView>().Close();
+        LeanTween.scale(gameObject, Vector3.zero, 0.5f).setIgnoreTimeScale(true).setOnComplete(gameObject.GetComponent<AppModalView>().Close);
+        yield break;
     }
 
     /// <summary>

@@ -24,8 +24,7 @@ public class GameCrossPromotionalView : GameView
     {
         base.Awake();
 
-        // The location manager can be null here, so visibility is only set from it when it exists;
-        // OnEnable, Update and ShowCrossPromo use it without that check.
+        // The location manager can be null here, so visibility is only set from it when it exists.
         _locationManager = PSDKMgr.Instance.GetLocationManagerService();
         PsdkSingleton<PsdkEventSystem>.Instance.onLocationLoadedEvent += OnPsdkLocationLoaded;
         PsdkSingleton<PsdkEventSystem>.Instance.onLocationFailedEvent += OnPsdkLocationFailed;
@@ -37,7 +36,7 @@ public class GameCrossPromotionalView : GameView
     {
         // Each enable while the location is ready logs one impression pair: a global event and one
         // prefixed with the scene label.
-        if (_locationManager.IsLocationReady(CROSS_PROMO_LOCATION) && canLogImpression)
+        if (_locationManager != null && _locationManager.IsLocationReady(CROSS_PROMO_LOCATION) && canLogImpression)
         {
             LogEvent("cp_button_Imp", null);
             LogEvent(string.Format("{0}_cp_button_Imp", GetFlurrySceneName(SceneManager.GetActiveScene().name)), null);
@@ -45,8 +44,8 @@ public class GameCrossPromotionalView : GameView
     }
     void Update()
     {
-        // With no network the button hides every frame, and it comes back only once connectivity
-        // returns and the location reports ready.
+        // With no network the button hides. Update does not run while it is hidden, so it comes
+        // back when the location loads.
         if (Application.internetReachability == NetworkReachability.NotReachable)
         {
             gameObject.SetActive(false);
@@ -77,6 +76,8 @@ public class GameCrossPromotionalView : GameView
 
     public void ShowCrossPromo()
     {
+        if (_locationManager == null)
+            return;
         _locationManager.ReportLocation(CROSS_PROMO_LOCATION);
         if (_locationManager.IsLocationReady(CROSS_PROMO_LOCATION))
         {
@@ -92,11 +93,12 @@ public class GameCrossPromotionalView : GameView
     }
 
     /// <summary>
-    /// Handlers are removed on disable but added only in Awake, so after the first disable this
-    /// view no longer reacts to location loaded or failed events.
+    /// Handlers are added in Awake and removed on destroy, so a hidden button still reacts to
+    /// location loaded or failed events.
     /// </summary>
-    private void OnDisable()
+    protected override void OnDestroy()
     {
+        base.OnDestroy();
         if (PsdkSingleton<PsdkEventSystem>.Instance == null)
             return;
 

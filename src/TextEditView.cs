@@ -26,8 +26,11 @@ public class TextEditView : GameView
 		inputField.text = gameData.curCharacterName;
 
 		// The placeholder is disabled and detached so it never shows over the restored name.
-		inputField.placeholder.enabled = false;
-		inputField.placeholder = null;
+		if (inputField.placeholder != null)
+		{
+			inputField.placeholder.enabled = false;
+			inputField.placeholder = null;
+		}
 	}
 
 	protected override void OnUnRegister()

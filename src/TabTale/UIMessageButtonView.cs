@@ -172,13 +172,15 @@ namespace TabTale
 					// The ring only starts after CanClickButtonSignal has fired at least once,
 					// because canClick is never reset to false here.
 					if(canClick){
-						tipTrans.gameObject.SetActive(true);
+						if(tipTrans != null)
+							tipTrans.gameObject.SetActive(true);
 						PlayAnim(true);
 					}
 				}
 				else
 				{
-					tipTrans.gameObject.SetActive(false);
+					if(tipTrans != null)
+						tipTrans.gameObject.SetActive(false);
 					PlayAnim(false);
 				}
 				// The idle timer only advances while no message is shown and clicking is enabled.

@@ -92,6 +92,16 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheTutorialClosesWhileTheGameIsPaused()
+		{
+			EnterCoverShoot();
+			Time.timeScale = 0;
+			Click("CloseTutorial", 2f);
+			Time.timeScale = 1;
+			Assert.Null(Play.Find("CoverShootTutorial"));
+		}
+
+		[Fact]
 		public void TapsDuringTheIntrosAndWhileShootingAreIgnored()
 		{
 			EnterCoverShoot();

@@ -125,6 +125,16 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void APhoneWithoutATipStillRings()
+		{
+			var gameData = EnterMap();
+			Play.Find("PhoneButton").GetComponent<UIMessageButtonView>().tipTrans = null;
+			Engine.Run(31f);
+			Assert.True(gameData.hasMsg);
+			Assert.Equal("sender_Ada", Play.Find("PhoneButton").GetComponent<Image>().sprite.name);
+		}
+
+		[Fact]
 		public void RankPopupListsTheRowsRenamesAndTheIconGoesHome()
 		{
 			var gameData = EnterMap(Returning + ",\"fansValue\":600,\"stringKeyValueDic\":{\"characterName\":\"Lina\"}");

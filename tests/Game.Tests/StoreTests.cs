@@ -1,7 +1,10 @@
+using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Host;
 using TabTale;
+using TabTale.Plugins.PSDK;
 using TabTale.Zenmenia;
 using UnityEngine;
 using UnityEngine.UI;
@@ -151,7 +154,21 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void PrivacyButtonShowsAndCrossPromoStaysHidden()
+		public void AnAgeGateWithNoScaleParentScalesItselfAndSkips()
+		{
+			Action<UnityEngine.SceneManagement.Scene, UnityEngine.SceneManagement.LoadSceneMode> unset = (s, m) => Play.Find("AgeGate").GetComponent<GameAgeGateManagerView>().scaleParent = null;
+			UnityEngine.SceneManagement.SceneManager.sceneLoaded += unset;
+			try { Play.Start(); }
+			finally { UnityEngine.SceneManagement.SceneManager.sceneLoaded -= unset; }
+			using var lines = Play.CaptureLog();
+			GameHost.Click("age_skip");
+			Engine.Run(1f);
+			Assert.Contains("psdk birth year " + (DateTime.Now.Year - 11), lines);
+			Assert.Null(Play.Find("AgeGate"));
+		}
+
+		[Fact]
+		public void PrivacyButtonShowsAndCrossPromoShowsOnlyOnceItsLocationLoads()
 		{
 			Play.Start();
 			GameHost.Click("age_skip");
@@ -163,6 +180,10 @@ namespace Game.Tests
 			Engine.Run(5f);
 			Assert.NotNull(Engine.AllObjects().FirstOrDefault(g => g.GetComponent<GameCrossPromotionalView>() != null));
 			Assert.Null(Play.Find("CrossPromoButton"));
+
+			var loaded = (Action<string, long>)typeof(PsdkEventSystem).GetField("onLocationLoadedEvent", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(PsdkSingleton<PsdkEventSystem>.Instance);
+			loaded("BUTTON_PAGEABLE", 0);
+			Assert.NotNull(Play.Find("CrossPromoButton"));
 		}
 	}
 }

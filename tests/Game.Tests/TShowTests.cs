@@ -103,6 +103,24 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AHalfTappedBeforeTheRingEndsIsScoredOnceAndOnlyTheOtherHalfMisses()
+		{
+			Play.Start();
+			EnterTShow();
+			Play.Find("TShow_Turital_Prefab(Clone)").GetComponent<AppModalView>().Close();
+			Engine.Run(1f);
+			var scores = Scores();
+			var go = (GameObject)UnityEngine.Object.Instantiate(Resources.Load<GameObject>("TShow/DanceDoubleButton"), Play.Find("DanceButtonPos").transform);
+			go.GetComponent<DanceSceneDoubleButton>().Init();
+			go.GetComponent<DanceSceneDoubleButton>().setButtonPosition(new CocoDanceTwoButtonClickData { Button2PosX = 300 }, true, Vector3.zero);
+			GameHost.Click("Button_Dance1");
+			Engine.Run(2.5f);
+
+			Assert.Equal(new[] { 40, 0 }, scores);
+			Assert.False(go.transform.Find("Obj - Button - Dance - DoubleClick1").GetComponentsInChildren<Image>().Any(i => i.enabled));
+		}
+
+		[Fact]
 		public void AFullBarFiresOnceAndEachParagraphResetsIt()
 		{
 			Play.Start();
