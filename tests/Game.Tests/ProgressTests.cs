@@ -103,11 +103,39 @@ namespace Game.Tests
 			Assert.NotNull(Play.Find("BubbleBg"));
 			Assert.Equal(2, Logged("Scene_Thougth_Bubble_Impression"));
 
+			var loads = new List<GameSceneId>();
+			Play.Get<GameLoadLevelSignal>().AddListener(loads.Add);
 			GameHost.Click("BubbleBg");
 			Engine.Run(5f);
 			Assert.Equal(1, Logged("Scene_Thougth_Bubble_Clicked"));
+			Assert.Equal(new[] { GameSceneId.MakeUp }, loads);
 			Assert.Equal(GameSceneId.MakeUp, Play.Get<GameData>().currentSceneId);
 			Assert.Equal(EnteySceneClickType.From_Thought_Bubble_Click, Play.Get<GameData>().ClickEnteySceneType);
+		}
+
+		[Fact]
+		public void ACloseSignalStopsTheRunningBubbleCycleAndOnlyOneComesBack()
+		{
+			Play.Enter(GameSceneId.Dress, 5f);
+			Play.Get<GameRecordStateModel>().SetFirstEnteredScene(GameSceneId.Show, false);
+			Play.Get<GameLoadLevelSignal>().Dispatch(GameSceneId.Map);
+			Engine.Run(5f);
+			Play.Get<GameLoadLevelSignal>().Dispatch(GameSceneId.Dress);
+			Engine.Run(5f);
+			var close = Play.Get<CloseBubbleTipSignal>();
+
+			Play.Get<GiftGoldMoveFinishSignal>().Dispatch();
+			Engine.Run(1f);
+			close.Dispatch();
+			Engine.Run(14f);
+			Assert.NotNull(Play.Find("BubbleBg"));
+			Engine.Run(20f);
+			Assert.Null(Play.Find("BubbleBg"));
+			Assert.Equal(2, Logged("Scene_Thougth_Bubble_Impression"));
+
+			close.Dispatch();
+			Engine.Run(21f);
+			Assert.Equal(3, Logged("Scene_Thougth_Bubble_Impression"));
 		}
 
 		[Fact]

@@ -5,8 +5,8 @@ using UnityEngine.EventSystems;
 namespace TabTale.Zenmenia
 {
     /// <summary>
-    /// Logs a thought bubble click with its source and target scene and lock state, then passes the
-    /// click on to the Button.
+    /// Logs a thought bubble click with its source and target scene and lock state; the Button on
+    /// the same object takes the click itself.
     /// </summary>
     public class GameBubbleClickFlurryView : GameView, IPointerClickHandler
     {
@@ -45,9 +45,6 @@ namespace TabTale.Zenmenia
 			}, new string[] {
 				("For_" + GetComponent<GameLoadLevelButtonView>().targetSceneId + "_" + strStatus),
 			}, false);
-
-            // The click is forwarded by hand, so the Button's own listeners run after the log.
-            GetComponent<Button>().onClick.Invoke();
         }
     }
 }

@@ -78,7 +78,7 @@ namespace TabTale.Zenmenia
             next.transform.localScale = Vector3.zero;
             // Pops in with an elastic ease, then pulses between 1 and 1.1 scale without end.
             LeanTween.scale(next, Vector3.one * 1.0f, 1.0f).setEase(LeanTweenType.easeOutElastic).setOnComplete(PingpongAnim);
-            StartCoroutine(PrepareToClose());
+            StartCoroutine("PrepareToClose");
         }
 
         private void PingpongAnim()
@@ -88,7 +88,7 @@ namespace TabTale.Zenmenia
 
         private void CloseBubbleTip()
         {
-            StartCoroutine(CloseBubble());
+            StartCoroutine("CloseBubble");
         }
 
         IEnumerator PrepareToClose()
@@ -121,7 +121,7 @@ namespace TabTale.Zenmenia
 
                 pluginManager.CommonButtonClickRecord("Scene_Thougth_Bubble_Impression", new string[]{"From_" + gameData.currentSceneId}, new string[]{"For_" + bubbleTip.GetComponent<GameLoadLevelButtonView>().targetSceneId + "_"+strStatus}, false);
                 bubbleTip.SetActive(true);
-                StopCoroutine(CloseBubble());
+                StopCoroutine("CloseBubble");
                 bubbleTip.transform.localScale = Vector3.zero;
                 LeanTween.scale(bubbleTip, Vector3.one, 0.5f); 
                 yield return new WaitForSeconds(0.5f);
@@ -137,11 +137,11 @@ namespace TabTale.Zenmenia
 
         IEnumerator CloseBubble()
         {
-            StopCoroutine(PrepareToClose());
+            StopCoroutine("PrepareToClose");
             // A closed bubble comes back after 20 seconds, so the show and hide cycle keeps
             // repeating.
             yield return new WaitForSeconds(20);
-            StartCoroutine(PrepareToClose());
+            StartCoroutine("PrepareToClose");
         }
     }
 }
