@@ -91,6 +91,22 @@ namespace Game.Tests
 			Assert.Equal(0f, Play.Get<GameData>().GetSceneValue(GameSceneId.Clinic));
 		}
 
+		[Fact]
+		public void AClipEnteredBetweenFramesPlaysItsSoundOnceButNotWhileTheMainLayerIsMuted()
+		{
+			EnterClinic();
+			var animator = Play.Find("Stooge_0").GetComponent<Animator>();
+			animator.Play("IceBag");
+			Engine.Run(1f);
+			Assert.Single(mLog, "AudioSource.Play 2.10");
+
+			Play.Get<SoundManager>().MuteLayer(SoundLayer.Main);
+			Engine.Step();
+			animator.Play("Injection");
+			Engine.Run(1f);
+			Assert.DoesNotContain("AudioSource.Play 2.16", mLog);
+		}
+
 		static Color Scar(string pSpot) { return Play.Find(pSpot + "/SpineObj").GetComponent<Renderer>().material.color; }
 
 		[Fact]

@@ -122,6 +122,7 @@ namespace TabTale.Zenmenia
 		Dictionary<string,string> dicCharacterAnimAudio;
 
 		string mCurAnimName = string.Empty;
+		float mCurAnimTime;
 		protected override void OnRegister ()
 		{
 			base.OnRegister ();
@@ -216,9 +217,8 @@ namespace TabTale.Zenmenia
 				return;
 			}
 			
-			// When the main layer is muted, a playing clip is stopped. New clips are also skipped
-			// for as long as the clip is still playing.
-			if (soundManager.IsLayerMuted(SoundLayer.Main) && audioSource.isPlaying) {
+			// When the main layer is muted, a playing clip is stopped and no new clip starts.
+			if (soundManager.IsLayerMuted(SoundLayer.Main)) {
 				audioSource.Stop();
 				return;
 			}
@@ -227,10 +227,13 @@ namespace TabTale.Zenmenia
 			{
 				return;
 			}
-			// Audio starts only on the first frame of a clip, at normalizedTime 0.001 or less.
+			// Audio starts only on the first frame a clip is seen, or seen again from its start.
 			// Because Update calls this every frame, the check keeps a clip from restarting on
 			// each frame.
-			if(charaterAnimator.GetCurrentAnimatorStateInfo(0).normalizedTime > 0.001f)
+			float curAnimTime = charaterAnimator.GetCurrentAnimatorStateInfo(0).normalizedTime;
+			bool isRestarted = curAnimTime < mCurAnimTime;
+			mCurAnimTime = curAnimTime;
+			if(animClipInfo[0].clip.name == mCurAnimName && !isRestarted)
 			{
 				return;
 			}

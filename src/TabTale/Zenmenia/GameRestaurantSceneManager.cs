@@ -71,6 +71,7 @@ namespace TabTale.Zenmenia
 
 		private GameSceneId mCurSceneId = GameSceneId.Restaurant; 
 		private string mCurAnimName = string.Empty;
+		private float mCurAnimTime;
 
 		private AudioSource audioSource;
 
@@ -153,7 +154,7 @@ namespace TabTale.Zenmenia
 			if ( audioSource == null )
 				return;
 			// When the main layer is muted, playing audio is stopped and no new clip is started.
-			if ( soundManager.IsLayerMuted(SoundLayer.Main) && audioSource.isPlaying )
+			if ( soundManager.IsLayerMuted(SoundLayer.Main) )
 			{
 				audioSource.Stop();
 				return;
@@ -163,9 +164,12 @@ namespace TabTale.Zenmenia
 			if (currentClipInfo.Length == 0)
 				return ;
 
-			// Audio starts only on the first frame of a clip; later frames return early, so each
-			// clip triggers its sound once per play.
-			if ( charaterAnimator.GetCurrentAnimatorStateInfo(0).normalizedTime > 0.001f )
+			// Audio starts only on the first frame a clip is seen, or seen again from its start;
+			// later frames return early, so each clip triggers its sound once per play.
+			float curAnimTime = charaterAnimator.GetCurrentAnimatorStateInfo(0).normalizedTime;
+			bool isRestarted = curAnimTime < mCurAnimTime;
+			mCurAnimTime = curAnimTime;
+			if ( currentClipInfo[0].clip.name == mCurAnimName && !isRestarted )
 				return;
 
 			mCurAnimName = currentClipInfo[0].clip.name;;
