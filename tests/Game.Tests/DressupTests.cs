@@ -95,6 +95,9 @@ namespace Game.Tests
 			Engine.Run(1.5f);
 			Assert.Equal(7, collected);
 			Assert.Equal(new[] { 7, 7, 7, 7 }, coins());
+			GameHost.Drag("Gold", 0, -800);
+			Assert.Equal(new[] { 7, 7, 7 }, coins());
+			Assert.True(Play.Get<GameData>().dressCanDrag);
 			Engine.Run(10f);
 			Assert.Empty(coins());
 			Assert.Equal(35, collected);

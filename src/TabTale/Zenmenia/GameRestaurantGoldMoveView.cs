@@ -29,6 +29,7 @@ namespace TabTale.Zenmenia
 		private bool  playShakePos=false;
 		private int playAnimStepIndex =0;
 		private float shakePosTimeRecord = 0;
+		private bool isDragging = false;
 		[Inject]
 		public GoldMoveFinishSignal mGoldMoveFinishSignal{ get; set;}
 
@@ -44,6 +45,10 @@ namespace TabTale.Zenmenia
 		}
 		protected override void OnUnRegister ()
 		{
+			// A coin that flies off and is destroyed mid-drag never gets its end-drag event.
+			if (isDragging) {
+				mGameData.dressCanDrag = true;
+			}
 			base.OnUnRegister ();
 		}
 		#region IPointerClickHandler implementation
@@ -57,6 +62,7 @@ namespace TabTale.Zenmenia
 		{
 			// Dragging over coins blocks dress dragging until the drag ends.
 			mGameData.dressCanDrag = false;
+			isDragging = true;
 			// A swipe collects every coin under the pointer, not just the one that got the drag
 			// event.
 			List<GameRestaurantGoldMoveView> haha = GoldGetComponents<GameRestaurantGoldMoveView> (uiCamera, eventData.position);
@@ -71,6 +77,7 @@ namespace TabTale.Zenmenia
 		public void OnEndDrag (PointerEventData eventData)
 		{
 			mGameData.dressCanDrag = true;
+			isDragging = false;
 		}
 		private void Update(){
 
