@@ -220,10 +220,9 @@ namespace TabTale.Zenmenia
                                 if (tempTrans == null) 
                                 {
                                     DebugLogger.LogError(string.Format("can find target trans for item with id {0} !!", targetTrans.name));
+                                    continue;
                                 }
 
-                                // When no matching transform is found the error is logged, but
-                                // this line still runs on a null reference.
                                 tempTrans.GetComponent<SkinnedMeshRenderer>().enabled = false;
                             }
                         }
@@ -655,6 +654,8 @@ namespace TabTale.Zenmenia
                 yield return new WaitForEndOfFrame();
             }
             characterController.SaveHairRecord(id);
+
+            hairId = id;
         }
 
         void ChangeHairType(HairType type)
