@@ -86,12 +86,11 @@ namespace TabTale.Zenmenia
 				int addValue=(int) ScoreList[0];
 				ScoreList.RemoveAt(0);
 				float tmpValue=gameData.GetSceneValue(sceneId);
-				// An already full scene is held at the cap and the coroutine ends without clearing
-				// isAddValue or the queue.
+				// An already full scene is held at the cap and the queued value is dropped.
 				if (tmpValue >= maxValue) {
 						scoreText.text=maxValue.ToString()+"/"+  maxValue.ToString();
 						gameData.SetSceneValue(sceneId,maxValue);
-						yield break;
+						continue;
 				}
 				float tmpvalue=gameData.GetSceneValue(sceneId);
 				// The stored value is updated at once; the loop below only animates the bar from

@@ -124,12 +124,12 @@ namespace TabTale.Zenmenia
             {
                 LeanTween.moveLocal(TargetGameObject, initPosition, 0.5f);
                 yield return new WaitForSeconds(0.5f);
-                soundManager.PlaySound(CustomSoundMapping.Map.EffectComplete, SoundLayer.Main, false);
                 TargetGameObject.transform.localPosition = initPosition;
                 TargetGameObject.SetActive(false);
                 selfObj.GetComponent<Image>().enabled = true;
                 if (gameData.GetClinicItemState(itemId) && !mCompleteObj.activeSelf)
                 {
+                    soundManager.PlaySound(CustomSoundMapping.Map.EffectComplete, SoundLayer.Main, false);
                     mCompleteObj.SetActive(true);
                 }
             }
