@@ -89,11 +89,9 @@ public class GameCoverShootCoverPopupView : GameView
 	
 	IEnumerator showDisAppear()
 	{
-		// Ignores time scale, but the following WaitForSeconds does not, so a paused game delays
-		// the close.
-		LeanTween.scale (gameObject, Vector3.zero, 0.5f).setIgnoreTimeScale (true);
-		yield return new WaitForSeconds (0.5f);
-		GetComponent<AppModalView>().Close();
+		// Ignores time scale, and closes when the shrink completes, so a paused game closes it too.
+		LeanTween.scale (gameObject, Vector3.zero, 0.5f).setIgnoreTimeScale (true).setOnComplete (GetComponent<AppModalView>().Close);
+		yield break;
 	}
 	
 	public void selectCoverShoot()

@@ -140,11 +140,10 @@ public class GameCoverShootPhotoPopupView : GameView
 
     IEnumerator showDisAppear()
     {
-        // Ignores time scale so the close animation still plays if the game is paused. The wait is
-        // also 0.5 s, so Close runs after the shrink finishes.
-        LeanTween.scale(gameObject, Vector3.zero, 0.5f).setIgnoreTimeScale(true);
-        yield return new WaitForSeconds(0.5f);
-        gameObject.GetComponent<AppModalView>().Close();
+        // Ignores time scale so the close animation still plays if the game is paused. Close runs
+        // when the shrink finishes.
+        LeanTween.scale(gameObject, Vector3.zero, 0.5f).setIgnoreTimeScale(true).setOnComplete(gameObject.GetComponent<AppModalView>().Close);
+        yield break;
     }
 
     public void BtnSelectShotOKClick()

@@ -143,6 +143,11 @@ namespace Game.Tests
 			var clock = popup.mClockText.text;
 			Engine.Run(5f);
 			Assert.Equal(clock, popup.mClockText.text);
+
+			Time.timeScale = 0;
+			Click("mBtnDone", 2f);
+			Time.timeScale = 1;
+			Assert.Null(Play.Find(PhotoPopup));
 		}
 	}
 }
