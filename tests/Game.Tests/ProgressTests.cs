@@ -82,8 +82,7 @@ namespace Game.Tests
 			Assert.Single(gifts);
 		}
 
-		[Fact]
-		public void AfterTheShowWasEnteredTheBubbleLogsShowsHidesReturnsAndLeadsToItsScene()
+		static void EnterDressAfterTheShow()
 		{
 			Play.Enter(GameSceneId.Dress, 5f);
 			Play.Get<GameRecordStateModel>().SetFirstEnteredScene(GameSceneId.Show, false);
@@ -91,6 +90,12 @@ namespace Game.Tests
 			Engine.Run(5f);
 			Play.Get<GameLoadLevelSignal>().Dispatch(GameSceneId.Dress);
 			Engine.Run(5f);
+		}
+
+		[Fact]
+		public void AfterTheShowWasEnteredTheBubbleLogsShowsHidesReturnsAndLeadsToItsScene()
+		{
+			EnterDressAfterTheShow();
 
 			Play.Get<GiftGoldMoveFinishSignal>().Dispatch();
 			Engine.Run(1f);
@@ -116,12 +121,7 @@ namespace Game.Tests
 		[Fact]
 		public void ACloseSignalStopsTheRunningBubbleCycleAndOnlyOneComesBack()
 		{
-			Play.Enter(GameSceneId.Dress, 5f);
-			Play.Get<GameRecordStateModel>().SetFirstEnteredScene(GameSceneId.Show, false);
-			Play.Get<GameLoadLevelSignal>().Dispatch(GameSceneId.Map);
-			Engine.Run(5f);
-			Play.Get<GameLoadLevelSignal>().Dispatch(GameSceneId.Dress);
-			Engine.Run(5f);
+			EnterDressAfterTheShow();
 			var close = Play.Get<CloseBubbleTipSignal>();
 
 			Play.Get<GiftGoldMoveFinishSignal>().Dispatch();
