@@ -117,7 +117,7 @@ namespace Game.Tests
 			Engine.Run(2.5f);
 
 			Assert.Equal(new[] { 40, 0 }, scores);
-			Assert.False(go.transform.Find("Obj - Button - Dance - DoubleClick1").GetComponentsInChildren<Image>().Any(i => i.enabled));
+			Assert.DoesNotContain(go.transform.Find("Obj - Button - Dance - DoubleClick1").GetComponentsInChildren<Image>(), i => i.enabled);
 		}
 
 		[Fact]
