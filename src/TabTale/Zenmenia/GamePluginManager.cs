@@ -273,9 +273,12 @@ public class GamePluginManager : GameView
             // A failed load calls back with no texture.
             if (string.IsNullOrEmpty( pImagePath) == false)
             {
-                Texture2D texture = string.IsNullOrEmpty(www.error) ? new Texture2D (512, 512, TextureFormat.RGB24, false) : null;
-                if (texture != null)
+                Texture2D texture = null;
+                if (string.IsNullOrEmpty(www.error))
+                {
+                    texture = new Texture2D (512, 512, TextureFormat.RGB24, false);
                     www.LoadImageIntoTexture(texture);
+                }
 
                 pImageCallBack(texture);
             }
