@@ -52,7 +52,7 @@ namespace TabTale.Zenmenia
 		
 		private Transform mCharacterTrans;
 		private SkinnedMeshRenderer[] mSkinnedMeshRenders;
-		private Vector3 mOrignCharacteLocalScale;
+		private Vector3 mOriginCharacterLocalScale;
 
 		public GameObject curCurtainParent;
 		public GameObject curMusicParent;
@@ -114,8 +114,7 @@ namespace TabTale.Zenmenia
 			votingJudgeUIParent.transform.GetChild(1).localScale = Vector3.zero;
 			
 			// A random name index in 0..levelCount-1 picks the judge title shown during voting.
-			int randomNum = Random.Range(0, gameData.getLevelCount());
-			votingNameTitile.text = gameData.getPlayerName(randomNum);	
+			votingNameTitile.text = gameData.getPlayerName(Random.Range(0, gameData.getLevelCount()));	
 			
 			gameData.processRecordVideoSignal.AddListener(ProcessRecordVideoEvent);
 			
@@ -188,7 +187,7 @@ namespace TabTale.Zenmenia
 			
 			mCharacterTrans = characterController.mCharacterTrans;
 			
-			mOrignCharacteLocalScale = mCharacterTrans.localScale;
+			mOriginCharacterLocalScale = mCharacterTrans.localScale;
 			
 			dressController.mCharacterRootTrans.localPosition = Vector3.zero;
 			dressController.mCharacterRootTrans.localEulerAngles = Vector3.zero;
@@ -476,13 +475,13 @@ namespace TabTale.Zenmenia
 			}
 		}
 		
-		private void ProcessStars(int pTapedIndex, bool pIsClicked = false)
+		private void ProcessStars(int pStarCount, bool pIsClicked = false)
 		{
 			if(pIsClicked)
 			{
 				recordStateModel.SetBool("ShowVotingStarsUITip", true);
 				
-				GameObject particleEffect = (GameObject)GameObject.Instantiate(finishedParticleEffect);
+				GameObject particleEffect = GameObject.Instantiate(finishedParticleEffect);
 				particleEffect.layer = votingFinishedButton.layer;
 				particleEffect.transform.localScale = Vector3.one;				
 				particleEffect.transform.position = votingFinishedButton.transform.position;
@@ -495,14 +494,14 @@ namespace TabTale.Zenmenia
 			}
 			
 			votingTip.SetActive(false);
-			// All five star fills are cleared first and then the first pTapedIndex are filled.
-			// pTapedIndex must stay within 0..5 to match the votingStars array.
+			// All five star fills are cleared first and then the first pStarCount are filled.
+			// pStarCount must stay within 0..5 to match the votingStars array.
 			for(int i = 0; i < 5; i++)
 			{
 				votingStars[i].transform.GetChild(0).localScale = Vector3.zero;
 			}
 			
-			for(int i = 0; i < pTapedIndex; i++)
+			for(int i = 0; i < pStarCount; i++)
 			{
 				votingStars[i].transform.GetChild(0).localScale = Vector3.one;
 			}
@@ -638,7 +637,7 @@ namespace TabTale.Zenmenia
 				mMainCamera.transform.localPosition = new Vector3(-1.6f, 3.8f, 15f);
 				mCharacterTrans.localPosition = Vector3.down * 10f;
 				
-				StartCoroutine(StartCheckStarNnum());
+				StartCoroutine(StartCheckStarNum());
 				break;
 				
 			case DanceStep.DesignStage:
@@ -841,7 +840,7 @@ namespace TabTale.Zenmenia
 			LeanTween.moveLocalY(votingJudgeUIParent, 0f, .3f);
 		}
 		
-		IEnumerator StartCheckStarNnum()
+		IEnumerator StartCheckStarNum()
 		{		
 			yield return new WaitForEndOfFrame();
 			
@@ -1141,8 +1140,8 @@ namespace TabTale.Zenmenia
 					{						
 						Vector3 playerPos = mCharacterTrans.GetChild(0).position;
 						playerPos.y = 1.2f;
-						Vector3 calPos = playerPos - mMainCamera.transform.position;
-						Quaternion lookRotation = Quaternion.LookRotation(calPos);
+						Vector3 lookDirection = playerPos - mMainCamera.transform.position;
+						Quaternion lookRotation = Quaternion.LookRotation(lookDirection);
 						mMainCamera.transform.rotation = lookRotation;
 					}
 					
@@ -1170,7 +1169,7 @@ namespace TabTale.Zenmenia
 			audioComp.Play();
 		}
 		
-		private void StopAnimBgMusic(bool pAtOnece = false)
+		private void StopAnimBgMusic(bool pAtOnce = false)
 		{
 			if(curMusicParent == null)
 				return;
@@ -1179,7 +1178,7 @@ namespace TabTale.Zenmenia
 			if(audioComp == null)
 				return;
 			
-			if(!pAtOnece)
+			if(!pAtOnce)
 			{
 				// The volume fades from 1 to 0 over one second. ChangeAudioVolume stops the source
 				// when the value reaches 0.
@@ -1271,11 +1270,11 @@ namespace TabTale.Zenmenia
 			audioComp.Stop();
 		}
 		
-		private void SetAnimPlayProgressUI(int pIndex, float pVaule)
+		private void SetAnimPlayProgressUI(int pIndex, float pValue)
 		{
 			// animPlayProcessUI needs a child Image for each of the 8 slots reset in DesignDance.
 			Image targetImage = animPlayProcessUI.transform.GetChild(pIndex).GetComponent<Image>();
-			targetImage.fillAmount = pVaule;
+			targetImage.fillAmount = pValue;
 		}
 		
 		IEnumerator StartRecordTime()
@@ -1338,10 +1337,10 @@ namespace TabTale.Zenmenia
 		private void RecordSceneModelsData()
 		{
 			// Each stage model's first child name is stored as that model's id.
-			DesignStageModelView[] DSMVs = environmentParent.GetComponentsInChildren<DesignStageModelView>();			
-			for( int i = 0; i < DSMVs.Length; i++ )
+			DesignStageModelView[] stageModelViews = environmentParent.GetComponentsInChildren<DesignStageModelView>();			
+			for( int i = 0; i < stageModelViews.Length; i++ )
 			{
-				gameData.curRecordVideoData.sceneModels += DSMVs[i].transform.GetChild(0).name + ";";
+				gameData.curRecordVideoData.sceneModels += stageModelViews[i].transform.GetChild(0).name + ";";
 			}
 		}
 		
