@@ -41,7 +41,7 @@ namespace TabTale.Zenmenia
         public GamePlayerDressController dressController { get; set; }
 
         [Inject]
-        public GameCommonNameButtonSignal nameButtonSingal { get; set; }
+        public GameCommonNameButtonSignal nameButtonSignal { get; set; }
 
         Text totalScoreText, fansScoreText;
         Image stageScoreImage, danceScoreImage, effectScoreImage, dressScoreImage, makeupScoreImage, hairSalonScoreImage;
@@ -49,7 +49,7 @@ namespace TabTale.Zenmenia
         protected override void OnRegister()
         {
             base.OnRegister();
-            nameButtonSingal.AddListener(ProcessNameButtonClicks);
+            nameButtonSignal.AddListener(ProcessNameButtonClicks);
             InitUIs();
         }
 
@@ -71,7 +71,7 @@ namespace TabTale.Zenmenia
                 Destroy(mCaptureSprite);
             }
             gameData.curRandomVideoData = null;
-            nameButtonSingal.RemoveListener(ProcessNameButtonClicks);
+            nameButtonSignal.RemoveListener(ProcessNameButtonClicks);
             base.OnUnRegister();
         }
 
@@ -115,7 +115,7 @@ namespace TabTale.Zenmenia
                     fansScoreText = scoreTextParent.transform.FindChild("Fans_Score").GetComponent<Text>();
                     fansScoreText.text = fansScore.ToString();
                     StartCoroutine(StartProcessScore());
-                    StartCoroutine(StartProcessSingleSocres());
+                    StartCoroutine(StartProcessSingleScores());
                     break;
 
                 case DanceStep.ViewVideo:
@@ -139,14 +139,14 @@ namespace TabTale.Zenmenia
                     Rect tempRect = previewVideoImage.GetComponent<RawImage>().uvRect;
                     if (isHighRate)
                     {
-                        float width = rectTransform.GetWidth() / (float)newTexture.width * (float)newTexture.height;
-                        tempRect.height = (float)rectTransform.GetHeight() / width;
+                        float scaledHeight = rectTransform.GetWidth() / newTexture.width * newTexture.height;
+                        tempRect.height = rectTransform.GetHeight() / scaledHeight;
                         tempRect.y = Mathf.Abs(1 - tempRect.height) / 2;
                     }
                     else
                     {
-                        float height = rectTransform.GetHeight() / (float)newTexture.height * (float)newTexture.width;
-                        tempRect.width = (float)rectTransform.GetWidth() / height;
+                        float scaledWidth = rectTransform.GetHeight() / newTexture.height * newTexture.width;
+                        tempRect.width = rectTransform.GetWidth() / scaledWidth;
                         tempRect.x = Mathf.Abs(1 - tempRect.width) / 2;
 
                     }
@@ -224,7 +224,7 @@ namespace TabTale.Zenmenia
             pluginManager.ShowTheatherResultFlurry("Hair", gameData.HairSalonScore.ToString());
 
             pluginManager.ShowTheatherResultFlurry("Total", totalScore.ToString());
-            // The 0.3 second wait matches the delay in StartProcessSingleSocres, so all bars start
+            // The 0.3 second wait matches the delay in StartProcessSingleScores, so all bars start
             // together.
             yield return new WaitForSeconds(0.3f);
 
@@ -280,9 +280,7 @@ namespace TabTale.Zenmenia
 
         void ProcessAddTotalScore(float pScore)
         {
-            string strNum = string.Empty;
-
-            totalScoreText.text = strNum + ((int)pScore).ToString();
+            totalScoreText.text = ((int)pScore).ToString();
         }
 
         void ProcessAddFansScore(float pScore)
@@ -293,7 +291,7 @@ namespace TabTale.Zenmenia
             fansScoreText.text = strNum + ((int)pScore).ToString();
         }
 
-        IEnumerator StartProcessSingleSocres()
+        IEnumerator StartProcessSingleScores()
         {
             yield return new WaitForSeconds(0.3f);
 
@@ -373,7 +371,7 @@ namespace TabTale.Zenmenia
                     // The popup closes before the follow-up signal is sent, so listeners act after
                     // it is gone.
                     GetComponent<AppModalView>().Close();
-                    nameButtonSingal.Dispatch("VotingFinishedToScore");
+                    nameButtonSignal.Dispatch("VotingFinishedToScore");
                     break;
             }
         }
