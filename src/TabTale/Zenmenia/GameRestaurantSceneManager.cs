@@ -38,9 +38,9 @@ namespace TabTale.Zenmenia
 		public UnityEngine.Animation forkAnims;
 
 		private bool 				isPlaying = false;
-		private string cake_frok_AnimaName = "prop_cake_chazi";
-		private string salad_frok_AnimaName = "prop_salad_chazi";
-		private string starPerfabName = "UIPrefabs/Gold";
+		private string cakeForkAnimName = "prop_cake_chazi";
+		private string saladForkAnimName = "prop_salad_chazi";
+		private string starPrefabName = "UIPrefabs/Gold";
 		private int restaurantValue = 0;
 		private int maxValue = 100;
 		private AnimatorStateInfo animatorInfo;
@@ -77,10 +77,10 @@ namespace TabTale.Zenmenia
 
 		private Dictionary<string,string> dicCharacterAnimAudio;
 
-		private int[] starVale = {35,25,20,18};
+		private int[] starValues = {35,25,20,18};
 
 		private int itemCompleteCount = 0;
-		private bool isPlaingIdle = false;
+		private bool isPlayingIdle = false;
 
 
 		// Use this for initialization
@@ -120,7 +120,7 @@ namespace TabTale.Zenmenia
 			//play music
 			soundManager.StopSoundLayer(SoundLayer.Music);
 			soundManager.PlaySound(CustomSoundMapping.Map.RoomBgMusic, SoundLayer.Music, true);
-			isPlaingIdle = true;
+			isPlayingIdle = true;
 			// Started by name so StopCoroutine("PlayIdleAnima") can cancel it later.
 			StartCoroutine("PlayIdleAnima");
 			mRestaurantPlayAniSignal.AddListener(PlayAni);
@@ -172,7 +172,7 @@ namespace TabTale.Zenmenia
 			if ( currentClipInfo[0].clip.name == mCurAnimName && !isRestarted )
 				return;
 
-			mCurAnimName = currentClipInfo[0].clip.name;;
+			mCurAnimName = currentClipInfo[0].clip.name;
 			string anAudio = GetCharacterAnimAudio( mCurAnimName );
 			if ( string.IsNullOrEmpty(anAudio) == true )
 			{
@@ -273,7 +273,7 @@ namespace TabTale.Zenmenia
 
 			gameRequestGiftSignal.RemoveListener(StopPlayIdleAnima);
 			giftGoldMoveFinishSignal.RemoveListener (SceneTimesAdd);
-			isPlaingIdle = false;
+			isPlayingIdle = false;
 			StopCoroutine("PlayIdleAnima");
 			mRestaurantPlayAniSignal.RemoveListener(PlayAni);
 			// The restaurant scene value is reset to 0 on leave.
@@ -348,7 +348,7 @@ namespace TabTale.Zenmenia
 			{
 				charaterAnimator.SetBool ("IsWin", false);
 			}
-			isPlaingIdle = false;
+			isPlayingIdle = false;
 			StopCoroutine ("PlayIdleAnima");
 			string animName= mCharacterRestaurantStateNames[itemid];
 			string animstateName = mCharacterRestaurantAniNames [itemid];
@@ -372,11 +372,11 @@ namespace TabTale.Zenmenia
 				soundManager.PlaySound(CustomSoundMapping.Map.EatJuice, SoundLayer.Main, false);
 				break;
 			case GameRestaurantItemId.Cake:
-				forkAnims.Play (cake_frok_AnimaName);
+				forkAnims.Play (cakeForkAnimName);
 				soundManager.PlaySound(CustomSoundMapping.Map.EatCake, SoundLayer.Main, false);
 				break;
 			case GameRestaurantItemId.Salad:
-				forkAnims.Play (salad_frok_AnimaName);
+				forkAnims.Play (saladForkAnimName);
 				soundManager.PlaySound(CustomSoundMapping.Map.EatSalad, SoundLayer.Main, false);
 				break;
 			}
@@ -418,7 +418,7 @@ namespace TabTale.Zenmenia
 				yield return new WaitForSeconds(animatorInfo.length);
 				charaterAnimator.SetBool ("IsWin", false);
 			}
-			isPlaingIdle = true;
+			isPlayingIdle = true;
 			StartCoroutine("PlayIdleAnima");
 		}
 
@@ -427,25 +427,25 @@ namespace TabTale.Zenmenia
 			ItemCompleteState [itemid] = true;
 			isPlaying = false;
 			mIsCanDragSignal.Dispatch (true);
-			int things = 0;
+			int starValue = 0;
 			// Star value falls with each visit: visit 1 gives 35, visit 2 gives 25, visit 3 gives
 			// 20, and anything else, including 0, gives 18.
 			switch (gameRecord.restaurantSceneTimes) {
 			case 1:
-				things = starVale [0];
+				starValue = starValues [0];
 				break;
 			case 2:
-				things = starVale [1];
+				starValue = starValues [1];
 				break;
 			case 3:
-				things = starVale [2];
+				starValue = starValues [2];
 				break;
 			default:
-				things = starVale [3];
+				starValue = starValues [3];
 				break;
 			}
 			// Sends the star count for this item (5) and the value for each star.
-			mGenerateStarSingal.Dispatch (GameGenerateItemCount [itemid],things);
+			mGenerateStarSingal.Dispatch (GameGenerateItemCount [itemid],starValue);
 		}
 		private IEnumerator PlayIdleAnima()
 		{
@@ -453,11 +453,10 @@ namespace TabTale.Zenmenia
 			if (itemCompleteCount < 5 && gameData.GetSceneValue(GameSceneId.Restaurant)<100) 
 			{
 				// The integer overload excludes the upper bound, so the wait is 4 to 8 seconds.
-				int num = UnityEngine.Random.Range (4, 9);
-				yield return new WaitForSeconds (num);
+				yield return new WaitForSeconds (UnityEngine.Random.Range (4, 9));
 				// Checked again after the wait because feeding or a gift request may have happened
 				// in the meantime.
-				if (isPlaingIdle && itemCompleteCount < 5 && gameData.GetSceneValue(GameSceneId.Restaurant) < 100) 
+				if (isPlayingIdle && itemCompleteCount < 5 && gameData.GetSceneValue(GameSceneId.Restaurant) < 100) 
 				{
 					charaterAnimator.SetBool (playAnimStateName, false);
 
@@ -466,20 +465,20 @@ namespace TabTale.Zenmenia
 					animatorInfo = charaterAnimator.GetCurrentAnimatorStateInfo (0);
 					// Leaves early when idle is cancelled, so it cannot block forever waiting for
 					// the look state.
-					while (!animatorInfo.IsName (lookAnimName) && isPlaingIdle) {
+					while (!animatorInfo.IsName (lookAnimName) && isPlayingIdle) {
 						animatorInfo = charaterAnimator.GetCurrentAnimatorStateInfo (0);
 						yield return new WaitForEndOfFrame ();
 					}
 					charaterAnimator.SetBool (lookStateName, false);
 
-					if (isPlaingIdle == false)
+					if (isPlayingIdle == false)
 						yield break;
 					if (itemCompleteCount >= 5)
 						yield break;
 					if (gameData.GetSceneValue (GameSceneId.Restaurant) >= 100)
 						yield break;
 					yield return new WaitForSeconds (animatorInfo.length);
-					while (isPlaingIdle) {
+					while (isPlayingIdle) {
 						if (itemCompleteCount >= 5)
 							yield break;
 						if (gameData.GetSceneValue (GameSceneId.Restaurant) >= 100)
