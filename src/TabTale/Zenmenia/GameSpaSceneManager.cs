@@ -50,7 +50,7 @@ namespace TabTale.Zenmenia
         private int spaStarScore = 13;
         private  GameSceneId mCurSceneId = GameSceneId.Spa;
 
-        #region infect
+        #region inject
         [Inject]
         public GamePlayerDressController dressController { get; set; }
 
@@ -95,7 +95,7 @@ namespace TabTale.Zenmenia
         public GameDesignFaceliftSignal designFaceSignal {get;set;}
 
         [Inject]
-        public GameDesignSkinColorByTextureSignal designSkinSingal {get;set;}
+        public GameDesignSkinColorByTextureSignal designSkinSignal {get;set;}
 
         [Inject]
         public GenerateStarSingal mGenerateStarSignal {get;set;}
@@ -154,11 +154,11 @@ namespace TabTale.Zenmenia
         /// <summary>
         /// 获取当前的类别
         /// </summary>
-        /// <param name="getCategory"></param>
-        private void GetCurrentCategory(CocoUICategoryData getCategory)
+        /// <param name="pCategoryData"></param>
+        private void GetCurrentCategory(CocoUICategoryData pCategoryData)
         {
 
-            targetCategoryType = getCategory.assetCategoryTypes[0];
+            targetCategoryType = pCategoryData.assetCategoryTypes[0];
         }
        
 
@@ -442,33 +442,32 @@ namespace TabTale.Zenmenia
         /// <param name="pTargetCategoryType"></param>
         void CategoryOverEvent(AssetCategoryType pTargetCategoryType)
         {
-            GameObject tmpObj;
             if (pTargetCategoryType == AssetCategoryType.Spa_Dry)
             {
-                tmpObj = Object.Instantiate(categoryOverEffectPrefab) as GameObject;
+                Object.Instantiate(categoryOverEffectPrefab);
 				return;
             }
-			GameObject targetObj = Object.Instantiate(categoryOverEffectPrefab) as GameObject;
+			Object.Instantiate(categoryOverEffectPrefab);
 			List<AssetCategoryType> lastHideCategories = new List<AssetCategoryType>();
-			float tmpFloat = 1f;
+			float gridDirection = 1f;
 
 			switch (pTargetCategoryType) {
 			case AssetCategoryType.Spa_Cleanser:
 			case AssetCategoryType.Spa_Mask:
 			case AssetCategoryType.Spa_Nosestrip:
-				tmpFloat = -1f;
+				gridDirection = -1f;
 				break;
 			case AssetCategoryType.Spa_Pimple:
-				tmpFloat = -1f;
+				gridDirection = -1f;
 				lastHideCategories.Add (AssetCategoryType.Spa_PimpleSwab);
 				break;
 			case AssetCategoryType.Spa_PimpleSwab:
-				tmpFloat = -1f;
+				gridDirection = -1f;
 				lastHideCategories.Add (AssetCategoryType.Spa_Pimple);
 				break;
 			}
 
-			LeanTween.moveLocalY (targetCategoryGridObj, 176 * tmpFloat, 0.2f).setEase (LeanTweenType.easeOutQuad);
+			LeanTween.moveLocalY (targetCategoryGridObj, 176 * gridDirection, 0.2f).setEase (LeanTweenType.easeOutQuad);
 			if (gameData.listSpaOverCategory.Contains (pTargetCategoryType)) {
 				return;
 			}
