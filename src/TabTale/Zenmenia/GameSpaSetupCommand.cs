@@ -82,7 +82,7 @@ namespace TabTale.Zenmenia
 			// The pimple base goes on layer 1 under LipGloss and the swab version on layer 101
 			// under PimpleSwab, both at the same positions.
 			makeupPaintKit.CurrentStepType = MakeupStepType.LipGloss;
-			makeupPaintKit.SetCurrentCanvasLayer (1);
+			makeupPaintKit.SetCurrentCanvasLayer (MakeupCanvasLayer.LipsArea1);
 
 			makeupPaintKit.CurrentBrush = new CocoMakeupBrush (mainMask);
 			makeupPaintKit.CurrentPaintMask = new CocoMakeupMask (mainMask);
@@ -100,7 +100,7 @@ namespace TabTale.Zenmenia
 			mainMask = Resources.Load (spriteStr, typeof(Texture)) as Texture2D;
 			
 			makeupPaintKit.CurrentStepType = MakeupStepType.PimpleSwab;
-			makeupPaintKit.SetCurrentCanvasLayer (101);
+			makeupPaintKit.SetCurrentCanvasLayer (MakeupCanvasLayer.Mark);
 
 			makeupPaintKit.CurrentBrush = new CocoMakeupBrush (mainMask);
 			makeupPaintKit.CurrentPaintMask = new CocoMakeupMask (mainMask);
