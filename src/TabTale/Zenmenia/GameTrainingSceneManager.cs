@@ -194,9 +194,9 @@ namespace TabTale.Zenmenia
             // it.
             modalityManager.Add(new AppModalHandle("UIPrefabs/TrainingSelectPrefab"), true, false);
         }
-        private void SetTrainingType(TrainingGameType mType)
+        private void SetTrainingType(TrainingGameType pType)
         {
-            mTrainingGameType = mType;
+            mTrainingGameType = pType;
         }
         void StopGame()
         {
@@ -217,11 +217,11 @@ namespace TabTale.Zenmenia
         }
         private void GenerateScoreImage()
         {
-            GameObject mObj = Instantiate(Resources.Load("UIPrefabs/ScoreParent", typeof(GameObject))) as GameObject;
-            mObj.transform.SetParent(scoreParentTrans);
+            GameObject scoreObj = Instantiate(Resources.Load("UIPrefabs/ScoreParent", typeof(GameObject))) as GameObject;
+            scoreObj.transform.SetParent(scoreParentTrans);
             // Each score effect appears 200 units below the centre of scoreParentTrans.
-            mObj.transform.localPosition = new Vector3(0, -200f, 0);
-            mObj.transform.localScale = Vector3.one;
+            scoreObj.transform.localPosition = new Vector3(0, -200f, 0);
+            scoreObj.transform.localScale = Vector3.one;
         }
 
         private void OpenGiftPanel(GameSceneId gameSceneID)
