@@ -10,13 +10,13 @@ namespace TabTale.Zenmenia
 		public GameObject 					roleSelectedEffect;
 		public Camera 						mainCamera;
 
-		private Vector3 						mOrignCharacterEulerAngles 	= new Vector3 (0, 180, 0);
+		private Vector3 						mOriginCharacterEulerAngles 	= new Vector3 (0, 180, 0);
 		private Transform 						mCharacterTrans 			= null;
 		private bool							isCharacterRootEnable;
 		private GameCharacterController 		mMainCharacterController	= null;
 		private GameHomeCharacterView[] 		tGameHomeCharacterView;
 		private Transform tTransform;
-		private Vector3 mOrignEuler = Vector3.one;
+		private Vector3 mOriginEuler = Vector3.one;
 
 		[Inject]
 		public GameData gameData { get; set; }
@@ -108,7 +108,7 @@ namespace TabTale.Zenmenia
 				if(Physics.Linecast(startPoint,endPoint , out hitInfo))
 				{
 					tTransform = hitInfo.collider.transform;
-					mOrignEuler = tTransform.localEulerAngles;
+					mOriginEuler = tTransform.localEulerAngles;
 				}
 				break;
 			case ContinuousGesturePhase.Updated:
@@ -122,13 +122,13 @@ namespace TabTale.Zenmenia
 			case ContinuousGesturePhase.Ended:
 				// Vector3.one marks "no drag target captured"; a character whose real starting
 				// rotation is exactly (1,1,1) would not spring back.
-				if(null != tTransform && mOrignEuler!=Vector3.one)
+				if(null != tTransform && mOriginEuler!=Vector3.one)
 				{
 					// Tweens back to the angles captured at drag start over 0.2 seconds, so a spun
 					// character always returns to its facing pose.
-					LeanTween.rotateLocal(tTransform.gameObject, mOrignEuler, 0.2f);
+					LeanTween.rotateLocal(tTransform.gameObject, mOriginEuler, 0.2f);
 					tTransform = null;
-					mOrignEuler = Vector3.one;
+					mOriginEuler = Vector3.one;
 				}
 				break;
 			}
@@ -205,7 +205,7 @@ namespace TabTale.Zenmenia
 		string[] roleName=new string[]{"Ada","Bella","Kelly","Regina"};
 		GameCharacterTypes[] roleType=new GameCharacterTypes[]{GameCharacterTypes.Ada,GameCharacterTypes.Bella,GameCharacterTypes.Kelly,GameCharacterTypes.Regina};
 		float[] rolePosX=new float[]{996.5f,998.8f,1001.2f,1003.8f};
-		private IEnumerator CreateRole(int pIndex,Action fun)
+		private IEnumerator CreateRole(int pIndex,Action pOnCreated)
 		{
 			string roleName = this.roleName[pIndex];
 
@@ -234,8 +234,8 @@ namespace TabTale.Zenmenia
 			GameRoleAnimControllerView mRoleAnimController = characterController.gameObject.AddComponent<GameRoleAnimControllerView> ();
 			mRoleAnimController.gameCharacterTypes = roleType;
 			mRoleAnimController.roleSelectEffect = this.roleSelectedEffect;
-			if(null!=fun)
-				fun ();
+			if(null!=pOnCreated)
+				pOnCreated ();
 		}
 	}
 }
