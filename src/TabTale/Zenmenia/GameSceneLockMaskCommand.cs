@@ -13,7 +13,7 @@ namespace TabTale.Zenmenia
 	/// </summary>
 	public class GameSceneLockMaskCommand : strange.extensions.command.impl.Command
 	{
-		private static string perfabPath = "UIPrefabs/SceneLockMaskPerfab";
+		private static string prefabPath = "UIPrefabs/SceneLockMaskPerfab";
 
 		
 		[Inject]
@@ -38,7 +38,7 @@ namespace TabTale.Zenmenia
 			// The theatre shows its own limit popup while it is locked.
 			if(mainCtrl.getCurSceneLock && mainCtrl.gameData.currentSceneId != GameSceneId.Show)
 			{
-				modalityManager.Add(new AppModalHandle(perfabPath,IModalMaskType.NonMasked),true,false);
+				modalityManager.Add(new AppModalHandle(prefabPath,IModalMaskType.NonMasked),true,false);
 				if(autoToStore)
 				{
 					// The value 1 is positive, so the overlay view will schedule the automatic

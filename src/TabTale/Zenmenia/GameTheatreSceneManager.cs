@@ -15,11 +15,11 @@ namespace TabTale.Zenmenia
 			if (Input.GetKey(KeyCode.A) == true && mIsPlaying == false) 
 			{
 				mIsPlaying = true;
-				StartCoroutine(PlayCharaterAnimation());
+				StartCoroutine(PlayCharacterAnimation());
 			}
 		}
 
-		IEnumerator PlayCharaterAnimation()
+		IEnumerator PlayCharacterAnimation()
 		{
 			// The loop runs once per clip on the component, but indexes sequence, so the clip
 			// count must not exceed the sequence length.
