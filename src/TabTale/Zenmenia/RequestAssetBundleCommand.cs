@@ -16,7 +16,7 @@ namespace TabTale.Zenmenia
 	/// </summary>
 	public class RequestAssetBundleCommand : Command
 	{
-		private int downloadMessionFinishNum = 0;
+		private int downloadMissionFinishNum = 0;
 
 		[Inject]
 		public CocoAssetData clothAssetData {get;set;}
@@ -82,7 +82,7 @@ namespace TabTale.Zenmenia
 			for (int i = 0; i < tMats.Length; i++) {
 				// Each material is copied before its shader is looked up again by name and
 				// replaced when found.
-				var tShaderMat = GameObject.Instantiate (tMats [i]) as Material;
+				var tShaderMat = GameObject.Instantiate (tMats [i]);
 				var tShader = Shader.Find (tShaderMat.shader.name);
 				if (tShader != null) {
 					tShaderMat.shader = tShader;
@@ -98,10 +98,10 @@ namespace TabTale.Zenmenia
 		}
 
 		private void OnDownloadFinished () {
-			downloadMessionFinishNum++;
+			downloadMissionFinishNum++;
 			// The first of the two coroutines to finish returns here; only the second dispatches
 			// and releases.
-			if (downloadMessionFinishNum < 2) {
+			if (downloadMissionFinishNum < 2) {
 				return;
 			}
 

@@ -55,9 +55,9 @@ namespace TabTale.Zenmenia
 						www.Dispose();
 						break;
 					default:
-						var dressUrl0 = dressController.assetBundlePath + cocoAssetData.targetIconPaths [i];
-						yield return dressController.StartCoroutine(dressController.DownloadAssetBundle (cocoAssetData.targetAssetId, dressUrl0, cocoAssetData.targetVersion));
-						var ab = dressController.GetAssetBundle (dressUrl0, cocoAssetData.targetVersion);
+						var bundleUrl = dressController.assetBundlePath + cocoAssetData.targetIconPaths [i];
+						yield return dressController.StartCoroutine(dressController.DownloadAssetBundle (cocoAssetData.targetAssetId, bundleUrl, cocoAssetData.targetVersion));
+						var ab = dressController.GetAssetBundle (bundleUrl, cocoAssetData.targetVersion);
 
 						if (ab != null) {
 							if (ab.mainAsset != null) {
@@ -68,7 +68,7 @@ namespace TabTale.Zenmenia
 						}
 						// Waits one frame before the bundle is unloaded.
 						yield return new WaitForEndOfFrame ();
-						dressController.StartCoroutine (dressController.UnloadByCoro (dressUrl0, cocoAssetData.targetVersion, false));
+						dressController.StartCoroutine (dressController.UnloadByCoro (bundleUrl, cocoAssetData.targetVersion, false));
 						break;
 					}
 				}
