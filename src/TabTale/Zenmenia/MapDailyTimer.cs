@@ -38,8 +38,7 @@ namespace TabTale.Zenmenia
 					// If the label is destroyed, the coroutine stops without hiding trans.
 					yield break;
 				}
-				string timeRemaining = string.Format ("{0:D2}:{1:D2}:{2:D2}", remainingTime.Hours, remainingTime.Minutes, remainingTime.Seconds);
-				text.text = timeRemaining;
+				text.text = string.Format ("{0:D2}:{1:D2}:{2:D2}", remainingTime.Hours, remainingTime.Minutes, remainingTime.Seconds);
 				yield return new WaitForSeconds (1.0f);
 				remainingTime = mainCtrl.dailyRemaining;
 			}
