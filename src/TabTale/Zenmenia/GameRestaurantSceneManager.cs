@@ -350,14 +350,14 @@ namespace TabTale.Zenmenia
 			}
 			isPlayingIdle = false;
 			StopCoroutine ("PlayIdleAnima");
-			string animName= mCharacterRestaurantStateNames[itemid];
-			string animstateName = mCharacterRestaurantAniNames [itemid];
+			string eatStateName= mCharacterRestaurantStateNames[itemid];
+			string eatAnimName = mCharacterRestaurantAniNames [itemid];
 			// Counted when the animation starts, not when it finishes, so the idle checks see the
 			// new total at once.
 			itemCompleteCount ++;
 			charaterAnimator.SetBool (lookStateName, false);
 			charaterAnimator.SetBool(playAnimStateName,true);
-			charaterAnimator.SetBool (animName, true);
+			charaterAnimator.SetBool (eatStateName, true);
 			// itemAnims is indexed by the enum value minus one, so item ids must start at 1 and
 			// the array must follow enum order.
 			itemAnims [(int)itemid-1].Play ();
@@ -383,12 +383,12 @@ namespace TabTale.Zenmenia
 			animatorInfo = charaterAnimator.GetCurrentAnimatorStateInfo(0);
 			// Wait until the animator has actually entered the eat state before clearing the
 			// triggers; clearing them earlier could stop the transition from happening.
-			while (!animatorInfo.IsName(animstateName))
+			while (!animatorInfo.IsName(eatAnimName))
 			{
 				animatorInfo = charaterAnimator.GetCurrentAnimatorStateInfo(0);
 				yield return new WaitForEndOfFrame();
 			}
-			charaterAnimator.SetBool(animName,false);
+			charaterAnimator.SetBool(eatStateName,false);
 			charaterAnimator.SetBool(playAnimStateName,false);
 			// animatorInfo is read again only inside the loop, so one more frame passes after the
 			// eat state is left before PlayAniFinish runs.
