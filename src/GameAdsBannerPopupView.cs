@@ -52,7 +52,7 @@ public class GameAdsBannerPopupView : TabTale.GameView {
 
     public void popupViewDisAppear()
     {
-        ((Graphic)grayBg.GetComponent<Image>()).color = Color.clear;
+        grayBg.GetComponent<Image>().color = Color.clear;
         // Ignoring time scale keeps the tween running while the game is paused. On completion the
         // modal closes and the close signal fires.
         LeanTween.scale(scaleParent, Vector3.zero, 0.5f).setIgnoreTimeScale(true).setEase(LeanTweenType.easeInBack).setOnComplete(popupDisappear);
@@ -60,7 +60,7 @@ public class GameAdsBannerPopupView : TabTale.GameView {
 
     public void ClickImagepopupViewDisAppear()
     {
-        ((Graphic)grayBg.GetComponent<Image>()).color = Color.clear;
+        grayBg.GetComponent<Image>().color = Color.clear;
         // Shorter, linear variant of the close tween.
         LeanTween.scale(scaleParent, Vector3.zero, 0.4f).setIgnoreTimeScale(true).setEase(LeanTweenType.linear).setOnComplete(popupDisappear);
     }

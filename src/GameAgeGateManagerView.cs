@@ -170,7 +170,7 @@ public class GameAgeGateManagerView : MonoBehaviour
         curAge = -1;
         for (int i = minAge; i <= maxAge; i++)
         {
-            GameObject item = UnityEngine.Object.Instantiate(itemPrefab) as GameObject;
+            GameObject item = UnityEngine.Object.Instantiate(itemPrefab);
             item.name = itemPrefab.name + "_" + i;
             item.transform.SetParent(itemUIParent);
             item.transform.localScale = Vector3.one;

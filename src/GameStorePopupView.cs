@@ -46,7 +46,7 @@ public class GameStorePopupView : GameView {
 
     public void popupViewDisAppear()
     {
-        ((Graphic)grayBg.GetComponent<Image>()).color = Color.clear;
+        grayBg.GetComponent<Image>().color = Color.clear;
         LeanTween.scale(scaleParent, Vector3.zero, 0.5f).setIgnoreTimeScale(true).setEase(LeanTweenType.easeInBack).setOnComplete(popupDisappear);
     }
 

@@ -823,7 +823,7 @@ namespace TabTale
                 GameObject lGo;
 
                 if (pPrefab != null)
-                    lGo = UnityEngine.Object.Instantiate(pPrefab) as GameObject;
+                    lGo = UnityEngine.Object.Instantiate(pPrefab);
                 else
                     lGo = new GameObject();
 
