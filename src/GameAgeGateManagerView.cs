@@ -24,7 +24,7 @@ public class GameAgeGateManagerView : MonoBehaviour
     public float clickScrollSpeed = 15f;
     public float dragScrollSpeed = 15f;
 
-    private Vector3 recrodPos = Vector2.zero;
+    private Vector3 recordPos = Vector2.zero;
     private Vector2 startDragPos = Vector3.zero;
     public float dragFactor = 10f;
 
@@ -128,12 +128,12 @@ public class GameAgeGateManagerView : MonoBehaviour
                 break;
             case "AgeGateUp":
                 {
-                    onClickArrawButton(true);
+                    onClickArrowButton(true);
                 }
                 break;
             case "AgeGateDown":
                 {
-                    onClickArrawButton(false);
+                    onClickArrowButton(false);
                 }
                 break;
             case "age_skip":
@@ -166,7 +166,7 @@ public class GameAgeGateManagerView : MonoBehaviour
     /// </summary>
     private void InitAgeItems()
     {
-        int defualtAge = curAge;
+        int defaultAge = curAge;
         curAge = -1;
         for (int i = minAge; i <= maxAge; i++)
         {
@@ -181,14 +181,14 @@ public class GameAgeGateManagerView : MonoBehaviour
 
             // Each new item sits one itemSizeY below the previous one, so the defaultAge-th item
             // created lands at y = 0.
-            item.transform.localPosition = Vector3.up * itemSizeY * (defualtAge - ageGateItemList.Count);
+            item.transform.localPosition = Vector3.up * itemSizeY * (defaultAge - ageGateItemList.Count);
             CheckoutItemPos(item);
 
             var showText = item.GetComponentInChildren<Text>();
             showText.text = endAge.ToString();
 
             //出现时的默认年龄段
-            if (!setDefaultAge && i == defualtAge)
+            if (!setDefaultAge && i == defaultAge)
             {
                 endAge = -1;
                 showText.text = "--";
@@ -281,7 +281,7 @@ public class GameAgeGateManagerView : MonoBehaviour
         }
     }
 
-    private void onClickArrawButton(bool pIsUp)
+    private void onClickArrowButton(bool pIsUp)
     {
         // The rail is offset by one item, so the list scrolls exactly one itemSizeY as the rail
         // returns.
@@ -305,7 +305,7 @@ public class GameAgeGateManagerView : MonoBehaviour
     {
         dragToScrollitems = false;
         isDragItems = true;
-        recrodPos = eventData.position;
+        recordPos = eventData.position;
         startDragPos = eventData.position;
         startTime = Time.time;
         clickToScrollItems = false;
@@ -333,8 +333,8 @@ public class GameAgeGateManagerView : MonoBehaviour
         // centered on an item.
         for (int i = 0; i < ageGateItemList.Count; i++)
         {
-            var exceptList = ageGateItemList[i].transform.position;
-            float absDis = Mathf.Abs(exceptList.y - dragRolerTrans.position.y);
+            var itemPos = ageGateItemList[i].transform.position;
+            float absDis = Mathf.Abs(itemPos.y - dragRolerTrans.position.y);
             if (absDis < targetDis)
             {
                 targetDis = absDis;
@@ -372,19 +372,19 @@ public class GameAgeGateManagerView : MonoBehaviour
 
         // The blend is 0 at the center and 1 at one item away or more. At y = 30 with itemSizeY 60
         // it is 0.5, which gives a scale of 1.1.
-        float blemdValue = Mathf.Clamp(Mathf.Abs(pItem.transform.localPosition.y) / itemSizeY, 0, 1);
-        Vector3 blendScale = fromScale - (fromScale - toScale) * blemdValue;
+        float blendValue = Mathf.Clamp(Mathf.Abs(pItem.transform.localPosition.y) / itemSizeY, 0, 1);
+        Vector3 blendScale = fromScale - (fromScale - toScale) * blendValue;
         pItem.GetComponentInChildren<Text>().transform.localScale = blendScale;
 
         // At the center the text takes fromColor; one item away or more, it takes toColor.
-        Color blendColor = fromColor - (fromColor - toColor) * blemdValue;
+        Color blendColor = fromColor - (fromColor - toColor) * blendValue;
         pItem.GetComponentInChildren<Text>().color = blendColor;
     }
 
     private void SetCurAge()
     {
         float minAbsY = float.MaxValue;
-        GameObject minObjectObj = null;
+        GameObject nearestItem = null;
 
         for (int i = 0; i < ageGateItemList.Count; i++)
         {
@@ -392,15 +392,15 @@ public class GameAgeGateManagerView : MonoBehaviour
             if (absY < minAbsY)
             {
                 minAbsY = absY;
-                minObjectObj = ageGateItemList[i];
+                nearestItem = ageGateItemList[i];
             }
         }
 
-        if (minObjectObj == null)
+        if (nearestItem == null)
         {
             return;
         }
-        curAge = minObjectObj.GetComponent<GameAgeGateDragView>().targetAge;
+        curAge = nearestItem.GetComponent<GameAgeGateDragView>().targetAge;
         // The blocker over the OK button is shown while the "--" placeholder (-1) is selected.
         disableOkButton.SetActive(curAge < 0);
     }
