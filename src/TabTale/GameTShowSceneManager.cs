@@ -87,7 +87,7 @@ namespace TabTale
             private Vector3[] mCharacterParagraph2PathsPos = null; //第二段路上路径上的点的坐标
             private Vector3[] mCharacterParagraph3PathsPos = null; //第三段路上路径上的点的坐标
             private Vector3[] mCharacterParagraph4PathsPos = null; //第四段路上路径上的点的坐标
-			private Vector3[][] mCHaracterParagraphPaths = null;//每段路的路径点坐标
+			private Vector3[][] mCharacterParagraphPaths = null;//每段路的路径点坐标
 
 			public RuntimeAnimatorController mCharacterAnimatorController;//人物的AnimatorController
 			private GamePlayerControl mPlayerControl;//人物的GamePlayerControl
@@ -122,10 +122,10 @@ namespace TabTale
 			public Animation barEffect;
 			public GameObject ScoreObj;
 
-            private int[] TpoesIndexs;
+            private int[] TPoseIndexes;
             private System.Collections.ArrayList PosIndexArr = new System.Collections.ArrayList();
             private bool mIsShowTpos = false;
-            private bool mTuritalFinished = true;
+            private bool mTutorialFinished = true;
 			protected override void Awake()
 			{
                 base.Awake();
@@ -165,23 +165,23 @@ namespace TabTale
                 mUICanvas = GameObject.Find("Canvas_TShow");
                 // Pose numbers 0 to 3 stand for the four pose animations, which are named by
                 // number plus 1.
-                TpoesIndexs = new int[] { 0, 1, 2, 3 };
-                randTopesIndex();
+                TPoseIndexes = new int[] { 0, 1, 2, 3 };
+                randTPoseIndex();
 			}
             /// <summary>
             /// Shuffles the four pose numbers by swapping each slot with a random slot.
-            /// showTPosAnis reads TpoesIndexs[paragraph], so the array must have at least one entry
+            /// showTPosAnis reads TPoseIndexes[paragraph], so the array must have at least one entry
             /// per paragraph path, and each paragraph gets a different pose.
             /// </summary>
-            private void randTopesIndex()
+            private void randTPoseIndex()
             {
                 int randNum = UnityEngine.Random.Range(0, 4);
-                for (int i = 0; i < TpoesIndexs.Length; i++)
+                for (int i = 0; i < TPoseIndexes.Length; i++)
                 {
-                    randNum = UnityEngine.Random.Range(0, TpoesIndexs.Length);
-                    int temp = TpoesIndexs[i];
-                    TpoesIndexs[i] = TpoesIndexs[randNum];
-                    TpoesIndexs[randNum] = temp;
+                    randNum = UnityEngine.Random.Range(0, TPoseIndexes.Length);
+                    int temp = TPoseIndexes[i];
+                    TPoseIndexes[i] = TPoseIndexes[randNum];
+                    TPoseIndexes[randNum] = temp;
                 }
             }
            
@@ -221,7 +221,7 @@ namespace TabTale
 					mCharacterParagraph4PathsPos[i] = mCharacterParagraph4Paths[i].localPosition;
 				}
 				//一共有四段路
-				mCHaracterParagraphPaths = new Vector3[][] { mCharacterParagraph1PathsPos, mCharacterParagraph2PathsPos, mCharacterParagraph3PathsPos, mCharacterParagraph4PathsPos };
+				mCharacterParagraphPaths = new Vector3[][] { mCharacterParagraph1PathsPos, mCharacterParagraph2PathsPos, mCharacterParagraph3PathsPos, mCharacterParagraph4PathsPos };
 				//开始舞蹈
 				StartCoroutine("startTShow");
 				// Enter means the entry walk is running. Back presses and app resume treat this
@@ -296,7 +296,7 @@ namespace TabTale
 				mTShowSendScoreSignal.RemoveListener(addScore);
 				mTShowCameraEffectSignal.RemoveListener(ShowCameraEffect);
 				mScoreBarFullSignal.RemoveListener(scoreBarFull);
-				storePopupCloseSignal.RemoveListener(OnStorePopupUpClosed);
+				storePopupCloseSignal.RemoveListener(OnStorePopupClosed);
 				UnSubscribeFromBackButtonEvent();
                 gameData.TShowScore = 0;
 				// Coroutines and the character's tweens are stopped before its transform is reset.
@@ -369,7 +369,7 @@ namespace TabTale
                 case GameButtonID.TShow_Finish_OK:
 					break;
                 case GameButtonID.TShow_Turital_OK:
-                    mTuritalFinished = true;
+                    mTutorialFinished = true;
                     break;
 				}
 			}
@@ -492,12 +492,12 @@ namespace TabTale
             }
             IEnumerator showTPosAnis(int pTimer)
             {
-                string lAniName = gameData.getTShowTpoesAniName(TpoesIndexs[pTimer] + 1);
-                mAnimator.SetInteger("TPose", TpoesIndexs[pTimer] + 1);
+                string lAniName = gameData.getTShowTpoesAniName(TPoseIndexes[pTimer] + 1);
+                mAnimator.SetInteger("TPose", TPoseIndexes[pTimer] + 1);
                 animatorInfo = mAnimator.GetCurrentAnimatorStateInfo(0);
                 // Started by name so that StopCoroutine by the same name can end the camera move
                 // when the pose ends.
-                StartCoroutine("setTPosCamera", TpoesIndexs[pTimer]);
+                StartCoroutine("setTPosCamera", TPoseIndexes[pTimer]);
                 while (true)
                 {
                     if (animatorInfo.IsName(lAniName))
@@ -567,18 +567,17 @@ namespace TabTale
                     return;
                 }
                 mPause = true;
-                AppModalHandle pauseHanle = new AppModalHandle("UIPrefabs/TShow_Pause_Prefab");
-				IModalHandle handle = modalityManager.Add(pauseHanle, true, false);
+				IModalHandle handle = modalityManager.Add(new AppModalHandle("UIPrefabs/TShow_Pause_Prefab"), true, false);
 				// WaitForSeconds runs on scaled time, so setting the time scale to 0 stalls the
 				// show coroutines until Continue or Map sets it back to 1. Loops that wait with
 				// WaitForEndOfFrame still run every frame.
 				Time.timeScale = 0;
                 
             }
-            IEnumerator CameraWithCharacterMove(Vector3 pOffest, int index)
+            IEnumerator CameraWithCharacterMove(Vector3 pOffset, int index)
             {
                 // Here the temporary parent starts at the camera's current pose and then follows
-                // the character plus pOffest until the walk ends. The camera and its temporary
+                // the character plus pOffset until the walk ends. The camera and its temporary
                 // parent are then released.
                 GameObject lTempObj = new GameObject("Temp_CameraParent");
                 lTempObj.transform.localEulerAngles = Vector3.zero;
@@ -596,7 +595,7 @@ namespace TabTale
                 mCameraWalkAni.Play("walk00" + index);
                 while (mIsWalk == true)
                 {
-                    lTempObj.transform.localPosition = mCharacterTrans.localPosition + pOffest;
+                    lTempObj.transform.localPosition = mCharacterTrans.localPosition + pOffset;
                     mMainCamera.transform.localPosition = lCameraTrans.localPosition;
                     lCameraTargetTrans.localPosition += mCharacterTrans.localPosition;
                     mMainCamera.transform.LookAt(lCameraTargetTrans);
@@ -681,7 +680,7 @@ namespace TabTale
                
 			}
             private bool storePopupShowing= false;
-            private void OnStorePopupUpClosed()
+            private void OnStorePopupClosed()
             {
                 // Only a close that happens after the scene lock has cleared releases the wait in
                 // startTShow.
@@ -698,7 +697,7 @@ namespace TabTale
 					if (gameMainController.getCurSceneLock == true)
 					{
 						storePopupShowing = true;
-						storePopupCloseSignal.AddListener(OnStorePopupUpClosed);
+						storePopupCloseSignal.AddListener(OnStorePopupClosed);
 					}
 					while (gameMainController.getCurSceneLock == true)
 					{
@@ -711,7 +710,7 @@ namespace TabTale
                     }
                     // The listener is removed here, and again in OnUnRegister in case the scene
                     // leaves while still waiting.
-                    storePopupCloseSignal.RemoveListener(OnStorePopupUpClosed);
+                    storePopupCloseSignal.RemoveListener(OnStorePopupClosed);
                     gameData.curMsg = PhoneMsgType.LoseMain;
 				mAnimator.SetInteger("Fall", 0);
                 Transform lCameraTrans = GameObject.FindWithTag("TShowCameraPos").transform;
@@ -738,10 +737,10 @@ namespace TabTale
                     // The first-time flag is cleared before the tutorial opens, so the tutorial is
                     // shown only once even if the scene is left during it.
                     recordStateModel.SetFirstEnteredScene(GameSceneId.Show, false);
-                    mTuritalFinished = false;
+                    mTutorialFinished = false;
                     modalityManager.Add(new AppModalHandle("UIPrefabs/TShow_Turital_Prefab"), true);
                     // Released by the tutorial's OK button through ProcessButtonClicks.
-                    while (mTuritalFinished == false)
+                    while (mTutorialFinished == false)
                     {
                         yield return new WaitForEndOfFrame();
                     }
@@ -752,7 +751,7 @@ namespace TabTale
 				StartCoroutine(showOrHidePause(true));
 				mSceneStatus = TShowSceneStatus.Show;
 				int i = 0;
-				while (i < mCHaracterParagraphPaths.Length)
+				while (i < mCharacterParagraphPaths.Length)
 				{
                     // Fireworks are on during the second and third paragraphs only.
                     if (i == 1)
@@ -775,9 +774,9 @@ namespace TabTale
                         barEffect.Stop();
                     }
                     // This reuses the same speed, so longer paragraphs take longer to walk.
-                    lPathLength = getPathLength(mCHaracterParagraphPaths[i]);
+                    lPathLength = getPathLength(mCharacterParagraphPaths[i]);
                     lTime = lPathLength / CharacterSpeed;//总时间
-					walk(mCHaracterParagraphPaths[i], lTime);
+					walk(mCharacterParagraphPaths[i], lTime);
                     StartCoroutine(showDanceButton());
                     StartCoroutine(CameraWithCharacterMove(Vector3.zero,i+1));
                     while (mIsWalk == true)
