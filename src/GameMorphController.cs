@@ -59,19 +59,19 @@ public class GameMorphController : TabTale.GameView
 		switch (pStep)
 		{
 			case DesignFaceStep.Face:
-				SetSignalMorphValue(pIndex, 6, AssetCategoryType.Basic_Head);
+				SetSingleMorphValue(pIndex, 6, AssetCategoryType.Basic_Head);
 				break;
 			case DesignFaceStep.Eye:
-				SetSignalMorphValue(pIndex, 18, AssetCategoryType.Basic_Head);
-				SetSignalMorphValue(pIndex, 0, AssetCategoryType.Makeup_Eyecolor);
-				SetSignalMorphValue(pIndex, 0, AssetCategoryType.Makeup_Eyelash);
-				SetSignalMorphValue(pIndex, 0, AssetCategoryType.Makeup_EyeShadow);
+				SetSingleMorphValue(pIndex, 18, AssetCategoryType.Basic_Head);
+				SetSingleMorphValue(pIndex, 0, AssetCategoryType.Makeup_Eyecolor);
+				SetSingleMorphValue(pIndex, 0, AssetCategoryType.Makeup_Eyelash);
+				SetSingleMorphValue(pIndex, 0, AssetCategoryType.Makeup_EyeShadow);
 				break;
 			case DesignFaceStep.Nose:
-				SetSignalMorphValue(pIndex, 12, AssetCategoryType.Basic_Head);
+				SetSingleMorphValue(pIndex, 12, AssetCategoryType.Basic_Head);
 				break;
 			case DesignFaceStep.Mouth:
-				SetSignalMorphValue(pIndex, 0, AssetCategoryType.Basic_Head);
+				SetSingleMorphValue(pIndex, 0, AssetCategoryType.Basic_Head);
 				break;
 			case DesignFaceStep.Skin:
 				SetSkinColorValue(pIndex, AssetCategoryType.Basic_Head);
@@ -80,7 +80,7 @@ public class GameMorphController : TabTale.GameView
 		}
 	}
 
-	private void SetSignalMorphValue(int pIndex, int pStartIndex, AssetCategoryType pType)
+	private void SetSingleMorphValue(int pIndex, int pStartIndex, AssetCategoryType pType)
 	{
 		GameCharacterController controller = transform.GetComponent<GameCharacterController>();
 		if (controller == null)

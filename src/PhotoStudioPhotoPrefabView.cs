@@ -62,14 +62,14 @@ public class PhotoStudioPhotoPrefabView : GameView
 
         // Widths are scaled by the screen aspect so the frame and photo keep the screen's shape at
         // their set height.
-        float extraSpace1 = Screen.width * (mPhotoImageBG.rectTransform.GetHeight() / Screen.height);
-        mPhotoImageBG.rectTransform.SetWidth(extraSpace1);
-        float extraSpace2 = Screen.width * (mPhotoImage.rectTransform.GetHeight() / Screen.height);
+        float bgWidth = Screen.width * (mPhotoImageBG.rectTransform.GetHeight() / Screen.height);
+        mPhotoImageBG.rectTransform.SetWidth(bgWidth);
+        float photoWidth = Screen.width * (mPhotoImage.rectTransform.GetHeight() / Screen.height);
 		// Adds 34 units scaled by the new width over the old, a margin that grows with the
 		// stretch.
-		mPhotoImage.rectTransform.SetWidth(extraSpace2 + (extraSpace2 / mPhotoImage.rectTransform.GetWidth()) * 34);
+		mPhotoImage.rectTransform.SetWidth(photoWidth + (photoWidth / mPhotoImage.rectTransform.GetWidth()) * 34);
 		// Puts the close button 16 units inside the frame's right edge.
-		mCloseBtnImage.rectTransform.localPosition = new Vector3(extraSpace1 /2-16 ,mCloseBtnImage.rectTransform.localPosition.y,0);
+		mCloseBtnImage.rectTransform.localPosition = new Vector3(bgWidth /2-16 ,mCloseBtnImage.rectTransform.localPosition.y,0);
 	}
 
 	protected override void Start () 

@@ -213,12 +213,12 @@ public class RankPrefabView : GameView {
 		// the player down.
 		rankList.Add(new RankList("Coco", recordStateModel.showTimes -1, recordStateModel.fansValue, true));
 		// Rows are filled from this sorted copy, so row i is the i-th highest fan count.
-		var queryOfferNameLengthMore = rankList.OrderByDescending (s => s.playerFans).ToList();
+		var sortedRankList = rankList.OrderByDescending (s => s.playerFans).ToList();
 		for(int i = 0 ; i < rankList.Count ; i++){
 			RankItemView itemView = rankLines[i].GetComponent<RankItemView>();
-			itemView.mPlayerName.text = queryOfferNameLengthMore[i].playerName;
-			itemView.mPlayerFans.text = queryOfferNameLengthMore[i].playerFans.ToString();
-			if(queryOfferNameLengthMore[i].isMy){
+			itemView.mPlayerName.text = sortedRankList[i].playerName;
+			itemView.mPlayerFans.text = sortedRankList[i].playerFans.ToString();
+			if(sortedRankList[i].isMy){
 				mMyRankItemView = itemView;
 				itemView.setMyRank ();
 				mMyRankLevel = i;
