@@ -17,7 +17,7 @@ public class CoverView : GameView
 	public GameData mData { get; set;}
 
 	[Inject]
-	public SelectCoverChangeSignal mSelectCoverChangeSingnal { get; set;}
+	public SelectCoverChangeSignal mSelectCoverChangeSignal { get; set;}
 	
 	[Inject]
 	public TabTale.SoundManager soundManager { get; set; }
@@ -52,11 +52,11 @@ public class CoverView : GameView
 
 	protected override void OnRegister() {
 		base.OnRegister();
-		mSelectCoverChangeSingnal.AddListener(selectCoverChange);
+		mSelectCoverChangeSignal.AddListener(selectCoverChange);
 	}
 	
 	protected override void OnUnRegister() {
-		mSelectCoverChangeSingnal.RemoveListener(selectCoverChange);
+		mSelectCoverChangeSignal.RemoveListener(selectCoverChange);
 		base.OnUnRegister();
 	}
 

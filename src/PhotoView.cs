@@ -28,7 +28,7 @@ public class PhotoView : GameView
     [Inject]
     public GameData mData { get; set; }
     [Inject]
-    public SelectPhotoChangeSignal mSelectPhotoChangeSingnal { get; set; }
+    public SelectPhotoChangeSignal mSelectPhotoChangeSignal { get; set; }
     [Inject]
     public PhotoSpriteChangeSingnal mPhotoSpriteChangeSingnal { get; set; }
     [Inject]
@@ -80,13 +80,13 @@ public class PhotoView : GameView
     protected override void OnRegister()
     {
         base.OnRegister();
-        mSelectPhotoChangeSingnal.AddListener(selectPhotoChange);
+        mSelectPhotoChangeSignal.AddListener(selectPhotoChange);
         mPhotoSpriteChangeSingnal.AddListener(photoSpriteChange);
     }
 
     protected override void OnUnRegister()
     {
-        mSelectPhotoChangeSingnal.RemoveListener(selectPhotoChange);
+        mSelectPhotoChangeSignal.RemoveListener(selectPhotoChange);
         mPhotoSpriteChangeSingnal.RemoveListener(photoSpriteChange);
         base.OnUnRegister();
     }

@@ -13,7 +13,7 @@ public class ShowPhotoView : GameView
     public GameData mData { get; set; }
 
     [Inject]
-    public SelectPhotoChangeSignal mSelectPhotoChangeSingnal { get; set; }
+    public SelectPhotoChangeSignal mSelectPhotoChangeSignal { get; set; }
 
     #endregion
 
@@ -31,12 +31,12 @@ public class ShowPhotoView : GameView
     protected override void OnRegister()
     {
         base.OnRegister();
-        mSelectPhotoChangeSingnal.AddListener(selectPhotoChange);
+        mSelectPhotoChangeSignal.AddListener(selectPhotoChange);
     }
 
     protected override void OnUnRegister()
     {
-        mSelectPhotoChangeSingnal.RemoveListener(selectPhotoChange);
+        mSelectPhotoChangeSignal.RemoveListener(selectPhotoChange);
         base.OnUnRegister();
     }
 
