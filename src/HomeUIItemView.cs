@@ -16,7 +16,7 @@ public class HomeUIItemView : GameView,
 {
 	private const string rvFlurryEvent            = "Rewarded_Videos";
 	private const string rvFlurryAvailKey         = "Video_Available_Impression";
-	private const string rvFlurryClickKye         = "Video_Clicked";
+	private const string rvFlurryClickKey         = "Video_Clicked";
 
 	[Inject]
 	public GameData gameData { get; set; }
@@ -130,7 +130,7 @@ public class HomeUIItemView : GameView,
 		{
 			if (mIsRvReady)
 			{
-				pluginManager.LogEvent(rvFlurryEvent, rvFlurryClickKye, rvFlurryValue);
+				pluginManager.LogEvent(rvFlurryEvent, rvFlurryClickKey, rvFlurryValue);
 				// The listener is added on each click and removed in RewardResultEvent after any
 				// result. Every button shares the signal and filters results by key.
 				rewardAdResultSignal.AddListener(RewardResultEvent);

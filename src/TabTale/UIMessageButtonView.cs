@@ -103,14 +103,14 @@ namespace TabTale
 		protected override void OnRegister()
 		{
 			base.OnRegister();
-			forbidTouchSignal.AddListener(ForbidTouchSingleCallBack);
+			forbidTouchSignal.AddListener(ForbidTouchSignalCallBack);
 			canClickButtonSignal.AddListener(CanClickOrNot);
 			haveMessageNowSignal.AddListener(IsHaveMessage);
 		}
 
 		protected override void OnUnRegister()
 		{
-			forbidTouchSignal.RemoveListener(ForbidTouchSingleCallBack);
+			forbidTouchSignal.RemoveListener(ForbidTouchSignalCallBack);
 			canClickButtonSignal.RemoveListener(CanClickOrNot);
 			haveMessageNowSignal.RemoveListener(IsHaveMessage);
 			base.OnUnRegister();
@@ -253,7 +253,7 @@ namespace TabTale
 				}
 			}
 		}
-		private void ForbidTouchSingleCallBack(ButtonLayerType pLayer)
+		private void ForbidTouchSignalCallBack(ButtonLayerType pLayer)
 		{
 			if(pLayer == ButtonLayerType.None)
 			{
