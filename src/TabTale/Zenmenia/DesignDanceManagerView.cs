@@ -89,19 +89,19 @@ namespace TabTale.Zenmenia
 			this.skillListParent.transform.localPosition = new Vector3 (this.skillListParent.transform.localPosition.x, -hidePosY, 0f);
 			
 			CanvasScaler mUICanvasSaler = this.skillListParent.GetComponentInParent<CanvasScaler> ();
-			float gridAreaWith = ((RectTransform)mUICanvasSaler.GetComponent<RectTransform> ()).GetWidth ();
+			float gridAreaWith = mUICanvasSaler.GetComponent<RectTransform> ().GetWidth ();
 			
 			ScrollRect skillScrollRect = this.skillListParent.GetComponentInChildren<ScrollRect> ();
-			((RectTransform)skillScrollRect.GetComponent<RectTransform> ()).SetWidth (gridAreaWith);
+			skillScrollRect.GetComponent<RectTransform> ().SetWidth (gridAreaWith);
 			
 			GridLayoutGroup skillGridLayout = this.skillListParent.GetComponentInChildren<GridLayoutGroup> ();
 			
 			// Content width of the grid is cells plus gaps between them, e.g. 5 cells of 200 with
 			// spacing 20 gives 5*200 + 4*20 = 1080. With no children the gap term goes negative.
 			gridAreaWith = skillGridLayout.cellSize.x * skillGridLayout.transform.childCount + skillGridLayout.spacing.x * (skillGridLayout.transform.childCount - 1);
-			((RectTransform)skillGridLayout.GetComponent<RectTransform> ()).SetWidth (gridAreaWith);
+			skillGridLayout.GetComponent<RectTransform> ().SetWidth (gridAreaWith);
 			
-			((RectTransform)skillGridLayout.GetComponent<RectTransform> ()).localPosition = Vector3.right * gridAreaWith;
+			skillGridLayout.GetComponent<RectTransform> ().localPosition = Vector3.right * gridAreaWith;
 			
 			skillScrollRect.horizontalNormalizedPosition = 0f;
 			
@@ -226,7 +226,7 @@ namespace TabTale.Zenmenia
 			LeanTween.cancel (this.designDanceOkButton);
 			this.designDanceOkButton.transform.localScale = Vector3.zero;
 			
-			GameObject tempParticleEffect = Instantiate(this.particleEffect) as GameObject;
+			GameObject tempParticleEffect = Instantiate(this.particleEffect);
 			tempParticleEffect.layer = this.designDanceOkButton.layer;
 			tempParticleEffect.transform.localScale = Vector3.one;
 			
@@ -252,7 +252,7 @@ namespace TabTale.Zenmenia
 				return;
 			}
 			
-			GameObject tempObj = Instantiate(pData.fromTrans.gameObject) as GameObject;
+			GameObject tempObj = Instantiate(pData.fromTrans.gameObject);
 			
 			tempObj.transform.SetParent (this.effectParent.transform);
 			tempObj.transform.localScale = Vector3.one;

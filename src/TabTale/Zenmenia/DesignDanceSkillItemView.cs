@@ -124,7 +124,7 @@ namespace TabTale.Zenmenia
 			if(gameData.ScreenUIFactor == 0){
 				CanvasScaler mUICanvasSaler = GetComponentInParent<CanvasScaler> ();
 				// Cached once as screen pixels per canvas unit; zero marks it as not yet computed.
-				gameData.ScreenUIFactor = Screen.width/((RectTransform)mUICanvasSaler.GetComponent<RectTransform>()).GetWidth();
+				gameData.ScreenUIFactor = Screen.width/mUICanvasSaler.GetComponent<RectTransform>().GetWidth();
 			}
 			
 			
@@ -323,12 +323,12 @@ namespace TabTale.Zenmenia
 		private void InitUiData ()
 		{
 			
-			this.uiCanvasScalerWith = ((RectTransform)GetComponentInParent<CanvasScaler> ().GetComponent<RectTransform> ()).GetWidth ();
+			this.uiCanvasScalerWith = GetComponentInParent<CanvasScaler> ().GetComponent<RectTransform> ().GetWidth ();
 		
 			if (GetComponentInParent<GridLayoutGroup> () == null) {
-				this.uiGridWith = ((RectTransform)transform.parent.parent.GetComponentInChildren<GridLayoutGroup> ().GetComponent<RectTransform> ()).GetWidth ();
+				this.uiGridWith = transform.parent.parent.GetComponentInChildren<GridLayoutGroup> ().GetComponent<RectTransform> ().GetWidth ();
 			} else {
-				this.uiGridWith = ((RectTransform)GetComponentInParent<GridLayoutGroup> ().GetComponent<RectTransform> ()).GetWidth ();
+				this.uiGridWith = GetComponentInParent<GridLayoutGroup> ().GetComponent<RectTransform> ().GetWidth ();
 			}
 		}
 		

@@ -107,7 +107,7 @@ namespace TabTale.Zenmenia
         {
             //播效果
             targetNextButton.transform.localScale = Vector3.zero;
-            GameObject tGo = GameObject.Instantiate(particleEffect) as GameObject;
+            GameObject tGo = GameObject.Instantiate(particleEffect);
             tGo.layer = targetNextButton.layer;
             tGo.transform.localScale = Vector3.one;
             tGo.transform.position = targetNextButton.transform.position;
@@ -157,7 +157,7 @@ namespace TabTale.Zenmenia
                 yield break;
             }
             
-            targetItemsParent = GameObject.Instantiate(tGameObject) as GameObject;
+            targetItemsParent = GameObject.Instantiate(tGameObject);
             if (targetItemsParent == null)
             {
                 Debug.LogError("Prefab is not exit ! path : " + pName)  ;

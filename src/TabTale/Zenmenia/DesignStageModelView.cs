@@ -62,7 +62,7 @@ namespace TabTale.Zenmenia
                 GameObject.Destroy(targetModelObj);
                 targetModelObj = Resources.Load("Show/" + pName, typeof(GameObject)) as GameObject;
 
-                targetModelObj = GameObject.Instantiate(targetModelObj) as GameObject;
+                targetModelObj = GameObject.Instantiate(targetModelObj);
                 targetModelObj.transform.SetParent(transform);
                 targetModelObj.transform.name = pName;
 

@@ -100,7 +100,7 @@ namespace TabTale.Zenmenia
 				while (count < addValue && tmpvalue<maxValue) {
 						count+=curValue;
 						tmpvalue+=curValue;
-						BarImage.fillAmount = (float)tmpvalue/maxValue;
+						BarImage.fillAmount = tmpvalue/maxValue;
 						if (scoreText != null) {
 							scoreText.text=((int)tmpvalue).ToString() +"/"+  maxValue.ToString();
 						}
@@ -109,7 +109,7 @@ namespace TabTale.Zenmenia
 				}
 				scoreText.text=gameData.GetSceneValue(sceneId).ToString() + "/" + maxValue.ToString();
 				count = 0;
-				BarImage.fillAmount =(float)gameData.GetSceneValue(sceneId)/maxValue;
+				BarImage.fillAmount =gameData.GetSceneValue(sceneId)/maxValue;
 				if (gameData.GetSceneValue(sceneId) >= maxValue) {
 						gameData.SetSceneValue(sceneId,maxValue);
 						scoreText.text=maxValue.ToString()+"/"+  maxValue.ToString();

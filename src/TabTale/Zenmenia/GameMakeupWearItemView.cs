@@ -287,7 +287,7 @@ namespace TabTale.Zenmenia
             {
                 if (getFreeEffect != null)
                 {
-                    GameObject tEffectObj = (GameObject)Instantiate(getFreeEffect);
+                    GameObject tEffectObj = Instantiate(getFreeEffect);
                     tEffectObj.transform.SetParent(transform);
                     tEffectObj.transform.localPosition = Vector3.zero;
                     tEffectObj.transform.localEulerAngles = Vector3.zero;

@@ -88,7 +88,7 @@ namespace TabTale.Zenmenia
 		mIndex = 0;
 		foreach (Sprite lSprite in mList) Destroy(lSprite);
 		mList.Clear ();
-		((Image)GetComponent<Image> ()).sprite = Instantiate (Resources.Load (mPrefix + (mIndex + 1), typeof(Sprite))) as Sprite;
+		GetComponent<Image> ().sprite = Instantiate (Resources.Load (mPrefix + (mIndex + 1), typeof(Sprite))) as Sprite;
         
 		for (int i = initIndex; i <= maxIndex; ++i)
 		{

@@ -128,7 +128,7 @@ namespace TabTale.Zenmenia
 		}
 
 		private void Add3DSelectEffect(){
-			GameObject effect = GameObject.Instantiate(roleSelectEffect)as GameObject;
+			GameObject effect = GameObject.Instantiate(roleSelectEffect);
 			effect.name = "CharacterEffect";
 			effect.transform.SetParent(characterAnimator.transform.parent);
 			effect.transform.localPosition = Vector3.zero;
