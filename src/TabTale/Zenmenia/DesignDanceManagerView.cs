@@ -88,20 +88,20 @@ namespace TabTale.Zenmenia
 			this.danceListParent.transform.localPosition = new Vector3 (this.danceListParent.transform.localPosition.x, hidePosY, 0f);
 			this.skillListParent.transform.localPosition = new Vector3 (this.skillListParent.transform.localPosition.x, -hidePosY, 0f);
 			
-			CanvasScaler mUICanvasSaler = this.skillListParent.GetComponentInParent<CanvasScaler> ();
-			float gridAreaWith = mUICanvasSaler.GetComponent<RectTransform> ().GetWidth ();
+			CanvasScaler uiCanvasScaler = this.skillListParent.GetComponentInParent<CanvasScaler> ();
+			float gridAreaWidth = uiCanvasScaler.GetComponent<RectTransform> ().GetWidth ();
 			
 			ScrollRect skillScrollRect = this.skillListParent.GetComponentInChildren<ScrollRect> ();
-			skillScrollRect.GetComponent<RectTransform> ().SetWidth (gridAreaWith);
+			skillScrollRect.GetComponent<RectTransform> ().SetWidth (gridAreaWidth);
 			
 			GridLayoutGroup skillGridLayout = this.skillListParent.GetComponentInChildren<GridLayoutGroup> ();
 			
 			// Content width of the grid is cells plus gaps between them, e.g. 5 cells of 200 with
 			// spacing 20 gives 5*200 + 4*20 = 1080. With no children the gap term goes negative.
-			gridAreaWith = skillGridLayout.cellSize.x * skillGridLayout.transform.childCount + skillGridLayout.spacing.x * (skillGridLayout.transform.childCount - 1);
-			skillGridLayout.GetComponent<RectTransform> ().SetWidth (gridAreaWith);
+			gridAreaWidth = skillGridLayout.cellSize.x * skillGridLayout.transform.childCount + skillGridLayout.spacing.x * (skillGridLayout.transform.childCount - 1);
+			skillGridLayout.GetComponent<RectTransform> ().SetWidth (gridAreaWidth);
 			
-			skillGridLayout.GetComponent<RectTransform> ().localPosition = Vector3.right * gridAreaWith;
+			skillGridLayout.GetComponent<RectTransform> ().localPosition = Vector3.right * gridAreaWidth;
 			
 			skillScrollRect.horizontalNormalizedPosition = 0f;
 			
@@ -193,16 +193,16 @@ namespace TabTale.Zenmenia
 		/// </summary>
 		private void CheckDesignDanceOverEvent ()
 		{
-			int tempCount = 0;
+			int filledCount = 0;
 			for (int i = 0; i < this.gameData.designDanceDataArray.Length; i++) {
 				
 				if (gameData.designDanceDataArray [i] < 0) {
 					continue;
 				}
-				tempCount++;
+				filledCount++;
 			}
 			
-			if (tempCount != this.gameData.listAvailableDanceItem.Count) {
+			if (filledCount != this.gameData.listAvailableDanceItem.Count) {
 				
 				// Cancels the pulse loop so the manual scale reset below is not overwritten by a
 				// running tween.

@@ -122,9 +122,9 @@ namespace TabTale.Zenmenia
 		public void OnPointerDown (PointerEventData eventData)
 		{
 			if(gameData.ScreenUIFactor == 0){
-				CanvasScaler mUICanvasSaler = GetComponentInParent<CanvasScaler> ();
+				CanvasScaler uiCanvasScaler = GetComponentInParent<CanvasScaler> ();
 				// Cached once as screen pixels per canvas unit; zero marks it as not yet computed.
-				gameData.ScreenUIFactor = Screen.width/mUICanvasSaler.GetComponent<RectTransform>().GetWidth();
+				gameData.ScreenUIFactor = Screen.width/uiCanvasScaler.GetComponent<RectTransform>().GetWidth();
 			}
 			
 			

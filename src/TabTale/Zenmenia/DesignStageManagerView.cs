@@ -149,15 +149,15 @@ namespace TabTale.Zenmenia
                 GameObject.Destroy(targetItemsParent);
             }
 
-            GameObject tGameObject = Resources.Load(pName, typeof(GameObject)) as GameObject;
+            GameObject tPrefab = Resources.Load(pName, typeof(GameObject)) as GameObject;
             // A missing resource leaves no menu at all, because the old one has already been
             // destroyed.
-            if (tGameObject == null)
+            if (tPrefab == null)
             {
                 yield break;
             }
             
-            targetItemsParent = GameObject.Instantiate(tGameObject);
+            targetItemsParent = GameObject.Instantiate(tPrefab);
             if (targetItemsParent == null)
             {
                 Debug.LogError("Prefab is not exit ! path : " + pName)  ;

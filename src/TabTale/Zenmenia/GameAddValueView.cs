@@ -92,17 +92,17 @@ namespace TabTale.Zenmenia
 						gameData.SetSceneValue(sceneId,maxValue);
 						continue;
 				}
-				float tmpvalue=gameData.GetSceneValue(sceneId);
+				float barValue=gameData.GetSceneValue(sceneId);
 				// The stored value is updated at once; the loop below only animates the bar from
 				// the old value, e.g. 90 plus 20 counts 91..100 and stops at the cap.
 				gameData.AddSceneValue (sceneId,addValue);
 				var curValue = 1; 
-				while (count < addValue && tmpvalue<maxValue) {
+				while (count < addValue && barValue<maxValue) {
 						count+=curValue;
-						tmpvalue+=curValue;
-						BarImage.fillAmount = tmpvalue/maxValue;
+						barValue+=curValue;
+						BarImage.fillAmount = barValue/maxValue;
 						if (scoreText != null) {
-							scoreText.text=((int)tmpvalue).ToString() +"/"+  maxValue.ToString();
+							scoreText.text=((int)barValue).ToString() +"/"+  maxValue.ToString();
 						}
 						  yield return new WaitForSeconds(0.03f);
 					

@@ -118,9 +118,9 @@ namespace TabTale.Zenmenia
             Debug.Log("GameScreenshotCapture->CaptureScreenshot: save screenshot to " +
                       gamePluginManager.ScreenshotPath("ZenmeNia_SuperModel_CoverShoot_" + mClickTime.ToString()));
             // Shot index 0, 1 or 2 maps to the PhotoIndex value of the same number.
-            var temPhotoItemIndex = (PhotoIndex) Enum.ToObject(typeof (PhotoIndex), mClickTime);
-            gameData.CurSelectPhotoIndex = temPhotoItemIndex;
-            gameData.setCoverPhotoAttribute(temPhotoItemIndex, newPhoto,
+            var photoIndex = (PhotoIndex) Enum.ToObject(typeof (PhotoIndex), mClickTime);
+            gameData.CurSelectPhotoIndex = photoIndex;
+            gameData.setCoverPhotoAttribute(photoIndex, newPhoto,
                 gamePluginManager.ScreenshotPath("ZenmeNia_SuperModel_CoverShoot_" + mClickTime.ToString()));
             mPhotoBG.SetActive(false);
             // Incremented after the file path and photo slot are set, so shot n is saved with

@@ -79,17 +79,17 @@ namespace TabTale.Zenmenia
 
         private void CategoryButtonSelectEvent(CocoUICategoryData pTargetData)
         {
-            bool tempBool = pTargetData.categoryName == selfCategoryData.categoryName;
+            bool selected = pTargetData.categoryName == selfCategoryData.categoryName;
 
             // The early return for an unchanged state keeps the sprite swap and face-to-camera
             // call from repeating on every select broadcast.
-            if (tempBool == isSelect)
+            if (selected == isSelect)
                 return;
 
-            isSelect = tempBool;
-            targetImage.sprite = tempBool ? selectSprite : recordSprite;
+            isSelect = selected;
+            targetImage.sprite = selected ? selectSprite : recordSprite;
 
-            if (tempBool && dressController.mCurCharacterController != null)
+            if (selected && dressController.mCurCharacterController != null)
             {
                 dressController.mCurCharacterController.MakeCharacterFaceToCamera(null, null);
             }

@@ -371,11 +371,11 @@ namespace TabTale.Zenmenia
             {
                 if (getFreeEffect != null)
                 {
-                    var obj=Instantiate(getFreeEffect);
-                    obj.transform.SetParent(transform);
-                    obj.transform.localPosition = Vector3.zero;
-                    obj.transform.localEulerAngles = Vector3.zero;
-                    obj.transform.localScale = new Vector3(160, 130, 1);
+                    var effectObj=Instantiate(getFreeEffect);
+                    effectObj.transform.SetParent(transform);
+                    effectObj.transform.localPosition = Vector3.zero;
+                    effectObj.transform.localEulerAngles = Vector3.zero;
+                    effectObj.transform.localScale = new Vector3(160, 130, 1);
 
                 }
                 gameData.AddRvGetButtonDatas(clothAssetData.targetAssetId);

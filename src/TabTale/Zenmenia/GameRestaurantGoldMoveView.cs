@@ -65,11 +65,11 @@ namespace TabTale.Zenmenia
 			isDragging = true;
 			// A swipe collects every coin under the pointer, not just the one that got the drag
 			// event.
-			List<GameRestaurantGoldMoveView> haha = GoldGetComponents<GameRestaurantGoldMoveView> (uiCamera, eventData.position);
+			List<GameRestaurantGoldMoveView> coins = GoldGetComponents<GameRestaurantGoldMoveView> (uiCamera, eventData.position);
 
-			foreach (GameRestaurantGoldMoveView curar in haha) {
-				if (curar.isPlaingAni == false) {
-					curar.FlyToTarget ();
+			foreach (GameRestaurantGoldMoveView coin in coins) {
+				if (coin.isPlaingAni == false) {
+					coin.FlyToTarget ();
 				}
 			}
 

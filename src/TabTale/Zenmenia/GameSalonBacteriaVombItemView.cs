@@ -45,7 +45,7 @@ namespace TabTale.Zenmenia
         private Camera UICamera;
         private int dieCount;
         private float value;
-        private int tempValue = 1;
+        private int fullValue = 1;
         private float speed = 1f;
 
         private bool isHide;
@@ -88,10 +88,10 @@ namespace TabTale.Zenmenia
                 RaycastHit hit;
                 // The ray runs along z from -50 to 50 through the Trigger child, so only Trigger's
                 // x and y decide whether the tool is over mCollider.
-                var startPostion = new Vector3(Trigger.transform.position.x, Trigger.transform.position.y, -50f);
+                var startPosition = new Vector3(Trigger.transform.position.x, Trigger.transform.position.y, -50f);
                 var endPosition = new Vector3(Trigger.transform.position.x, Trigger.transform.position.y, 50f);
-                Debug.DrawLine(startPostion, endPosition, Color.red);
-                if (Physics.Linecast(startPostion, endPosition, out hit))
+                Debug.DrawLine(startPosition, endPosition, Color.red);
+                if (Physics.Linecast(startPosition, endPosition, out hit))
                 {
                     if (hit.transform != null && hit.transform.gameObject == mCollider)
                     {
@@ -121,16 +121,16 @@ namespace TabTale.Zenmenia
         }
 
         /// <summary>
-        /// With speed 1 and tempValue 1, about one second of summed drag-frame time over the spot
+        /// With speed 1 and fullValue 1, about one second of summed drag-frame time over the spot
         /// completes it, e.g. 60 events at 1/60 s each.
         /// </summary>
         private void CombProgress()
         {
             value += speed * Time.deltaTime;
             // Clamping makes the equality test reachable: an overshoot such as 1.01 is pulled back
-            // to exactly tempValue.
-            value = Mathf.Clamp(value, 0, tempValue);
-            if (value == tempValue)
+            // to exactly fullValue.
+            value = Mathf.Clamp(value, 0, fullValue);
+            if (value == fullValue)
             {
                 OnComplete();
             }
