@@ -68,8 +68,8 @@ namespace TabTale.Zenmenia
 		[SerializeField]private DragDirection dragDir;
 		
 		private Camera uiCamera;
-		private float uiCanvasScalerWith = 1366f;
-		private float uiGridWith  = 1366f;
+		private float uiCanvasScalerWidth = 1366f;
+		private float uiGridWidth  = 1366f;
 		
 		private Vector2 startDragPos = Vector2.zero;
 		
@@ -316,19 +316,19 @@ namespace TabTale.Zenmenia
 			// a fraction of the visible width, scaled by how far the content can scroll. E.g. grid
 			// 2732 and canvas 1366 means a full-screen swipe moves 1366/1366 = 1.0. Equal widths
 			// divide by zero.
-			float newFactor = (eventData.delta.x / Screen.width) * uiCanvasScalerWith / (uiGridWith - uiCanvasScalerWith);
+			float newFactor = (eventData.delta.x / Screen.width) * uiCanvasScalerWidth / (uiGridWidth - uiCanvasScalerWidth);
 			scrollRect.horizontalNormalizedPosition -= newFactor;
 		}
 		
 		private void InitUiData ()
 		{
 			
-			this.uiCanvasScalerWith = GetComponentInParent<CanvasScaler> ().GetComponent<RectTransform> ().GetWidth ();
+			this.uiCanvasScalerWidth = GetComponentInParent<CanvasScaler> ().GetComponent<RectTransform> ().GetWidth ();
 		
 			if (GetComponentInParent<GridLayoutGroup> () == null) {
-				this.uiGridWith = transform.parent.parent.GetComponentInChildren<GridLayoutGroup> ().GetComponent<RectTransform> ().GetWidth ();
+				this.uiGridWidth = transform.parent.parent.GetComponentInChildren<GridLayoutGroup> ().GetComponent<RectTransform> ().GetWidth ();
 			} else {
-				this.uiGridWith = GetComponentInParent<GridLayoutGroup> ().GetComponent<RectTransform> ().GetWidth ();
+				this.uiGridWidth = GetComponentInParent<GridLayoutGroup> ().GetComponent<RectTransform> ().GetWidth ();
 			}
 		}
 		

@@ -24,7 +24,7 @@ namespace TabTale.Zenmenia
         private Vector3 recordScale;
         private int mClickTime;
 
-        private bool isCameraing = false;
+        private bool isCapturing = false;
 
         public bool useScale = true;
 
@@ -67,7 +67,7 @@ namespace TabTale.Zenmenia
         {
             // Ignores clicks while a capture coroutine is still running, so shots never overlap or
             // skip an index.
-            if(isCameraing){
+            if(isCapturing){
                 return ;
             }
             soundManager.PlaySound(CustomSoundMapping.Map.CommonScreenShot, SoundLayer.Main, false);
@@ -94,7 +94,7 @@ namespace TabTale.Zenmenia
         {
             // Cleared at the end of the coroutine, including the branch that deactivates this
             // object.
-            isCameraing = true;
+            isCapturing = true;
 
             Camera.main.gameObject.GetComponent<CoverShootCameraAni>().CanShowCameraAni = false;
             showUISplashScreenSignal.Dispatch(Color.white, 0.1f);
@@ -143,7 +143,7 @@ namespace TabTale.Zenmenia
             {
                 cameraResetSignal.Dispatch(mClickTime);
             }
-            isCameraing = false;
+            isCapturing = false;
         }
 
         /// <summary>

@@ -58,7 +58,7 @@ namespace TabTale.Zenmenia
             startGenerateStar(1, value);
         }
 
-        void DestoryAllStar()
+        void DestroyAllStar()
         {
             StartCoroutine("DestoryStar");
         }

@@ -60,7 +60,7 @@ namespace TabTale.Zenmenia
 		private bool isTimeUp = true;
 		private AudioSource audioSource;
 		private Dictionary<string, string> dicCharacterAnimAudio;
-		private int[] starVale = { 20, 17, 9, 5 };
+		private int[] starValues = { 20, 17, 9, 5 };
 		private bool isJump;
 		private bool isUGUITouched;
 
@@ -153,19 +153,19 @@ namespace TabTale.Zenmenia
 				int starValue = 0;
 				switch (gameRecord.ropeJumpSceneTimes) {
 				case 1:
-					starValue = starVale [0];
+					starValue = starValues [0];
 					break;
 				
 				case 2:
-					starValue = starVale [1];
+					starValue = starValues [1];
 					break;
 
 				case 3:
-					starValue = starVale [2];
+					starValue = starValues [2];
 					break;
 
 				default:
-					starValue = starVale [3];
+					starValue = starValues [3];
 					break;
 				}
 				mGenerateTraningStarSignal.Dispatch (starValue);
@@ -223,7 +223,7 @@ namespace TabTale.Zenmenia
 			isFall = true;
 			RopeFallAni ();
 			PlayAnimAudio ("JumpFailed");
-			yield return StartCoroutine (PlayChataterAnimation ("StartFall", "Base Layer.Jump_Fall"));
+			yield return StartCoroutine (PlayCharacterAnimation ("StartFall", "Base Layer.Jump_Fall"));
 			yield return new WaitForSeconds (0.8f);
 			isFall = false;
 			StartCoroutine ("StartGame");
@@ -237,7 +237,7 @@ namespace TabTale.Zenmenia
 			ropeAnimation.Play ();
 		}
 
-		IEnumerator PlayChataterAnimation (string value, string stateName)
+		IEnumerator PlayCharacterAnimation (string value, string stateName)
 		{
 			targetAnimator.SetBool (value, true);
 			AnimatorStateInfo info = targetAnimator.GetCurrentAnimatorStateInfo (0);
@@ -265,7 +265,7 @@ namespace TabTale.Zenmenia
 			} else {
 				PlayAnimAudio ("Jump01");
 			}
-			yield return StartCoroutine (PlayChataterAnimation ("StartJump", "Base Layer.JumpTree"));
+			yield return StartCoroutine (PlayCharacterAnimation ("StartJump", "Base Layer.JumpTree"));
 			isJump = false;
 
 		}

@@ -47,12 +47,12 @@ namespace TabTale.Zenmenia
         /// Stars for a first wear of a default-unlocked item, indexed by makeup scene visit: 1st
         /// visit 35, 2nd 13, 3rd 10, any later visit 5.
         /// </summary>
-        int[] starVale = new int[] { 35, 13, 10, 5 };
+        int[] starValues = new int[] { 35, 13, 10, 5 };
         /// <summary>
         /// Same scheme for items that were locked by default, worth more: 35, 25, 20, then 18 from
         /// the fourth visit on.
         /// </summary>
-        int[] RVstarVale = new int[] { 35, 25, 20, 18 };
+        int[] rvStarValues = new int[] { 35, 25, 20, 18 };
 
         [Inject]
         public GameRecordStateModel recordStateModel { get; set; }
@@ -146,16 +146,16 @@ namespace TabTale.Zenmenia
                         switch (gameRecord.makeupSceneTimes)
                         {
                             case 1:
-                                addStarCount = RVstarVale[0];
+                                addStarCount = rvStarValues[0];
                                 break;
                             case 2:
-                                addStarCount = RVstarVale[1];
+                                addStarCount = rvStarValues[1];
                                 break;
                             case 3:
-                                addStarCount = RVstarVale[2];
+                                addStarCount = rvStarValues[2];
                                 break;
                             default:
-                                addStarCount = RVstarVale[3];
+                                addStarCount = rvStarValues[3];
                                 break;
                         }
 
@@ -165,16 +165,16 @@ namespace TabTale.Zenmenia
                         switch (gameRecord.makeupSceneTimes)
                         {
                             case 1:
-                                addStarCount = starVale[0];
+                                addStarCount = starValues[0];
                                 break;
                             case 2:
-                                addStarCount = starVale[1];
+                                addStarCount = starValues[1];
                                 break;
                             case 3:
-                                addStarCount = starVale[2];
+                                addStarCount = starValues[2];
                                 break;
                             default:
-                                addStarCount = starVale[3];
+                                addStarCount = starValues[3];
                                 break;
                         }
 

@@ -176,10 +176,10 @@ namespace TabTale.Zenmenia
 				args.Add ("path", path);
 				LeanTween.moveLocal(this.gameObject,path,0.8f);
 				// The scale tween's completion ends the flight; both tweens last 0.8 seconds.
-				LeanTween.scale(this.gameObject,new Vector3(0.48f,0.48f,0f),0.8f).setOnComplete(GoldDestorySelf);
+				LeanTween.scale(this.gameObject,new Vector3(0.48f,0.48f,0f),0.8f).setOnComplete(GoldDestroySelf);
 			}
 		}
-		private void GoldDestorySelf(){
+		private void GoldDestroySelf(){
 			mGoldMoveFinishSignal.Dispatch (value);
 			soundManager.PlaySound(CustomSoundMapping.Map.GoldFlyToTarget, SoundLayer.Main, false);
 			// Destroys the coin's parent, so each coin must sit under its own container.

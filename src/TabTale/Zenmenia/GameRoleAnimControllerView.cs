@@ -88,7 +88,7 @@ namespace TabTale.Zenmenia
 				if (lastGameCharacterTypes == gameCharacterTypes) {
 					StartCoroutine (LoadLevelMap ());
 				}else {
-					Delate3DSelectEffect();
+					Delete3DSelectEffect();
 				}
 			}
 
@@ -136,7 +136,7 @@ namespace TabTale.Zenmenia
 			effect.transform.localEulerAngles = Vector3.zero;
 		}
 
-		private void Delate3DSelectEffect(){
+		private void Delete3DSelectEffect(){
 			// The name has to match the one set in Add3DSelectEffect.
 			Transform effect = characterAnimator.transform.parent.FindChild ("CharacterEffect");
 			if (effect != null) {

@@ -55,7 +55,7 @@ namespace TabTale.Zenmenia
             base.OnRegister();
             isHide = false;
             mBacteriaCountAddSignal.AddListener(AddBacteriaCount);
-            mCloseBactrtiaPanleSignal.AddListener(CloseBactrtiaPanle);
+            mCloseBactrtiaPanleSignal.AddListener(CloseBacteriaPanel);
             initPosition = transform.localPosition;
             // Drag positions come from this camera, so a scene without an object named Camera_UI
             // fails here.
@@ -66,7 +66,7 @@ namespace TabTale.Zenmenia
         {
             UICamera = null;
             mBacteriaCountAddSignal.RemoveListener(AddBacteriaCount);
-            mCloseBactrtiaPanleSignal.RemoveListener(CloseBactrtiaPanle);
+            mCloseBactrtiaPanleSignal.RemoveListener(CloseBacteriaPanel);
             base.OnUnRegister();
         }
 
@@ -178,7 +178,7 @@ namespace TabTale.Zenmenia
             }
         }
 
-        private void CloseBactrtiaPanle()
+        private void CloseBacteriaPanel()
         {
             soundManager.PlaySound(CustomSoundMapping.Map.CommonButtonClick, SoundLayer.Main);
             // Closing re-enables dragging and the collider but does not reset value, which
