@@ -31,7 +31,7 @@ namespace TabTale.Zenmenia
         public ResultAssetIconSignal resultIconSignal { set; get; }
 
         [Inject]
-        public UIItemInitFinishedSignal itemInitFinishedSigal { set; get; }
+        public UIItemInitFinishedSignal itemInitFinishedSignal { set; get; }
 
         [Inject]
         public InventoryStateModel inventoryStateModel { set; get; }
@@ -123,7 +123,7 @@ namespace TabTale.Zenmenia
             getFreeEffect = null;
             // Reports the category as finished on teardown as well, so whatever waits for item
             // init is not left waiting on a button that never got its icon.
-            itemInitFinishedSigal.Dispatch(clothAssetData.targetCategoryType);
+            itemInitFinishedSignal.Dispatch(clothAssetData.targetCategoryType);
             dressupItemInitSignal.RemoveListener(Init);
             resultIconSignal.RemoveListener(InitIcon);
             buttonSelectSignal.RemoveListener(ItemButtonSelectEvent);
@@ -280,7 +280,7 @@ namespace TabTale.Zenmenia
                 }
             }
             InitButtonSelectStatus();
-            itemInitFinishedSigal.Dispatch(clothAssetData.targetCategoryType);
+            itemInitFinishedSignal.Dispatch(clothAssetData.targetCategoryType);
             resultIconSignal.RemoveListener(InitIcon);
         }
 

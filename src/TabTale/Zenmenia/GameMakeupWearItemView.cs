@@ -26,7 +26,7 @@ namespace TabTale.Zenmenia
         [Inject] public GamePlayerDressController dressController { get; set; }
         [Inject] public RequestAssetIconSignal requestIconSignal { get; set; }
         [Inject] public ResultAssetIconSignal resultIconSignal { get; set; }
-        [Inject] public UIItemInitFinishedSignal itemInitFinishedSigal { get; set; }
+        [Inject] public UIItemInitFinishedSignal itemInitFinishedSignal { get; set; }
         [Inject] public InventoryStateModel inventoryStateModel { get; set; }
         [Inject] public IRewardedAds rewardedAds { get; set; }
         [Inject] public GameShowMiniStoreSignal showMiniStoreSignal { get; set; }
@@ -90,7 +90,7 @@ namespace TabTale.Zenmenia
         protected override void OnUnRegister()
         {
             getFreeEffect = null;
-            itemInitFinishedSigal.Dispatch(makeupAssetData.targetCategoryType);
+            itemInitFinishedSignal.Dispatch(makeupAssetData.targetCategoryType);
             makeupItemInitSignal.RemoveListener(Init);
             resultIconSignal.RemoveListener(InitIcon);
             itemSelectSignal.RemoveListener(ItemButtonSelectedEvent);
@@ -224,7 +224,7 @@ namespace TabTale.Zenmenia
             // Selection state is read only after the icon is set, which is when the item counts as
             // initialised.
             InitButtonSelectStatus();
-            itemInitFinishedSigal.Dispatch(makeupAssetData.targetCategoryType);
+            itemInitFinishedSignal.Dispatch(makeupAssetData.targetCategoryType);
             resultIconSignal.RemoveListener(InitIcon);
         }
 

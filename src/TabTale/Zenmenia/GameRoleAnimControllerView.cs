@@ -29,7 +29,7 @@ namespace TabTale.Zenmenia
 		public GameRoleSignal roleSignal{ get; set;}
 
 		[Inject]
-		public GamePlayerDressController mainGameCharacterController{ get; set;}
+		public GamePlayerDressController dressController{ get; set;}
 
 		[Inject]
 		public GameRecordStateModel recordStateModel{ get; set;}
@@ -124,7 +124,7 @@ namespace TabTale.Zenmenia
 			data.SetFaceDataString (gameData.GetDesingFaceDataString());
 			data.SetCharacterName (gameData.curCharacterName);
 			recordStateModel.SetCharacterRecord (data);
-			roleSignal.Dispatch(gameData.curRole,mainGameCharacterController.mCurCharacterController,true);
+			roleSignal.Dispatch(gameData.curRole,dressController.mCurCharacterController,true);
 		}
 
 		private void Add3DSelectEffect(){

@@ -25,7 +25,7 @@ namespace TabTale.Zenmenia
 				[Inject]
 				public GameData gameData{ get; set;}
 
-				private GameCharacterTypes mOrignCharacterTypes;
+				private GameCharacterTypes mOriginCharacterTypes;
 				private GameCharacterTypes mRoleMegaTypes;
 				/// <summary>
 				/// Once set, this stays true; it blocks further clicks and the press scaling.
@@ -33,18 +33,18 @@ namespace TabTale.Zenmenia
 				private bool _HadClicked=false;
 
 				[Inject]
-				public GameDesignCharacterFinishedSignal gameDesignSkinColorFinishedSignal{ get; set;}
+				public GameDesignCharacterFinishedSignal designCharacterFinishedSignal{ get; set;}
 		protected override void OnRegister ()
 				{
 						base.OnRegister ();
 						recordScale = transform.localScale;
-						mOrignCharacterTypes = gameData.curRole;
-						gameDesignSkinColorFinishedSignal.AddListener (RoleSignalCallBack);
+						mOriginCharacterTypes = gameData.curRole;
+						designCharacterFinishedSignal.AddListener (RoleSignalCallBack);
 						mRoleMegaTypes = gameData.curRole;
 				}
 				protected override void OnUnRegister ()
 				{
-						gameDesignSkinColorFinishedSignal.RemoveListener (RoleSignalCallBack);
+						designCharacterFinishedSignal.RemoveListener (RoleSignalCallBack);
 						base.OnUnRegister ();
 				}
 
@@ -72,7 +72,7 @@ namespace TabTale.Zenmenia
 			return;
 		}
 		_HadClicked =  true;
-		gameDesignSkinColorFinishedSignal.RemoveListener (RoleSignalCallBack);
+		designCharacterFinishedSignal.RemoveListener (RoleSignalCallBack);
 							soundManager.PlaySound (CustomSoundMapping.Map.CommonButtonClick, SoundLayer.Main, false);
 							loadLevelSignal.Dispatch (targetSceneId);
 				}
@@ -108,7 +108,7 @@ namespace TabTale.Zenmenia
 				/// </summary>
 				private void RoleSignalCallBack(){
 		if (_HadClicked) {
-					gameDesignSkinColorFinishedSignal.RemoveListener (RoleSignalCallBack);
+					designCharacterFinishedSignal.RemoveListener (RoleSignalCallBack);
 					loadLevelSignal.Dispatch (targetSceneId);
 				}
 		}
