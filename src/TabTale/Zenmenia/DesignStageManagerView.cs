@@ -70,8 +70,7 @@ namespace TabTale.Zenmenia
             // a time.
             isSelfStep = (pStep == DanceStep.DesignStage);
 
-            Vector3 tTargetPos = !isSelfStep ? hidePos : showPos;
-            targetUIParent.transform.localPosition = tTargetPos;
+            targetUIParent.transform.localPosition = !isSelfStep ? hidePos : showPos;
    
             if (isSelfStep)
             {

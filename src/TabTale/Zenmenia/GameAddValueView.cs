@@ -85,9 +85,8 @@ namespace TabTale.Zenmenia
 			while (ScoreList.Count > 0) {
 				int addValue=(int) ScoreList[0];
 				ScoreList.RemoveAt(0);
-				float tmpValue=gameData.GetSceneValue(sceneId);
 				// An already full scene is held at the cap and the queued value is dropped.
-				if (tmpValue >= maxValue) {
+				if (gameData.GetSceneValue(sceneId) >= maxValue) {
 						scoreText.text=maxValue.ToString()+"/"+  maxValue.ToString();
 						gameData.SetSceneValue(sceneId,maxValue);
 						continue;

@@ -37,8 +37,7 @@ namespace TabTale.Zenmenia
         /// </summary>
         private void ComputeStar()
         {
-            var timesCurrent = recordStateModel.showTimes;
-            switch (timesCurrent)
+            switch (recordStateModel.showTimes)
             {
                 case 1:
                     recordStateModel.maxStar = 1;
