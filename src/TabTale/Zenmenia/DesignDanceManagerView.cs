@@ -252,12 +252,12 @@ namespace TabTale.Zenmenia
 				return;
 			}
 			
-			GameObject tempObj = Instantiate(pData.fromTrans.gameObject);
+			GameObject iconCopy = Instantiate(pData.fromTrans.gameObject);
 			
-			tempObj.transform.SetParent (this.effectParent.transform);
-			tempObj.transform.localScale = Vector3.one;
-			tempObj.transform.position = pData.fromTrans.position;
-			pData.fromTrans = tempObj.transform;
+			iconCopy.transform.SetParent (this.effectParent.transform);
+			iconCopy.transform.localScale = Vector3.one;
+			iconCopy.transform.position = pData.fromTrans.position;
+			pData.fromTrans = iconCopy.transform;
 			
 			
 			StartCoroutine (this.ProcessEffectFinished (pData));

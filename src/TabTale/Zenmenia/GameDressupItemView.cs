@@ -252,12 +252,12 @@ namespace TabTale.Zenmenia
             if (pData.targetAssetId != clothAssetData.targetAssetId)
                 return;
 
-            Sprite tempSp = new Sprite();
-            Texture2D tempTexture = pData.targetIcons[0];
+            Sprite iconSprite = new Sprite();
+            Texture2D iconTexture = pData.targetIcons[0];
 
-            tempSp = Sprite.Create(tempTexture, new Rect(0, 0, tempTexture.width, tempTexture.height), new Vector2(0, 0));
+            iconSprite = Sprite.Create(iconTexture, new Rect(0, 0, iconTexture.width, iconTexture.height), new Vector2(0, 0));
 
-            mTargetImage.sprite = tempSp;
+            mTargetImage.sprite = iconSprite;
             mTargetImage.SetNativeSize();
 
             if (clothAssetData.targetColorType != ClothColorType.Normal && targetMaterial != null)
@@ -266,7 +266,7 @@ namespace TabTale.Zenmenia
                 // every image that shares the original material.
                 Material mat = Instantiate(targetMaterial);
                 mTargetImage.material = mat;
-                mat.mainTexture = tempSp.texture;
+                mat.mainTexture = iconSprite.texture;
                 Color targetColor = dressController.GetTargetColorByColorType(clothAssetData.targetColorType);
                 // Shaders that have "_Discolor" are tinted through it; all others use the standard
                 // "_Color".
@@ -292,9 +292,9 @@ namespace TabTale.Zenmenia
             if (dressController.mCurCharacterController == null)
                 return;
 
-            CocoAssetData tempData = dressController.mCurCharacterController.GetDressupStatusRef(clothAssetData.targetCategoryType);
+            CocoAssetData wornData = dressController.mCurCharacterController.GetDressupStatusRef(clothAssetData.targetCategoryType);
 
-            if (tempData == null)
+            if (wornData == null)
                 return;
 
             mIsSelect = dressController.mCurCharacterController.GetDressupStatusRef(clothAssetData.targetCategoryType).targetAssetId == this.clothAssetData.targetAssetId;

@@ -215,11 +215,11 @@ namespace TabTale.Zenmenia
             // The icon signal is shared by all items; only the result for this asset is used.
             if (pData.targetAssetId != makeupAssetData.targetAssetId)
                 return;
-            Sprite tarsprite = new Sprite();
-            Texture2D tarTexture = pData.targetIcons[0];
+            Sprite iconSprite = new Sprite();
+            Texture2D iconTexture = pData.targetIcons[0];
             // Pivot Vector2.zero puts the sprite origin at its bottom-left corner.
-            tarsprite = Sprite.Create(tarTexture, new Rect(0, 0, tarTexture.width, tarTexture.height), Vector2.zero);
-            mTargetImage.sprite = tarsprite;
+            iconSprite = Sprite.Create(iconTexture, new Rect(0, 0, iconTexture.width, iconTexture.height), Vector2.zero);
+            mTargetImage.sprite = iconSprite;
             mTargetImage.SetNativeSize();
             // Selection state is read only after the icon is set, which is when the item counts as
             // initialised.
@@ -236,10 +236,10 @@ namespace TabTale.Zenmenia
         {
             if (dressController.mCurCharacterController == null)
                 return;
-            CocoAssetData tcocoAssetData = dressController.mCurCharacterController.GetDressupStatusRef(makeupAssetData.targetCategoryType);
-            if (tcocoAssetData == null)
+            CocoAssetData wornData = dressController.mCurCharacterController.GetDressupStatusRef(makeupAssetData.targetCategoryType);
+            if (wornData == null)
                 return;
-            mIsSelect = tcocoAssetData.targetAssetId == makeupAssetData.targetAssetId;
+            mIsSelect = wornData.targetAssetId == makeupAssetData.targetAssetId;
             mSelectObj.SetActive(mIsSelect);
         }
 
