@@ -68,8 +68,8 @@ namespace TabTale.Zenmenia
 		[SerializeField]private DragDirection dragDir;
 		
 		private Camera uiCamera;
-		private float uiCanvasScalerWith = 1366f;
-		private float uiGridWith  = 1366f;
+		private float uiCanvasScalerWidth = 1366f;
+		private float uiGridWidth  = 1366f;
 		
 		private Vector2 startDragPos = Vector2.zero;
 		
@@ -122,9 +122,9 @@ namespace TabTale.Zenmenia
 		public void OnPointerDown (PointerEventData eventData)
 		{
 			if(gameData.ScreenUIFactor == 0){
-				CanvasScaler mUICanvasSaler = GetComponentInParent<CanvasScaler> ();
+				CanvasScaler uiCanvasScaler = GetComponentInParent<CanvasScaler> ();
 				// Cached once as screen pixels per canvas unit; zero marks it as not yet computed.
-				gameData.ScreenUIFactor = Screen.width/((RectTransform)mUICanvasSaler.GetComponent<RectTransform>()).GetWidth();
+				gameData.ScreenUIFactor = Screen.width/uiCanvasScaler.GetComponent<RectTransform>().GetWidth();
 			}
 			
 			
@@ -316,19 +316,19 @@ namespace TabTale.Zenmenia
 			// a fraction of the visible width, scaled by how far the content can scroll. E.g. grid
 			// 2732 and canvas 1366 means a full-screen swipe moves 1366/1366 = 1.0. Equal widths
 			// divide by zero.
-			float newFactor = (eventData.delta.x / Screen.width) * uiCanvasScalerWith / (uiGridWith - uiCanvasScalerWith);
+			float newFactor = (eventData.delta.x / Screen.width) * uiCanvasScalerWidth / (uiGridWidth - uiCanvasScalerWidth);
 			scrollRect.horizontalNormalizedPosition -= newFactor;
 		}
 		
 		private void InitUiData ()
 		{
 			
-			this.uiCanvasScalerWith = ((RectTransform)GetComponentInParent<CanvasScaler> ().GetComponent<RectTransform> ()).GetWidth ();
+			this.uiCanvasScalerWidth = GetComponentInParent<CanvasScaler> ().GetComponent<RectTransform> ().GetWidth ();
 		
 			if (GetComponentInParent<GridLayoutGroup> () == null) {
-				this.uiGridWith = ((RectTransform)transform.parent.parent.GetComponentInChildren<GridLayoutGroup> ().GetComponent<RectTransform> ()).GetWidth ();
+				this.uiGridWidth = transform.parent.parent.GetComponentInChildren<GridLayoutGroup> ().GetComponent<RectTransform> ().GetWidth ();
 			} else {
-				this.uiGridWith = ((RectTransform)GetComponentInParent<GridLayoutGroup> ().GetComponent<RectTransform> ()).GetWidth ();
+				this.uiGridWidth = GetComponentInParent<GridLayoutGroup> ().GetComponent<RectTransform> ().GetWidth ();
 			}
 		}
 		

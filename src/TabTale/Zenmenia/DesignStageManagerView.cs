@@ -70,8 +70,7 @@ namespace TabTale.Zenmenia
             // a time.
             isSelfStep = (pStep == DanceStep.DesignStage);
 
-            Vector3 tTargetPos = !isSelfStep ? hidePos : showPos;
-            targetUIParent.transform.localPosition = tTargetPos;
+            targetUIParent.transform.localPosition = !isSelfStep ? hidePos : showPos;
    
             if (isSelfStep)
             {
@@ -107,7 +106,7 @@ namespace TabTale.Zenmenia
         {
             //播效果
             targetNextButton.transform.localScale = Vector3.zero;
-            GameObject tGo = GameObject.Instantiate(particleEffect) as GameObject;
+            GameObject tGo = GameObject.Instantiate(particleEffect);
             tGo.layer = targetNextButton.layer;
             tGo.transform.localScale = Vector3.one;
             tGo.transform.position = targetNextButton.transform.position;
@@ -149,15 +148,15 @@ namespace TabTale.Zenmenia
                 GameObject.Destroy(targetItemsParent);
             }
 
-            GameObject tGameObject = Resources.Load(pName, typeof(GameObject)) as GameObject;
+            GameObject tPrefab = Resources.Load(pName, typeof(GameObject)) as GameObject;
             // A missing resource leaves no menu at all, because the old one has already been
             // destroyed.
-            if (tGameObject == null)
+            if (tPrefab == null)
             {
                 yield break;
             }
             
-            targetItemsParent = GameObject.Instantiate(tGameObject) as GameObject;
+            targetItemsParent = GameObject.Instantiate(tPrefab);
             if (targetItemsParent == null)
             {
                 Debug.LogError("Prefab is not exit ! path : " + pName)  ;

@@ -85,31 +85,30 @@ namespace TabTale.Zenmenia
 			while (ScoreList.Count > 0) {
 				int addValue=(int) ScoreList[0];
 				ScoreList.RemoveAt(0);
-				float tmpValue=gameData.GetSceneValue(sceneId);
 				// An already full scene is held at the cap and the queued value is dropped.
-				if (tmpValue >= maxValue) {
+				if (gameData.GetSceneValue(sceneId) >= maxValue) {
 						scoreText.text=maxValue.ToString()+"/"+  maxValue.ToString();
 						gameData.SetSceneValue(sceneId,maxValue);
 						continue;
 				}
-				float tmpvalue=gameData.GetSceneValue(sceneId);
+				float barValue=gameData.GetSceneValue(sceneId);
 				// The stored value is updated at once; the loop below only animates the bar from
 				// the old value, e.g. 90 plus 20 counts 91..100 and stops at the cap.
 				gameData.AddSceneValue (sceneId,addValue);
 				var curValue = 1; 
-				while (count < addValue && tmpvalue<maxValue) {
+				while (count < addValue && barValue<maxValue) {
 						count+=curValue;
-						tmpvalue+=curValue;
-						BarImage.fillAmount = (float)tmpvalue/maxValue;
+						barValue+=curValue;
+						BarImage.fillAmount = barValue/maxValue;
 						if (scoreText != null) {
-							scoreText.text=((int)tmpvalue).ToString() +"/"+  maxValue.ToString();
+							scoreText.text=((int)barValue).ToString() +"/"+  maxValue.ToString();
 						}
 						  yield return new WaitForSeconds(0.03f);
 					
 				}
 				scoreText.text=gameData.GetSceneValue(sceneId).ToString() + "/" + maxValue.ToString();
 				count = 0;
-				BarImage.fillAmount =(float)gameData.GetSceneValue(sceneId)/maxValue;
+				BarImage.fillAmount =gameData.GetSceneValue(sceneId)/maxValue;
 				if (gameData.GetSceneValue(sceneId) >= maxValue) {
 						gameData.SetSceneValue(sceneId,maxValue);
 						scoreText.text=maxValue.ToString()+"/"+  maxValue.ToString();

@@ -31,7 +31,7 @@ namespace TabTale.Zenmenia
         public ResultAssetIconSignal resultIconSignal { set; get; }
 
         [Inject]
-        public UIItemInitFinishedSignal itemInitFinishedSigal { set; get; }
+        public UIItemInitFinishedSignal itemInitFinishedSignal { set; get; }
 
         [Inject]
         public InventoryStateModel inventoryStateModel { set; get; }
@@ -123,7 +123,7 @@ namespace TabTale.Zenmenia
             getFreeEffect = null;
             // Reports the category as finished on teardown as well, so whatever waits for item
             // init is not left waiting on a button that never got its icon.
-            itemInitFinishedSigal.Dispatch(clothAssetData.targetCategoryType);
+            itemInitFinishedSignal.Dispatch(clothAssetData.targetCategoryType);
             dressupItemInitSignal.RemoveListener(Init);
             resultIconSignal.RemoveListener(InitIcon);
             buttonSelectSignal.RemoveListener(ItemButtonSelectEvent);
@@ -252,12 +252,12 @@ namespace TabTale.Zenmenia
             if (pData.targetAssetId != clothAssetData.targetAssetId)
                 return;
 
-            Sprite tempSp = new Sprite();
-            Texture2D tempTexture = pData.targetIcons[0];
+            Sprite iconSprite = new Sprite();
+            Texture2D iconTexture = pData.targetIcons[0];
 
-            tempSp = Sprite.Create(tempTexture, new Rect(0, 0, tempTexture.width, tempTexture.height), new Vector2(0, 0));
+            iconSprite = Sprite.Create(iconTexture, new Rect(0, 0, iconTexture.width, iconTexture.height), new Vector2(0, 0));
 
-            mTargetImage.sprite = tempSp;
+            mTargetImage.sprite = iconSprite;
             mTargetImage.SetNativeSize();
 
             if (clothAssetData.targetColorType != ClothColorType.Normal && targetMaterial != null)
@@ -266,7 +266,7 @@ namespace TabTale.Zenmenia
                 // every image that shares the original material.
                 Material mat = Instantiate(targetMaterial);
                 mTargetImage.material = mat;
-                mat.mainTexture = tempSp.texture;
+                mat.mainTexture = iconSprite.texture;
                 Color targetColor = dressController.GetTargetColorByColorType(clothAssetData.targetColorType);
                 // Shaders that have "_Discolor" are tinted through it; all others use the standard
                 // "_Color".
@@ -280,7 +280,7 @@ namespace TabTale.Zenmenia
                 }
             }
             InitButtonSelectStatus();
-            itemInitFinishedSigal.Dispatch(clothAssetData.targetCategoryType);
+            itemInitFinishedSignal.Dispatch(clothAssetData.targetCategoryType);
             resultIconSignal.RemoveListener(InitIcon);
         }
 
@@ -292,9 +292,9 @@ namespace TabTale.Zenmenia
             if (dressController.mCurCharacterController == null)
                 return;
 
-            CocoAssetData tempData = dressController.mCurCharacterController.GetDressupStatusRef(clothAssetData.targetCategoryType);
+            CocoAssetData wornData = dressController.mCurCharacterController.GetDressupStatusRef(clothAssetData.targetCategoryType);
 
-            if (tempData == null)
+            if (wornData == null)
                 return;
 
             mIsSelect = dressController.mCurCharacterController.GetDressupStatusRef(clothAssetData.targetCategoryType).targetAssetId == this.clothAssetData.targetAssetId;
@@ -371,11 +371,11 @@ namespace TabTale.Zenmenia
             {
                 if (getFreeEffect != null)
                 {
-                    var obj=Instantiate(getFreeEffect);
-                    obj.transform.SetParent(transform);
-                    obj.transform.localPosition = Vector3.zero;
-                    obj.transform.localEulerAngles = Vector3.zero;
-                    obj.transform.localScale = new Vector3(160, 130, 1);
+                    var effectObj=Instantiate(getFreeEffect);
+                    effectObj.transform.SetParent(transform);
+                    effectObj.transform.localPosition = Vector3.zero;
+                    effectObj.transform.localEulerAngles = Vector3.zero;
+                    effectObj.transform.localScale = new Vector3(160, 130, 1);
 
                 }
                 gameData.AddRvGetButtonDatas(clothAssetData.targetAssetId);

@@ -26,7 +26,7 @@ namespace TabTale.Zenmenia
         [Inject] public GamePlayerDressController dressController { get; set; }
         [Inject] public RequestAssetIconSignal requestIconSignal { get; set; }
         [Inject] public ResultAssetIconSignal resultIconSignal { get; set; }
-        [Inject] public UIItemInitFinishedSignal itemInitFinishedSigal { get; set; }
+        [Inject] public UIItemInitFinishedSignal itemInitFinishedSignal { get; set; }
         [Inject] public InventoryStateModel inventoryStateModel { get; set; }
         [Inject] public IRewardedAds rewardedAds { get; set; }
         [Inject] public GameShowMiniStoreSignal showMiniStoreSignal { get; set; }
@@ -47,12 +47,12 @@ namespace TabTale.Zenmenia
         /// Stars for a first wear of a default-unlocked item, indexed by makeup scene visit: 1st
         /// visit 35, 2nd 13, 3rd 10, any later visit 5.
         /// </summary>
-        int[] starVale = new int[] { 35, 13, 10, 5 };
+        int[] starValues = new int[] { 35, 13, 10, 5 };
         /// <summary>
         /// Same scheme for items that were locked by default, worth more: 35, 25, 20, then 18 from
         /// the fourth visit on.
         /// </summary>
-        int[] RVstarVale = new int[] { 35, 25, 20, 18 };
+        int[] rvStarValues = new int[] { 35, 25, 20, 18 };
 
         [Inject]
         public GameRecordStateModel recordStateModel { get; set; }
@@ -90,7 +90,7 @@ namespace TabTale.Zenmenia
         protected override void OnUnRegister()
         {
             getFreeEffect = null;
-            itemInitFinishedSigal.Dispatch(makeupAssetData.targetCategoryType);
+            itemInitFinishedSignal.Dispatch(makeupAssetData.targetCategoryType);
             makeupItemInitSignal.RemoveListener(Init);
             resultIconSignal.RemoveListener(InitIcon);
             itemSelectSignal.RemoveListener(ItemButtonSelectedEvent);
@@ -146,16 +146,16 @@ namespace TabTale.Zenmenia
                         switch (gameRecord.makeupSceneTimes)
                         {
                             case 1:
-                                addStarCount = RVstarVale[0];
+                                addStarCount = rvStarValues[0];
                                 break;
                             case 2:
-                                addStarCount = RVstarVale[1];
+                                addStarCount = rvStarValues[1];
                                 break;
                             case 3:
-                                addStarCount = RVstarVale[2];
+                                addStarCount = rvStarValues[2];
                                 break;
                             default:
-                                addStarCount = RVstarVale[3];
+                                addStarCount = rvStarValues[3];
                                 break;
                         }
 
@@ -165,16 +165,16 @@ namespace TabTale.Zenmenia
                         switch (gameRecord.makeupSceneTimes)
                         {
                             case 1:
-                                addStarCount = starVale[0];
+                                addStarCount = starValues[0];
                                 break;
                             case 2:
-                                addStarCount = starVale[1];
+                                addStarCount = starValues[1];
                                 break;
                             case 3:
-                                addStarCount = starVale[2];
+                                addStarCount = starValues[2];
                                 break;
                             default:
-                                addStarCount = starVale[3];
+                                addStarCount = starValues[3];
                                 break;
                         }
 
@@ -215,16 +215,16 @@ namespace TabTale.Zenmenia
             // The icon signal is shared by all items; only the result for this asset is used.
             if (pData.targetAssetId != makeupAssetData.targetAssetId)
                 return;
-            Sprite tarsprite = new Sprite();
-            Texture2D tarTexture = pData.targetIcons[0];
+            Sprite iconSprite = new Sprite();
+            Texture2D iconTexture = pData.targetIcons[0];
             // Pivot Vector2.zero puts the sprite origin at its bottom-left corner.
-            tarsprite = Sprite.Create(tarTexture, new Rect(0, 0, tarTexture.width, tarTexture.height), Vector2.zero);
-            mTargetImage.sprite = tarsprite;
+            iconSprite = Sprite.Create(iconTexture, new Rect(0, 0, iconTexture.width, iconTexture.height), Vector2.zero);
+            mTargetImage.sprite = iconSprite;
             mTargetImage.SetNativeSize();
             // Selection state is read only after the icon is set, which is when the item counts as
             // initialised.
             InitButtonSelectStatus();
-            itemInitFinishedSigal.Dispatch(makeupAssetData.targetCategoryType);
+            itemInitFinishedSignal.Dispatch(makeupAssetData.targetCategoryType);
             resultIconSignal.RemoveListener(InitIcon);
         }
 
@@ -236,10 +236,10 @@ namespace TabTale.Zenmenia
         {
             if (dressController.mCurCharacterController == null)
                 return;
-            CocoAssetData tcocoAssetData = dressController.mCurCharacterController.GetDressupStatusRef(makeupAssetData.targetCategoryType);
-            if (tcocoAssetData == null)
+            CocoAssetData wornData = dressController.mCurCharacterController.GetDressupStatusRef(makeupAssetData.targetCategoryType);
+            if (wornData == null)
                 return;
-            mIsSelect = tcocoAssetData.targetAssetId == makeupAssetData.targetAssetId;
+            mIsSelect = wornData.targetAssetId == makeupAssetData.targetAssetId;
             mSelectObj.SetActive(mIsSelect);
         }
 
@@ -287,7 +287,7 @@ namespace TabTale.Zenmenia
             {
                 if (getFreeEffect != null)
                 {
-                    GameObject tEffectObj = (GameObject)Instantiate(getFreeEffect);
+                    GameObject tEffectObj = Instantiate(getFreeEffect);
                     tEffectObj.transform.SetParent(transform);
                     tEffectObj.transform.localPosition = Vector3.zero;
                     tEffectObj.transform.localEulerAngles = Vector3.zero;

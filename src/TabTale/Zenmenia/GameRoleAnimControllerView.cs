@@ -29,7 +29,7 @@ namespace TabTale.Zenmenia
 		public GameRoleSignal roleSignal{ get; set;}
 
 		[Inject]
-		public GamePlayerDressController mainGameCharacterController{ get; set;}
+		public GamePlayerDressController dressController{ get; set;}
 
 		[Inject]
 		public GameRecordStateModel recordStateModel{ get; set;}
@@ -88,7 +88,7 @@ namespace TabTale.Zenmenia
 				if (lastGameCharacterTypes == gameCharacterTypes) {
 					StartCoroutine (LoadLevelMap ());
 				}else {
-					Delate3DSelectEffect();
+					Delete3DSelectEffect();
 				}
 			}
 
@@ -124,11 +124,11 @@ namespace TabTale.Zenmenia
 			data.SetFaceDataString (gameData.GetDesingFaceDataString());
 			data.SetCharacterName (gameData.curCharacterName);
 			recordStateModel.SetCharacterRecord (data);
-			roleSignal.Dispatch(gameData.curRole,mainGameCharacterController.mCurCharacterController,true);
+			roleSignal.Dispatch(gameData.curRole,dressController.mCurCharacterController,true);
 		}
 
 		private void Add3DSelectEffect(){
-			GameObject effect = GameObject.Instantiate(roleSelectEffect)as GameObject;
+			GameObject effect = GameObject.Instantiate(roleSelectEffect);
 			effect.name = "CharacterEffect";
 			effect.transform.SetParent(characterAnimator.transform.parent);
 			effect.transform.localPosition = Vector3.zero;
@@ -136,7 +136,7 @@ namespace TabTale.Zenmenia
 			effect.transform.localEulerAngles = Vector3.zero;
 		}
 
-		private void Delate3DSelectEffect(){
+		private void Delete3DSelectEffect(){
 			// The name has to match the one set in Add3DSelectEffect.
 			Transform effect = characterAnimator.transform.parent.FindChild ("CharacterEffect");
 			if (effect != null) {
