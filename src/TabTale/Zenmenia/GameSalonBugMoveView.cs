@@ -29,7 +29,7 @@ namespace TabTale.Zenmenia
         /// </summary>
         public int Speed;
 
-        private bool moveLeft;
+        private bool moveRight;
 
         public GameObject target;
         private Sprite initSpr;
@@ -67,8 +67,7 @@ namespace TabTale.Zenmenia
 
         IEnumerator BugMove()
         {
-            // Despite its name, moveLeft true moves toward range.y, increasing x.
-            if (moveLeft)
+            if (moveRight)
             {
                 
                 if (target.transform.localPosition.x < range.y)
@@ -78,7 +77,7 @@ namespace TabTale.Zenmenia
                         target.transform.localPosition.z);
                     if (target.transform.localPosition.x >= range.y)
                     {
-                        moveLeft = false;
+                        moveRight = false;
                         
                     }
                 }
@@ -86,7 +85,7 @@ namespace TabTale.Zenmenia
             }
             // Checked after the first branch, so a frame that just flipped direction does not also
             // step back.
-            if (!moveLeft)
+            if (!moveRight)
             {
                 if (target.transform.localPosition.x > range.x)
                 {
@@ -95,7 +94,7 @@ namespace TabTale.Zenmenia
                         target.transform.localPosition.z);
                     if (target.transform.localPosition.x <= range.x)
                     {
-                        moveLeft = true;
+                        moveRight = true;
                         
                     }
                 }

@@ -31,8 +31,8 @@ namespace TabTale.Zenmenia
         private Camera UICamera;
         private Transform [] foamsTrans;
         private bool isCanDrag = true;
-        private string formPerfabName = "UIPrefabs/little_foam";
-        private System.Collections.ArrayList formArr = new System.Collections.ArrayList();
+        private string foamPrefabName = "UIPrefabs/little_foam";
+        private System.Collections.ArrayList foamArr = new System.Collections.ArrayList();
 
         /// <summary>
         /// Earliest Time.time at which the shampoo sound may play again, so the sound is not
@@ -66,12 +66,12 @@ namespace TabTale.Zenmenia
             {
                 // Rebuilds the list from the "Foam" object whenever the counts differ; the list
                 // also counts that object's own Transform.
-                if (formArr.Count != GameObject.Find("Foam").GetComponentsInChildren<Transform>().Length)
+                if (foamArr.Count != GameObject.Find("Foam").GetComponentsInChildren<Transform>().Length)
                 {
-                    formArr.Clear();
-                    foreach (Transform form in GameObject.Find("Foam").GetComponentsInChildren<Transform>())
+                    foamArr.Clear();
+                    foreach (Transform foam in GameObject.Find("Foam").GetComponentsInChildren<Transform>())
                     {
-                        formArr.Add(form.gameObject);
+                        foamArr.Add(foam.gameObject);
                     }
                 }
                 mPlayIdleAniSignal.Dispatch(false);
@@ -114,7 +114,7 @@ namespace TabTale.Zenmenia
                         // Disabling the slot's Image makes the enabled check above fail next time,
                         // so each slot spawns foam only once.
                         foam.GetComponent<Image>().enabled = false;
-                        var gm = Instantiate(Resources.Load(formPerfabName, typeof(GameObject))) as GameObject;
+                        var gm = Instantiate(Resources.Load(foamPrefabName, typeof(GameObject))) as GameObject;
                         gm.transform.SetParent(GameObject.Find("Foam").transform);
                         gm.transform.localPosition = foam.localPosition;
                         gm.GetComponent<Animation>().Play("Salon_Foam_Tobig");
@@ -128,7 +128,7 @@ namespace TabTale.Zenmenia
                         // identity.
                         gm.name = foam.name;
                         gm.transform.SetAsLastSibling();
-                        formArr.Add(gm);
+                        foamArr.Add(gm);
                         LeanTween.color(gm.GetComponent<RectTransform>(), new Color(1, 1, 1, 1), 0.5f);
                         // Example: a sound played at t=3.0 blocks any replay until t=4.17.
                         if (timeLimit < Time.time)
@@ -139,7 +139,7 @@ namespace TabTale.Zenmenia
 
                         // The tool finishes five short of the slot array length. For example, with
                         // 21 transforms (20 slots plus the parent) it stops at 16 foam objects.
-                        if (formArr.Count >= foamsTrans.Length - 5)
+                        if (foamArr.Count >= foamsTrans.Length - 5)
                         {
                             isCanDrag = false;
                             transform.localScale = new Vector3(initScale, initScale, transform.localScale.z);
@@ -159,15 +159,15 @@ namespace TabTale.Zenmenia
                 }
             }
 
-            if (formArr.Count > 0)
+            if (foamArr.Count > 0)
             {
-                foreach (GameObject form in formArr)
+                foreach (GameObject foam in foamArr)
                 {
                     // Foam already under the trigger replays its wobble only when no animation is
                     // running, so the clip is not restarted on every drag frame.
-                    if (Mathf.Abs(form.transform.position.x - Trigger.transform.position.x) < 0.25f && Mathf.Abs(form.transform.position.y - Trigger.transform.position.y) < 0.25f && !form.GetComponent<Animation>().isPlaying)
+                    if (Mathf.Abs(foam.transform.position.x - Trigger.transform.position.x) < 0.25f && Mathf.Abs(foam.transform.position.y - Trigger.transform.position.y) < 0.25f && !foam.GetComponent<Animation>().isPlaying)
                     {
-                        form.GetComponent<Animation>().Play("Salon_Foam_ScaleChange");
+                        foam.GetComponent<Animation>().Play("Salon_Foam_ScaleChange");
                     }
                 }
             }
