@@ -129,9 +129,8 @@ namespace TabTale.Zenmenia
 				// camera turns it into a world point at that distance.
 				Vector3 temp = uiCamera.WorldToScreenPoint(transform.TransformPoint(toolRayPos));
 				temp.z = targetWorldPosZ;
-				Vector3 ppTemp = particleCamera.ScreenToWorldPoint(temp);
 
-				targetParticleEffect.transform.position = ppTemp;
+				targetParticleEffect.transform.position = particleCamera.ScreenToWorldPoint(temp);
 
 				if (!targetParticleEffect.isPlaying)
 				{

@@ -104,7 +104,7 @@ namespace TabTale.Zenmenia
 		{
 			SetDragToolParent(false);
 			HideTargetObjs(true);
-			ProsscessPutTools();
+			ProcessPutTools();
 		}
 
 		public void OnBeginDrag (PointerEventData eventData)
@@ -141,7 +141,7 @@ namespace TabTale.Zenmenia
 			}
 		}
 
-		private void ProsscessPutTools()
+		private void ProcessPutTools()
 		{
 			Vector3 closestPos = Vector3.zero;
 

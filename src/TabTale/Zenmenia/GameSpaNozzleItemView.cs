@@ -45,7 +45,7 @@ namespace TabTale.Zenmenia
 		[Inject]
 		public RequestPlayAnimSignal requestAnimSignal { get; set; }
 		[Inject]
-		public SpaNozzleStatusSignal nozzelStatusSignal { get; set; }
+		public SpaNozzleStatusSignal nozzleStatusSignal { get; set; }
 		[Inject]
 		public GameData gameData { get; set; }
 		[Inject]
@@ -124,7 +124,7 @@ namespace TabTale.Zenmenia
 			paintWaterMat = Resources.Load (prefabName, typeof(Material)) as Material;
 			// The loaded material is instantiated, so alpha changes touch only this copy and not
 			// the shared asset.
-			waterMat = GameObject.Instantiate (paintWaterMat) as Material;
+			waterMat = GameObject.Instantiate (paintWaterMat);
 			Material[] mats = makeupController.MakeupTargetTrans.GetComponent<Renderer> ().materials;
 			Material[] newMats = new Material[mats.Length + 1];
 			for (int i = 0; i < mats.Length; i++) {
@@ -229,7 +229,7 @@ namespace TabTale.Zenmenia
 				base.transform.localPosition = showPos;
 				waterParticle.Stop ();
 				PlaySoundEffect (false);
-				nozzelStatusSignal.Dispatch (false);
+				nozzleStatusSignal.Dispatch (false);
 				requestAnimSignal.Dispatch (dressController.mCurCharacterController.selfCharacterName, (int)hero.animationId.HIT);
 				ProcessCategoryOver ();
 				return;
@@ -241,7 +241,7 @@ namespace TabTale.Zenmenia
 				dressController.mCurCharacterController.MakeCharacterFaceToCamera ();
 				waterParticle.Play ();
 				PlaySoundEffect (true);
-				nozzelStatusSignal.Dispatch (true);
+				nozzleStatusSignal.Dispatch (true);
 				requestAnimSignal.Dispatch (dressController.mCurCharacterController.selfCharacterName, (int)hero.animationId.DANCE_WHILE_SITTING);
 				InitPaintData ();
 				InitEraseData ();
