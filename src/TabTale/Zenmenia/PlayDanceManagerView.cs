@@ -107,10 +107,10 @@ namespace TabTale.Zenmenia
         private void ProcessShowUIEvent()
         {
             LeanTween.moveLocal(targetUIParent, showPos, 0.2f);
-            StartCoroutine(StartProcessForFisrtTime());
+            StartCoroutine(StartProcessForFirstTime());
         }
 
-        private IEnumerator StartProcessForFisrtTime()
+        private IEnumerator StartProcessForFirstTime()
         {
             // Waits for the 0.2 s panel slide before loading the menu.
             yield return new WaitForSeconds(0.2f);
@@ -145,7 +145,7 @@ namespace TabTale.Zenmenia
                 yield break;
             }
             
-            targetItemsParent = GameObject.Instantiate(tGameObject) as GameObject;
+            targetItemsParent = GameObject.Instantiate(tGameObject);
             if (targetItemsParent == null)
             {
                 Debug.LogError("Prefab is not exit ! path : " + pName)  ;

@@ -13,6 +13,9 @@ namespace TabTale.Zenmenia
         [SerializeField]
         private DanceStep targetDanceStep;
 
+        /// <summary>
+        /// Per-view flag, so unlike the audio effect, different particle views can play together.
+        /// </summary>
         private bool isPlaying;
 
         private ParticleSystem particles;
@@ -35,9 +38,6 @@ namespace TabTale.Zenmenia
 
         public float workTime = 5f;
 
-        /// <summary>
-        /// Per-view flag, so unlike the audio effect, different particle views can play together.
-        /// </summary>
         private int addScoreNotPlayed = 40;
 
         [Inject]

@@ -89,11 +89,11 @@ namespace TabTale.Zenmenia
             Vector3 endVec = new Vector3(Random.Range(-1.5f, 1.5f), 0, Random.Range(-4, -7f));
             List<Vector3> newVecs = new List<Vector3>();
             newVecs.Add(firstVec);
-            float hightPos = Random.Range(1.5f, 2.2f);
+            float heightPos = Random.Range(1.5f, 2.2f);
             // The middle control points are at height 1.5 to 2.2, with x and z mixed 70/30 and
             // then 30/70 from the start and end points.
-            newVecs.Add(new Vector3(firstVec.x * 0.7f + endVec.x * 0.3f, hightPos, firstVec.z * 0.7f + endVec.z * 0.3f));
-            newVecs.Add(new Vector3(firstVec.x * 0.3f + endVec.x * 0.7f, hightPos, firstVec.z * 0.3f + endVec.z * 0.7f));
+            newVecs.Add(new Vector3(firstVec.x * 0.7f + endVec.x * 0.3f, heightPos, firstVec.z * 0.7f + endVec.z * 0.3f));
+            newVecs.Add(new Vector3(firstVec.x * 0.3f + endVec.x * 0.7f, heightPos, firstVec.z * 0.3f + endVec.z * 0.7f));
             // The end point is added twice so the spline has a closing control point and stops
             // there.
             newVecs.Add(endVec);
