@@ -81,9 +81,7 @@ namespace TabTale.Zenmenia
 
 		IEnumerator InitPreviewTexture()
 		{
-			string filePath = previewTexturePath;
-
-			using (WWW www = new WWW("file:///" + filePath))
+			using (WWW www = new WWW("file:///" + previewTexturePath))
 			{
 				yield return www;
 

@@ -360,7 +360,7 @@ namespace TabTale.Zenmenia
 				return;
 			}
 
-			GameObject targetCamera = GameObject.Instantiate(cameraPrefab) as GameObject;
+			GameObject targetCamera = GameObject.Instantiate(cameraPrefab);
 			mainCamera = targetCamera.GetComponentInChildren<Camera>();
 			targetCamera.transform.SetParent(environmentParent.transform);
 
@@ -370,7 +370,7 @@ namespace TabTale.Zenmenia
 				return;
 			}
 			
-			cameraAnimParent = GameObject.Instantiate(animPrefab) as GameObject;
+			cameraAnimParent = GameObject.Instantiate(animPrefab);
 			cameraAnimParent.transform.SetParent(environmentParent.transform);
 		}
 
@@ -446,7 +446,7 @@ namespace TabTale.Zenmenia
 					continue;
 				}
 
-				GameObject sceneObj = GameObject.Instantiate(scenePrefab) as GameObject;
+				GameObject sceneObj = GameObject.Instantiate(scenePrefab);
 				sceneObj.transform.SetParent(environmentParent.transform);
 
 				if (sceneObj.transform.name.ToLower().Contains("curtain"))
@@ -514,7 +514,7 @@ namespace TabTale.Zenmenia
 				return;
 			}
 
-			GameObject effectObj = GameObject.Instantiate(effectPartPrefab) as GameObject;
+			GameObject effectObj = GameObject.Instantiate(effectPartPrefab);
 			effectObj.transform.SetParent(environmentParent.transform);
 			roseParticle = effectObj.transform.FindChild("RosePartile");
 
@@ -667,7 +667,7 @@ namespace TabTale.Zenmenia
 				}
 
 				Material sourceMat = Resources.Load("Show/MakeupMat", typeof(Material)) as Material;
-				Material targetMat = GameObject.Instantiate(sourceMat) as Material;
+				Material targetMat = GameObject.Instantiate(sourceMat);
 				targetMat.mainTexture = pTargetData.targetMats[0].mainTexture;
 
 				List<Material> targetMatList = new List<Material>();
@@ -1275,7 +1275,7 @@ namespace TabTale.Zenmenia
 		/// <summary>
 		/// By default the music fades out; passing true stops it at once.
 		/// </summary>
-		private void StopAnimBgMusic(bool pAtOnece = false)
+		private void StopAnimBgMusic(bool pAtOnce = false)
 		{
 			if (soundManager.IsLayerMuted(SoundLayer.Music))
 			{
@@ -1291,7 +1291,7 @@ namespace TabTale.Zenmenia
 				return;
 			}
 
-			if (!pAtOnece)
+			if (!pAtOnce)
 			{
 				// Fades the stage music from 1 to 0 over 1 s; ChangeAudioVolume stops the source
 				// when it reaches 0.

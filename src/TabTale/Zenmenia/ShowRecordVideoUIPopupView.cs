@@ -120,7 +120,7 @@ namespace TabTale.Zenmenia {
 						if (null == item)
 							continue;
 
-						var go = (GameObject)Object.Instantiate (item);
+						var go = Object.Instantiate (item);
 						go.transform.SetParent (targetGride.transform);
 						go.transform.localScale = Vector3.one;
 
@@ -131,23 +131,23 @@ namespace TabTale.Zenmenia {
 
 					var emptyNum = 2 - realCount;
 					emptyNum = 2;
-					var tmpNum = 0;
+					var emptyCount = 0;
 					for (int k = 0; k < emptyNum; k++) {
 						var item = Resources.Load(videoEmptyItemPrefab, typeof(GameObject)) as GameObject;
 
 						if (null == item)
 							continue;
 
-						var go = (GameObject)Object.Instantiate (item);
+						var go = Object.Instantiate (item);
 						go.transform.SetParent (targetGride.transform);
 						go.transform.localScale = Vector3.one;
 
-						tmpNum++;
+						emptyCount++;
 					}
 
 					// Grid width is n cells plus n-1 gaps. For example, 3 items of width 300 with
 					// spacing 20 give 3*300 + 2*20 = 940.
-					var tWidth = gridLayout.cellSize.x * (realCount + tmpNum) + gridLayout.spacing.x * (realCount + tmpNum - 1);
+					var tWidth = gridLayout.cellSize.x * (realCount + emptyCount) + gridLayout.spacing.x * (realCount + emptyCount - 1);
 					gridLayout.GetComponent<RectTransform> ().SetWidth (tWidth);
 
 					// 0 shows the left end, where the newest video sits.
