@@ -87,8 +87,7 @@ namespace TabTale.Zenmenia
                 // selection is logged once and not by every sibling.
                 if (!gameData.isPlayingRecord && pName.Contains(transform.name))
                 {
-                    int curTime = gameData.curTimeIndex;
-                    string actionEvent = curTime.ToString() + "," + pName + ";";
+                    string actionEvent = gameData.curTimeIndex.ToString() + "," + pName + ";";
                     gameData.curRecordVideoData.danceEffectData += actionEvent;
                 }
                 return;
