@@ -43,10 +43,10 @@ namespace TabTale.Zenmenia
         public GameObject previousButton;
         private AudioSource audioSource;
         private Dictionary<string, string> dicCharacterAnimAudio;
-        private bool isPlaingIdle;
+        private bool isPlayingIdle;
         public Camera avatarCamera;
         string hairId = string.Empty;
-        bool isEndHomeScene;
+        bool isEndScene;
         GameSceneId mCurSceneId = GameSceneId.HairSalon;
 
         [Inject]
@@ -58,7 +58,7 @@ namespace TabTale.Zenmenia
         [Inject]
         public GenerateStarSingal mGenerateStarSingal { get; set; }
         [Inject]
-        public ChangeHairColorSignal mChageHairColorSignal { get; set; }
+        public ChangeHairColorSignal mChangeHairColorSignal { get; set; }
         [Inject]
         public PlayIdleAniSignal mPlayIdleAniSignal { get; set; }
         [Inject]
@@ -166,7 +166,7 @@ namespace TabTale.Zenmenia
 
             hairId = recordStateModel.GetString(characterController.gameDataManager.hairKey);
 
-            RestHairType();
+            ResetHairType();
 
             // HairTypeID is looked up first by style and then by colour, so both keys must exist
             // for every pair the scene can reach.
@@ -236,7 +236,7 @@ namespace TabTale.Zenmenia
         /// from "001" to "008"; both "007" and "008" map to Hair_07, and an id with none of them
         /// leaves hairType unchanged.
         /// </summary>
-        void RestHairType(){
+        void ResetHairType(){
             if (hairId.Contains("001")) 
             {
                 hairType = HairType.Default;
@@ -334,9 +334,9 @@ namespace TabTale.Zenmenia
 
             loadLevelSignal.AddListener(ProcessLoadLevelEvent);
 
-            mPayItemAnimationSignal.AddListener(ChangeChangeNextItem);
+            mPayItemAnimationSignal.AddListener(ChangeNextItem);
 
-            mChageHairColorSignal.AddListener(ChangeHairColor);
+            mChangeHairColorSignal.AddListener(ChangeHairColor);
 
             mPlayIdleAniSignal.AddListener(PlayIdleAnim);
 
@@ -446,9 +446,9 @@ namespace TabTale.Zenmenia
 
             currentIndex = 0;
 
-            mPayItemAnimationSignal.RemoveListener(ChangeChangeNextItem);
+            mPayItemAnimationSignal.RemoveListener(ChangeNextItem);
 
-            mChageHairColorSignal.RemoveListener(ChangeHairColor);
+            mChangeHairColorSignal.RemoveListener(ChangeHairColor);
 
             mPlayIdleAniSignal.RemoveListener(PlayIdleAnim);
 
@@ -484,7 +484,7 @@ namespace TabTale.Zenmenia
             }
         }
 
-        void ChangeChangeNextItem(bool isChangeItem)
+        void ChangeNextItem(bool isChangeItem)
         {
             StartCoroutine("PlayParicleEffect");
 
@@ -680,13 +680,13 @@ namespace TabTale.Zenmenia
         {
             if (value) 
             {
-                isPlaingIdle = true;
+                isPlayingIdle = true;
 
                 StartCoroutine("PlayIdleAnima");
             } 
             else 
             {
-                isPlaingIdle = false;
+                isPlayingIdle = false;
 
                 StopCoroutine("PlayIdleAnima");
 
@@ -704,22 +704,22 @@ namespace TabTale.Zenmenia
 
             yield return new WaitForSeconds(ranNum);
             
-            // isPlaingIdle is rechecked after every wait, because PlayIdleAnim(false) may have run
+            // isPlayingIdle is rechecked after every wait, because PlayIdleAnim(false) may have run
             // meanwhile and cleared the flags.
-            if (isPlaingIdle)
+            if (isPlayingIdle)
             {
                 characterAnimator.SetBool(IdleStateName, true);
 
                 animatorInfo = characterAnimator.GetCurrentAnimatorStateInfo(0);
 
-                while (!animatorInfo.IsName(IdleAniName) && isPlaingIdle)
+                while (!animatorInfo.IsName(IdleAniName) && isPlayingIdle)
                 {
                     animatorInfo = characterAnimator.GetCurrentAnimatorStateInfo(0);
 
                     yield return new WaitForEndOfFrame();
                 }
 
-                if (!isPlaingIdle)
+                if (!isPlayingIdle)
                 {
                     yield break;
                 }
@@ -728,7 +728,7 @@ namespace TabTale.Zenmenia
 
                 yield return new WaitForSeconds(animatorInfo.length);
 
-                if (!isPlaingIdle)
+                if (!isPlayingIdle)
                 {
                     yield break;
                 }
@@ -914,7 +914,7 @@ namespace TabTale.Zenmenia
 
         /// <summary>
         /// Saves the avatar only once per scene visit, and only after the Comb step has been
-        /// completed at least once; isEndHomeScene is never reset here, so later load events are
+        /// completed at least once; isEndScene is never reset here, so later load events are
         /// ignored.
         /// </summary>
         void ProcessLoadLevelEvent(GameSceneId pSceneID)
@@ -924,12 +924,12 @@ namespace TabTale.Zenmenia
                 return;
             }
 
-            if(isEndHomeScene) 
+            if(isEndScene) 
             {  
                 return;
             }
 
-            isEndHomeScene = true;
+            isEndScene = true;
 
             StartCoroutine(TakeCharacterAvatarImage());
         }
