@@ -136,8 +136,7 @@ namespace TabTale.Zenmenia
 			StartCoroutine(StartFlurryEvent());
 			if(dressController.mCharacterTrans != null)
 			{
-				var followColthInfo = dressController.mCharacterController.GetDressupStatusRef(AssetCategoryType.HairSalon_Hair);
-				hairId = followColthInfo.targetAssetId;
+				hairId = dressController.mCharacterController.GetDressupStatusRef(AssetCategoryType.HairSalon_Hair).targetAssetId;
 				// The main character is hidden while the clinic copy is shown. Its earlier active
 				// state is saved and restored in OnUnRegister.
 				characterActiveStatus = dressController.mCharacterTrans.gameObject.activeSelf;
@@ -238,15 +237,15 @@ namespace TabTale.Zenmenia
 				return;
 			}
 			mCurAnimName = animClipInfo[0].clip.name;
-			string fu = GetCharacterAnimAudio(mCurAnimName);
-			if(string.IsNullOrEmpty(fu))
+			string audioName = GetCharacterAnimAudio(mCurAnimName);
+			if(string.IsNullOrEmpty(audioName))
 			{
 				audioSource.Stop();
 				return;
 			}
 			// The dictionary values are file names under Resources/Sounds. A missing name or asset
 			// stops any current sound instead of leaving the old one playing.
-			AudioClip clip = Resources.Load("Sounds/" + fu, typeof(AudioClip)) as AudioClip;
+			AudioClip clip = Resources.Load("Sounds/" + audioName, typeof(AudioClip)) as AudioClip;
 			if(clip == null)
 			{
 				audioSource.Stop();
@@ -503,17 +502,17 @@ namespace TabTale.Zenmenia
 		{
 			// While the stand loop is set, idle looks are suppressed, both inside a running
 			// PlayIdleAnima and at its next start.
-			isPlaingIdle = true;
+			isPlayingStandLoop = true;
 			StopCoroutine("PlayIdleAnima");
 			charaterAnimator.SetBool("IsPlayAin",true);
 			charaterAnimator.SetBool(idleStateName,false);
 		}
 		void StopPlayStandLoop()
 		{
-			isPlaingIdle = false;
+			isPlayingStandLoop = false;
 			StartCoroutine("PlayIdleAnima");
 		}
-		bool isPlaingIdle = false;
+		bool isPlayingStandLoop = false;
 		void StartPlaySprayAnima()
 		{
 			// The spray bool is cleared first and set again a frame later, so that a repeated
@@ -540,7 +539,7 @@ namespace TabTale.Zenmenia
 			// The integer Range excludes its upper bound, so the wait is 2 to 5 whole seconds.
 			int idleTime = UnityEngine.Random.Range(2,6);
 			yield return new WaitForSeconds(idleTime);
-			if(!isPlaingIdle)
+			if(!isPlayingStandLoop)
 			{
 				charaterAnimator.SetBool("IsPlayAin",false);
 				charaterAnimator.SetBool(idleStateName,true);
@@ -548,13 +547,13 @@ namespace TabTale.Zenmenia
 				animatorInfo = charaterAnimator.GetCurrentAnimatorStateInfo(0);
 				// The wait also ends when a stand loop begins, so PlayStandLoop can take over
 				// right away.
-				while(!animatorInfo.IsName(idleAnimName) && !isPlaingIdle)
+				while(!animatorInfo.IsName(idleAnimName) && !isPlayingStandLoop)
 				{
 					animatorInfo = charaterAnimator.GetCurrentAnimatorStateInfo(0);
 					yield return new WaitForEndOfFrame();
 				}
 				charaterAnimator.SetBool(idleStateName,false);
-				if(isPlaingIdle)
+				if(isPlayingStandLoop)
 				{
 					TowelAnim.Stop();
 					yield break;
