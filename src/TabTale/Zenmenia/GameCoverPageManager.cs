@@ -30,7 +30,7 @@ namespace TabTale.Zenmenia {
 
 		public RuntimeAnimatorController targetAnimatorController;
 		private Transform mSceneRootTrans;
-		private Animator charaterAnimator;
+		private Animator characterAnimator;
 		private Transform mCharacterTrans;
 
 		private GameCharacterController characterController;
@@ -136,9 +136,9 @@ namespace TabTale.Zenmenia {
 			// Overwritten further down; only the later position takes effect.
 			mCharacterTrans.localPosition = Vector3.one;
 			
-			charaterAnimator = mCharacterTrans.GetComponent<Animator> ();
+			characterAnimator = mCharacterTrans.GetComponent<Animator> ();
 			
-			charaterAnimator.runtimeAnimatorController = targetAnimatorController;
+			characterAnimator.runtimeAnimatorController = targetAnimatorController;
 
 			mCharacterTrans.transform.localPosition = new Vector3(0f, -1.04f, -5.36f);
 			mCharacterTrans.transform.localEulerAngles = new Vector3(0f, 180f, 0f);
@@ -226,18 +226,18 @@ namespace TabTale.Zenmenia {
 			int blendNumber;
 			AnimatorStateInfo animatorInfo;
 
-			animatorInfo = charaterAnimator.GetCurrentAnimatorStateInfo(0);
+			animatorInfo = characterAnimator.GetCurrentAnimatorStateInfo(0);
 
 			// Waits until the animator is back in Idle before picking the next blend, so each idle
 			// animation plays to its end.
 			while (!animatorInfo.IsName("Base Layer.Idle"))
 			{
-				animatorInfo = charaterAnimator.GetCurrentAnimatorStateInfo(0);
+				animatorInfo = characterAnimator.GetCurrentAnimatorStateInfo(0);
 				yield return new WaitForEndOfFrame();
 			}
 			// The int overload excludes the upper bound: the blend is 1, 2 or 3.
 			blendNumber = Random.Range(1, 4);
-			charaterAnimator.SetFloat("Blend", blendNumber);
+			characterAnimator.SetFloat("Blend", blendNumber);
 			// The chosen idle plays for one length before the next pick.
 			yield return new WaitForSeconds(animatorInfo.length);
 			// Starts a fresh copy of itself by name instead of looping, so
