@@ -197,8 +197,7 @@ namespace TabTale.Zenmenia {
         }
         
         private Vector3 GetScreenToWorldPos( Camera pTargetCamera, Vector3 pScreenPos ) {
-            Vector3 wordlPos = pTargetCamera.ScreenToWorldPoint( pScreenPos );
-            return wordlPos;
+            return pTargetCamera.ScreenToWorldPoint( pScreenPos );
         }
         
         /// <summary>
@@ -207,8 +206,7 @@ namespace TabTale.Zenmenia {
         /// </summary>
         private Vector3 GetWorldPos( Camera pCamera, Vector2 pScreenPos, float pZ ) {
             Ray ray = pCamera.ScreenPointToRay ( pScreenPos );
-            float z = pZ;
-            float t = (z - ray.origin.z) / ray.direction.z;
+            float t = (pZ - ray.origin.z) / ray.direction.z;
             return ray.GetPoint (t);
             
         }
