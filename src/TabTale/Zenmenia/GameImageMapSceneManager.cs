@@ -204,7 +204,7 @@ namespace TabTale.Zenmenia
             // Buttons and drag stay off until MapEnterMove has finished its intro steps.
             SetButtonState (false); 
             mainCtrl.isCanDrag = false;
-            InitFingerGensture ();
+            InitFingerGesture ();
             // The map starts at the left end of its range so the entry tween can slide it to the
             // right end.
             UIMapMiddleTrans.position = new Vector3(recordPos.x - Mathf.Abs(dis), 0, 0);
@@ -307,7 +307,7 @@ namespace TabTale.Zenmenia
             starStr = gameData.lastStarCount.ToString() + " / " + recordStateModel.maxStar.ToString();
             starText.text = starStr;
         }
-        void InitFingerGensture () {
+        void InitFingerGesture () {
             // Half the UI canvas width subtracted from 1024; maxWidth is not read in the shown
             // code.
             maxWidth = 1024 - (int)uiCamera.transform.FindChild ("Canvas - UI").GetComponent<RectTransform> ().GetWidth () / 2; 
@@ -414,7 +414,7 @@ namespace TabTale.Zenmenia
             if (pluginManager.TempScreenCaptureTexture != null) {
                 Debug.Log("!null");
                 soundManager.PlaySound(CustomSoundMapping.Map.ClickStarFlyToMapButton, SoundLayer.Main, false);
-                video = Instantiate(videoImage) as GameObject;
+                video = Instantiate(videoImage);
                 video.GetComponent<RawImage>().texture = pluginManager.TempScreenCaptureTexture;
                 video.transform.SetParent(videoPos);
                 video.transform.localScale = Vector3.one;
@@ -640,13 +640,12 @@ namespace TabTale.Zenmenia
             pObj = Instantiate(Resources.Load("PhoneMessage/MobileMessagePopup", typeof(GameObject))) as GameObject;
             pObj.transform.SetParent(archor);
             pObj.transform.localScale = Vector3.one;
-            RectTransform lockRect = pObj.GetComponent<RectTransform>();
-            lockRect.anchoredPosition3D = Vector3.zero;
+            pObj.GetComponent<RectTransform>().anchoredPosition3D = Vector3.zero;
         }
 
         // 当前假粉丝，粉丝数是一个不减的数
         void ChangeRank() {
-            int orfRank = recordStateModel.rankValue;
+            int oldRank = recordStateModel.rankValue;
             for (var i = gameData.getLevelCount() - 1; i >= 0; i--) {
                 
                 if (recordStateModel.fansValue >= gameData.getLevelNum (i)) {
@@ -660,9 +659,9 @@ namespace TabTale.Zenmenia
 
             // A smaller rank number is logged as a rise and a larger one as a fall; an unchanged
             // rank logs nothing.
-            if (recordStateModel.rankValue < orfRank) {
+            if (recordStateModel.rankValue < oldRank) {
                 pluginManager.LogEvent("Rank_Reached_Up", keys, values);
-            } else if (recordStateModel.rankValue > orfRank) {
+            } else if (recordStateModel.rankValue > oldRank) {
                 pluginManager.LogEvent("Rank_Reached_Down", keys, values);
             }
 
@@ -710,8 +709,7 @@ namespace TabTale.Zenmenia
             pObj = Instantiate(Resources.Load("PhoneMessage/MobileMessagePopup", typeof(GameObject))) as GameObject;
             pObj.transform.SetParent(archor);
             pObj.transform.localScale = Vector3.one;
-            RectTransform lockRect = pObj.GetComponent<RectTransform>();
-            lockRect.anchoredPosition3D = Vector3.zero;
+            pObj.GetComponent<RectTransform>().anchoredPosition3D = Vector3.zero;
             mainCtrl.isCanDrag = false;
         }
 
