@@ -22,8 +22,7 @@ namespace TabTale.Zenmenia
         public Transform buttonParent;
 
         /// <summary>
-        /// Drag and button input are gated by mainCtrl.isCanDrag; this field is not read in the
-        /// shown code.
+        /// Drag and button input are gated by mainCtrl.isCanDrag; this field is not read.
         /// </summary>
         bool isCanDrag;//是否点击上下图和按钮
         int maxWidth = 0;
@@ -308,8 +307,7 @@ namespace TabTale.Zenmenia
             starText.text = starStr;
         }
         void InitFingerGesture () {
-            // Half the UI canvas width subtracted from 1024; maxWidth is not read in the shown
-            // code.
+            // Half the UI canvas width subtracted from 1024; maxWidth is not read.
             maxWidth = 1024 - (int)uiCamera.transform.FindChild ("Canvas - UI").GetComponent<RectTransform> ().GetWidth () / 2; 
         }     
 
@@ -471,7 +469,7 @@ namespace TabTale.Zenmenia
 
             switch (pDragGesture.Phase) {
             case ContinuousGesturePhase.Started:
-                // StartX is recorded but not read in the shown code.
+                // StartX is recorded but not read.
                 StartX = mFingerGestureTrans.position.x;
                 break;
             case ContinuousGesturePhase.Updated:
