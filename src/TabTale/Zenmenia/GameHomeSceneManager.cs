@@ -52,8 +52,8 @@ namespace TabTale.Zenmenia
 		private Camera mMainCamera;
 		private Transform mCharacterTrans;
 
-		private Vector3 mOrignCharacteLocalScale;
-		private Vector3 mOrignCharacteLocalRotate;
+		private Vector3 mOriginCharacterLocalScale;
+		private Vector3 mOriginCharacterLocalRotate;
 		private bool animChanged;
 		private float animDuration;
 		private bool characterActiveStatus;
@@ -172,8 +172,8 @@ namespace TabTale.Zenmenia
 
 			if (dressController.mCharacterTrans != null)
 			{
-				dressController.mCharacterTrans.localScale = mOrignCharacteLocalScale;
-				dressController.mCharacterTrans.localEulerAngles = mOrignCharacteLocalRotate;
+				dressController.mCharacterTrans.localScale = mOriginCharacterLocalScale;
+				dressController.mCharacterTrans.localEulerAngles = mOriginCharacterLocalRotate;
 				dressController.mCharacterTrans.gameObject.SetActive(characterActiveStatus);
 			}
 
@@ -270,8 +270,8 @@ namespace TabTale.Zenmenia
 
 			// The original scale and rotation are saved here and restored in OnUnRegister, since
 			// the character object is shared with other scenes.
-			mOrignCharacteLocalScale = mCharacterTrans.localScale;
-			mOrignCharacteLocalRotate = mCharacterTrans.localEulerAngles;
+			mOriginCharacterLocalScale = mCharacterTrans.localScale;
+			mOriginCharacterLocalRotate = mCharacterTrans.localEulerAngles;
 			dressController.mCharacterRootTrans.localPosition = Vector3.zero;
 			dressController.mCharacterRootTrans.localEulerAngles = Vector3.zero;
 
@@ -327,7 +327,7 @@ namespace TabTale.Zenmenia
 
 			yield return new WaitForSeconds(0.1f);
 
-			var effectParticle = Instantiate(effectParticlePrefab) as GameObject;
+			var effectParticle = Instantiate(effectParticlePrefab);
 			effectParticle.layer = nextButton.layer;
 			effectParticle.transform.localScale = Vector3.one;
 			effectParticle.transform.position = nextButton.transform.position;
@@ -385,7 +385,7 @@ namespace TabTale.Zenmenia
 				yield break;
 			}
 
-			targetItemsParent = Instantiate(pTempPrefab) as GameObject;
+			targetItemsParent = Instantiate(pTempPrefab);
 
 			if (targetItemsParent == null)
 			{
