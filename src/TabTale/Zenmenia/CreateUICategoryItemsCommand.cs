@@ -34,7 +34,7 @@ namespace TabTale.Zenmenia
 		public InitUICategoryItemButtonSignal dressupItemInitSignal {get; set;}
 
 		[Inject]
-		public UIItemInitFinishedSignal itemInitFinishedSigal {get; set;}
+		public UIItemInitFinishedSignal itemInitFinishedSignal {get; set;}
 
 		[Inject]
 		public GameMainController mainController {get; set;}
@@ -122,7 +122,7 @@ namespace TabTale.Zenmenia
 
 			// Must be subscribed before any button is spawned, or an init that finishes at once
 			// would never be counted.
-			itemInitFinishedSigal.AddListener (OnItemInitFinishedEvent);
+			itemInitFinishedSignal.AddListener (OnItemInitFinishedEvent);
 
 			// 生產複製物 這一片把生產物的資料一一撈出來
 			// 幾個string 數量 幾個複製物prefab
@@ -144,14 +144,14 @@ namespace TabTale.Zenmenia
 					tIds = itemConfigModel.GetItemsByCategoryAndScene (tCategoryType, targetCategoryData.targetSceneId).OrderBy (item => item.index).Select (item => item.id).ToList ();
 					break;
 				}
-				var tObj = Resources.Load (targetCategoryData.itemPrefabName, typeof(GameObject)) as GameObject;
+				var tItemPrefab = Resources.Load (targetCategoryData.itemPrefabName, typeof(GameObject)) as GameObject;
 				foreach (var tDressItemId in tIds) {
 					tItemCount++;
 					// One entry per spawned button, so this list also counts the buttons of each
 					// category type.
 					finishedCategoryTypes.Add (tCategoryType);
 
-					var tItemBtnObj = UnityEngine.Object.Instantiate (tObj);
+					var tItemBtnObj = UnityEngine.Object.Instantiate (tItemPrefab);
 					tItemBtnObj.transform.SetParent (itemParentGride.transform);
 					tItemBtnObj.transform.localScale = Vector3.one;
 					tItemBtnObj.name = tDressItemId;
@@ -170,7 +170,7 @@ namespace TabTale.Zenmenia
 			}
 
 			gameData.processNewCategoryItem = false;
-			itemInitFinishedSigal.RemoveListener (OnItemInitFinishedEvent);
+			itemInitFinishedSignal.RemoveListener (OnItemInitFinishedEvent);
 
 			// Prevent console null reference warnings/errors
 			if(tSr == null || itemParentGride == null || tGrideBgRectTrans == null)
