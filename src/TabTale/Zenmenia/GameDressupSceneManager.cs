@@ -51,7 +51,7 @@ namespace TabTale.Zenmenia
         public GameObject mMaskObj;
         private bool isOperateCharacter;
         public Camera avatarCamera;
-        private bool isEndHomeScene;
+        private bool isEndScene;
 
         [Inject]
         public GamePlayerDressController dressController { get; set; }
@@ -427,25 +427,23 @@ namespace TabTale.Zenmenia
             List<MeshCollider> tempMCList = new List<MeshCollider>();
             foreach (var item in dressController.mCurCharacterController.GetDressupSkinedMeshRendersDic)
             {
-                var tempSkinedMeshesArr = item.Value;
-
-                foreach (var mesh in tempSkinedMeshesArr)
+                foreach (var skinnedRenderer in item.Value)
                 {
-                    if (mesh == null) continue;
-                    var mc = mesh.gameObject.GetComponent<MeshCollider>();
+                    if (skinnedRenderer == null) continue;
+                    var mc = skinnedRenderer.gameObject.GetComponent<MeshCollider>();
                     if (mc == null)
                     { 
                         // Only colliders added here go into the list and are removed after the
                         // raycast. Colliders that already existed keep the new baked mesh.
-                        mc = mesh.gameObject.AddComponent<MeshCollider>();
+                        mc = skinnedRenderer.gameObject.AddComponent<MeshCollider>();
                         tempMCList.Add(mc);
                     }
                     var tempMesh = mc.sharedMesh;
                     // The previous baked mesh is destroyed before a new one replaces it.
                     if (tempMesh != null) UnityEngine.Object.Destroy(tempMesh);
                     tempMesh = new Mesh();
-                    mesh.BakeMesh(tempMesh);
-                    tempMesh.name = mesh.sharedMesh.name;
+                    skinnedRenderer.BakeMesh(tempMesh);
+                    tempMesh.name = skinnedRenderer.sharedMesh.name;
                     mc.sharedMesh = tempMesh;
                 }
 
@@ -460,16 +458,16 @@ namespace TabTale.Zenmenia
             tempCharaterCollider.enabled = false;
             Ray ray = mMainCamera.ScreenPointToRay(pTapGesture.Position);
             RaycastHit hit;
-            GameObject obj = null;
+            GameObject tappedObj = null;
             if (Physics.Raycast(ray, out hit, 10000, mMainCamera.cullingMask))
             {
-                obj = hit.transform.gameObject;
+                tappedObj = hit.transform.gameObject;
             }
             tempCharaterCollider.enabled = tempEnabled;
 
-            if (obj != null)
+            if (tappedObj != null)
             {
-                Debug.LogWarning("Tapped Object : " + obj.name);
+                Debug.LogWarning("Tapped Object : " + tappedObj.name);
             }
             else
             {
@@ -481,18 +479,17 @@ namespace TabTale.Zenmenia
                 UnityEngine.Object.Destroy(mc.sharedMesh);
                 UnityEngine.Object.Destroy(mc);
             }
-            if (obj != null)
+            if (tappedObj != null)
             {
-                List<CocoUICategoryData> cacheGroup = gameData.SceneUIBigCategoryGroup;
                 CocoUICategoryData tempData = null;
-                foreach (var item in cacheGroup)
+                foreach (var item in gameData.SceneUIBigCategoryGroup)
                 {
                     Debug.LogWarning(item.categoryName);
                     string lowerCaseCategoryName = item.categoryName.ToLower();
                     // A category matches when the hit object's name contains the lowercased
                     // category name. The first match in the group order wins, so overlapping names
                     // depend on that order.
-                    if (obj.name.Contains(lowerCaseCategoryName))
+                    if (tappedObj.name.Contains(lowerCaseCategoryName))
                     {
                         tempData = item;
                         break;
@@ -799,12 +796,12 @@ namespace TabTale.Zenmenia
         {
             // Several load-level events can arrive while leaving; only the first takes the avatar
             // picture.
-            if(isEndHomeScene)
+            if(isEndScene)
             {
                 return;
             }
 
-            isEndHomeScene = true;
+            isEndScene = true;
             StartCoroutine(TakeCharacterAvatarImage());
         }
     }
