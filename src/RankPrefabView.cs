@@ -60,7 +60,7 @@ public class RankPrefabView : GameView {
 		changeData ();
 		pluginMgr.LogStartEvent("RankingPopUp_duration_unlocked");
 		// The rank-change event is skipped on the first-flow open.
-		if (!gameData.isFristFlowOpenVideo) {
+		if (!gameData.isFirstFlowOpenVideo) {
 			string tmpPopLevel = "Same_";
 			// The rank is compared with the level saved when the popup last closed, giving a
 			// prefix such as "Up_" before the rank number.

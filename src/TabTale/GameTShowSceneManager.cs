@@ -492,7 +492,7 @@ namespace TabTale
             }
             IEnumerator showTPosAnis(int pTimer)
             {
-                string lAniName = gameData.getTShowTpoesAniName(TpoesIndexs[pTimer] + 1);
+                string lAniName = gameData.getTShowTPoseAniName(TpoesIndexs[pTimer] + 1);
                 mAnimator.SetInteger("TPose", TpoesIndexs[pTimer] + 1);
                 animatorInfo = mAnimator.GetCurrentAnimatorStateInfo(0);
                 // Started by name so that StopCoroutine by the same name can end the camera move

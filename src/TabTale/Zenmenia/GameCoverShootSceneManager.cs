@@ -170,7 +170,7 @@ namespace TabTale.Zenmenia {
                 // Gives a pose index from 1 to 4; 0 is kept for the rest state set after each
                 // pose.
                 tpi = Random.Range( 0, 4 ) + 1;
-                curAnimationName = gameData.getTShowTpoesAniName( tpi );
+                curAnimationName = gameData.getTShowTPoseAniName( tpi );
                 mAnimator.SetInteger( "TPose", tpi );
                 animatorInfo = mAnimator.GetCurrentAnimatorStateInfo(0);
                 // The state name is matched per frame, because the transition only happens on a

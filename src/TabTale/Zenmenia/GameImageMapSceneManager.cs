@@ -390,7 +390,7 @@ namespace TabTale.Zenmenia
                 LeanTween.rotateZ(phone, 0, 0.1f);
                 gameData.curMsg = PhoneMsgType.FirstPlayNextTwo;
                 CreatePhoneMessage();
-                gameData.isFristFlowOpenVideo = true;
+                gameData.isFirstFlowOpenVideo = true;
             }
             // 从小关卡返回地图场景，第二段流程
             else if (recordStateModel.firstEnterScene(GameSceneId.Home)
@@ -694,8 +694,8 @@ namespace TabTale.Zenmenia
             }
 
             // 小关卡-->地图-->打分界面-->视频界面-->关闭视频界面，发送第二段消息
-            if (gameData.isFristFlowOpenVideo ) {
-                gameData.isFristFlowOpenVideo = false;
+            if (gameData.isFirstFlowOpenVideo ) {
+                gameData.isFirstFlowOpenVideo = false;
                 gameData.curMsg = PhoneMsgType.FirstHomeFinish;
                 mainCtrl.isCanDrag = false;
                 CreatePhoneMessage();

@@ -121,7 +121,7 @@ namespace TabTale.Zenmenia
 			data.SetCharacterType (gameData.curRole.ToString());
 			// Copies the dress list before storing it in the record.
 			data.SetClothContentString (gameData.GameDesignDressInfos(gameData.curRole).Select((item)=>{return item;}).ToList());
-			data.SetFaceDataString (gameData.GetDesingFaceDataString());
+			data.SetFaceDataString (gameData.GetDesignFaceDataString());
 			data.SetCharacterName (gameData.curCharacterName);
 			recordStateModel.SetCharacterRecord (data);
 			roleSignal.Dispatch(gameData.curRole,mainGameCharacterController.mCurCharacterController,true);

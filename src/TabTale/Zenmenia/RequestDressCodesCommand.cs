@@ -12,7 +12,7 @@ namespace TabTale.Zenmenia {
 		public override void Execute() {
 			Retain ();
 
-			gameData.RandromPropertys ();
+			gameData.RandomProperties ();
 			dressCodesChangeSignal.Dispatch ();
 			Release ();
 		}
