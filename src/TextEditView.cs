@@ -38,7 +38,7 @@ public class TextEditView : GameView
 		// The name is sent on unregister as well, so leaving the screen keeps the last typed text.
 		string value = targetEditText == null ? string.Empty : targetEditText.text;
 
-		gameData.characterNameChangeSingal.Dispatch(value);
+		gameData.characterNameChangeSignal.Dispatch(value);
 		
 		base.OnUnRegister();
 	}
@@ -47,6 +47,6 @@ public class TextEditView : GameView
 	{
 		string value = targetEditText == null ? string.Empty : targetEditText.text;
 
-		gameData.characterNameChangeSingal.Dispatch(value);
+		gameData.characterNameChangeSignal.Dispatch(value);
 	}
 }

@@ -101,7 +101,7 @@ namespace TabTale.Zenmenia
 			gameData.curDanceCategorySelectSignal.AddListener(ProcessCategorySelectEvent);
 			gameData.curDesignFaceItemSelectSignal.AddListener(ProcessItemSelectEvent);
 			nameButtonSignal.AddListener(processNameButtonClick);
-			gameData.characterNameChangeSingal.AddListener(ProcessCharacterNameChangeEvent);
+			gameData.characterNameChangeSignal.AddListener(ProcessCharacterNameChangeEvent);
 			gameData.curDanceButtonUIPressSignal.AddListener(ProcessDesignFaceUIItemPressEvent);
 
 			characterNameText.text = gameData.curCharacterName;
@@ -185,7 +185,7 @@ namespace TabTale.Zenmenia
 			gameData.curDanceCategorySelectSignal.RemoveListener(ProcessCategorySelectEvent);
 			gameData.curDesignFaceItemSelectSignal.RemoveListener(ProcessItemSelectEvent);
 			nameButtonSignal.RemoveListener(processNameButtonClick);
-			gameData.characterNameChangeSingal.RemoveListener(ProcessCharacterNameChangeEvent);
+			gameData.characterNameChangeSignal.RemoveListener(ProcessCharacterNameChangeEvent);
 			gameData.curDanceButtonUIPressSignal.RemoveListener(ProcessDesignFaceUIItemPressEvent);
 			giftGoldMoveFinishSignal.RemoveListener(SceneTimesAdd);
 			pluginManager.ShowSceneEndDurationFlurry("Face");

@@ -105,7 +105,7 @@ namespace TabTale.Zenmenia
             starFinish.AddListener(AddStarCount);
             closeRankAndVideoSignal.AddListener(CloseRankAndVideo);
             nameButtonSignal.AddListener (ProcessBackButtonEvent);
-            gameData.characterNameChangeSingal.AddListener (ProcessCharacterNameChangeEvent);
+            gameData.characterNameChangeSignal.AddListener (ProcessCharacterNameChangeEvent);
             requestUpdatePriceSignal.AddListener(updatePriced);
 
             // rankAttenuation recomputes rank from fans and refreshes both labels.
@@ -142,7 +142,7 @@ namespace TabTale.Zenmenia
             phoneMessageSignal.RemoveListener(CreatePhoneMessage);
             starFinish.RemoveListener(AddStarCount);
             nameButtonSignal.RemoveListener(ProcessBackButtonEvent);
-            gameData.characterNameChangeSingal.RemoveListener (ProcessCharacterNameChangeEvent);
+            gameData.characterNameChangeSignal.RemoveListener (ProcessCharacterNameChangeEvent);
             requestUpdatePriceSignal.RemoveListener(updatePriced);
 
             rankAttenuationSignal.RemoveListener(rankAttenuation);

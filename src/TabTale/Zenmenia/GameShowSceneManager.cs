@@ -955,7 +955,7 @@ namespace TabTale.Zenmenia
 			int index = 0;
 			if(recordStateModel.ShowTeachStep == 1)
 			{
-				gameData.showEffectUISingal.Dispatch();
+				gameData.showEffectUISignal.Dispatch();
 			}			
 			for(int i = 0; i < gameData.designDanceDataArray.Length; i++)
 			{
@@ -1019,7 +1019,7 @@ namespace TabTale.Zenmenia
 			//PlaySound
 			soundManager.PlaySound(CustomSoundMapping.Map.ShowEndEffect, SoundLayer.Main, false);
 			soundManager.PlaySound(CustomSoundMapping.Map.ShowCurtainClose, SoundLayer.Main, false);
-			gameData.showEffectRoseSingal.Dispatch(0);
+			gameData.showEffectRoseSignal.Dispatch(0);
 			
 			yield return new WaitForSeconds(6.5f);
 			
@@ -1032,7 +1032,7 @@ namespace TabTale.Zenmenia
 					AnimatorStateInfo info = animator.GetCurrentAnimatorStateInfo(0);
 					if(info.IsName("Close"))
 					{
-						gameData.showEffectRoseSingal.Dispatch(1);
+						gameData.showEffectRoseSignal.Dispatch(1);
 						break;
 					}				
 					yield return new WaitForEndOfFrame();
@@ -1063,7 +1063,7 @@ namespace TabTale.Zenmenia
 			danceStepSignal.Dispatch(DanceStep.Finished);			
 			
 			yield return new WaitForSeconds(2f);
-			gameData.showEffectRoseSingal.Dispatch(2);
+			gameData.showEffectRoseSignal.Dispatch(2);
 		}
 		
 		IEnumerator StartPlayCameraAnim(int pIndex)

@@ -52,7 +52,7 @@ namespace TabTale.Zenmenia
 
             danceStepSignal.AddListener(ProcessDanceStepEvent);
             gameData.curDanceCategorySelectSignal.AddListener(ProcessCategorySelectEvent);
-            gameData.showEffectUISingal.AddListener(ProcessShowUIEvent);
+            gameData.showEffectUISignal.AddListener(ProcessShowUIEvent);
             //场景默认位置设置为在屏幕外
             targetUIParent.transform.localPosition = hidePos;
 
@@ -63,7 +63,7 @@ namespace TabTale.Zenmenia
         {
             danceStepSignal.RemoveListener(ProcessDanceStepEvent);
             gameData.curDanceCategorySelectSignal.RemoveListener(ProcessCategorySelectEvent);
-            gameData.showEffectUISingal.RemoveListener(ProcessShowUIEvent);
+            gameData.showEffectUISignal.RemoveListener(ProcessShowUIEvent);
             base.OnUnRegister();
         }
 

@@ -23,13 +23,13 @@ namespace TabTale.Zenmenia
         {
             base.OnRegister();
 
-            gameData.showEffectRoseSingal.AddListener(ShowRoseEffectEvent);
+            gameData.showEffectRoseSignal.AddListener(ShowRoseEffectEvent);
             recordVecs = new List<List<Vector3>>();
         }
 
         protected override void OnUnRegister()
         {
-            gameData.showEffectRoseSingal.RemoveListener(ShowRoseEffectEvent);
+            gameData.showEffectRoseSignal.RemoveListener(ShowRoseEffectEvent);
             base.OnUnRegister();
         }
 

@@ -947,7 +947,7 @@ namespace TabTale.Zenmenia
 						soundManager.PlaySound(CustomSoundMapping.Map.ShowEndEffect, SoundLayer.Main);
 						soundManager.PlaySound(CustomSoundMapping.Map.ShowCurtainClose, SoundLayer.Main);
 						isProcessDance = false;
-						gameData.showEffectRoseSingal.Dispatch(0);
+						gameData.showEffectRoseSignal.Dispatch(0);
 
 						yield return new WaitForSeconds(6.5f);
 
@@ -966,7 +966,7 @@ namespace TabTale.Zenmenia
 								yield return new WaitForEndOfFrame();
 							}
 
-							gameData.showEffectRoseSingal.Dispatch(1);
+							gameData.showEffectRoseSignal.Dispatch(1);
 							yield return new WaitForSeconds(4.5f);
 
 							gameData.canPlayDanceEffect = false;
@@ -1131,7 +1131,7 @@ namespace TabTale.Zenmenia
 				handleNameButtonSignal.Dispatch("VideoPause");
 			}
 
-			gameData.showEffectRoseSingal.Dispatch(2);
+			gameData.showEffectRoseSignal.Dispatch(2);
 			animIsPlaying = false;
 			isCameraAnimPlaying = false;
 			recordData = null;
