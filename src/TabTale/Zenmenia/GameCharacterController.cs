@@ -111,7 +111,7 @@ namespace TabTale.Zenmenia
 				itemButtonSelectSignal.Dispatch(new CocoAssetData { targetCategoryType = pData.targetCategoryType });
 		}
 
-		public Dictionary<AssetCategoryType, SkinnedMeshRenderer[]> GetDressupSkinedMeshRendersDic
+		public Dictionary<AssetCategoryType, SkinnedMeshRenderer[]> GetDressupSkinnedMeshRenderersDic
 		{
 			get { return mDressupStatus.ToDictionary(item => item.Key, item => item.Value.targetSMRs); }
 		}

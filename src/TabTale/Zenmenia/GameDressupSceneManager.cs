@@ -425,7 +425,7 @@ namespace TabTale.Zenmenia
             mCharacterTrans.localScale = Vector3.one;
 
             List<MeshCollider> tempMCList = new List<MeshCollider>();
-            foreach (var item in dressController.mCurCharacterController.GetDressupSkinedMeshRendersDic)
+            foreach (var item in dressController.mCurCharacterController.GetDressupSkinnedMeshRenderersDic)
             {
                 foreach (var skinnedRenderer in item.Value)
                 {
@@ -451,11 +451,11 @@ namespace TabTale.Zenmenia
                 
             mCharacterTrans.localScale = originScale;
 
-            var tempCharaterCollider = mCharacterTrans.GetComponent<CapsuleCollider>();
-            bool tempEnabled = tempCharaterCollider.enabled;
+            var tempCharacterCollider = mCharacterTrans.GetComponent<CapsuleCollider>();
+            bool tempEnabled = tempCharacterCollider.enabled;
             // The body capsule is turned off during the raycast so the ray can reach the cloth
             // colliders inside it, then its earlier enabled state is restored.
-            tempCharaterCollider.enabled = false;
+            tempCharacterCollider.enabled = false;
             Ray ray = mMainCamera.ScreenPointToRay(pTapGesture.Position);
             RaycastHit hit;
             GameObject tappedObj = null;
@@ -463,7 +463,7 @@ namespace TabTale.Zenmenia
             {
                 tappedObj = hit.transform.gameObject;
             }
-            tempCharaterCollider.enabled = tempEnabled;
+            tempCharacterCollider.enabled = tempEnabled;
 
             if (tappedObj != null)
             {
