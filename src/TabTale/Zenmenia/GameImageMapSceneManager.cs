@@ -32,7 +32,7 @@ namespace TabTale.Zenmenia
         /// buttons once instead of every frame.
         /// </summary>
         bool buttonState = false;//查看偶是否点击button,拖动之前不点击button
-        GameObject pObj;
+        GameObject phoneMessageObj;
 
         public Image starProcessImage;
         public Text starText;
@@ -148,8 +148,8 @@ namespace TabTale.Zenmenia
             rankAttenuationSignal.RemoveListener(rankAttenuation);
             // The phone popup is parented under archor; it is destroyed here when the view goes
             // away.
-            if (pObj != null) {
-                Destroy (pObj);
+            if (phoneMessageObj != null) {
+                Destroy (phoneMessageObj);
             }
 
             base.OnUnRegister ();
@@ -633,12 +633,12 @@ namespace TabTale.Zenmenia
         bool HasMsg = false;
         void CreatePhoneMessage() {
             HasMsg = true;
-            // A popup created while pObj already holds one replaces the reference; only the latest
-            // is destroyed in OnUnRegister.
-            pObj = Instantiate(Resources.Load("PhoneMessage/MobileMessagePopup", typeof(GameObject))) as GameObject;
-            pObj.transform.SetParent(archor);
-            pObj.transform.localScale = Vector3.one;
-            pObj.GetComponent<RectTransform>().anchoredPosition3D = Vector3.zero;
+            // A popup created while phoneMessageObj already holds one replaces the reference; only
+            // the latest is destroyed in OnUnRegister.
+            phoneMessageObj = Instantiate(Resources.Load("PhoneMessage/MobileMessagePopup", typeof(GameObject))) as GameObject;
+            phoneMessageObj.transform.SetParent(archor);
+            phoneMessageObj.transform.localScale = Vector3.one;
+            phoneMessageObj.GetComponent<RectTransform>().anchoredPosition3D = Vector3.zero;
         }
 
         // 当前假粉丝，粉丝数是一个不减的数
@@ -704,10 +704,10 @@ namespace TabTale.Zenmenia
 
         IEnumerator CreateSecondMsg() {
             yield return new WaitForSeconds (0.2f);
-            pObj = Instantiate(Resources.Load("PhoneMessage/MobileMessagePopup", typeof(GameObject))) as GameObject;
-            pObj.transform.SetParent(archor);
-            pObj.transform.localScale = Vector3.one;
-            pObj.GetComponent<RectTransform>().anchoredPosition3D = Vector3.zero;
+            phoneMessageObj = Instantiate(Resources.Load("PhoneMessage/MobileMessagePopup", typeof(GameObject))) as GameObject;
+            phoneMessageObj.transform.SetParent(archor);
+            phoneMessageObj.transform.localScale = Vector3.one;
+            phoneMessageObj.GetComponent<RectTransform>().anchoredPosition3D = Vector3.zero;
             mainCtrl.isCanDrag = false;
         }
 
