@@ -164,14 +164,14 @@ namespace TabTale.Zenmenia {
         }
 
         private IEnumerator showTPosAnis() {
-            int tpi = 0;
+            int tPoseIndex = 0;
             string curAnimationName;
             while( true ) {
                 // Gives a pose index from 1 to 4; 0 is kept for the rest state set after each
                 // pose.
-                tpi = Random.Range( 0, 4 ) + 1;
-                curAnimationName = gameData.getTShowTPoseAniName( tpi );
-                mAnimator.SetInteger( "TPose", tpi );
+                tPoseIndex = Random.Range( 0, 4 ) + 1;
+                curAnimationName = gameData.getTShowTPoseAniName( tPoseIndex );
+                mAnimator.SetInteger( "TPose", tPoseIndex );
                 animatorInfo = mAnimator.GetCurrentAnimatorStateInfo(0);
                 // The state name is matched per frame, because the transition only happens on a
                 // later animator update.
@@ -182,8 +182,8 @@ namespace TabTale.Zenmenia {
                 // Holds for one clip length as read at entry, then sets TPose to 0 and waits 2
                 // seconds before the next random pose.
                 yield return new WaitForSeconds( animatorInfo.length );
-                tpi = 0;
-                mAnimator.SetInteger( "TPose", tpi );
+                tPoseIndex = 0;
+                mAnimator.SetInteger( "TPose", tPoseIndex );
                 yield return new WaitForSeconds( 2 );
             }
         }
