@@ -22,8 +22,7 @@ namespace TabTale.Zenmenia
         public Transform buttonParent;
 
         /// <summary>
-        /// Drag and button input are gated by mainCtrl.isCanDrag; this field is not read in the
-        /// shown code.
+        /// Drag and button input are gated by mainCtrl.isCanDrag; this field is not read.
         /// </summary>
         bool isCanDrag;//是否点击上下图和按钮
         int maxWidth = 0;
@@ -33,7 +32,7 @@ namespace TabTale.Zenmenia
         /// buttons once instead of every frame.
         /// </summary>
         bool buttonState = false;//查看偶是否点击button,拖动之前不点击button
-        GameObject pObj;
+        GameObject phoneMessageObj;
 
         public Image starProcessImage;
         public Text starText;
@@ -106,7 +105,7 @@ namespace TabTale.Zenmenia
             starFinish.AddListener(AddStarCount);
             closeRankAndVideoSignal.AddListener(CloseRankAndVideo);
             nameButtonSignal.AddListener (ProcessBackButtonEvent);
-            gameData.characterNameChangeSingal.AddListener (ProcessCharacterNameChangeEvent);
+            gameData.characterNameChangeSignal.AddListener (ProcessCharacterNameChangeEvent);
             requestUpdatePriceSignal.AddListener(updatePriced);
 
             // rankAttenuation recomputes rank from fans and refreshes both labels.
@@ -143,14 +142,14 @@ namespace TabTale.Zenmenia
             phoneMessageSignal.RemoveListener(CreatePhoneMessage);
             starFinish.RemoveListener(AddStarCount);
             nameButtonSignal.RemoveListener(ProcessBackButtonEvent);
-            gameData.characterNameChangeSingal.RemoveListener (ProcessCharacterNameChangeEvent);
+            gameData.characterNameChangeSignal.RemoveListener (ProcessCharacterNameChangeEvent);
             requestUpdatePriceSignal.RemoveListener(updatePriced);
 
             rankAttenuationSignal.RemoveListener(rankAttenuation);
             // The phone popup is parented under archor; it is destroyed here when the view goes
             // away.
-            if (pObj != null) {
-                Destroy (pObj);
+            if (phoneMessageObj != null) {
+                Destroy (phoneMessageObj);
             }
 
             base.OnUnRegister ();
@@ -204,7 +203,7 @@ namespace TabTale.Zenmenia
             // Buttons and drag stay off until MapEnterMove has finished its intro steps.
             SetButtonState (false); 
             mainCtrl.isCanDrag = false;
-            InitFingerGensture ();
+            InitFingerGesture ();
             // The map starts at the left end of its range so the entry tween can slide it to the
             // right end.
             UIMapMiddleTrans.position = new Vector3(recordPos.x - Mathf.Abs(dis), 0, 0);
@@ -307,9 +306,8 @@ namespace TabTale.Zenmenia
             starStr = gameData.lastStarCount.ToString() + " / " + recordStateModel.maxStar.ToString();
             starText.text = starStr;
         }
-        void InitFingerGensture () {
-            // Half the UI canvas width subtracted from 1024; maxWidth is not read in the shown
-            // code.
+        void InitFingerGesture () {
+            // Half the UI canvas width subtracted from 1024; maxWidth is not read.
             maxWidth = 1024 - (int)uiCamera.transform.FindChild ("Canvas - UI").GetComponent<RectTransform> ().GetWidth () / 2; 
         }     
 
@@ -392,7 +390,7 @@ namespace TabTale.Zenmenia
                 LeanTween.rotateZ(phone, 0, 0.1f);
                 gameData.curMsg = PhoneMsgType.FirstPlayNextTwo;
                 CreatePhoneMessage();
-                gameData.isFristFlowOpenVideo = true;
+                gameData.isFirstFlowOpenVideo = true;
             }
             // 从小关卡返回地图场景，第二段流程
             else if (recordStateModel.firstEnterScene(GameSceneId.Home)
@@ -414,7 +412,7 @@ namespace TabTale.Zenmenia
             if (pluginManager.TempScreenCaptureTexture != null) {
                 Debug.Log("!null");
                 soundManager.PlaySound(CustomSoundMapping.Map.ClickStarFlyToMapButton, SoundLayer.Main, false);
-                video = Instantiate(videoImage) as GameObject;
+                video = Instantiate(videoImage);
                 video.GetComponent<RawImage>().texture = pluginManager.TempScreenCaptureTexture;
                 video.transform.SetParent(videoPos);
                 video.transform.localScale = Vector3.one;
@@ -471,7 +469,7 @@ namespace TabTale.Zenmenia
 
             switch (pDragGesture.Phase) {
             case ContinuousGesturePhase.Started:
-                // StartX is recorded but not read in the shown code.
+                // StartX is recorded but not read.
                 StartX = mFingerGestureTrans.position.x;
                 break;
             case ContinuousGesturePhase.Updated:
@@ -635,18 +633,17 @@ namespace TabTale.Zenmenia
         bool HasMsg = false;
         void CreatePhoneMessage() {
             HasMsg = true;
-            // A popup created while pObj already holds one replaces the reference; only the latest
-            // is destroyed in OnUnRegister.
-            pObj = Instantiate(Resources.Load("PhoneMessage/MobileMessagePopup", typeof(GameObject))) as GameObject;
-            pObj.transform.SetParent(archor);
-            pObj.transform.localScale = Vector3.one;
-            RectTransform lockRect = pObj.GetComponent<RectTransform>();
-            lockRect.anchoredPosition3D = Vector3.zero;
+            // A popup created while phoneMessageObj already holds one replaces the reference; only
+            // the latest is destroyed in OnUnRegister.
+            phoneMessageObj = Instantiate(Resources.Load("PhoneMessage/MobileMessagePopup", typeof(GameObject))) as GameObject;
+            phoneMessageObj.transform.SetParent(archor);
+            phoneMessageObj.transform.localScale = Vector3.one;
+            phoneMessageObj.GetComponent<RectTransform>().anchoredPosition3D = Vector3.zero;
         }
 
         // 当前假粉丝，粉丝数是一个不减的数
         void ChangeRank() {
-            int orfRank = recordStateModel.rankValue;
+            int oldRank = recordStateModel.rankValue;
             for (var i = gameData.getLevelCount() - 1; i >= 0; i--) {
                 
                 if (recordStateModel.fansValue >= gameData.getLevelNum (i)) {
@@ -660,9 +657,9 @@ namespace TabTale.Zenmenia
 
             // A smaller rank number is logged as a rise and a larger one as a fall; an unchanged
             // rank logs nothing.
-            if (recordStateModel.rankValue < orfRank) {
+            if (recordStateModel.rankValue < oldRank) {
                 pluginManager.LogEvent("Rank_Reached_Up", keys, values);
-            } else if (recordStateModel.rankValue > orfRank) {
+            } else if (recordStateModel.rankValue > oldRank) {
                 pluginManager.LogEvent("Rank_Reached_Down", keys, values);
             }
 
@@ -697,8 +694,8 @@ namespace TabTale.Zenmenia
             }
 
             // 小关卡-->地图-->打分界面-->视频界面-->关闭视频界面，发送第二段消息
-            if (gameData.isFristFlowOpenVideo ) {
-                gameData.isFristFlowOpenVideo = false;
+            if (gameData.isFirstFlowOpenVideo ) {
+                gameData.isFirstFlowOpenVideo = false;
                 gameData.curMsg = PhoneMsgType.FirstHomeFinish;
                 mainCtrl.isCanDrag = false;
                 CreatePhoneMessage();
@@ -707,11 +704,10 @@ namespace TabTale.Zenmenia
 
         IEnumerator CreateSecondMsg() {
             yield return new WaitForSeconds (0.2f);
-            pObj = Instantiate(Resources.Load("PhoneMessage/MobileMessagePopup", typeof(GameObject))) as GameObject;
-            pObj.transform.SetParent(archor);
-            pObj.transform.localScale = Vector3.one;
-            RectTransform lockRect = pObj.GetComponent<RectTransform>();
-            lockRect.anchoredPosition3D = Vector3.zero;
+            phoneMessageObj = Instantiate(Resources.Load("PhoneMessage/MobileMessagePopup", typeof(GameObject))) as GameObject;
+            phoneMessageObj.transform.SetParent(archor);
+            phoneMessageObj.transform.localScale = Vector3.one;
+            phoneMessageObj.GetComponent<RectTransform>().anchoredPosition3D = Vector3.zero;
             mainCtrl.isCanDrag = false;
         }
 
