@@ -60,7 +60,7 @@ public class RequestPickImageByAlbumCommand : Command
 
         // Storage permission is awaited first; if it is refused the chooser never opens and the
         // result carries an empty path.
-        yield return pluginManager.StartCoroutine(pluginManager.RequestPremission("android.permission.READ_EXTERNAL_STORAGE", GameLocalization.Get("txt_permission_rationale_pick_from_gallery"), passed => { isPassed = passed; }));
+        yield return pluginManager.StartCoroutine(pluginManager.RequestPermission("android.permission.READ_EXTERNAL_STORAGE", GameLocalization.Get("txt_permission_rationale_pick_from_gallery"), passed => { isPassed = passed; }));
 
         if(isPassed) {
             // Handlers are attached before the prompt so a fast callback is not missed, and

@@ -329,7 +329,7 @@ namespace TabTale.Zenmenia
                 case GameButtonID.Photo_SwitchToCamera:
                     // Switches to the back camera only after the camera permission is granted. If
                     // permission is denied, the background stays unchanged.
-                    StartCoroutine(pluginManager.RequestPremission("android.permission.CAMERA", GameLocalization.Get("txt_permission_rationale_use_camera"), (pPassed) =>
+                    StartCoroutine(pluginManager.RequestPermission("android.permission.CAMERA", GameLocalization.Get("txt_permission_rationale_use_camera"), (pPassed) =>
                     {
                         if (pPassed)
                         {

@@ -23,7 +23,7 @@ public class GamePluginManager : GameView
     public DressCodesChangeSignal dressCodesChangeSignal { get; set; }
 
     [Inject]
-    public IAnalyticsService flurryAnalystics { get; set; }
+    public IAnalyticsService flurryAnalytics { get; set; }
 
     [Inject]
     public GameRecordStateModel recordStateModel { get; set; }
@@ -59,7 +59,7 @@ public class GamePluginManager : GameView
         MusicIsOn = true;
 
         dressCodesChangeSignal.AddListener(DressUpCodeRequiredFlurry);
-        rewardedAdReadySignal.AddListener(ProcessRvReadyEvetnt);
+        rewardedAdReadySignal.AddListener(ProcessRvReadyEvent);
 
         InitScaleReverseDevices();
         InitRecordTime();
@@ -94,11 +94,11 @@ public class GamePluginManager : GameView
         int bonusFans = inventoryStateModel.HasItem(bundleId) ? 5400 : 2900;
 
 		float jitter = UnityEngine.Random.Range (0f, 0.2f);
-		int fansBanance = recordStateModel.fansValue;
+		int fansBalance = recordStateModel.fansValue;
         // Hourly loss is the gap between current fans and the rank's base fans, plus a random 0 to
         // 20% share of the bonus, spread over 24 hours. Example: 30000 fans, 20000 base, jitter
         // 0.1, bonus 2900 gives (10000 + 290) / 24 = 428 fans per hour.
-        int subFansOfHourConst = (int) ((fansBanance - rankMaxFans + jitter * bonusFans) / attenuationTime);     
+        int subFansOfHourConst = (int) ((fansBalance - rankMaxFans + jitter * bonusFans) / attenuationTime);     
         // The total is clamped at zero, so a negative per-hour value (fans already below the rank
         // base) never adds fans back.
         int subFansOfAllHoursConst = hour * subFansOfHourConst <= 0 ? 0 : hour * subFansOfHourConst;
@@ -172,7 +172,7 @@ public class GamePluginManager : GameView
     protected override void OnUnRegister()
     {
         dressCodesChangeSignal.RemoveListener(DressUpCodeRequiredFlurry);
-        rewardedAdReadySignal.RemoveListener(ProcessRvReadyEvetnt);
+        rewardedAdReadySignal.RemoveListener(ProcessRvReadyEvent);
         base.OnUnRegister();
     }
 
@@ -181,7 +181,7 @@ public class GamePluginManager : GameView
         CheckRecordTime();
     }
 
-    void ProcessRvReadyEvetnt(bool pIsReady)
+    void ProcessRvReadyEvent(bool pIsReady)
     {
         refreshRvSignal.Dispatch();
     }
@@ -508,21 +508,21 @@ public class GamePluginManager : GameView
     {
         Dictionary<string, object> parameters = new Dictionary<string, object>() { };
         Debug.LogError("LogEvent: -> {" + pEventName + " : <, >}");
-        flurryAnalystics.LogEvent(pEventName, parameters, false);
+        flurryAnalytics.LogEvent(pEventName, parameters, false);
     }
 
     public void LogStartEvent(string pEventName)
     {
         Dictionary<string, object> parameters = new Dictionary<string, object>() { };
         Debug.LogWarning("LogStartEvent: -> {" + pEventName + " : <, >}");
-        flurryAnalystics.LogEvent(pEventName, parameters, true);
+        flurryAnalytics.LogEvent(pEventName, parameters, true);
     }
 
     public void LogEndEvent(string pEventName)
     {
         Dictionary<string, object> parameters = new Dictionary<string, object>() { };
         Debug.LogWarning("LogEndEvent: -> {" + pEventName + " : <, >}");
-        flurryAnalystics.EndLogEvent(pEventName, parameters);
+        flurryAnalytics.EndLogEvent(pEventName, parameters);
     }
 
 
@@ -530,21 +530,21 @@ public class GamePluginManager : GameView
     {
         Dictionary<string, object> parameters = new Dictionary<string, object>() { { pParaName, pParaValue } };
         Debug.LogWarning("LogEvent: -> {" + pEventName + " : <" + pParaName + ", " + pParaValue + ">}");
-        flurryAnalystics.LogEvent(pEventName, parameters, false);
+        flurryAnalytics.LogEvent(pEventName, parameters, false);
     }
 
     public void LogStartEvent(string pEventName, string pParaName, string pParaValue)
     {
         Dictionary<string, object> parameters = new Dictionary<string, object>() { { pParaName, pParaValue } };
         Debug.LogWarning("LogStartEvent: -> {" + pEventName + " : <" + pParaName + ", " + pParaValue + ">}");
-        flurryAnalystics.LogEvent(pEventName, parameters, true);
+        flurryAnalytics.LogEvent(pEventName, parameters, true);
     }
 
     public void LogEndEvent(string pEventName, string pParaName, string pParaValue)
     {
         Dictionary<string, object> parameters = new Dictionary<string, object>() { { pParaName, pParaValue } };
         Debug.LogWarning("LogEndEvent: -> {" + pEventName + " : <" + pParaName + ", " + pParaValue + ">}");
-        flurryAnalystics.EndLogEvent(pEventName, parameters);
+        flurryAnalytics.EndLogEvent(pEventName, parameters);
     }
 
     public void LogEvent(string pEventName, string[] pParaNames, string[] pParaValues)
@@ -558,17 +558,17 @@ public class GamePluginManager : GameView
             parameters.Add(pParaNames[i], pParaValues[i]);
         }
 
-        flurryAnalystics.LogEvent(pEventName, parameters, false);
+        flurryAnalytics.LogEvent(pEventName, parameters, false);
     }
 
 
     float timeRecord;
-    const float recorDuration = 60f;
+    const float recordDuration = 60f;
 
     void InitRecordTime()
     {
         // The first minute ends 60 seconds after registration. Each call counts one new session.
-        timeRecord = Time.time + recorDuration;
+        timeRecord = Time.time + recordDuration;
         recordStateModel.totalSessionNum++;
     }
 
@@ -583,7 +583,7 @@ public class GamePluginManager : GameView
         {
             // The next window starts from now, not from the old deadline, so a long frame never
             // adds more than one minute at once.
-            timeRecord = Time.time + recorDuration;
+            timeRecord = Time.time + recordDuration;
             recordStateModel.totalTime++;
         }
     }
@@ -647,7 +647,7 @@ public class GamePluginManager : GameView
             { "Game_Duration",recordStateModel.totalTime.ToString()},
             { "Scene_Name_Popup_Name",GetFlurryStringBySceneId(gameData.currentSceneId) + "_" + type},
         };
-        flurryAnalystics.LogEvent("On_Purchase", lParameters, false);
+        flurryAnalytics.LogEvent("On_Purchase", lParameters, false);
     }
 
     public void SceneCompleteRecord(GameSceneId pSceneID)
@@ -806,7 +806,7 @@ public class GamePluginManager : GameView
             { "Scene_Entries_Count",recordStateModel.GetInt(sceneStr).ToString()},
         };
         recordStateModel.SetInt(sceneStr, count);
-        flurryAnalystics.LogEvent(scene, lParameters, false);
+        flurryAnalytics.LogEvent(scene, lParameters, false);
     }
 
 
@@ -1036,28 +1036,28 @@ public class GamePluginManager : GameView
         LogEvent(key, lParameterName, pValue);
     }
 
-    public void ShowSceneSkillClickFlurry(string pVaule)
+    public void ShowSceneSkillClickFlurry(string pValue)
     {
         string key = "Theather_Moves_Click";
         string lParameterName = "Move_Clicked";
 
-        LogEvent(key, lParameterName, pVaule);
+        LogEvent(key, lParameterName, pValue);
     }
 
-    public void ShowSceneSkillSlideFlurry(string pVaule)
+    public void ShowSceneSkillSlideFlurry(string pValue)
     {
         string key = "Theather_Moves_Slider";
         string lParameterName = "Slider";
 
-        LogEvent(key, lParameterName, pVaule);
+        LogEvent(key, lParameterName, pValue);
 
     }
 
-    public void ShowTheatherResultFlurry(string pScoreType, string pVaule)
+    public void ShowTheatherResultFlurry(string pScoreType, string pValue)
     {
         string key = "Theather_Result";
 
-        LogEvent(key, pScoreType, pVaule);
+        LogEvent(key, pScoreType, pValue);
     }
 
     public void ShowVideoAccumulateFlurry(string pValue)
@@ -1108,7 +1108,7 @@ public class GamePluginManager : GameView
             { "Session_Number", recordStateModel.totalSessionNum.ToString()},
             { "Game_Duration",recordStateModel.totalTime.ToString()}
         };
-        flurryAnalystics.LogEvent(pEventName, lParameters, false);
+        flurryAnalytics.LogEvent(pEventName, lParameters, false);
     }
 
 
@@ -1130,7 +1130,7 @@ public class GamePluginManager : GameView
                 { "Session_Number", recordStateModel.totalSessionNum.ToString()},
                 { "Game_Duration",recordStateModel.totalTime.ToString()},
             };
-            flurryAnalystics.LogEvent(pEventName, lParameters, false);
+            flurryAnalytics.LogEvent(pEventName, lParameters, false);
 
         }
 
@@ -1159,7 +1159,7 @@ public class GamePluginManager : GameView
     /// A coroutine that reports whether a permission was granted. Permissions missing from the map
     /// always report false and never prompt.
     /// </summary>
-    public IEnumerator RequestPremission(string pPermission, string pRequestRationale,
+    public IEnumerator RequestPermission(string pPermission, string pRequestRationale,
                                          System.Action<bool> pEndAction)
     {
         bool granted = false;
