@@ -36,7 +36,7 @@ namespace Game.Tests
 			Assert.NotNull(Play.Find("Gift(Clone)"));
 			Assert.Equal(stars + 1, record.currentStar);
 			Assert.Contains(GameSceneId.Dress, Play.Get<GameData>().sceneIdList);
-			Assert.Equal(1, record.GetSceneComplteCount(GameSceneId.Dress));
+			Assert.Equal(1, record.GetSceneCompleteCount(GameSceneId.Dress));
 			Assert.Equal(1, Logged("Scene_Completed_Dressup"));
 
 			GameHost.Click("Gift");

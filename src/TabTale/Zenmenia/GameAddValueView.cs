@@ -126,9 +126,9 @@ namespace TabTale.Zenmenia
 				// value equals exactly 100.
 				if (gameData.GetSceneValue (sceneId).Equals (100.0f)) {
 					gameRequestGiftSignal.Dispatch (sceneId);
-					gameRecordStateModel.AddSceneComplteCount(sceneId);
+					gameRecordStateModel.AddSceneCompleteCount(sceneId);
 					pluginManager.SceneCompleteRecord (sceneId);
-					pluginManager.StartCurSceneComplteDurationFlurry();
+					pluginManager.StartCurSceneCompleteDurationFlurry();
 				}
 			}
 			isAddValue =false;

@@ -27,7 +27,7 @@ namespace TabTale.Zenmenia
             // logged.
             if (gameData.GetSceneValue(sceneId) >= 100)
             {
-                pluginManager.EndCurSceneComplteDurationFlurry(sceneId);
+                pluginManager.EndCurSceneCompleteDurationFlurry(sceneId);
             }
 
             string strStatus = string.Empty;

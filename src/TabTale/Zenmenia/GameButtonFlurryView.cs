@@ -44,11 +44,11 @@ namespace TabTale.Zenmenia
 				return;
 			}
 
-			// A scene value of 100 or more calls EndCurSceneComplteDurationFlurry before the click
+			// A scene value of 100 or more calls EndCurSceneCompleteDurationFlurry before the click
 			// itself is recorded.
 			if(gameData.GetSceneValue(sceneId) >= 100)
 			{
-				pluginManager.EndCurSceneComplteDurationFlurry(sceneId);
+				pluginManager.EndCurSceneCompleteDurationFlurry(sceneId);
 			}
 			pluginManager.CommonButtonClickRecord (eventName, parameterNams, parameterValues, needSceneId);
 		}

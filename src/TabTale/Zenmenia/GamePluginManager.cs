@@ -652,7 +652,7 @@ public class GamePluginManager : GameView
 
     public void SceneCompleteRecord(GameSceneId pSceneID)
     {
-        LogEvent("Scene_Completed_" + GetFlurryStringBySceneId(pSceneID), "Number", recordStateModel.GetSceneComplteCount(pSceneID).ToString());
+        LogEvent("Scene_Completed_" + GetFlurryStringBySceneId(pSceneID), "Number", recordStateModel.GetSceneCompleteCount(pSceneID).ToString());
     }
 
     /// <summary>
@@ -762,12 +762,12 @@ public class GamePluginManager : GameView
         }
     }
 
-    public void StartCurSceneComplteDurationFlurry()
+    public void StartCurSceneCompleteDurationFlurry()
     {
         LogStartEvent(GetFlurryStringBySceneId(gameData.currentSceneId) + "_After_Completed");
     }
 
-    public void EndCurSceneComplteDurationFlurry(GameSceneId sceneId)
+    public void EndCurSceneCompleteDurationFlurry(GameSceneId sceneId)
     {
         LogEndEvent(GetFlurryStringBySceneId(sceneId) + "_After_Completed");
     }

@@ -619,7 +619,7 @@ namespace TabTale.Zenmenia
         /// <summary>
         /// Names a missing scene with count 0 before incrementing, so the first call stores 1.
         /// </summary>
-        public void AddSceneComplteCount (GameSceneId id) {
+        public void AddSceneCompleteCount (GameSceneId id) {
             if (!_data.SceneCompletCount.ContainsKey(id.ToString()))
             {
                 _data.SceneCompletCount.Add(id.ToString(), 0);
@@ -633,7 +633,7 @@ namespace TabTale.Zenmenia
         /// Reading an unknown scene inserts a 0 entry but does not save; that entry persists only
         /// with the next Save().
         /// </summary>
-        public int GetSceneComplteCount(GameSceneId id) {
+        public int GetSceneCompleteCount(GameSceneId id) {
             if (!_data.SceneCompletCount.ContainsKey(id.ToString()))
             {
                 _data.SceneCompletCount.Add(id.ToString(), 0);
