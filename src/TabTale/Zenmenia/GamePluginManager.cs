@@ -946,7 +946,7 @@ public class GamePluginManager : GameView
         // On the map, an open popup replaces the scene name: 1 ranking, 2 videos, 3 map_phone.
         if (eventType == "From_Other" && lSceneId == GameSceneId.Map)
         {
-            if (gameData.curMapPopupStatus != 0)
+            if (gameData.curMapPopupStatus != GameData.MapPopupStatus.None)
             {
                 switch (gameData.curMapPopupStatus)
                 {
@@ -956,7 +956,7 @@ public class GamePluginManager : GameView
                     case 2:
                         eventChildType = "videos";
                         break;
-                    case 3:
+                    case GameData.MapPopupStatus.PhoneMessageAuto:
                         eventChildType = "map_phone";
                         break;
                 }
