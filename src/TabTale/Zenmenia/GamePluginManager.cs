@@ -248,8 +248,7 @@ public class GamePluginManager : GameView
 
     public String GetTexturePersistentDataPath(String pTextureName)
     {
-        String lTextureDataPath = Application.persistentDataPath + "/" + pTextureName + ".png";
-        return lTextureDataPath;
+        return Application.persistentDataPath + "/" + pTextureName + ".png";
     }
 
     public void SaveTextureToTemporaryCachePath(Texture2D pTargetTexture, String pTextureName)
@@ -260,8 +259,7 @@ public class GamePluginManager : GameView
 
     public String GetTextureTemporaryCachePath(String pTextureName)
     {
-        String lTextureDataPath = Application.temporaryCachePath + "/" + pTextureName + ".png";
-        return lTextureDataPath;
+        return Application.temporaryCachePath + "/" + pTextureName + ".png";
     }
 
     public IEnumerator ProcessDownloadImage(string pImagePath, System.Action<Texture2D> pImageCallBack)
@@ -970,7 +968,7 @@ public class GamePluginManager : GameView
 
     public void StartAppCloseFlurryForPartyDance(DanceStep pDanceStep)
     {
-        string progressStr = recordStateModel.showTimes < 2 ? "1_" : "2_"; ;
+        string progressStr = recordStateModel.showTimes < 2 ? "1_" : "2_";
 
         string eventType = "From_Done_Click";
         string sceneFunnel = "StageDesign";
