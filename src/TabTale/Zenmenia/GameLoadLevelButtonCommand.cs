@@ -16,7 +16,7 @@ namespace TabTale.Zenmenia
     public class GameLoadLevelButtonCommand : Command
     {
         private string targetSceneName;
-        private bool mIsInterstitlaAdClosed;
+        private bool mIsInterstitialAdClosed;
         private bool delayLoadLevel;
         private bool isNewSceneLoaded;
         private string targetSceneTransitionResName = "UI Scene Transition";
@@ -30,7 +30,7 @@ namespace TabTale.Zenmenia
         [Inject]
         public GameDelayLoadLevelSignal delaySignal { get; set; }
         [Inject]
-        public GameLoadLevelFinishedSignal fishedSignal { get; set; }
+        public GameLoadLevelFinishedSignal finishedSignal { get; set; }
         [Inject]
         public LocationClosedSignal interstitialAdResultSignal { get; set; }
         [Inject]
@@ -167,23 +167,23 @@ namespace TabTale.Zenmenia
             OnSceneLoadFinished();
         }
 
-        private bool CanShowInsterstitial
+        private bool CanShowInterstitial
         {
             get
             {
-                if (!this.mainCtrl.shouldShowInsterstitial) { return false; }
+                if (!this.mainCtrl.shouldShowInterstitial) { return false; }
                 if (!this.settingsStateModel.ShowingAds()) { return false; }
                 if (!locationManager.IsReady(ApplicationLocation.SceneTransitions)) { return false; }
                 return true;
             }
         }
 
-        private void OnInterstitialAdResutl(LocationResult pLocationResult)
+        private void OnInterstitialAdResult(LocationResult pLocationResult)
         {
             if (pLocationResult.location == ApplicationLocation.Interstitial ||
                 pLocationResult.location == ApplicationLocation.SceneTransitions)
             {
-                this.mIsInterstitlaAdClosed = true;
+                this.mIsInterstitialAdClosed = true;
             }
         }
 
@@ -199,7 +199,7 @@ namespace TabTale.Zenmenia
 				
 			
             this.delaySignal.RemoveListener(OnFinishedLoadSignalEvent);
-            fishedSignal.Dispatch();
+            finishedSignal.Dispatch();
             // Lets Execute accept the next scene switch.
             mainCtrl.SceneTranstionFinished = true;
             lockMaskSignal.Dispatch(true);

@@ -9,7 +9,7 @@ namespace TabTale.Zenmenia {
 		public IModalityManager modalityManager { get; set; }
 
 		private string rankPrefabName = "UIPrefabs/RankBackground";
-		private string viderPrefabName = "UIPrefabs/VideoBackground";
+		private string videoPrefabName = "UIPrefabs/VideoBackground";
 
 		public override void Execute()
 		{
@@ -20,7 +20,7 @@ namespace TabTale.Zenmenia {
                 modalityManager.Add(new AppModalHandle(rankPrefabName), true, false);
 				break;
 			case MyStatusType.Video:
-                modalityManager.Add(new AppModalHandle(viderPrefabName, IModalMaskType.NonMasked), true, false);
+                modalityManager.Add(new AppModalHandle(videoPrefabName, IModalMaskType.NonMasked), true, false);
 				break;
 			}
 		}

@@ -29,7 +29,7 @@ namespace TabTale.Zenmenia
 
 		public bool SceneTranstionFinished { get; set; }
 
-		public bool shouldShowInsterstitial { get; set; }
+		public bool shouldShowInterstitial { get; set; }
 
 		public bool IsUGUITouched
 		{
