@@ -35,7 +35,7 @@ namespace TabTale.Zenmenia
         public GamePhoneMessageCloseSignal closeSignal { get; set; }
 
         [Inject]
-        public GamePhoneMessageDestorySignal destorySignal { get; set; }
+        public GamePhoneMessageDestorySignal destroySignal { get; set; }
 
         [Inject]
         public GameMainController mainCtrl { get; set; }
@@ -151,18 +151,18 @@ namespace TabTale.Zenmenia
 
                         // There is no break, so if several entries share the id, the last match
                         // wins.
-                        foreach (var sprtie in BuildSprites)
+                        foreach (var buildSprite in BuildSprites)
                         {
-                            if (sprtie.id == _GameSceneId)
+                            if (buildSprite.id == _GameSceneId)
                             {
                                 if (m_BuildSprite1 != null)
                                 {
-                                    m_BuildSprite1.sprite = sprtie.sprite;
+                                    m_BuildSprite1.sprite = buildSprite.sprite;
                                 }
 
                                 if (m_BuildSprite != null)
                                 {
-                                    m_BuildSprite.sprite = sprtie.sprite;
+                                    m_BuildSprite.sprite = buildSprite.sprite;
                                 }
 
                             }
@@ -213,7 +213,7 @@ namespace TabTale.Zenmenia
             {
                 case PhoneMessageCloseStatus.Close:
 
-                    PupupClose(pSwitchScene: false);
+                    PopupClose(pSwitchScene: false);
                     // A FirstPlay message keeps dragging blocked after a close.
                     if (_CurPopupMsgType != PhoneMsgType.FirstPlay)
                     {
@@ -222,17 +222,17 @@ namespace TabTale.Zenmenia
                     break;
                 case PhoneMessageCloseStatus.Go:
 
-                    PupupClose(pSwitchScene: true);
+                    PopupClose(pSwitchScene: true);
                     break;
                 case PhoneMessageCloseStatus.Later:
-                    PupupClose(pSwitchScene: false);
+                    PopupClose(pSwitchScene: false);
                     if (_CurPopupMsgType != PhoneMsgType.FirstPlay)
                     {
                         mainCtrl.isCanDrag = true;
                     }
                     break;
                 default:
-                    PupupClose(false);
+                    PopupClose(false);
                     if (_CurPopupMsgType != PhoneMsgType.FirstPlay)
                     {
                         mainCtrl.isCanDrag = true;
@@ -247,7 +247,7 @@ namespace TabTale.Zenmenia
         /// The sound, the closing coroutine and the analytics event all start here. The analytics
         /// key is the one recorded in Start.
         /// </summary>
-        private void PupupClose(bool pSwitchScene = false)
+        private void PopupClose(bool pSwitchScene = false)
         {
             List<string> soundList = new List<string>();
             soundList.Add("1.01");
@@ -280,13 +280,13 @@ namespace TabTale.Zenmenia
 
             if (pSwitchScene)
             {
-                destorySignal.Dispatch(_GameSceneId, _CurPopupMsgType);
-                PhoneFlurryEnterWitchScene(_GameSceneId);
+                destroySignal.Dispatch(_GameSceneId, _CurPopupMsgType);
+                PhoneFlurryEnterWhichScene(_GameSceneId);
             }
             else
             {
                 // None tells listeners that no scene change is wanted.
-                destorySignal.Dispatch(GameSceneId.None, _CurPopupMsgType);
+                destroySignal.Dispatch(GameSceneId.None, _CurPopupMsgType);
             }
 
             LeanTween.scale(messageParent, Vector3.zero, 0.2f);
@@ -377,7 +377,7 @@ namespace TabTale.Zenmenia
         /// <summary>
         /// The scene name is computed, but no event is logged from it.
         /// </summary>
-        private void PhoneFlurryEnterWitchScene(GameSceneId pSceneId)
+        private void PhoneFlurryEnterWhichScene(GameSceneId pSceneId)
         {
             string value = string.Empty;
 
