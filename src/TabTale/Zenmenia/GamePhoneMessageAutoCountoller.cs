@@ -310,8 +310,7 @@ namespace TabTale.Zenmenia
             {
                 if (txts[i].name == "classcontenttext")
                 {
-                    var value = GameLocalization.Get(contentLocalization);
-                    txts[i].text = value;
+                    txts[i].text = GameLocalization.Get(contentLocalization);
                 }
                 if (txts[i].name == "classbtntext")
                 {
@@ -420,7 +419,6 @@ namespace TabTale.Zenmenia
 
         private void PhoneFlurryWhichMessage(string pEvent, string pValKey)
         {
-            string eventName = pEvent;
             string eventValue = string.Empty;
 
             // Keys are the item's contentLocalization strings. Keys with no case, and cases that

@@ -545,8 +545,7 @@ namespace TabTale.Zenmenia
 
         Vector3 GetScreenToWorldPos (Camera pTargetCamera, Vector3 pScreenPos)
         {
-            Vector3 mCroodScreen = pTargetCamera.ScreenToWorldPoint (pScreenPos);
-            return mCroodScreen;
+            return pTargetCamera.ScreenToWorldPoint (pScreenPos);
         }
         
         Vector3 GetWorldPos (Camera pCamera, Vector2 pScreenPos, float pZ)

@@ -351,8 +351,7 @@ namespace TabTale.Zenmenia
 
                 // This folder name is used on every platform, not only Android.
                 var assetsFolderPath = "/assetbundles_android";
-                var path = prePath + Application.streamingAssetsPath + assetsFolderPath + "/models/";
-                return path;
+                return prePath + Application.streamingAssetsPath + assetsFolderPath + "/models/";
             }
         }
 
