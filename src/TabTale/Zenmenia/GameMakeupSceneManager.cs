@@ -40,8 +40,8 @@ namespace TabTale.Zenmenia
 		private Camera mMainCamera;
 		private Transform mCharacterTrans;
 		private SkinnedMeshRenderer[] mSkinnedMeshRenders;
-		private Vector3 mOrignCharacteLocalScale;
-		private Vector3 mOrignCharacteLocalRotate;
+		private Vector3 mOriginCharacterLocalScale;
+		private Vector3 mOriginCharacterLocalRotate;
 		private int recordAnimIndex;
 		private bool animChanged;
 		private float animDuration;
@@ -195,8 +195,8 @@ namespace TabTale.Zenmenia
 			// InitCharacter.
 			if (dressController.mCharacterTrans != null)
 			{
-				dressController.mCharacterTrans.localScale = mOrignCharacteLocalScale;
-				dressController.mCharacterTrans.localEulerAngles = mOrignCharacteLocalRotate;
+				dressController.mCharacterTrans.localScale = mOriginCharacterLocalScale;
+				dressController.mCharacterTrans.localEulerAngles = mOriginCharacterLocalRotate;
 				// mSkinnedMeshRenders is only filled when InitCharacter reached the cloth-ready
 				// step.
 				HideTargetSkinnedMeshRenders(false);
@@ -362,8 +362,8 @@ namespace TabTale.Zenmenia
 			mCharacterTrans = characterController.mCharacterTrans;
 			// The original transform is captured before the reset below, so OnUnRegister can
 			// restore it.
-			mOrignCharacteLocalScale = mCharacterTrans.localScale;
-			mOrignCharacteLocalRotate = mCharacterTrans.localEulerAngles;
+			mOriginCharacterLocalScale = mCharacterTrans.localScale;
+			mOriginCharacterLocalRotate = mCharacterTrans.localEulerAngles;
 			dressController.mCharacterRootTrans.localPosition = Vector3.zero;
 			dressController.mCharacterRootTrans.localEulerAngles = Vector3.zero;
 			mCharacterTrans.localPosition = Vector3.zero;

@@ -21,7 +21,7 @@ namespace TabTale.Zenmenia
         private PhotoBgType mCurPhotoType;
         private GameObject mSwitchImageModeObj = null;
         private GameObject mPickImageObj = null;
-        private Vector3 mOrignCharacteLocalScale;
+        private Vector3 mOriginCharacterLocalScale;
 
         [Inject]
         public GamePlayerDressController dressController { get; set; }
@@ -90,7 +90,7 @@ namespace TabTale.Zenmenia
         private Animator characterAnimator;
         public GameObject bgTip;
         [Inject]
-        public ResultAssetIconSignal resultIAssetIconSignal { get; set; }
+        public ResultAssetIconSignal resultAssetIconSignal { get; set; }
 
         [Inject]
         public SoundManager soundManager { get; set; }
@@ -108,7 +108,7 @@ namespace TabTale.Zenmenia
         {
             base.Start ();
             randomTime = Random.Range (3f, 5f);
-            resultIAssetIconSignal.AddListener(ResultDownloadImage);
+            resultAssetIconSignal.AddListener(ResultDownloadImage);
             InitBgTexturePath();
 			if (recordStateModel.FirstPhotoNextButton) {
 				gameLoadButton.targetSceneId = GameSceneId.TrainingRoom;	
@@ -236,7 +236,7 @@ namespace TabTale.Zenmenia
             gameData.listPhotoImageData.Clear();
             characterAnimator.runtimeAnimatorController = null;
             targetAnimController = null;
-            resultIAssetIconSignal.RemoveListener(ResultDownloadImage);
+            resultAssetIconSignal.RemoveListener(ResultDownloadImage);
             pinchGestureSignal.RemoveListener(ProcessPinchGesture);
             twoFingerDragGestureSignal.RemoveListener(ProcessTwoFingerDragGesture);
             swipeGestureSignal.RemoveListener(ProcessSwipeGesture);
@@ -244,7 +244,7 @@ namespace TabTale.Zenmenia
             resultPickImageSignal.RemoveListener(ResultPickImageFromAlbum);
             // The original scale is restored here, and rotations below are zeroed, because the
             // character object is reused by other scenes.
-            mCharacterTrans.localScale = mOrignCharacteLocalScale;
+            mCharacterTrans.localScale = mOriginCharacterLocalScale;
             commonIdButtonSignal.RemoveListener(ProcessButtonClicks);
             // Duration tracking is ended with the same locked flag it was started with. A pending
             // unlock wait is stopped so it cannot fire after the scene leaves.
@@ -281,7 +281,7 @@ namespace TabTale.Zenmenia
             characterController = dressController.CreateMainCharacter (true);
             mCharacterTrans = dressController.mCharacterTrans;
             
-            mOrignCharacteLocalScale = mCharacterTrans.localScale;
+            mOriginCharacterLocalScale = mCharacterTrans.localScale;
             // The original scale is saved first so that OnUnRegister can restore it for other
             // scenes that share this character.
             mCharacterTrans.localScale = Vector3.one * 10f;
