@@ -119,7 +119,7 @@ namespace TabTale.Zenmenia
 			MakeupTargetTrans = null;
 		}
 
-		public void ClearMakupDataAssets()
+		public void ClearMakeupDataAssets()
 		{
 			mKits.Clear();
 		}
@@ -127,7 +127,7 @@ namespace TabTale.Zenmenia
 		public void Clean()
 		{
 			ResetAll();
-			ClearMakupDataAssets();
+			ClearMakeupDataAssets();
 		}
 
 		/// <summary>

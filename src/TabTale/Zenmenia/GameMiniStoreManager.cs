@@ -14,7 +14,7 @@ namespace TabTale.Zenmenia
 		public GameObject scaleParent;
 		public GameObject grayBg;
 
-		[Inject] public GameCommonNameButtonSignal commomIdButtonSignal { get; set; }
+		[Inject] public GameCommonNameButtonSignal commonIdButtonSignal { get; set; }
 		[Inject] public GameShowNormalStoreSignal showNormalStoreSignal { get; set; }
 		[Inject] public GameSceneLockMaskSignal lockMaskSignal { get; set; }
 		[Inject] public StorePopupCloseSignal storePopupCloseSignal {get;set;}
@@ -22,14 +22,14 @@ namespace TabTale.Zenmenia
 		protected override void OnRegister()
 		{
 			base.OnRegister();
-			commomIdButtonSignal.AddListener(OnCommonIdButtonClicked);
+			commonIdButtonSignal.AddListener(OnCommonIdButtonClicked);
             storePopupCloseSignal.AddListener(popupViewDisAppear);
 			popupViewAppear();
 		}
 
 		protected override void OnUnRegister()
 		{
-			commomIdButtonSignal.RemoveListener(OnCommonIdButtonClicked);
+			commonIdButtonSignal.RemoveListener(OnCommonIdButtonClicked);
 			storePopupCloseSignal.RemoveListener(popupViewDisAppear);
 
 			// Runs after the popup closes, to release assets it loaded.

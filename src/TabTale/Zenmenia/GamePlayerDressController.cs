@@ -551,7 +551,7 @@ namespace TabTale.Zenmenia
         /// Each of the four make-up layers is added with even odds, and at most one of lipgloss or
         /// lipstick, so the list can be empty.
         /// </summary>
-        public List<string> RandomCharacterMakep(bool pIncludeLocked = false)
+        public List<string> RandomCharacterMakeup(bool pIncludeLocked = false)
         {
             var list = new List<string>();
 

@@ -36,7 +36,7 @@ namespace TabTale.Zenmenia
 
 			// Runs at registration, so the shadow prefab and the Bip001 bone must already be
 			// present under this object.
-			InitShodow();
+			InitShadow();
 
 
 		}
@@ -76,7 +76,7 @@ namespace TabTale.Zenmenia
 			selfCharacterName = pTargetData.targetPersonName;
 		}
 
-		private void InitShodow()
+		private void InitShadow()
 		{
 			// shadow position root
 			shadowTrans = Instantiate(Resources.Load(shadowPrefab, typeof(GameObject))) as GameObject;

@@ -190,7 +190,7 @@ namespace TabTale.Zenmenia
 		private	void CleanPaintData ()
 		{
 			makeupController.ResetAll ();
-			makeupController.ClearMakupDataAssets ();
+			makeupController.ClearMakeupDataAssets ();
 		}
 
 		/// <summary>

@@ -289,7 +289,7 @@ namespace TabTale.Zenmenia
 				gameData.curRandomVideoData.allCloths += (clothIdList[i] + ";");
 			}
 			
-			List<string> makeupIdList = dressController.RandomCharacterMakep(false);
+			List<string> makeupIdList = dressController.RandomCharacterMakeup(false);
 			for (int i = 0; i < makeupIdList.Count; i++)
 			{
 				if (string.IsNullOrEmpty(makeupIdList[i]))
