@@ -127,18 +127,18 @@ namespace TabTale.Zenmenia
 
                         PhoneContentItem item = content[i].content[index];
 
-                        Transform tempTrans = content[i].trans;
+                        Transform layoutTrans = content[i].trans;
                         // A per-item layout overrides the type's default layout.
                         if (item.trans != null)
                         {
-                            tempTrans = item.trans;
+                            layoutTrans = item.trans;
                         }
 
                         foreach (Transform trans in contentTransform)
                         {
                             // Every other layout is destroyed rather than hidden, so this choice
                             // cannot change for the popup's lifetime.
-                            if (trans != tempTrans)
+                            if (trans != layoutTrans)
                             {
                                 GameObject.Destroy(trans.gameObject);
                             }
@@ -168,7 +168,7 @@ namespace TabTale.Zenmenia
                             }
                         }
 
-                        SetContent(tempTrans, item);
+                        SetContent(layoutTrans, item);
                         mFlurryKey = item.contentLocalization;
                     }
                     // Only the first entry matching the type is used.
@@ -502,11 +502,11 @@ namespace TabTale.Zenmenia
         private void SetHead()
         {
             // If no sender sprite matches, the head images keep whatever sprite they already had.
-            var pType = gameData.GetCurSender(_CurPopupMsgType);
+            var senderName = gameData.GetCurSender(_CurPopupMsgType);
             Sprite sp = null;
             foreach (var senderSprite in SenderSprite)
             {
-                if (senderSprite.name == pType)
+                if (senderSprite.name == senderName)
                 {
                     sp = senderSprite.sprite;
                     break;

@@ -526,12 +526,12 @@ namespace TabTale.Zenmenia
                 case ContinuousGesturePhase.Updated:
                     if (!isUGUITouched)
                     {
-                        Vector3 temp = mMainCamera.transform.localPosition;
+                        Vector3 cameraPos = mMainCamera.transform.localPosition;
                         // Zooms by moving the camera along local z, scaled by frame time. The
                         // result is clamped to 9..75.
-                        temp -= Vector3.forward * gesture.Delta * Time.deltaTime * 0.8f;
-                        temp.z = Mathf.Clamp(temp.z, 9, 75);
-                        mMainCamera.transform.localPosition = temp;
+                        cameraPos -= Vector3.forward * gesture.Delta * Time.deltaTime * 0.8f;
+                        cameraPos.z = Mathf.Clamp(cameraPos.z, 9, 75);
+                        mMainCamera.transform.localPosition = cameraPos;
                     }
                     break;
                 case ContinuousGesturePhase.Ended:
