@@ -94,7 +94,7 @@ namespace TabTale.Zenmenia
 		}
 
 		/// <summary>
-		/// Paints on this mesh from now on, with a kit the caller sets; drags no longer paint by themselves.
+		/// Paints on this mesh with a kit the caller sets; drags do not paint by themselves.
 		/// </summary>
 		public void SetMakeupTarget(Transform pTarget, string pTextureName)
 		{
