@@ -70,7 +70,7 @@ namespace TabTale.Zenmenia
             // a dropped command is not kept alive.
             if (!mainCtrl.SceneTranstionFinished) { return; }
             Retain();
-            delaySignal.AddListener(OnFinishedLoadSignalEvent);
+            delaySignal.AddListener(OnDelayLoadLevelSignalEvent);
 
             // lastSceneId must be copied before currentSceneId is overwritten, because the Map
             // check below reads it.
@@ -198,7 +198,7 @@ namespace TabTale.Zenmenia
 			}
 				
 			
-            this.delaySignal.RemoveListener(OnFinishedLoadSignalEvent);
+            this.delaySignal.RemoveListener(OnDelayLoadLevelSignalEvent);
             finishedSignal.Dispatch();
             // Lets Execute accept the next scene switch.
             mainCtrl.SceneTranstionFinished = true;
@@ -211,7 +211,7 @@ namespace TabTale.Zenmenia
         /// <summary>
         /// true postpones the closing animation and false lets it run.
         /// </summary>
-        private void OnFinishedLoadSignalEvent(bool pResult)
+        private void OnDelayLoadLevelSignalEvent(bool pResult)
         {
             delayLoadLevel = pResult;
         }

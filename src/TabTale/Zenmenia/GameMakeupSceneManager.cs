@@ -84,13 +84,13 @@ namespace TabTale.Zenmenia
 			// is not missed.
 			createUICategorySignal.Dispatch(GameSceneId.MakeUp);
 			gameData.listMakeupOverCategory = new List<AssetCategoryType>();
-			GameObject spaButtonObj = GameObject.Find("Button_Next_Spa");
-			if(spaButtonObj != null)
-			    spaButtonObj.SetActive(!recordStateModel.firstEnterScene(GameSceneId.MakeUp));
+			GameObject nextButtonObj = GameObject.Find("Button_Next_Spa");
+			if(nextButtonObj != null)
+			    nextButtonObj.SetActive(!recordStateModel.firstEnterScene(GameSceneId.MakeUp));
 
-			spaButtonObj = GameObject.Find("Button_Next_TShow");
-			if(spaButtonObj != null)
-			    spaButtonObj.SetActive(recordStateModel.firstEnterScene(GameSceneId.MakeUp));
+			nextButtonObj = GameObject.Find("Button_Next_TShow");
+			if(nextButtonObj != null)
+			    nextButtonObj.SetActive(recordStateModel.firstEnterScene(GameSceneId.MakeUp));
 			// The camera must already be placed, because InitCharacter turns the character to face
 			// it.
 			StartCoroutine(InitCharacter());
