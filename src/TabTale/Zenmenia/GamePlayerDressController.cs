@@ -278,19 +278,19 @@ namespace TabTale.Zenmenia
             // Reading materials gives per-renderer material instances, so the tint does not leak
             // into the shared material.
             SkinnedMeshRenderer[] tSMRs = pTargetAssetData.targetSMRs;
-            foreach (SkinnedMeshRenderer item in tSMRs)
+            foreach (SkinnedMeshRenderer smr in tSMRs)
             {
-                foreach (Material item1 in item.materials)
+                foreach (Material material in smr.materials)
                 {
                     // Shaders with a _Discolor property are tinted through it; all others get
                     // their main _Color.
-                    if (item1.HasProperty("_Discolor"))
+                    if (material.HasProperty("_Discolor"))
                     {
-                        item1.SetColor("_Discolor", pTargetColor);
+                        material.SetColor("_Discolor", pTargetColor);
                     }
                     else
                     {
-                        item1.SetColor("_Color", pTargetColor);
+                        material.SetColor("_Color", pTargetColor);
                     }
                 }
             }

@@ -678,12 +678,12 @@ public class GamePluginManager : GameView
     public void ButtonRvAvailableRecord(System.Object pParameterValues, System.Object pIndex)
     {
         string eventName = pParameterValues.ToString();
-        string[] str = {"Dressup_", "Makeup_"};
-        for (int index = 0; index < str.Length; index++)
+        string[] prefixes = {"Dressup_", "Makeup_"};
+        for (int index = 0; index < prefixes.Length; index++)
         {
-            if (eventName.Contains(str[index]))
+            if (eventName.Contains(prefixes[index]))
             {
-                eventName = eventName.Replace(str[index], string.Empty);
+                eventName = eventName.Replace(prefixes[index], string.Empty);
             }
         }
 
@@ -694,11 +694,11 @@ public class GamePluginManager : GameView
     public void ButtonRvClickedRecord(System.Object pParameterValues, System.Object pIndex)
     {
         string eventName = pParameterValues.ToString();
-        string[] str = { "Dressup_", "Makeup_" };
-        for (int index = 0; index < str.Length; index++)
-          if (eventName.Contains(str[index]))
+        string[] prefixes = { "Dressup_", "Makeup_" };
+        for (int index = 0; index < prefixes.Length; index++)
+          if (eventName.Contains(prefixes[index]))
           {
-                eventName = eventName.Replace(str[index], string.Empty);
+                eventName = eventName.Replace(prefixes[index], string.Empty);
           }
         
         eventName = GetFlurryStringBySceneId(gameData.currentSceneId) +"_" + eventName+"_"+((int)pIndex + 1).ToString();
