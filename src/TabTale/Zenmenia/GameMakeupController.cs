@@ -94,7 +94,7 @@ namespace TabTale.Zenmenia
 		}
 
 		/// <summary>
-		/// Paints on this mesh from now on, with a kit the caller sets; drags no longer paint by themselves.
+		/// Paints on this mesh with a kit the caller sets; drags do not paint by themselves.
 		/// </summary>
 		public void SetMakeupTarget(Transform pTarget, string pTextureName)
 		{
@@ -119,7 +119,7 @@ namespace TabTale.Zenmenia
 			MakeupTargetTrans = null;
 		}
 
-		public void ClearMakupDataAssets()
+		public void ClearMakeupDataAssets()
 		{
 			mKits.Clear();
 		}
@@ -127,7 +127,7 @@ namespace TabTale.Zenmenia
 		public void Clean()
 		{
 			ResetAll();
-			ClearMakupDataAssets();
+			ClearMakeupDataAssets();
 		}
 
 		/// <summary>

@@ -35,7 +35,7 @@ namespace TabTale.Zenmenia
         public GamePhoneMessageCloseSignal closeSignal { get; set; }
 
         [Inject]
-        public GamePhoneMessageDestorySignal destorySignal { get; set; }
+        public GamePhoneMessageDestorySignal destroySignal { get; set; }
 
         [Inject]
         public GameMainController mainCtrl { get; set; }
@@ -127,18 +127,18 @@ namespace TabTale.Zenmenia
 
                         PhoneContentItem item = content[i].content[index];
 
-                        Transform tempTrans = content[i].trans;
+                        Transform layoutTrans = content[i].trans;
                         // A per-item layout overrides the type's default layout.
                         if (item.trans != null)
                         {
-                            tempTrans = item.trans;
+                            layoutTrans = item.trans;
                         }
 
                         foreach (Transform trans in contentTransform)
                         {
                             // Every other layout is destroyed rather than hidden, so this choice
                             // cannot change for the popup's lifetime.
-                            if (trans != tempTrans)
+                            if (trans != layoutTrans)
                             {
                                 GameObject.Destroy(trans.gameObject);
                             }
@@ -151,24 +151,24 @@ namespace TabTale.Zenmenia
 
                         // There is no break, so if several entries share the id, the last match
                         // wins.
-                        foreach (var sprtie in BuildSprites)
+                        foreach (var buildSprite in BuildSprites)
                         {
-                            if (sprtie.id == _GameSceneId)
+                            if (buildSprite.id == _GameSceneId)
                             {
                                 if (m_BuildSprite1 != null)
                                 {
-                                    m_BuildSprite1.sprite = sprtie.sprite;
+                                    m_BuildSprite1.sprite = buildSprite.sprite;
                                 }
 
                                 if (m_BuildSprite != null)
                                 {
-                                    m_BuildSprite.sprite = sprtie.sprite;
+                                    m_BuildSprite.sprite = buildSprite.sprite;
                                 }
 
                             }
                         }
 
-                        SetContent(tempTrans, item);
+                        SetContent(layoutTrans, item);
                         mFlurryKey = item.contentLocalization;
                     }
                     // Only the first entry matching the type is used.
@@ -213,7 +213,7 @@ namespace TabTale.Zenmenia
             {
                 case PhoneMessageCloseStatus.Close:
 
-                    PupupClose(pSwitchScene: false);
+                    PopupClose(pSwitchScene: false);
                     // A FirstPlay message keeps dragging blocked after a close.
                     if (_CurPopupMsgType != PhoneMsgType.FirstPlay)
                     {
@@ -222,17 +222,17 @@ namespace TabTale.Zenmenia
                     break;
                 case PhoneMessageCloseStatus.Go:
 
-                    PupupClose(pSwitchScene: true);
+                    PopupClose(pSwitchScene: true);
                     break;
                 case PhoneMessageCloseStatus.Later:
-                    PupupClose(pSwitchScene: false);
+                    PopupClose(pSwitchScene: false);
                     if (_CurPopupMsgType != PhoneMsgType.FirstPlay)
                     {
                         mainCtrl.isCanDrag = true;
                     }
                     break;
                 default:
-                    PupupClose(false);
+                    PopupClose(false);
                     if (_CurPopupMsgType != PhoneMsgType.FirstPlay)
                     {
                         mainCtrl.isCanDrag = true;
@@ -247,7 +247,7 @@ namespace TabTale.Zenmenia
         /// The sound, the closing coroutine and the analytics event all start here. The analytics
         /// key is the one recorded in Start.
         /// </summary>
-        private void PupupClose(bool pSwitchScene = false)
+        private void PopupClose(bool pSwitchScene = false)
         {
             List<string> soundList = new List<string>();
             soundList.Add("1.01");
@@ -280,13 +280,13 @@ namespace TabTale.Zenmenia
 
             if (pSwitchScene)
             {
-                destorySignal.Dispatch(_GameSceneId, _CurPopupMsgType);
-                PhoneFlurryEnterWitchScene(_GameSceneId);
+                destroySignal.Dispatch(_GameSceneId, _CurPopupMsgType);
+                PhoneFlurryEnterWhichScene(_GameSceneId);
             }
             else
             {
                 // None tells listeners that no scene change is wanted.
-                destorySignal.Dispatch(GameSceneId.None, _CurPopupMsgType);
+                destroySignal.Dispatch(GameSceneId.None, _CurPopupMsgType);
             }
 
             LeanTween.scale(messageParent, Vector3.zero, 0.2f);
@@ -310,8 +310,7 @@ namespace TabTale.Zenmenia
             {
                 if (txts[i].name == "classcontenttext")
                 {
-                    var value = GameLocalization.Get(contentLocalization);
-                    txts[i].text = value;
+                    txts[i].text = GameLocalization.Get(contentLocalization);
                 }
                 if (txts[i].name == "classbtntext")
                 {
@@ -377,7 +376,7 @@ namespace TabTale.Zenmenia
         /// <summary>
         /// The scene name is computed, but no event is logged from it.
         /// </summary>
-        private void PhoneFlurryEnterWitchScene(GameSceneId pSceneId)
+        private void PhoneFlurryEnterWhichScene(GameSceneId pSceneId)
         {
             string value = string.Empty;
 
@@ -420,7 +419,6 @@ namespace TabTale.Zenmenia
 
         private void PhoneFlurryWhichMessage(string pEvent, string pValKey)
         {
-            string eventName = pEvent;
             string eventValue = string.Empty;
 
             // Keys are the item's contentLocalization strings. Keys with no case, and cases that
@@ -504,11 +502,11 @@ namespace TabTale.Zenmenia
         private void SetHead()
         {
             // If no sender sprite matches, the head images keep whatever sprite they already had.
-            var pType = gameData.GetCurSender(_CurPopupMsgType);
+            var senderName = gameData.GetCurSender(_CurPopupMsgType);
             Sprite sp = null;
             foreach (var senderSprite in SenderSprite)
             {
-                if (senderSprite.name == pType)
+                if (senderSprite.name == senderName)
                 {
                     sp = senderSprite.sprite;
                     break;

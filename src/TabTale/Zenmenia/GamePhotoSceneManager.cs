@@ -21,7 +21,7 @@ namespace TabTale.Zenmenia
         private PhotoBgType mCurPhotoType;
         private GameObject mSwitchImageModeObj = null;
         private GameObject mPickImageObj = null;
-        private Vector3 mOrignCharacteLocalScale;
+        private Vector3 mOriginCharacterLocalScale;
 
         [Inject]
         public GamePlayerDressController dressController { get; set; }
@@ -90,7 +90,7 @@ namespace TabTale.Zenmenia
         private Animator characterAnimator;
         public GameObject bgTip;
         [Inject]
-        public ResultAssetIconSignal resultIAssetIconSignal { get; set; }
+        public ResultAssetIconSignal resultAssetIconSignal { get; set; }
 
         [Inject]
         public SoundManager soundManager { get; set; }
@@ -108,7 +108,7 @@ namespace TabTale.Zenmenia
         {
             base.Start ();
             randomTime = Random.Range (3f, 5f);
-            resultIAssetIconSignal.AddListener(ResultDownloadImage);
+            resultAssetIconSignal.AddListener(ResultDownloadImage);
             InitBgTexturePath();
 			if (recordStateModel.FirstPhotoNextButton) {
 				gameLoadButton.targetSceneId = GameSceneId.TrainingRoom;	
@@ -236,7 +236,7 @@ namespace TabTale.Zenmenia
             gameData.listPhotoImageData.Clear();
             characterAnimator.runtimeAnimatorController = null;
             targetAnimController = null;
-            resultIAssetIconSignal.RemoveListener(ResultDownloadImage);
+            resultAssetIconSignal.RemoveListener(ResultDownloadImage);
             pinchGestureSignal.RemoveListener(ProcessPinchGesture);
             twoFingerDragGestureSignal.RemoveListener(ProcessTwoFingerDragGesture);
             swipeGestureSignal.RemoveListener(ProcessSwipeGesture);
@@ -244,7 +244,7 @@ namespace TabTale.Zenmenia
             resultPickImageSignal.RemoveListener(ResultPickImageFromAlbum);
             // The original scale is restored here, and rotations below are zeroed, because the
             // character object is reused by other scenes.
-            mCharacterTrans.localScale = mOrignCharacteLocalScale;
+            mCharacterTrans.localScale = mOriginCharacterLocalScale;
             commonIdButtonSignal.RemoveListener(ProcessButtonClicks);
             // Duration tracking is ended with the same locked flag it was started with. A pending
             // unlock wait is stopped so it cannot fire after the scene leaves.
@@ -281,7 +281,7 @@ namespace TabTale.Zenmenia
             characterController = dressController.CreateMainCharacter (true);
             mCharacterTrans = dressController.mCharacterTrans;
             
-            mOrignCharacteLocalScale = mCharacterTrans.localScale;
+            mOriginCharacterLocalScale = mCharacterTrans.localScale;
             // The original scale is saved first so that OnUnRegister can restore it for other
             // scenes that share this character.
             mCharacterTrans.localScale = Vector3.one * 10f;
@@ -329,7 +329,7 @@ namespace TabTale.Zenmenia
                 case GameButtonID.Photo_SwitchToCamera:
                     // Switches to the back camera only after the camera permission is granted. If
                     // permission is denied, the background stays unchanged.
-                    StartCoroutine(pluginManager.RequestPremission("android.permission.CAMERA", GameLocalization.Get("txt_permission_rationale_use_camera"), (pPassed) =>
+                    StartCoroutine(pluginManager.RequestPermission("android.permission.CAMERA", GameLocalization.Get("txt_permission_rationale_use_camera"), (pPassed) =>
                     {
                         if (pPassed)
                         {
@@ -526,12 +526,12 @@ namespace TabTale.Zenmenia
                 case ContinuousGesturePhase.Updated:
                     if (!isUGUITouched)
                     {
-                        Vector3 temp = mMainCamera.transform.localPosition;
+                        Vector3 cameraPos = mMainCamera.transform.localPosition;
                         // Zooms by moving the camera along local z, scaled by frame time. The
                         // result is clamped to 9..75.
-                        temp -= Vector3.forward * gesture.Delta * Time.deltaTime * 0.8f;
-                        temp.z = Mathf.Clamp(temp.z, 9, 75);
-                        mMainCamera.transform.localPosition = temp;
+                        cameraPos -= Vector3.forward * gesture.Delta * Time.deltaTime * 0.8f;
+                        cameraPos.z = Mathf.Clamp(cameraPos.z, 9, 75);
+                        mMainCamera.transform.localPosition = cameraPos;
                     }
                     break;
                 case ContinuousGesturePhase.Ended:
@@ -545,8 +545,7 @@ namespace TabTale.Zenmenia
 
         Vector3 GetScreenToWorldPos (Camera pTargetCamera, Vector3 pScreenPos)
         {
-            Vector3 mCroodScreen = pTargetCamera.ScreenToWorldPoint (pScreenPos);
-            return mCroodScreen;
+            return pTargetCamera.ScreenToWorldPoint (pScreenPos);
         }
         
         Vector3 GetWorldPos (Camera pCamera, Vector2 pScreenPos, float pZ)

@@ -278,19 +278,19 @@ namespace TabTale.Zenmenia
             // Reading materials gives per-renderer material instances, so the tint does not leak
             // into the shared material.
             SkinnedMeshRenderer[] tSMRs = pTargetAssetData.targetSMRs;
-            foreach (SkinnedMeshRenderer item in tSMRs)
+            foreach (SkinnedMeshRenderer smr in tSMRs)
             {
-                foreach (Material item1 in item.materials)
+                foreach (Material material in smr.materials)
                 {
                     // Shaders with a _Discolor property are tinted through it; all others get
                     // their main _Color.
-                    if (item1.HasProperty("_Discolor"))
+                    if (material.HasProperty("_Discolor"))
                     {
-                        item1.SetColor("_Discolor", pTargetColor);
+                        material.SetColor("_Discolor", pTargetColor);
                     }
                     else
                     {
-                        item1.SetColor("_Color", pTargetColor);
+                        material.SetColor("_Color", pTargetColor);
                     }
                 }
             }
@@ -351,8 +351,7 @@ namespace TabTale.Zenmenia
 
                 // This folder name is used on every platform, not only Android.
                 var assetsFolderPath = "/assetbundles_android";
-                var path = prePath + Application.streamingAssetsPath + assetsFolderPath + "/models/";
-                return path;
+                return prePath + Application.streamingAssetsPath + assetsFolderPath + "/models/";
             }
         }
 
@@ -552,7 +551,7 @@ namespace TabTale.Zenmenia
         /// Each of the four make-up layers is added with even odds, and at most one of lipgloss or
         /// lipstick, so the list can be empty.
         /// </summary>
-        public List<string> RandomCharacterMakep(bool pIncludeLocked = false)
+        public List<string> RandomCharacterMakeup(bool pIncludeLocked = false)
         {
             var list = new List<string>();
 
