@@ -87,7 +87,7 @@ public class RankPrefabView : GameView {
 	}
 	protected override void OnUnRegister ()
 	{
-		gameData.curMapPopupStatus = 0;
+		gameData.curMapPopupStatus = GameData.MapPopupStatus.None;
 		commonIdButtonSignal.RemoveListener (commonIdButton);
 		pluginMgr.LogEndEvent ("RankingPopUp_duration_unlocked");
 		// Store the rank shown now so the next open reports movement since this close, and restart

@@ -51,7 +51,7 @@ namespace TabTale.Zenmenia {
 		
 		protected override void OnUnRegister()
 		{
-			gameData.curMapPopupStatus = 0;
+			gameData.curMapPopupStatus = GameData.MapPopupStatus.None;
 			scrollRect.onValueChanged.RemoveListener (OnScrollRectValueChangeEvent);
 			base.OnUnRegister();
 		}
