@@ -42,7 +42,7 @@ namespace Game.Tests
 		public void StudioZoomsAndTurnsTheDollShootsSavesToTheAlbumPicksThatPictureAndNextGoesToTrainingTheFirstTime()
 		{
 			var album = EnterStudio();
-			Assert.True(Play.Get<GameMainController>().SceneTranstionFinished);
+			Assert.True(Play.Get<GameMainController>().SceneTransitionFinished);
 			Assert.Equal(new[] { "photo_bg_004", "photo_bg_001", "photo_bg_002" }, Shown());
 
 			GameHost.Pinch("MainCharacter", 120);

@@ -60,7 +60,7 @@ namespace Game.Tests
 			Assert.Equal(GameSceneId.Map, gameData.currentSceneId);
 			Assert.Equal(GameSceneId.CoverPage, gameData.lastSceneId);
 			Assert.Equal(1, finished);
-			Assert.True(Play.Get<GameMainController>().SceneTranstionFinished);
+			Assert.True(Play.Get<GameMainController>().SceneTransitionFinished);
 			Assert.Null(Play.Find("Stooge_0_Parent"));
 		}
 

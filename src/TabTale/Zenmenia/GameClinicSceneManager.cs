@@ -17,7 +17,7 @@ namespace TabTale.Zenmenia
 		Dictionary<GameClinicItemId,string> mCharacterClinicAniNames;
 		Dictionary<GameClinicItemId,string> mCharacterClinicStateNames;
 		AnimatorStateInfo animatorInfo;
-		Animator charaterAnimator;
+		Animator characterAnimator;
 		public RuntimeAnimatorController targetAnimatorController;
 		private Transform mCharacterTrans = null;
 		Dictionary<GameClinicItemId,int> GameGenerateItemCount = new Dictionary<GameClinicItemId, int>();
@@ -83,8 +83,8 @@ namespace TabTale.Zenmenia
 				characterController.RequestNewClothByDesign (@"hairsalon_hair_item_002_1", false);
 			}
 			mCharacterTrans.localPosition = Vector3.zero;
-			charaterAnimator = mCharacterTrans.GetComponent<Animator>();
-			charaterAnimator.runtimeAnimatorController = targetAnimatorController;
+			characterAnimator = mCharacterTrans.GetComponent<Animator>();
+			characterAnimator.runtimeAnimatorController = targetAnimatorController;
 			// Morph values and material edits need every cloth piece loaded, so they wait here one
 			// frame at a time.
 			while(!characterController.IsAllClothReady)
@@ -146,7 +146,7 @@ namespace TabTale.Zenmenia
 		}
 		private IEnumerator StartFlurryEvent()
 		{
-			while(!gameMainController.SceneTranstionFinished)
+			while(!gameMainController.SceneTransitionFinished)
 			{
 				yield return new WaitForEndOfFrame();
 			}
@@ -193,9 +193,9 @@ namespace TabTale.Zenmenia
 			mPlaySparyAnimSingal.RemoveListener(StartPlaySprayAnima);
 
 			makeupController.Clean();
-			if(charaterAnimator != null)
+			if(characterAnimator != null)
 			{
-				charaterAnimator.runtimeAnimatorController = null;
+				characterAnimator.runtimeAnimatorController = null;
 			}
 			targetAnimatorController = null;
 			// This points the dress controller back at the main character before the clinic copy
@@ -221,7 +221,7 @@ namespace TabTale.Zenmenia
 				audioSource.Stop();
 				return;
 			}
-			AnimatorClipInfo[] animClipInfo = charaterAnimator.GetCurrentAnimatorClipInfo(0);
+			AnimatorClipInfo[] animClipInfo = characterAnimator.GetCurrentAnimatorClipInfo(0);
 			if(animClipInfo.Length == 0)
 			{
 				return;
@@ -229,7 +229,7 @@ namespace TabTale.Zenmenia
 			// Audio starts only on the first frame a clip is seen, or seen again from its start.
 			// Because Update calls this every frame, the check keeps a clip from restarting on
 			// each frame.
-			float curAnimTime = charaterAnimator.GetCurrentAnimatorStateInfo(0).normalizedTime;
+			float curAnimTime = characterAnimator.GetCurrentAnimatorStateInfo(0).normalizedTime;
 			bool isRestarted = curAnimTime < mCurAnimTime;
 			mCurAnimTime = curAnimTime;
 			if(animClipInfo[0].clip.name == mCurAnimName && !isRestarted)
@@ -345,7 +345,7 @@ namespace TabTale.Zenmenia
 			isPlaying = true;
 			mIsCanDragSignal.Dispatch(false);
 			StopCoroutine("PlayCharaterAni");
-			charaterAnimator.SetBool("IsPlayAin",false);
+			characterAnimator.SetBool("IsPlayAin",false);
 			StartCoroutine("PlayCharaterAni",itemid);
 		}
 		
@@ -362,30 +362,30 @@ namespace TabTale.Zenmenia
 				// it.
 				if (itemCompleteCount==GameGenerateItemValue.Count)
 				{
-					charaterAnimator.SetBool("IsWin",true);
+					characterAnimator.SetBool("IsWin",true);
 					// animatorInfo is not refreshed before this loop. At least one frame passes
 					// before "Win" is checked against the current state.
 					while(!animatorInfo.IsName("Win"))
 					{
-						animatorInfo = charaterAnimator.GetCurrentAnimatorStateInfo(0);
+						animatorInfo = characterAnimator.GetCurrentAnimatorStateInfo(0);
 						yield return new WaitForEndOfFrame();
 					}
 					TowelAnim.Play("prop_maojin_shengli");
-					charaterAnimator.SetBool("IsWin",false);
+					characterAnimator.SetBool("IsWin",false);
 					yield return new WaitForSeconds(animatorInfo.length);
 				}else
 				{
-					charaterAnimator.SetBool("IsPlayAin",false);
-					charaterAnimator.SetBool("IsSmile",true);
-					animatorInfo = charaterAnimator.GetCurrentAnimatorStateInfo(0);
+					characterAnimator.SetBool("IsPlayAin",false);
+					characterAnimator.SetBool("IsSmile",true);
+					animatorInfo = characterAnimator.GetCurrentAnimatorStateInfo(0);
 					while(!animatorInfo.IsName("Base Layer.Smile"))
 					{
-						animatorInfo = charaterAnimator.GetCurrentAnimatorStateInfo(0);
+						animatorInfo = characterAnimator.GetCurrentAnimatorStateInfo(0);
 						yield return new WaitForEndOfFrame();
 					}
-					charaterAnimator.SetBool("IsSmile",false);
+					characterAnimator.SetBool("IsSmile",false);
 					yield return new WaitForSeconds(animatorInfo.length);
-					charaterAnimator.SetBool("IsPlayAin",true);
+					characterAnimator.SetBool("IsPlayAin",true);
 				}
 				StartCoroutine("PlayIdleAnima");
 				yield break;
@@ -406,45 +406,45 @@ namespace TabTale.Zenmenia
 			StopCoroutine("PlayIdleAnima");
 			string aniStateName = mCharacterClinicStateNames[itemid];
 			string aniString = mCharacterClinicAniNames[itemid];
-			charaterAnimator.SetBool("IsPlayAin",true);
-			charaterAnimator.SetBool(aniStateName,true);
-			animatorInfo = charaterAnimator.GetCurrentAnimatorStateInfo(0);
+			characterAnimator.SetBool("IsPlayAin",true);
+			characterAnimator.SetBool(aniStateName,true);
+			animatorInfo = characterAnimator.GetCurrentAnimatorStateInfo(0);
 			while(!animatorInfo.IsName(aniString))
 			{
-				animatorInfo = charaterAnimator.GetCurrentAnimatorStateInfo(0);
+				animatorInfo = characterAnimator.GetCurrentAnimatorStateInfo(0);
 				yield return new WaitForEndOfFrame();
 			}
-			charaterAnimator.SetBool(aniStateName,false);
-			charaterAnimator.SetBool("IsPlayAin",false);
+			characterAnimator.SetBool(aniStateName,false);
+			characterAnimator.SetBool("IsPlayAin",false);
 			// This waits until the animator leaves the treatment state, so PlayAniFinish and the
 			// stars come after the reaction ends.
 			while(animatorInfo.IsName(aniString))
 			{
-				animatorInfo = charaterAnimator.GetCurrentAnimatorStateInfo(0);
+				animatorInfo = characterAnimator.GetCurrentAnimatorStateInfo(0);
 				yield return new WaitForEndOfFrame();
 			}
 			yield return new WaitForEndOfFrame();
 			PlayAniFinish(itemid);
 			if (itemCompleteCount==GameGenerateItemValue.Count)
 			{
-				charaterAnimator.SetBool("IsWin",true);
-				animatorInfo = charaterAnimator.GetCurrentAnimatorStateInfo(0);
+				characterAnimator.SetBool("IsWin",true);
+				animatorInfo = characterAnimator.GetCurrentAnimatorStateInfo(0);
 				while(!animatorInfo.IsName("Win"))
 				{
-					animatorInfo = charaterAnimator.GetCurrentAnimatorStateInfo(0);
+					animatorInfo = characterAnimator.GetCurrentAnimatorStateInfo(0);
 					yield return new WaitForEndOfFrame();
 				}
 				TowelAnim.Play("prop_maojin_shengli");
-				charaterAnimator.SetBool("IsWin",false);
+				characterAnimator.SetBool("IsWin",false);
 				yield return new WaitForSeconds(animatorInfo.length);
 			}else
 			{
 				yield return new WaitForSeconds(animatorInfo.length);
 				// The bool is set again each frame until it reads back true, which restores the
 				// normal loop after the reaction.
-				while(!charaterAnimator.GetBool("IsPlayAin"))
+				while(!characterAnimator.GetBool("IsPlayAin"))
 				{
-					charaterAnimator.SetBool("IsPlayAin",true);
+					characterAnimator.SetBool("IsPlayAin",true);
 					yield return new WaitForEndOfFrame();
 				}
 			}
@@ -504,8 +504,8 @@ namespace TabTale.Zenmenia
 			// PlayIdleAnima and at its next start.
 			isPlayingStandLoop = true;
 			StopCoroutine("PlayIdleAnima");
-			charaterAnimator.SetBool("IsPlayAin",true);
-			charaterAnimator.SetBool(idleStateName,false);
+			characterAnimator.SetBool("IsPlayAin",true);
+			characterAnimator.SetBool(idleStateName,false);
 		}
 		void StopPlayStandLoop()
 		{
@@ -517,22 +517,22 @@ namespace TabTale.Zenmenia
 		{
 			// The spray bool is cleared first and set again a frame later, so that a repeated
 			// spray retriggers the transition.
-			charaterAnimator.SetBool(mCharacterClinicStateNames[GameClinicItemId.Spray],false);
+			characterAnimator.SetBool(mCharacterClinicStateNames[GameClinicItemId.Spray],false);
 			StopCoroutine("PlaySprayAnima");
 			StartCoroutine("PlaySprayAnima");
 		}
 		IEnumerator PlaySprayAnima()
 		{
 			yield return new WaitForEndOfFrame();
-			charaterAnimator.SetBool(mCharacterClinicStateNames[GameClinicItemId.Spray],true);
-			animatorInfo = charaterAnimator.GetCurrentAnimatorStateInfo(0);
+			characterAnimator.SetBool(mCharacterClinicStateNames[GameClinicItemId.Spray],true);
+			animatorInfo = characterAnimator.GetCurrentAnimatorStateInfo(0);
 			while(!animatorInfo.IsName(mCharacterClinicAniNames[GameClinicItemId.Spray]))
 			{
-				animatorInfo = charaterAnimator.GetCurrentAnimatorStateInfo(0);
+				animatorInfo = characterAnimator.GetCurrentAnimatorStateInfo(0);
 				yield return new WaitForEndOfFrame();
 			}
 			yield return new WaitForSeconds(animatorInfo.length);
-			charaterAnimator.SetBool(mCharacterClinicStateNames[GameClinicItemId.Spray],false);
+			characterAnimator.SetBool(mCharacterClinicStateNames[GameClinicItemId.Spray],false);
 		}
 		IEnumerator PlayIdleAnima()
 		{
@@ -541,25 +541,25 @@ namespace TabTale.Zenmenia
 			yield return new WaitForSeconds(idleTime);
 			if(!isPlayingStandLoop)
 			{
-				charaterAnimator.SetBool("IsPlayAin",false);
-				charaterAnimator.SetBool(idleStateName,true);
+				characterAnimator.SetBool("IsPlayAin",false);
+				characterAnimator.SetBool(idleStateName,true);
 				TowelAnim.Play("prop_maojin_daiji02");
-				animatorInfo = charaterAnimator.GetCurrentAnimatorStateInfo(0);
+				animatorInfo = characterAnimator.GetCurrentAnimatorStateInfo(0);
 				// The wait also ends when a stand loop begins, so PlayStandLoop can take over
 				// right away.
 				while(!animatorInfo.IsName(idleAnimName) && !isPlayingStandLoop)
 				{
-					animatorInfo = charaterAnimator.GetCurrentAnimatorStateInfo(0);
+					animatorInfo = characterAnimator.GetCurrentAnimatorStateInfo(0);
 					yield return new WaitForEndOfFrame();
 				}
-				charaterAnimator.SetBool(idleStateName,false);
+				characterAnimator.SetBool(idleStateName,false);
 				if(isPlayingStandLoop)
 				{
 					TowelAnim.Stop();
 					yield break;
 				}
 				yield return new WaitForSeconds(animatorInfo.length);
-				charaterAnimator.SetBool("IsPlayAin",true);
+				characterAnimator.SetBool("IsPlayAin",true);
 				// Idle keeps rescheduling itself. Any code that plays a reaction must stop the
 				// "PlayIdleAnima" coroutine by name.
 				StartCoroutine("PlayIdleAnima");

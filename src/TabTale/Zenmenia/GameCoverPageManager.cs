@@ -96,7 +96,7 @@ namespace TabTale.Zenmenia {
 		/// then.
 		/// </summary>
 		private IEnumerator StartFlurryEvent() {
-            while( gameMainController.SceneTranstionFinished == false ) yield return new WaitForEndOfFrame();
+            while( gameMainController.SceneTransitionFinished == false ) yield return new WaitForEndOfFrame();
             pluginManager.StartSceneEntryFlurry( gameMainController.GetSceneIsLocked( mCurSceneId ), mCurSceneId );
             
             // A locked scene starts its duration timer as locked and waits for unlock to switch

@@ -215,7 +215,7 @@ namespace TabTale.Zenmenia
         private IEnumerator StartFlurryEvent()
         {
             // Entry and duration events are logged only after the scene transition has finished.
-            while(!mainController.SceneTranstionFinished)
+            while(!mainController.SceneTransitionFinished)
             {
                 yield return new WaitForEndOfFrame();
             }

@@ -372,7 +372,7 @@ namespace TabTale.Zenmenia
         /// </summary>
         IEnumerator StartFlurryEvent()
         {
-            while (gameMainController.SceneTranstionFinished == false)
+            while (gameMainController.SceneTransitionFinished == false)
             {
                 yield return new WaitForEndOfFrame();
             }

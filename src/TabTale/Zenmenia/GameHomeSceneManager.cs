@@ -127,7 +127,7 @@ namespace TabTale.Zenmenia
 
 		IEnumerator StartFlurryEvent()
 		{
-			while (!mainController.SceneTranstionFinished)
+			while (!mainController.SceneTransitionFinished)
 			{
 				yield return new WaitForEndOfFrame();
 			}
@@ -315,7 +315,7 @@ namespace TabTale.Zenmenia
 			}
 
 			// Analytics start only after the scene transition, matching StartFlurryEvent.
-			while (!mainController.SceneTranstionFinished)
+			while (!mainController.SceneTransitionFinished)
 			{
 				yield return new WaitForEndOfFrame();
 			}

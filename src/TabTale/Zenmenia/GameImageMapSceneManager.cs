@@ -59,7 +59,7 @@ namespace TabTale.Zenmenia
         [Inject] public GameRecordStateModel recordStateModel{ get; set; }      // 本地存储
         [Inject] public GameData gameData{ get; set; }
         [Inject] public IModalityManager modalityManager { get; set; }
-        [Inject] public GamePhoneMessageDestorySignal destorySignal{ get; set; }
+        [Inject] public GamePhoneMessageDestorySignal destroySignal{ get; set; }
         [Inject] public GameLoadLevelSignal loadlevelSignal{ get; set; }
         [Inject] public GamePhoneMessageSignal phoneMessageSignal { get; set; }
         [Inject] public GamePluginManager pluginManager { get; set; }
@@ -99,7 +99,7 @@ namespace TabTale.Zenmenia
             base.OnRegister ();
             setButtonStateSignal.AddListener(SetButtonState);        //点击按钮
             dragGestureSignal.AddListener (ProcessDragGesture);     
-            destorySignal.AddListener(PhoneControl);     //关闭手机消息，控制进入小关卡
+            destroySignal.AddListener(PhoneControl);     //关闭手机消息，控制进入小关卡
             phoneMessageSignal.AddListener(CreatePhoneMessage);
             sendIdSignal.AddListener(GetSceneId);
             starFinish.AddListener(AddStarCount);
@@ -138,7 +138,7 @@ namespace TabTale.Zenmenia
             closeRankAndVideoSignal.RemoveListener(CloseRankAndVideo);
             sendIdSignal.RemoveListener(GetSceneId);
             dragGestureSignal.RemoveListener (ProcessDragGesture);
-            destorySignal.RemoveListener(PhoneControl);
+            destroySignal.RemoveListener(PhoneControl);
             phoneMessageSignal.RemoveListener(CreatePhoneMessage);
             starFinish.RemoveListener(AddStarCount);
             nameButtonSignal.RemoveListener(ProcessBackButtonEvent);
@@ -314,7 +314,7 @@ namespace TabTale.Zenmenia
         IEnumerator MapEnterMove () {
             // Waits for the scene transition so the analytics and the intro slide start only once
             // the map is visible.
-            while (!mainCtrl.SceneTranstionFinished) {
+            while (!mainCtrl.SceneTransitionFinished) {
                 yield return new WaitForEndOfFrame();
             }
 

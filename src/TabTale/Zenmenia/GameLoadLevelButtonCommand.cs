@@ -68,7 +68,7 @@ namespace TabTale.Zenmenia
 
             // A request made while a transition runs is dropped. Retain comes after this check, so
             // a dropped command is not kept alive.
-            if (!mainCtrl.SceneTranstionFinished) { return; }
+            if (!mainCtrl.SceneTransitionFinished) { return; }
             Retain();
             delaySignal.AddListener(OnDelayLoadLevelSignalEvent);
 
@@ -108,7 +108,7 @@ namespace TabTale.Zenmenia
             string targetSceneName = this.targetSceneName;
             // Cleared here and set back only in OnSceneLoadFinished. Every path through this
             // coroutine must reach that method, or all later switches are refused.
-            mainCtrl.SceneTranstionFinished = false;
+            mainCtrl.SceneTransitionFinished = false;
             isNewSceneLoaded = false;
 
             // create scene transition
@@ -201,7 +201,7 @@ namespace TabTale.Zenmenia
             this.delaySignal.RemoveListener(OnDelayLoadLevelSignalEvent);
             finishedSignal.Dispatch();
             // Lets Execute accept the next scene switch.
-            mainCtrl.SceneTranstionFinished = true;
+            mainCtrl.SceneTransitionFinished = true;
             lockMaskSignal.Dispatch(true);
 
             // Balances the Retain in Execute.

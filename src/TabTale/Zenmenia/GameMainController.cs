@@ -27,7 +27,7 @@ namespace TabTale.Zenmenia
 			get { return recordStateModel.nextDailyTime - System.DateTime.Now; }
 		}
 
-		public bool SceneTranstionFinished { get; set; }
+		public bool SceneTransitionFinished { get; set; }
 
 		public bool shouldShowInterstitial { get; set; }
 
@@ -38,7 +38,7 @@ namespace TabTale.Zenmenia
 
 		protected override void Awake()
 		{
-			SceneTranstionFinished = true;
+			SceneTransitionFinished = true;
 			base.Awake();
 		}
 

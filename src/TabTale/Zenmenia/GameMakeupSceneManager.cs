@@ -50,8 +50,8 @@ namespace TabTale.Zenmenia
 		private Dictionary<AssetCategoryType, int> GameGenerateItemCount = new Dictionary<AssetCategoryType, int>();
 		private Dictionary<AssetCategoryType, int> GameGenerateItemValue = new Dictionary<AssetCategoryType, int>();
 		public Dictionary<AssetCategoryType, bool> ItemCompleteState = new Dictionary<AssetCategoryType, bool>();
-		int[] starVale = {35, 13, 10, 5};
-		int[] RVstarVale = {35, 25, 20, 18};
+		int[] starValues = {35, 13, 10, 5};
+		int[] rvStarValues = {35, 25, 20, 18};
 		private AssetCategoryType curCategoryType;
 		private bool isUGUITouched = false;
 		private GameSceneId mCurSceneId = GameSceneId.MakeUp;
@@ -153,7 +153,7 @@ namespace TabTale.Zenmenia
 		IEnumerator StartFlurryEvent()
 		{
 			// Scene-entry analytics wait for the transition to finish, checked once per frame.
-			while(!mainController.SceneTranstionFinished)
+			while(!mainController.SceneTransitionFinished)
 				yield return new WaitForEndOfFrame();
 			pluginManager.StartSceneEntryFlurry(mainController.GetSceneIsLocked(mCurSceneId), mCurSceneId);
 			if(mainController.GetSceneIsLocked(mCurSceneId))

@@ -189,7 +189,7 @@ namespace TabTale.Zenmenia
         private IEnumerator StartFlurryEvent()
         {
             // Analytics for entering the scene start only after the scene transition finishes.
-            while (!gameMainController.SceneTranstionFinished)
+            while (!gameMainController.SceneTransitionFinished)
                 yield return new WaitForEndOfFrame();
 
             pluginManager.StartSceneEntryFlurry(gameMainController.GetSceneIsLocked(mCurSceneId), mCurSceneId);

@@ -14,7 +14,7 @@ namespace TabTale.Zenmenia
 	/// </summary>
 	public class GameRestaurantGoldMoveView : GameView ,IPointerClickHandler, IDragHandler,IEndDragHandler
 	{
-		private float destoryTime = 4f;
+		private float destroyTime = 4f;
 		private Camera uiCamera;
 		public bool isLeft = false;
 
@@ -119,8 +119,8 @@ namespace TabTale.Zenmenia
 				starPar.Play();
 				playShakePos = true;
 				playAnimStepIndex =2;
-				// After destoryTime (4 seconds) of wobbling, step 2 sends the coin to the target.
-				timeRecord = Time.time + destoryTime;
+				// After destroyTime (4 seconds) of wobbling, step 2 sends the coin to the target.
+				timeRecord = Time.time + destroyTime;
 				// The int overload of Random.Range excludes the upper bound, so punches are 2 or 3
 				// seconds apart.
 				shakePosTimeRecord = Time.time + UnityEngine.Random.Range(2,4);

@@ -54,7 +54,7 @@ namespace TabTale.Zenmenia
 		private Dictionary<GameRestaurantItemId,int> GameGenerateItemValue = new Dictionary<GameRestaurantItemId, int>();
 		public Dictionary<GameRestaurantItemId,bool> ItemCompleteState = new Dictionary<GameRestaurantItemId, bool>();
 
-		private Animator 			charaterAnimator;
+		private Animator 			characterAnimator;
 
 		public RuntimeAnimatorController targetAnimatorController;
 		// 游戏场景位置根节点
@@ -95,8 +95,8 @@ namespace TabTale.Zenmenia
 			characterController = dressController.CreateMainCharacter(true);
 			mCharacterTrans = dressController.mCharacterTrans;
 			mCharacterTrans.localPosition = Vector3.zero;
-			charaterAnimator = mCharacterTrans.GetComponent<Animator>();
-			charaterAnimator.runtimeAnimatorController = targetAnimatorController;
+			characterAnimator = mCharacterTrans.GetComponent<Animator>();
+			characterAnimator.runtimeAnimatorController = targetAnimatorController;
 			mSceneRootTrans = dressController.mCharacterRootTrans;
 			mSceneRootTrans.position = Vector3.zero;
 			// Morph values are applied only after every cloth piece reports ready; the transforms
@@ -160,13 +160,13 @@ namespace TabTale.Zenmenia
 				return;
 			}
 
-			AnimatorClipInfo[] currentClipInfo = charaterAnimator.GetCurrentAnimatorClipInfo(0);
+			AnimatorClipInfo[] currentClipInfo = characterAnimator.GetCurrentAnimatorClipInfo(0);
 			if (currentClipInfo.Length == 0)
 				return ;
 
 			// Audio starts only on the first frame a clip is seen, or seen again from its start;
 			// later frames return early, so each clip triggers its sound once per play.
-			float curAnimTime = charaterAnimator.GetCurrentAnimatorStateInfo(0).normalizedTime;
+			float curAnimTime = characterAnimator.GetCurrentAnimatorStateInfo(0).normalizedTime;
 			bool isRestarted = curAnimTime < mCurAnimTime;
 			mCurAnimTime = curAnimTime;
 			if ( currentClipInfo[0].clip.name == mCurAnimName && !isRestarted )
@@ -232,7 +232,7 @@ namespace TabTale.Zenmenia
 		private IEnumerator StartFlurryEvent()
 		{
 			// Entry and duration analytics wait until the scene transition has finished.
-			while(!gameMainController.SceneTranstionFinished)
+			while(!gameMainController.SceneTransitionFinished)
 			{
 				yield return new WaitForEndOfFrame ();
 			}
@@ -281,7 +281,7 @@ namespace TabTale.Zenmenia
 			mSceneRootTrans.localPosition = Vector3.zero;
 			// Clears the controller so the shared character does not carry this scene's animator
 			// into the next one.
-			charaterAnimator.runtimeAnimatorController = null;
+			characterAnimator.runtimeAnimatorController = null;
 			targetAnimatorController = null;
 			base.OnUnRegister ();
 		}
@@ -344,9 +344,9 @@ namespace TabTale.Zenmenia
 		}
 		private IEnumerator PlayCharaterAni(GameRestaurantItemId itemid)
 		{
-			if(charaterAnimator.GetBool("IsWin"))
+			if(characterAnimator.GetBool("IsWin"))
 			{
-				charaterAnimator.SetBool ("IsWin", false);
+				characterAnimator.SetBool ("IsWin", false);
 			}
 			isPlayingIdle = false;
 			StopCoroutine ("PlayIdleAnima");
@@ -355,9 +355,9 @@ namespace TabTale.Zenmenia
 			// Counted when the animation starts, not when it finishes, so the idle checks see the
 			// new total at once.
 			itemCompleteCount ++;
-			charaterAnimator.SetBool (lookStateName, false);
-			charaterAnimator.SetBool(playAnimStateName,true);
-			charaterAnimator.SetBool (eatStateName, true);
+			characterAnimator.SetBool (lookStateName, false);
+			characterAnimator.SetBool(playAnimStateName,true);
+			characterAnimator.SetBool (eatStateName, true);
 			// itemAnims is indexed by the enum value minus one, so item ids must start at 1 and
 			// the array must follow enum order.
 			itemAnims [(int)itemid-1].Play ();
@@ -380,21 +380,21 @@ namespace TabTale.Zenmenia
 				soundManager.PlaySound(CustomSoundMapping.Map.EatSalad, SoundLayer.Main, false);
 				break;
 			}
-			animatorInfo = charaterAnimator.GetCurrentAnimatorStateInfo(0);
+			animatorInfo = characterAnimator.GetCurrentAnimatorStateInfo(0);
 			// Wait until the animator has actually entered the eat state before clearing the
 			// triggers; clearing them earlier could stop the transition from happening.
 			while (!animatorInfo.IsName(eatAnimName))
 			{
-				animatorInfo = charaterAnimator.GetCurrentAnimatorStateInfo(0);
+				animatorInfo = characterAnimator.GetCurrentAnimatorStateInfo(0);
 				yield return new WaitForEndOfFrame();
 			}
-			charaterAnimator.SetBool(eatStateName,false);
-			charaterAnimator.SetBool(playAnimStateName,false);
+			characterAnimator.SetBool(eatStateName,false);
+			characterAnimator.SetBool(playAnimStateName,false);
 			// animatorInfo is read again only inside the loop, so one more frame passes after the
 			// eat state is left before PlayAniFinish runs.
 			while (animatorInfo.IsName(mCharacterRestaurantAniNames[itemid]))
 			{
-				animatorInfo = charaterAnimator.GetCurrentAnimatorStateInfo(0);
+				animatorInfo = characterAnimator.GetCurrentAnimatorStateInfo(0);
 				yield return new WaitForEndOfFrame();
 			}
 			PlayAniFinish (itemid);
@@ -403,20 +403,20 @@ namespace TabTale.Zenmenia
 			if (itemCompleteCount != ItemCompleteState.Count) {
 				yield return new WaitForEndOfFrame();
 				yield return new WaitForSeconds(animatorInfo.length);
-				if (!charaterAnimator.GetBool (playAnimStateName)) {
-					charaterAnimator.SetBool (playAnimStateName, true);
+				if (!characterAnimator.GetBool (playAnimStateName)) {
+					characterAnimator.SetBool (playAnimStateName, true);
 				}
 			} else {
 				if (itemCompleteCount == ItemCompleteState.Count)
 				{
-					charaterAnimator.SetBool ("IsWin", true);
+					characterAnimator.SetBool ("IsWin", true);
 				}
 				while (!animatorInfo.IsName ("Win")) {
-					animatorInfo = charaterAnimator.GetCurrentAnimatorStateInfo (0);
+					animatorInfo = characterAnimator.GetCurrentAnimatorStateInfo (0);
 					yield return new WaitForEndOfFrame();
 				}
 				yield return new WaitForSeconds(animatorInfo.length);
-				charaterAnimator.SetBool ("IsWin", false);
+				characterAnimator.SetBool ("IsWin", false);
 			}
 			isPlayingIdle = true;
 			StartCoroutine("PlayIdleAnima");
@@ -458,18 +458,18 @@ namespace TabTale.Zenmenia
 				// in the meantime.
 				if (isPlayingIdle && itemCompleteCount < 5 && gameData.GetSceneValue(GameSceneId.Restaurant) < 100) 
 				{
-					charaterAnimator.SetBool (playAnimStateName, false);
+					characterAnimator.SetBool (playAnimStateName, false);
 
-					charaterAnimator.SetBool (lookStateName, true);
+					characterAnimator.SetBool (lookStateName, true);
 
-					animatorInfo = charaterAnimator.GetCurrentAnimatorStateInfo (0);
+					animatorInfo = characterAnimator.GetCurrentAnimatorStateInfo (0);
 					// Leaves early when idle is cancelled, so it cannot block forever waiting for
 					// the look state.
 					while (!animatorInfo.IsName (lookAnimName) && isPlayingIdle) {
-						animatorInfo = charaterAnimator.GetCurrentAnimatorStateInfo (0);
+						animatorInfo = characterAnimator.GetCurrentAnimatorStateInfo (0);
 						yield return new WaitForEndOfFrame ();
 					}
-					charaterAnimator.SetBool (lookStateName, false);
+					characterAnimator.SetBool (lookStateName, false);
 
 					if (isPlayingIdle == false)
 						yield break;
@@ -483,7 +483,7 @@ namespace TabTale.Zenmenia
 							yield break;
 						if (gameData.GetSceneValue (GameSceneId.Restaurant) >= 100)
 							yield break;
-						charaterAnimator.SetBool (playAnimStateName, true);
+						characterAnimator.SetBool (playAnimStateName, true);
 						// Restarts itself to loop the idle look instead of looping inside this
 						// coroutine.
 						StartCoroutine ("PlayIdleAnima");
@@ -505,7 +505,7 @@ namespace TabTale.Zenmenia
 			// Uses the last cached state info; when a look is showing, setting the play flag
 			// leaves the look.
 			if (animatorInfo.IsName (lookAnimName)) {
-				this.charaterAnimator.SetBool (playAnimStateName, true);
+				this.characterAnimator.SetBool (playAnimStateName, true);
 			}
 			StartCoroutine ("StopAni");
 		}
@@ -516,10 +516,10 @@ namespace TabTale.Zenmenia
 		{
 			while (animatorInfo.IsName (lookAnimName)) 
 			{
-				animatorInfo = charaterAnimator.GetCurrentAnimatorStateInfo (0);
+				animatorInfo = characterAnimator.GetCurrentAnimatorStateInfo (0);
 				yield return new WaitForEndOfFrame ();
 			}
-			this.charaterAnimator.SetBool (playAnimStateName, false);
+			this.characterAnimator.SetBool (playAnimStateName, false);
 		}
 	}
 }

@@ -844,7 +844,7 @@ namespace TabTale.Zenmenia
 		{		
 			yield return new WaitForEndOfFrame();
 			
-			while(mainController.SceneTranstionFinished == false)
+			while(mainController.SceneTransitionFinished == false)
 				yield return new WaitForEndOfFrame();
 			
 			// Entry is allowed when the stored stars plus this scene's stars reach maxStar, or

@@ -371,7 +371,7 @@ namespace TabTale.Zenmenia
         {
             while(true)
             {
-                while(!mainController.SceneTranstionFinished)
+                while(!mainController.SceneTransitionFinished)
                 {
                     yield return new WaitForEndOfFrame();
                 }

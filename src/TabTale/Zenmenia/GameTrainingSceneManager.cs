@@ -99,7 +99,7 @@ namespace TabTale.Zenmenia
         IEnumerator StartFlurryEvent()
         {
             // Entry analytics wait until the scene transition has finished.
-            while (!mainController.SceneTranstionFinished)
+            while (!mainController.SceneTransitionFinished)
                 yield return new WaitForEndOfFrame();
             pluginManager.StartSceneEntryFlurry(mainController.GetSceneIsLocked(mCurSceneId), mCurSceneId);
             if (mainController.GetSceneIsLocked(mCurSceneId))
@@ -188,7 +188,7 @@ namespace TabTale.Zenmenia
             recordAnimIndex = characterAnimator.GetCurrentAnimatorStateInfo(0).fullPathHash;
             delayLoadLevelSignal.Dispatch(false);
             gameData.setTargetMorphValueSignal.Dispatch(mCharacterTrans);
-            while (!mainController.SceneTranstionFinished)
+            while (!mainController.SceneTransitionFinished)
                 yield return new WaitForEndOfFrame();
             // The training menu opens only after the transition ends, so it does not appear over
             // it.
